@@ -1,0 +1,65 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Studio.BC
+{
+    public class BCBossFishFX : MonoBehaviour
+    {
+        public GameObject Effect;
+        public Text CoinText;
+        public GameObject PlayerGoldEffect;
+
+        private bool _isActivePlayerGoldEffect;
+        private bool _isRunning;
+        private bool _enableCoinText;
+        private float _angle;
+
+        public float TimeDuration = 4f;
+        public float TimeDurationFirst = 0.5f;
+        public float TimeDurationSecond = 1f;
+
+        public void Init(long goldReward, Vector3 fishPos, Vector3 gunPos, bool isActivePlayerGoldEffect = true)
+        {
+            _isActivePlayerGoldEffect = isActivePlayerGoldEffect;
+            PlayerGoldEffect.SetActive(false);
+            if (_isActivePlayerGoldEffect)
+            {
+                var dir = (gunPos - fishPos).normalized;
+                _angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+            }
+            transform.position = new Vector3(fishPos.x, fishPos.y); // fix position
+            CoinText.text = "+" + goldReward;
+            _enableCoinText = goldReward > 0;
+
+            StartCoroutine(StartEffect());
+        }
+
+        private IEnumerator StartEffect()
+        {
+            if (_isActivePlayerGoldEffect)
+            {
+                PlayerGoldEffect.SetActive(true);
+                PlayerGoldEffect.transform.rotation = Quaternion.Euler(0f, 0f, _angle - 90); // adjust rotation
+            }
+
+            Effect.SetActive(true);
+            yield return new WaitForSeconds(TimeDurationFirst);
+            CoinText.gameObject.SetActive(_enableCoinText);
+
+            yield return new WaitForSeconds(TimeDurationSecond);
+            CoinText.gameObject.SetActive(false);
+
+            yield return new WaitForSeconds(TimeDuration - TimeDurationFirst - TimeDurationSecond);
+            if (_isActivePlayerGoldEffect)
+            {
+                PlayerGoldEffect.SetActive(false);
+            }
+
+            _isRunning = false;
+            Effect.SetActive(false);
+
+            BCObjectPool.Api.PushEffect(gameObject.name, gameObject);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Studio;
+using Studio.Utils;
+using UnityEngine;
+
+public class FishAnimationPropertyData
+{
+    #region Constructor
+    public FishAnimationPropertyData()
+    {
+        
+    }
+    #endregion
+
+    #region Properties
+    public string AnimName;
+    public float StartTime;
+    public float EndTime;
+    #endregion
+}

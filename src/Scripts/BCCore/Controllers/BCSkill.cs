@@ -1,0 +1,10 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Studio.BC
+{
+    public class BCSkill : MonoBehaviour
+    {
+    }
+}

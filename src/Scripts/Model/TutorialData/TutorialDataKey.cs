@@ -1,0 +1,32 @@
+public class TutorialDataKey {
+  public const string TutorialId = "TutorialId";
+  public const string TutorialBeginId = "TutorialBeginId";
+  public const string TutorialType = "TutorialType";
+  public const string TutorialLocId = "TutorialLocId";
+  public const string TutorialPriority = "TutorialPriority";
+  public const string TutorialOrder = "TutorialOrder";
+  public const string TutorialConditionType = "TutorialConditionType";
+  public const string TutorialNextId = "TutorialNextId";
+  public const string TutorialSkipId = "TutorialSkipId";
+  public const string TutorialAsset = "TutorialAsset";
+  public const string TutorialHeroId = "TutorialHeroId";
+  public const string TutorialHeroLocId = "TutorialHeroLocId";
+  public const string TutorialAlignment = "TutorialAlignment";
+  public const string TutorialPopupName = "TutorialPopupName";
+  public const string TutorialPageId = "TutorialPageId";
+  public const string TutorialNeedDone = "TutorialNeedDone";
+  public const string TutorialShowTime = "TutorialShowTime";
+  public const string TutorialDelayTime = "TutorialDelayTime";
+  public const string TutorialLocaltionType = "TutorialLocaltionType"; //当前位置类型
+  public const string TutorialImmediate = "TutorialImmediate";
+  public const string TutorialLocaltionMap = "TutorialLocaltionMap"; //地图位置
+  public const string TutorialLocationPos = "TutorialLocationPos"; //位置XY
+  public const string TutorialPath = "TutorialPath";
+  public const string TutorialConditionId = "TutorialConditionId"; //开启此引导的条件Id
+  public const string TutorialUserLevel = "TutorialUserLevel"; //引导角色等级
+  public const string TutorialHeroLevel = "TutorialHeroLevel";
+  public const string TutorialQuestId = "TutorialQuestId";
+  public const string TutorialNPC = "TutorialNPC";
+  public const string TutorialSuiteCommonId = "TutorialSuiteCommonId"; //组合引导公共ID
+  public const string TutorialRequireId = "TutorialRequireId"; //组合引导必须执行的ID
+}

@@ -1,0 +1,4 @@
+namespace Studio.Timer
+{
+    public delegate void STimeCounterCallback(TimerResult timerResult);
+}

@@ -1,0 +1,13 @@
+namespace Studio.Socket
+{
+    public enum ConnectionState
+    {
+        INIT,
+        CONNECTED,
+        CONNECTING,
+        DISCONNECTED,
+        DISCONNECTING,
+        RECOVERING,
+        RECOVERED
+    }
+}

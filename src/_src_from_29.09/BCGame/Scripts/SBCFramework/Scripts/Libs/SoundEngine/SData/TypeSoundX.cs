@@ -1,0 +1,8 @@
+namespace Studio.Sound
+{
+    public enum TypeSoundX
+    {
+        Music,
+        Sound
+    }
+}
