@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using UnityEngine.Playables;
-using UI.Services;
-using Services;
 using Cysharp.Threading.Tasks;
 #pragma warning disable CS1591
 namespace Studio.BC

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using Services;
 #pragma warning disable CS1591
 namespace Studio.BC
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI.Services;
-using Core;
 using UnityEngine.UI;
 
 #pragma warning disable CS1591

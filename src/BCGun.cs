@@ -3,7 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 using WELRALIX;
 using Cysharp.Threading.Tasks;
-using Services;
 
 #pragma warning disable CS1591
 namespace Studio.BC

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Services;
 using WELRALIX.DynamicScroller;
-using UI.Services;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
-using Hospital;
 using System;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

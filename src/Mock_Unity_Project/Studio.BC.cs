@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
-using BCCommand;
-using cs.game;
-using Hospital;
 using Newtonsoft.Json.Linq;
 using Sfs2X.Requests;
 using Sfs2X.Util;
-using Smartfox;
 using Studio.Sound;
 using WELRALIX.DynamicScroller;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using LogManager;
-using Studio.BC.MiniGame.Data;
-using Studio.BC.MiniGame.Connection;
 using UnityEngine.Purchasing;
 
 namespace Studio.BC

@@ -1670,7 +1670,7 @@ namespace Studio.BC
 							bulletHitHxGo.transform.localScale = Vector3.one;
 							bulletHitHxGo.transform.SetAsLastSibling();
 							bulletHitHxGo.SetActive(true);
-							StartCoroutine(BCObjectPool.Api.DelayPushEffect(BCConfig.Api.BulletFxTime, bulletHitHxGo.name, bulletHitHxGo));
+							StartCoroutine(BCObjectPool.Api.DelayPushEffect(BCConfig.Api.M_BulletHitFxTime, bulletHitHxGo.name, bulletHitHxGo));
 							InstanceFishFx(stationIdTemp, goldRewardTemp, fishTemp, FISH_SIZE.NONE, FISH_SIZE.NONE);
 							fishTemp.Destroy();
 						});

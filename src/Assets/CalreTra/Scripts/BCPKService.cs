@@ -45,7 +45,7 @@ public class BCPKService : Studio.BC.BCBaseService
         }
     }
 
-    public override void Init(System.Action<string, Dictionary<string, object>, System.Action<Dictionary<string, object>>> onServerResponse, System.Action<string, string> onDisconnect, System.Action<string, Dictionary<string, object>> onWebResponse, System.Action<string, Dictionary<string, object>> onWebserviceError = null)
+    public override void Init(System.Action<string, Dictionary<string, object>, System.Action<Dictionary<string, object>>> onServerResponse, System.Action<string, string> onDisconnect, System.Action<string, Dictionary<string, object>> onWebResponse = null, System.Action<string, Dictionary<string, object>> onWebserviceError = null)
     {
         BCPKClient.Api.RegisterDispatchEvent(onServerResponse, onDisconnect);
 
@@ -88,7 +88,7 @@ public class BCPKService : Studio.BC.BCBaseService
     {
         LoginSmartFox(ip, port, BCModel.Api.AccountInfo.BaseUserName, BCModel.Api.AccountInfo.LoginToken,
             serverId,
-            zone: zone,
+            zoneName: zone,
             language: BCConfig.Api.M_Language,
             version: BCConfig.Api.M_VersionCode);
     }

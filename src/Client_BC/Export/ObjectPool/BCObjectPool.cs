@@ -81,7 +81,7 @@ namespace Studio.BC
 
         #region BULLET-NET
 
-        public void InitBullet(GameObject prefab, int number)
+        public void InitBullet(GameObject prefab, int number = 50)
         {
             if (IsLoadBulletCache)
             {
@@ -159,7 +159,7 @@ namespace Studio.BC
             this.BulletPrefabs[stationId] = bulletPrefab;
         }
 
-        public void InitNet(GameObject prefab, int number)
+        public void InitNet(GameObject prefab, int number = 50)
         {
             NetPrefabs = new GameObject[4];
             for (int i = 0; i < 4; i++)

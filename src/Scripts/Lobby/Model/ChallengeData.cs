@@ -4,8 +4,8 @@ using System;
 using Studio.BC;
 
 
-public enum EnumChallengeStatus { Unknown = 0, Register = 1, NotRegister = 2, Processing = 3, Closed = 4 }
-public enum EnumChallengeDateStatus { Unknown = 1, Now = 2, Next = 3, Close = 4 }
+public enum EnumChallengeStatus { Unknown = 0, Register = 1, NotRegister = 2, Processing = 3, Closed = 4, New = 1, Active = 3, End = 4 }
+public enum EnumChallengeDateStatus { Unknown = 1, Now = 2, Next = 3, Close = 4, Today = 2, Tomorrow = 3, Yesterday = 4 }
 public class ChallengeData
 {
     public bool IsRegisted; // registed event

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public enum EnumNotifyType { Normal = 0, ChallengeRegSuccess = 1, ChallengeNotReg = 2, SoftMaintein = 3, HardMaintein = 4, HightOffline = 5, Fireball = 6, DailyReward = 7, FiveStar = 8, Bounty = 9, Quest = 10 }
+public enum EnumNotifyType { Normal = 0, ChallengeRegSuccess = 1, ChallengeNotReg = 2, SoftMaintein = 3, HardMaintein = 4, HightOffline = 5, Fireball = 6, DailyReward = 7, FiveStar = 8, Bounty = 9, Quest = 10, Mail = 11, Event = 12, Friend = 13, Challenge = 14, Tournament = 15, PK = 16 }
 
 public class BCNotifyData
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BC.ObjectPool;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;

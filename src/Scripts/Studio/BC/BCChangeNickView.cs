@@ -1,4 +1,3 @@
-using BC.ObjectPool;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System;

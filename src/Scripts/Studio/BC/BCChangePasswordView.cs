@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BC.ObjectPool;
 using UnityEngine;
 using UnityEngine.UI;
 

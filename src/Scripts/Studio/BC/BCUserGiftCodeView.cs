@@ -1,4 +1,3 @@
-using BC.ObjectPool;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;

@@ -6,8 +6,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities;
 using Sfs2X.Requests;
 using Studio.Socket;
-using Studio.DynamicScroller.Utils;
-using Studio.Device;
 
 public class BCBattleClient : SmartfoxServerClient
 {

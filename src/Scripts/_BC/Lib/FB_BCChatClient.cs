@@ -8,7 +8,6 @@ using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using UnityEngine;
 using System.Collections.Generic;
-using LogManager;
 
 namespace Studio.BC
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Studio.Utils;
-using Studio.BC.BCCache;
-using Studio.BC.BCConfig;
 using Studio.BC;
 
 public class EventMileStoneData

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Studio.Utils;
 using UnityEngine;
 
 public class FishAnimationData

@@ -1,5 +1,4 @@
 using Studio;
-using Studio.Utils;
 using UnityEngine;
 
 public class FishAnimationPropertyData

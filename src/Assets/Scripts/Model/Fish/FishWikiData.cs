@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Studio.Utils;
 using Studio.BC;
 using UnityEngine;
 

@@ -12,7 +12,6 @@ using Sfs2X.Requests;
 using Sfs2X.Util;
 using Studio;
 using Studio.BC;
-using Studio.Pattern;
 
 public class SmartfoxServerClient : MonoBehaviour
 {

@@ -122,7 +122,7 @@ namespace Studio.BC
 
             ListGun.Find(x => x.ID == _selectedID).IsSelected = true;
 
-            Scroller.JumpToDataIndex(_selectedID - 1, 0.5f, null, animationDuration: 0.5f);
+            Scroller.JumpToDataIndex(_selectedID - 1, 0.5f, null, jumpDuration: 0.5f);
 
             PurchaseButton.interactable = false;
 
@@ -185,7 +185,7 @@ namespace Studio.BC
                 itemKind.IsSelected = true;
             }
 
-            Scroller.JumpToDataIndex(_selectedID - 1, 0.5f, null, animationDuration: 0.5f);
+            Scroller.JumpToDataIndex(_selectedID - 1, 0.5f, null, jumpDuration: 0.5f);
 
             PurchaseButton.interactable = false;
 

@@ -32,7 +32,7 @@ public class LifeQuestItemData
         Parse(data);
     }
 
-    public void Parse(Dictionary<string, object> data)
+    public virtual void Parse(Dictionary<string, object> data)
     {
         if (data.ContainsKey("id"))
         {

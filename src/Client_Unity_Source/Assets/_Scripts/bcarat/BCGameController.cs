@@ -1,5 +1,4 @@
 using Studio.BC;
-using Studio.BC.Manager;
 using Studio.Socket;
 using System.Collections.Generic;
 using System.Linq;

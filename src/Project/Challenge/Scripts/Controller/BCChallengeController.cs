@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 using UnityEngine;
-using UnityCore.Data;
 using Studio.BC;
 using UnityEngine.SceneManagement;
 

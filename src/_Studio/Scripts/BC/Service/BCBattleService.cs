@@ -8,7 +8,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities;
 using Sfs2X.Requests;
 using Studio.Socket;
-using Studio.DynamicScroller.Utils;
 
 namespace Studio.BC
 {

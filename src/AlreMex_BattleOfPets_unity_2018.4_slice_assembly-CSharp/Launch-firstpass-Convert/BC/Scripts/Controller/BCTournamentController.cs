@@ -1,7 +1,6 @@
 using Sfs2X.Util;
 using System;
 using System.Collections.Generic;
-using Studio.BC.DataBase.Define;
 using UnityEngine;
 
 namespace Studio.BC

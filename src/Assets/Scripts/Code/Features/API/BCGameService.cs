@@ -667,7 +667,7 @@ namespace Studio.BC
             }
         }
 
-        public void ChangeAvatar(string id, Action<Dictionary<string, object>> onCompleteAction)
+        public void ChangeAvatar(string id, Action<Dictionary<string, object>> onCompleteAction = null)
         {
             this.SendServerRequest(
                 onCompleteAction,
@@ -857,14 +857,14 @@ namespace Studio.BC
             this.SendServerRequest(onCompleteAction,ServerAction.USER_INFO_FULL_VIEW_NOTIFY.ToString());
         }
 
-        public void ExtendServerJoined(int type)
+        public void ExtendServerJoined(int type = 1)
         {
             SendServerRequest(
                 ServerAction.JOINED_EXTEND_SERVER.ToString(),
                 "type", type);
         }
 
-        public void ExtendServerLeft(int type)
+        public void ExtendServerLeft(int type = 1)
         {
             this.SendServerRequest(
                 ServerAction.LEFT_EXTEND_SERVER.ToString(),

@@ -118,7 +118,7 @@ namespace Studio.BC
 			}, false);
 		}
 
-		public void ShowBattle(bool isShow, Action<GameObject> onShowCompleted = null, string stateName = "Central")
+		public void ShowBattle(bool isShow = false, Action<GameObject> onShowCompleted = null, string stateName = "Central")
 		{
 			if (isShow)
 			{
@@ -219,7 +219,7 @@ namespace Studio.BC
 			return confim;
 		}
 
-		public void ShowEquipmentUnlockSuccess(int id, EQUIPMENT_TYPE type, int expValue, bool canUse = false)
+		public void ShowEquipmentUnlockSuccess(int id, EQUIPMENT_TYPE type, int expValue = 0, bool canUse = false)
 		{
 			var idTemp = id;
 			var typeTemp = type;

@@ -37,7 +37,7 @@ namespace Studio.BC
             }
         }
 
-        public void Init(Vector3 gunPos, Vector3 desPos, float angle, System.Action<List<int>> onLaserHitAction, System.Action onCompleteAction = null)
+        public void Init(Vector3 gunPos, Vector3 desPos, float angle, System.Action<List<int>> onLaserHitAction = null, System.Action onCompleteAction = null)
         {
             transform.rotation = Quaternion.Euler(0, 0, angle - 90);
             transform.position = gunPos;

@@ -22,7 +22,7 @@ namespace Studio.BC
         private System.Action _onCompleteAction;
 
       
-        public void Init(Vector3 gunPos, Vector3 desPos, float angle, System.Action<List<int>> onLaserHitAction, System.Action onCompleteAction = null)
+        public void Init(Vector3 gunPos, Vector3 desPos, float angle, System.Action<List<int>> onLaserHitAction = null, System.Action onCompleteAction = null)
         {
             Line.transform.localEulerAngles = Vector3.zero;
             transform.rotation = Quaternion.Euler(0, 0, angle - 90);

@@ -49,7 +49,7 @@ public class BCExternalService : BCBaseService
 
     public override void Init(Action<string, Dictionary<string, object>, Action<Dictionary<string, object>>> onServerResponse,
         Action<string, string> onDisconnect,
-        Action<string, Dictionary<string, object>> onWebResponse, Action<string, Dictionary<string, object>> onWebserviceError = null)
+        Action<string, Dictionary<string, object>> onWebResponse = null, Action<string, Dictionary<string, object>> onWebserviceError = null)
     {
         BCExternalClient.Api.RegisterDispatchEvent(onServerResponse, onDisconnect);
 

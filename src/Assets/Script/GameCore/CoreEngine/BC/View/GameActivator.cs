@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using Studio.BC;
 using UnityEngine.UI;
 using Studio;
-using Studio.Utils;
 
 namespace Studio.BC
 {

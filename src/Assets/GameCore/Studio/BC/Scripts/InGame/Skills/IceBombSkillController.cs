@@ -83,7 +83,7 @@ namespace Studio.BC
                 }
             }
         }
-        public void Init(Vector3 gunPos, Vector3 desPos, SkillItemData skillData, System.Action<List<int>> onBombHitAction, System.Action onBombCompleteAction = null)
+        public void Init(Vector3 gunPos, Vector3 desPos, SkillItemData skillData, System.Action<List<int>> onBombHitAction = null, System.Action onBombCompleteAction = null)
         {
             _catchFishTimer = 0;
             _skillData = skillData;

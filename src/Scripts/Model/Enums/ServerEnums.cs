@@ -1,0 +1,111 @@
+public enum ServerAction
+{
+    REGISTER,
+    FORGOT_PASSWORD,
+    LOGIN,
+    GET_CAPTCHA_INFO,
+    CREATE_CHARACTER,
+    LOGIN_GAME,
+    GET_TIME_SERVER,
+    GET_ALL_MAIL,
+    MAIL_READ,
+    MAIL_READ_ALL,
+    MAIL_RECEIVE,
+    MAIL_RECEIVE_ALL,
+    MAIL_DELETE,
+    MAIL_DELETE_ALL,
+    CHANGE_PASSWORD,
+    CHANGE_PHONE_AND_CMND,
+    LINK_ACCOUNT,
+    GET_LIST_LIFE_QUEST,
+    RECEIVE_LIFE_QUEST_REWAWRD,
+    GET_LIST_ACHIEVEMENT,
+    RECEIVE_ACHIEVEMENT_REWAWRD,
+    CHANGE_USER_NICK,
+    USER_USE_CODE,
+    CHANGE_ACHIEVEMENT_TITLE,
+    USE_CONSUMABLE_ITEM,
+    CHANGE_AVATAR,
+    BUY_SHOP_ITEM,
+    GET_LEADERBOARD,
+    GET_EVENT_SUMMARY,
+    GET_EVENTS_DETAIL,
+    RECEIVE_REWARD_EVENT,
+    GET_TOP_EVENT_LEADERBOARD,
+    RECEIVE_EVENT_PAYMENT_FIRST_TIME_REWARD,
+    OPEN_VIP_INFO,
+    GET_CHALLENGE_GAME_INFO,
+    GET_TOURNAMENT_INFO,
+    GET_PK_INFO,
+    BUY_GUNGROUP,
+    BUY_GUN,
+    BUY_WING,
+    BUY_FRAME,
+    BUY_BORDER,
+    CHANGE_GUN_GROUP,
+    CHANGE_GUN,
+    CHANGE_WING,
+    CHANGE_FRAME,
+    CHANGE_BORDER,
+    GET_OTHER_USER_INFO,
+    USER_SEND_GIFT,
+    USER_INFO_FULL_VIEW_NOTIFY,
+    JOINED_EXTEND_SERVER,
+    LEFT_EXTEND_SERVER,
+    FRIEND_GET_FRIEND_LIST,
+    FRIEND_GET_REQUEST_LIST,
+    FRIEND_GET_RECOMMEND_LIST,
+    FRIEND_SEND_REQUEST,
+    FRIEND_ACCEPT_REQUEST,
+    FRIEND_DENY_REQUEST,
+    FRIEND_SEND_GIFT,
+    FRIEND_RECEIVE_GIFT,
+    FRIEND_SEND_ALL_GIFT,
+    FRIEND_RECEIVE_ALL_GIFT,
+    FRIEND_SEND_CHAT,
+    FRIEND_SEARCH_FRIEND,
+    FRIEND_ACCEPT_ALL_REQUEST,
+    FRIEND_DELETE_ALL_REQUEST,
+    FRIEND_REMOVE,
+    REGISTER_PUSH_NOTIFY,
+    BROADCAST_READY
+}
+
+// "ec" 0 = success (network notes)
+public enum EnumResponseCode
+{
+    Error_Success = 0
+}
+
+public enum ConnectionLostType
+{
+    ConnectFail = 0,
+    LoginError = 1,
+    JoinRoomError = 2,
+    DisconnectServer = 3
+}
+
+public enum EnumServerStatus
+{
+    Normal = 0,
+    Maintain = 1
+}
+
+public enum EnumServerSignal
+{
+    Normal = 0,
+    New = 1,
+    Hot = 2
+}
+
+public enum EnumConfigType
+{
+    Local = 0,
+    Online = 1
+}
+
+public enum EnumResourceType
+{
+    Internal = 0,
+    Local = 1
+}

@@ -1,0 +1,8 @@
+namespace Studio.Timer
+{
+    public class TimerResult
+    {
+        // seconds counted since Start
+        public float Duration;
+    }
+}
