@@ -1,11 +1,42 @@
-// The start: does Unity's part for the game (scenes, frame loop, console).
+// The start: does Unity's part for the game. It starts the GameServer stand-in on loopback, registers the two scenes
+// (their objects and the inspector values a scene would hold), loads BCLoading and runs the frame loop with the console.
 using System;
+using System.IO;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
+	public static GameServer.Server Server;
+
 	public static int Main(string[] args)
 	{
-		Console.WriteLine("BC player: engine stand-in ready; the scenes come with the boot job.");
+		using (Start())
+		{
+			var input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+			EngineConsole.Run(input, Console.Out, args.Length > 0);
+		}
 		return 0;
+	}
+
+	public static GameServer.Server Start()
+	{
+		Server = new GameServer.Server();
+		Server.Start();
+		SceneManager.Register("BCLoading", () =>
+		{
+			var activator = UnityEngine.Object.Instantiate(Resources.Load<GameActivator>("GameActivator"));
+			activator.name = "GameActivator";
+			activator.ServiceConfigLink = Server.ServiceConfigUrl;
+			activator.Resource = EnumResourceType.Local;
+		});
+		SceneManager.Register("BC2D", () =>
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<BCViewHelper>("BCViewHelper")).name = "BCViewHelper";
+		});
+		SceneManager.LoadScene("BCLoading");
+		Loop.Frame();
+		return Server;
 	}
 }
