@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as `dotnet run --project player` does (server stand-in in-process, scenes from player/), and drives
+// it through the engine stand-in's console.
+public static class Play
+{
+	public static GameServer.Server Start()
+	{
+		Loop.Reset();
+		if (Program.Server != null) Program.Server.Dispose();
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "bc-tests-" + Guid.NewGuid().ToString("N") + ".json");
+		PlayerPrefs.DeleteAll();
+		Debug.Errors.Clear();
+		return Program.Start();
+	}
+
+	public static string Do(string line)
+	{
+		return EngineConsole.Execute(line);
+	}
+
+	public static bool Until(Func<bool> condition, float seconds = 20)
+	{
+		return Loop.RunUntil(condition, seconds);
+	}
+
+	public static GameObject Find(string path)
+	{
+		return EngineConsole.Find(path);
+	}
+
+	public static bool Shown(string path)
+	{
+		var go = Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+}
