@@ -30,6 +30,7 @@ public static class Program
 			activator.name = "GameActivator";
 			activator.ServiceConfigLink = Server.ServiceConfigUrl;
 			activator.Resource = EnumResourceType.Local;
+			activator.IsPreloadPrefabs = true;
 		});
 		SceneManager.Register("BC2D", () =>
 		{

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Studio;
 using Studio.BC;
+using UnityEngine;
 using Xunit;
 
 public class DataConfigTests
@@ -15,6 +16,7 @@ public class DataConfigTests
 	[Fact]
 	public void GlobalConfigTablesLoadIntoTheLobbyData()
 	{
+		Loop.Reset();   // a fresh BCCache: not the one a started game filled
 		var config = BCCache.Api.DataConfig;
 		config.LoadData("gun_config", GunConfig);
 		config.LoadData("cash_shop", CashShop);

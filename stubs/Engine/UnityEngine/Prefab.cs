@@ -11,7 +11,8 @@
 //   set <path> <member> <value>      a field or property of the first component on <path> that has it (<member> may be Type.member).
 //                                    <value> is the rest of the line: text ("..." quotes optional; "" is empty), number, true/false,
 //                                    enum name, x,y[,z] vector, #RRGGBB[AA] color; for a GameObject/Component member the path of an
-//                                    object in this prefab, or @<resource path> of another prefab (e.g. an item template)
+//                                    object in this prefab, or @<resource path> of another prefab (e.g. an item template); for an
+//                                    array/list of them, the paths separated by ',' (an inspector list of objects placed anywhere)
 //   <path> -> <Method>               Button.onClick wiring: the Button at <path> (added if missing) calls <Method>() on the first
 //                                    component of the root that has such a method; kept by Instantiate (like a persistent call)
 // Inspector references: after the components and the reference 'set's, every public or [SerializeField] field (not [HideInInspector])
@@ -205,6 +206,14 @@ namespace UnityEngine
             if (s.StartsWith("@")) return Resources.Load(s.Substring(1), t) ?? throw new FormatException("no resource " + s);
             if (t == typeof(GameObject)) return Resolve(root, s);
             if (typeof(Component).IsAssignableFrom(t)) { var go = Resolve(root, s); return go.GetComponent(t) ?? go.AddComponent(Concrete(t)); }
+            var et = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (et != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)))
+            {
+                var paths = s.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                var items = Array.CreateInstance(et, paths.Length);
+                for (int i = 0; i < paths.Length; i++) items.SetValue(Parse(root, paths[i], et), i);
+                return t.IsArray ? items : Activator.CreateInstance(t, items);
+            }
             throw new FormatException("cannot set a value of type " + t.Name);
         }
 

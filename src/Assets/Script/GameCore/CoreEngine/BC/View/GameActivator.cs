@@ -318,6 +318,7 @@ namespace Studio.BC
             }
             else
             {
+                BCResource.Api.InitLocal();
                 BCResource.Api.AtlasUI = AtlasPrefferrence.objectReference;
             }
             DownloadStatus.SetDownloadProgress(1f);

@@ -37,20 +37,7 @@ namespace Studio.BC
 
         private void Reload()
         {
-            BCGameService.Api.FriendGetList(delegate (Dictionary<string, object> response)
-            {
-                FriendData data = new FriendData(response);
-                data.IsUpdatedFriendList = true;
-                List<object> items = Utils.Get<List<object>>(response, "items");
-                if (items != null)
-                {
-                    foreach (Dictionary<string, object> item in items)
-                    {
-                        data.ListFriend.Add(new FriendCellData(item));
-                    }
-                }
-                SetData(data);
-            });
+            BCGameController.Api.ShowFriend();
         }
 
         private void OnCellAction(BCFriendCellView cell, BCFriendButtonView button)
