@@ -54,7 +54,29 @@ namespace GameServer
 			Lobby.CheckSecretKeys = true;
 			InitWeb();
 			InitLobby();
+			InitAccount();
+			InitLobbyFeatures();
+			InitMailShop();
+			InitEvents();
+			InitExternal();
+			InitPk();
+			InitSocial();
+			InitSkins();
+			InitBattle();
+			InitSkills();
 		}
+
+		// each feature's commands live in its own file
+		partial void InitAccount();
+		partial void InitLobbyFeatures();
+		partial void InitMailShop();
+		partial void InitEvents();
+		partial void InitExternal();
+		partial void InitPk();
+		partial void InitSocial();
+		partial void InitSkins();
+		partial void InitBattle();
+		partial void InitSkills();
 
 		public void Start()
 		{

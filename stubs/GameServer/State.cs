@@ -17,7 +17,7 @@ namespace GameServer
 			Fireball = 6, DailyReward = 7, FiveStar = 8, Bounty = 9, Quest = 10, Mail = 11, Event = 12, Friend = 13, Challenge = 14, Tournament = 15, PK = 16;
 	}
 
-	public class Account
+	public partial class Account
 	{
 		public int Uid;
 		public string Username, Password, Nick, Email, Phone, Cmnd, FbId, DeviceId;
@@ -31,7 +31,7 @@ namespace GameServer
 	}
 
 	// One character on the game server. Later handlers (mail, shop, events, battle) add their fields here.
-	public class Player
+	public partial class Player
 	{
 		public int Id;
 		public string SfsName, Nick;
@@ -59,7 +59,7 @@ namespace GameServer
 
 	public class PushRegistration { public int Uid; public string NotifyId, PushToken; }
 
-	public class GameState
+	public partial class GameState
 	{
 		public int ServerId = 1;
 		public string ServerName = "BC 1", ServerCode = "bc1";
