@@ -33,10 +33,10 @@ namespace Studio.BC
                 BCGameService.Api.ChangePassword(OldPassword.GetText(), NewPassword.GetText(),
                     (Dictionary<string, object> response) =>
                     {
+                        BCModel.Api.AccountInfo.BasePassword = NewPassword.GetText();
                         OnClickClose();
                         BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_MESSAGE_CHANGE_PASSWORD_SUCCESS"));
                         BCViewHelper.Api.HideLoading();
-                        BCModel.Api.AccountInfo.BasePassword = NewPassword.GetText();
                         
                         BCGameController.Api.SaveLogin();
                     });
