@@ -32,6 +32,9 @@ namespace GameServer
 
 	public partial class Server
 	{
+		// The service config's game_condition_url (the terms the login screen asks to accept); null: the stand-in's own /terms.
+		public string GameConditionUrl;
+
 		partial void InitAccount()
 		{
 			WebHandlers["GET_CAPTCHA_INFO"] = q =>

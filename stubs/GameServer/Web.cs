@@ -145,7 +145,7 @@ namespace GameServer
 				["gioi_han_tinh_nang_data"] = new JArray(), ["limit_function"] = new JArray(),
 				["mgName"] = "bc", ["pmName"] = "pm", ["max_inventory_chosen_quantity"] = 99,
 				["chat_max_message"] = 50, ["chat_max_message_length"] = 100, ["has_update_asset"] = 0, ["afk_kick_seconds"] = 300,
-				["gId"] = 1, ["errorKey"] = "", ["game_condition_url"] = "", ["max_item_mail_receive_all"] = 10,
+				["gId"] = 1, ["errorKey"] = "", ["game_condition_url"] = GameConditionUrl ?? "http://" + Host + ":" + HttpPort + "/terms", ["max_item_mail_receive_all"] = 10,
 				["one_signal_is_disable"] = 0, ["one_signal_notification_app_id"] = "standin-onesignal-app", ["one_signal_notification_project_number"] = "",
 			};
 			return Cipher.Encrypt(c.ToString(Formatting.None));
