@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sfs2X.Entities.Data;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs J-01..J-07: PK (player against player) from the start of the player, through the PK zone of the GameServer stand-in.
+// The game plays player1 (player2 when alone); the other players are SmartFox clients of the test in the PK zone.
+public class PkTests
+{
+	const string PkButton = "BCViewHelper/Main/Central/PK", Room = "BCViewHelper/Popup/PKWaitingRoomView", Box = "BCViewHelper/System/MessageBox";
+
+	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
+
+	static GameServer.Server LogIn(string user, Action<GameServer.GameState> setup = null)
+	{
+		var server = Play.Start();
+		if (setup != null) server.Locked(setup);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount " + user);
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 1);
+		CloseBoxes();
+		return server;
+	}
+
+	static void CloseBoxes()
+	{
+		for (int i = 0; i < 5 && Play.Find(Box) != null; i++) { Play.Do("click " + Box + "/CloseButton"); Play.Until(() => false, 0.1f); }
+	}
+
+	// The PK button, the fee confirm, accept: the game joins the PK zone and match-making.
+	static void JoinPk()
+	{
+		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Popup/PKConfirm")));
+		Assert.StartsWith("clicked", Play.Do("click PKConfirm/AccepButton"));
+	}
+
+	static long Gold(GameServer.Server server, string user) { return server.Locked(s => s.FindAccount(user).Player.Gold); }
+
+	// Another player: a SmartFox client of its own in the PK zone.
+	sealed class Other
+	{
+		public readonly List<KeyValuePair<string, Dictionary<string, object>>> Got = new List<KeyValuePair<string, Dictionary<string, object>>>();
+		public readonly SmartfoxServerClient Client;
+
+		public Other(GameServer.Server server, string user)
+		{
+			server.Locked(s => s.FindAccount(user).Token = "token-" + user);
+			Client = new GameObject(user).AddComponent<SmartfoxServerClient>();
+			Client.RegisterDispatchEvent((cmd, d, cb) => Got.Add(new KeyValuePair<string, Dictionary<string, object>>(cmd, d)));
+			Client.Init("127.0.0.1", server.SfsPort, user, 1, "token-" + user, GameServer.Server.PkZone, "", "vn", "1.0.0");
+			Assert.NotNull(Wait("PK_EVENT_INFO"));
+		}
+
+		public Dictionary<string, object> Last(string cmd) { return Got.LastOrDefault(x => x.Key == cmd).Value; }
+		public Dictionary<string, object> Wait(string cmd, int from = 0)
+		{
+			Play.Until(() => Got.Skip(from).Any(x => x.Key == cmd), 120);
+			return Got.Skip(from).FirstOrDefault(x => x.Key == cmd).Value;
+		}
+		public Dictionary<string, object> Ask(string cmd, params object[] kv) { int n = Got.Count; Client.Send(cmd, kv); return Wait(cmd, n); }
+	}
+
+	// The texts of the shown cells of a DynamicScroller.
+	static string[] Cells(string scroller, string text)
+	{
+		return Enumerable.Range(0, 4).Select(i => scroller + "/_Container/_Line0/_Cell" + i + "/" + text).Where(Play.Shown).Select(Text).ToArray();
+	}
+
+	static int Int(Dictionary<string, object> d, string key) { return Convert.ToInt32(d[key]); }
+	static long Long(Dictionary<string, object> d, string key) { return Convert.ToInt64(d[key]); }
+
+	[Fact]
+	public void PkButtonAppearsWhenThePkEventStarts()
+	{
+		var server = LogIn("player1", s => s.PkEvent = null);
+		Assert.False(Play.Shown(PkButton));
+		server.Locked(s => s.PkEvent = new GameServer.PkEvent { Id = 1, Fee = 1000 });
+		Assert.True(server.Push(GameServer.Server.LobbyZone, "player1", "PK_EVENT_START", GameServer.Sfs.Obj("ec", 0, "id", 1)));
+		Assert.True(Play.Until(() => Play.Shown(PkButton)));
+		Assert.Equal(1000, BCPKController.Api.CurrentPKData.Fee);
+
+		LogIn("player1");   // the seeded event: pushed at the lobby login
+		Assert.True(Play.Until(() => Play.Shown(PkButton)));
+	}
+
+	[Fact]
+	public void ConfirmingTheFeeStartsMatchMakingWithACountdownThatTheButtonCancels()
+	{
+		var server = LogIn("player2");   // player2 alone: no one else waits
+		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Popup/PKConfirm")));
+		Assert.Equal("1,000", Text("PKConfirm/Money"));
+		Assert.Equal(new[] { "1,800", "900", "0" }, new[] { "1", "2", "3" }.Select(r => Text("PKConfirm/PricePool/" + r + "/PriceText")));
+		Assert.StartsWith("clicked", Play.Do("click PKConfirm/AccepButton"));
+		Assert.True(Play.Until(() => Play.Shown(PkButton + "/PKFindingMatch")));
+		Assert.Matches("^Đang tìm trận 00:[23][0-9]$", Text(PkButton + "/PKFindingMatch/CountingText"));
+		Assert.Equal(GAME_STATE.PK, BCConfig.Api.LobbyState);
+		Assert.Equal(19000, Gold(server, "player2"));
+		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 19000));
+		Assert.Equal(7, server.Locked(s => s.FindAccount("player2").Player.ExtendServer));
+
+		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));   // J-03: cancel
+		Assert.False(Play.Shown(PkButton + "/PKFindingMatch"));
+		Assert.True(Play.Until(() => server.Pk.Find("player2") == null && Gold(server, "player2") == 20000));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
+		Assert.True(Play.Until(() => server.Locked(s => s.FindAccount("player2").Player.ExtendServer) == 0));
+	}
+
+	[Fact]
+	public void MatchMakingAloneTimesOutWithNotEnoughUsers()
+	{
+		var server = LogIn("player2");
+		JoinPk();
+		Assert.True(Play.Until(() => Play.Shown(PkButton + "/PKFindingMatch")));
+		Assert.True(Play.Until(() => Play.Find(Box) != null, 40));
+		Assert.Equal("Không đủ người chơi, vui lòng thử lại sau", Text(Box + "/MessageText"));
+		Assert.False(Play.Shown(PkButton + "/PKFindingMatch"));
+		Assert.True(Play.Until(() => server.Pk.Find("player2") == null && Gold(server, "player2") == 20000));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
+	}
+
+	[Fact]
+	public void JoiningWithoutTheFeeIsRefused()
+	{
+		var server = LogIn("player2", s => s.FindAccount("player2").Player.Gold = 999);
+		JoinPk();
+		Assert.True(Play.Until(() => Play.Find(Box) != null));
+		Assert.Equal("Không đủ phí tham gia PK", Text(Box + "/MessageText"));
+		Assert.True(Play.Until(() => server.Pk.Find("player2") == null));
+		Assert.Equal(999, Gold(server, "player2"));
+		Assert.Empty(server.Locked(s => s.PkQueue));
+		Assert.False(Play.Shown(PkButton + "/PKFindingMatch"));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
+	}
+
+	[Fact]
+	public void WaitingRoomPairsThePlayersShowsJoinsAndLeavesAndIsCancelledWhenTooFewStay()
+	{
+		var server = LogIn("player1", s => s.PkEvent.RoomSeconds = 60);
+		var two = new Other(server, "player2");
+		Assert.Equal(30, Int(two.Ask("PK_JOIN_MATCH_MAKING"), "timeLeft"));
+		JoinPk();
+		Assert.True(Play.Until(() => Play.Shown(Room)));
+		Func<string[]> names = () => Cells(Room + "/Scroller", "Name");
+		Assert.True(Play.Until(() => names().Length == 2));
+		Assert.Equal(new[] { "Player Two", "Player One" }, names());
+		Assert.Equal("Người chơi 2/3", Text(Room + "/PlayerCountText"));
+		Assert.Equal("Sẵn sàng", Text(Room + "/Scroller/_Container/_Line0/_Cell1/Status"));
+		Assert.Equal(new[] { "1,800", "900", "0" }, Enumerable.Range(0, 3).Select(i => Text(Room + "/PriceView/Scroller/_Container/_Line0/_Cell" + i + "/PriceText")));
+		Assert.Equal("Player One", two.Wait("PK_ROOM_WAIT_USER_JOIN")["nick"]);
+
+		var three = new Other(server, "fb_100004");
+		Assert.NotNull(three.Ask("PK_JOIN_MATCH_MAKING"));
+		Assert.Equal(3, ((List<object>)three.Wait("PK_ROOM_WAIT_INFO")["playerinfo"]).Count);
+		Assert.True(Play.Until(() => names().Length == 3));
+		Assert.Equal("Fisher FB", names()[2]);
+		three.Client.Disconnect();
+		Assert.True(Play.Until(() => names().Length == 2));
+		Assert.Equal(80000, Gold(server, "fb_100004"));
+
+		Assert.StartsWith("clicked", Play.Do("click " + Room + "/HelpButton"));
+		Assert.Equal("Người có nhiều điểm PK nhất khi hết giờ hoặc hết đạn sẽ thắng giải", Text(Box + "/MessageText"));
+		CloseBoxes();
+		Assert.StartsWith("clicked", Play.Do("click " + Room + "/CloseButton"));
+		Assert.False(Play.Shown(Room));
+		Assert.NotNull(two.Wait("PK_ROOM_WAIT_CANCEL"));
+		Assert.True(Play.Until(() => Gold(server, "player1") == 500000 && Gold(server, "player2") == 20000));
+		Assert.Empty(server.Locked(s => s.PkRooms));
+	}
+
+	// player1 (the game) and player2 (a client) paired; the room starts the battle; player2 enters it.
+	static GameServer.Server Battle(out Other two, double battleSeconds = 60)
+	{
+		var server = LogIn("player1", s => { s.PkEvent.RoomSeconds = 0.5; s.PkEvent.BattleSeconds = battleSeconds; });
+		two = new Other(server, "player2");
+		two.Ask("PK_JOIN_MATCH_MAKING");
+		JoinPk();
+		int id = Int(two.Wait("PK_BATTLE_START"), "id");
+		Assert.True(Play.Until(() => !Play.Shown("BCViewHelper/Main/Central")));
+		Assert.Equal(id, Int(two.Ask("PK_ENTER", "id", id), "id"));
+		return server;
+	}
+
+	[Fact]
+	public void PkBattleStartsAndScoresCatchesFromTheAmmo()
+	{
+		Other two;
+		var server = Battle(out two);
+		var me = two.Wait("LOGIN_BATTLE");
+		Assert.Equal(100, Long(me, "bullet_left"));
+		Assert.Equal(0, Long(me, "pk_point"));
+		var room = two.Wait("PK_ROOM_INFO");
+		Assert.Equal("Player One", ((Dictionary<string, object>)((List<object>)room["UserInfoInDesk"]).Single())["Nickname"]);
+		Assert.Equal(2, Int(room, "total_player"));
+
+		Assert.Equal(99, Long(two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 2, "Angle", 0.5f, "LockedFishID", 0), "bullet_left"));
+		Assert.Equal(20, Long(two.Ask("PK_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 2, "GunID", 1), "pk_point_reward"));
+		Assert.Equal(0, Long(two.Ask("PK_USER_CATCH_FISH", "FishID", 8, "BulletMultiple", 2, "GunID", 1), "pk_point_reward"));   // no bullet left in flight
+		Assert.Equal(20, Long(two.Last("PK_UPDATE_RESOURCE"), "pk_point"));
+		Assert.Equal(1, Int(two.Last("PK_BATTLE_INFO"), "rank"));
+
+		server.Locked(s => s.PkRooms.Single().Seats.First(x => x.Player.Id == 1002).Bullets = 0);
+		var empty = two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 1, "Angle", 0f, "LockedFishID", 0);
+		Assert.Equal("ID_GUI_PK_OUT_OF_BULLET", empty["es"]);
+	}
+
+	[Fact]
+	public void PkBattleEndRanksByPointsPaysThePoolAndShowsThePkEndView()
+	{
+		Other two;
+		var server = Battle(out two, 3);
+		two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 1, "Angle", 0f, "LockedFishID", 0);
+		two.Ask("PK_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 1, "GunID", 1);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/PKEndView"), 600));
+		const string end = "BCViewHelper/PopupNotify/PKEndView/Scroller";
+		Assert.True(Play.Until(() => Cells(end, "Name").Length == 2), Play.Do("show PopupNotify"));
+		Assert.Equal(new[] { "Player Two", "Player One" }, Cells(end, "Name"));
+		Assert.Equal(new[] { "10", "0" }, Cells(end, "PKPoint"));
+		Assert.Equal(new[] { "Hạng 1", "Hạng 2" }, Cells(end, "Rank"));
+		Assert.Equal(2, ((List<object>)two.Wait("PK_BATTLE_END")["items"]).Count);
+		Assert.Equal(20000 - 1000 + 1200, Gold(server, "player2"));
+		Assert.Equal(500000 - 1000 + 600, Gold(server, "player1"));
+
+		Assert.StartsWith("clicked", Play.Do("click PKEndView/AcceptButton"));
+		Assert.False(Play.Shown("BCViewHelper/PopupNotify/PKEndView"));
+		Assert.True(Play.Until(() => server.Pk.Find("player1") == null));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
+	}
+
+	[Fact]
+	public void QuittingThePkBattleLeavesItAndTheLastQuitEndsIt()
+	{
+		Other two;
+		var server = Battle(out two);
+		BCPKController.Api.QuitBattlePK();   // what the battle view's Exit calls in PK
+		Assert.True(Play.Until(() => server.Pk.Find("player1") == null));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+		Assert.True(server.Locked(s => s.PkRooms.Single().Seats.Single(x => x.Player.Id == 1001).Quit));
+
+		Assert.NotNull(two.Ask("PK_USER_QUIT_BATTLE"));
+		Assert.Empty(server.Locked(s => s.PkRooms));
+		Assert.Equal(20000 - 1000 + 1200, Gold(server, "player2"));   // no catches: ranked by seat, player2 sat first
+		Assert.Equal(500000 - 1000 + 600, Gold(server, "player1"));
+	}
+}
