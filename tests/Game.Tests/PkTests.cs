@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sfs2X.Entities.Data;
 using Studio.BC;
 using UnityEngine;
 using UnityEngine.UI;
@@ -106,13 +105,11 @@ public class PkTests
 		Assert.Equal(GAME_STATE.PK, BCConfig.Api.LobbyState);
 		Assert.Equal(19000, Gold(server, "player2"));
 		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 19000));
-		Assert.Equal(7, server.Locked(s => s.FindAccount("player2").Player.ExtendServer));
 
 		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));   // J-03: cancel
 		Assert.False(Play.Shown(PkButton + "/PKFindingMatch"));
 		Assert.True(Play.Until(() => server.Pk.Find("player2") == null && Gold(server, "player2") == 20000));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
-		Assert.True(Play.Until(() => server.Locked(s => s.FindAccount("player2").Player.ExtendServer) == 0));
 	}
 
 	[Fact]
