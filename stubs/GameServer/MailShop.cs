@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (not the real server): the mailbox (GET_ALL_MAIL, MAIL_READ, MAIL_RECEIVE, MAIL_RECEIVE_ALL,
 // MAIL_DELETE_ALL, the UPDATE_NEW_MAIL push) and the shop (BUY_SHOP_ITEM, priced from the client's own cash_shop config).
-// Items and currency given or taken are pushed as UPDATE_USER_RESOURCE (new totals) and UPDATE_INVENTORY (quantity changes).
+// Items and currency given or taken are pushed as UPDATE_USER_RESOURCE (new totals) and UPDATE_INVENTORY (quantity changes)
+// before the reply, so a reply callback (e.g. the battle's skill-card quick-buy) reads the updated inventory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,8 +85,8 @@ namespace GameServer
 				var changed = new List<Item>();
 				Give(pl, unit == 1 ? 3 : unit == 2 ? 4 : unit == 3 ? 5 : 6, 0, -cost, res, changed);
 				Give(pl, (int)row["itemGroupType"], (int)row["shop_id"], ((int?)row["quantity"] ?? 1) * quantity, res, changed);
-				s.Send("BUY_SHOP_ITEM", Sfs.Obj("ec", 0, "shop_id", (int)row["shop_id"]));
 				PushGiven(s, res, changed);
+				s.Send("BUY_SHOP_ITEM", Sfs.Obj("ec", 0, "shop_id", (int)row["shop_id"]));
 			};
 		}
 
@@ -111,8 +112,8 @@ namespace GameServer
 				foreach (var i in m.Items) Give(s.Player, i.Group, i.ShopId, i.Quantity, res, changed);
 				m.Status = 2;
 			}
-			s.Send(cmd, Sfs.Obj("ec", 0, "ids", mails.Select(m => m.Id).ToArray()));
 			PushGiven(s, res, changed);
+			s.Send(cmd, Sfs.Obj("ec", 0, "ids", mails.Select(m => m.Id).ToArray()));
 		}
 
 		// Adds (or with a negative quantity takes) a resource or an item; res gets the new resource totals, changed the item deltas.

@@ -86,7 +86,7 @@ public class MailShopTests
 		Assert.Equal(7, server.Locked(s => p.Items.First(i => i.Group == 2 && i.ShopId == 1).Quantity));
 		Assert.Equal(2, server.Locked(s => p.Mails.First(m => m.Id == 1).Status));
 		Assert.True(Play.Until(() => BCModel.Api.Player.Inventory.ListSkill.Any(i => i.ShopId == 1 && i.Quantity == 7)));
-		Assert.False(Play.Find(Mail + "/Detail/btnReceive").GetComponent<Button>().interactable);
+		Assert.True(Play.Until(() => !Play.Find(Mail + "/Detail/btnReceive").GetComponent<Button>().interactable));
 
 		// the button is disabled; asking the server again changes nothing and says so
 		bool answered = false;
@@ -109,7 +109,7 @@ public class MailShopTests
 		Assert.Equal(510000, BCModel.Api.Player.InfoBase.Gold);
 		Assert.Equal(new[] { 510000L, 125, 4 }, server.Locked(s => new[] { p.Gold, p.Gem, p.Items.First(i => i.ShopId == 101).Quantity }));
 		Assert.All(server.Locked(s => p.Mails.Where(m => m.Items.Count > 0).ToList()), m => Assert.Equal(2, m.Status));
-		Assert.All(Play.Find(Mail).GetComponent<BCMailView>().Items.Where(m => m.Rewards.Count > 0), m => Assert.Equal(EnumMailItemStatus.Receive, m.Status));
+		Assert.True(Play.Until(() => Play.Find(Mail).GetComponent<BCMailView>().Items.Where(m => m.Rewards.Count > 0).All(m => m.Status == EnumMailItemStatus.Receive)));
 
 		Assert.StartsWith("clicked", Play.Do("click " + Mail + "/btnDeleteAll"));
 		Assert.True(Play.Until(() => server.Locked(s => p.Mails.Count == 0)));
