@@ -81,6 +81,7 @@ public class MailShopTests
 		var p = Player(server, "player1");
 		OpenMailbox();
 		Assert.StartsWith("clicked", Play.Do("click " + Mail + "/Detail/btnReceive"));
+		Assert.True(Play.Until(() => Play.Shown(Mail + "/Detail/FishItemDelivery/itemView")));   // the items fly to the player info
 		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 510000));
 		Assert.Equal(510000, server.Locked(s => p.Gold));
 		Assert.Equal(7, server.Locked(s => p.Items.First(i => i.Group == 2 && i.ShopId == 1).Quantity));
