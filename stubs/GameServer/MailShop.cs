@@ -83,9 +83,9 @@ namespace GameServer
 				if (have < cost) { s.Error("BUY_SHOP_ITEM", "ID_MESSAGE_NOT_ENOUGH_CURRENCY_" + new[] { "NONE", "GOLD", "DIAMOND", "TICKET", "MEDAL" }[unit]); return; }
 				var res = new SFSObject();
 				var changed = new List<Item>();
-				Give(pl, unit == 1 ? 3 : unit == 2 ? 4 : unit == 3 ? 5 : 6, 0, -cost, res, changed);
-				Give(pl, (int)row["itemGroupType"], (int)row["shop_id"], ((int?)row["quantity"] ?? 1) * quantity, res, changed);
-				PushGiven(s, res, changed);
+				GiveMailShopItem(pl, unit == 1 ? 3 : unit == 2 ? 4 : unit == 3 ? 5 : 6, 0, -cost, res, changed);
+				GiveMailShopItem(pl, (int)row["itemGroupType"], (int)row["shop_id"], ((int?)row["quantity"] ?? 1) * quantity, res, changed);
+				PushMailShopChanges(s, res, changed);
 				s.Send("BUY_SHOP_ITEM", Sfs.Obj("ec", 0, "shop_id", (int)row["shop_id"]));
 			};
 		}
@@ -109,15 +109,15 @@ namespace GameServer
 			var changed = new List<Item>();
 			foreach (var m in mails)
 			{
-				foreach (var i in m.Items) Give(s.Player, i.Group, i.ShopId, i.Quantity, res, changed);
+				foreach (var i in m.Items) GiveMailShopItem(s.Player, i.Group, i.ShopId, i.Quantity, res, changed);
 				m.Status = 2;
 			}
-			PushGiven(s, res, changed);
+			PushMailShopChanges(s, res, changed);
 			s.Send(cmd, Sfs.Obj("ec", 0, "ids", mails.Select(m => m.Id).ToArray()));
 		}
 
 		// Adds (or with a negative quantity takes) a resource or an item; res gets the new resource totals, changed the item deltas.
-		void Give(Player p, int group, int shopId, long quantity, SFSObject res, List<Item> changed)
+		void GiveMailShopItem(Player p, int group, int shopId, long quantity, SFSObject res, List<Item> changed)
 		{
 			switch (group)
 			{
@@ -140,7 +140,7 @@ namespace GameServer
 			}
 		}
 
-		static void PushGiven(Session s, SFSObject res, List<Item> changed)
+		static void PushMailShopChanges(Session s, SFSObject res, List<Item> changed)
 		{
 			if (res.Size() > 0) s.Send("UPDATE_USER_RESOURCE", res);
 			if (changed.Count > 0)
