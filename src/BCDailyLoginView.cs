@@ -135,15 +135,15 @@ public class BCDailyLoginView : BaseView
                         BCGameService.Api.ReceiveEventReward(30, itemLoginData.BaseData.EventDetailId, (dataResponse) =>
                         {
                             int resultCode = Utils.Get<int>(dataResponse, "ec");
-                            if (resultCode == 0) // Nhan qua thanh cong
-                            {
-                                onCompleteAction(true);
-                            }
-                            else
+                            if (resultCode != 0)
                             {
                                 onCompleteAction(false);
                                 string msg = Utils.Get<string>(dataResponse, "es");
                                 BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(msg));
+                            }
+                            else // Nhan qua thanh cong
+                            {
+                                onCompleteAction(true);
 
                                 #region Create Delivery
                                 if (BCGameController.Api != null && BCGameController.Api.CentralView != null)

@@ -111,25 +111,26 @@ public class SmartfoxServerClient : MonoBehaviour
                 _onServerCommand(responseData.Cmd , responseParams ,  onComplete);
             }
             var ec = Utils.Get<int>(responseParams, "ec", true);
-            if (_listener.ContainsKey(responseData.Cmd))
-            {
-                if (ec == 0)
-                {
-                    if (_listener[responseData.Cmd] != null)
-                        _listener[responseData.Cmd](responseParams);
-                }
-                else
-                {
-                    if (_listenerError.ContainsKey(responseData.Cmd) && _listenerError[responseData.Cmd] != null)
-                        _listenerError[responseData.Cmd]();
-                }
-            }
+            var listened = _listener.ContainsKey(responseData.Cmd);
+            Action onError = _listenerError.ContainsKey(responseData.Cmd) ? _listenerError[responseData.Cmd] : null;
             if(_listener.ContainsKey(responseData.Cmd))
                 _listener.Remove(responseData.Cmd);
 
             if (_listenerError.ContainsKey(responseData.Cmd))
                 _listenerError.Remove(responseData.Cmd);
             
+            if (listened)
+            {
+                if (ec == 0)
+                {
+                    onComplete(responseParams);
+                }
+                else
+                {
+                    if (onError != null)
+                        onError();
+                }
+            }
         }
     }
 

@@ -219,6 +219,8 @@ namespace Studio.BC
                     case "GET_USER_INFO":
                         {
                             BCModel.Api.Player.Parse(data);
+                            var playerBase = Utils.Get<Dictionary<string, object>>(data, "playerBase");
+                            BCGameService.Api.ChangeSecretKeys(playerBase);
                             BCViewHelper.Api.Main.Show("Central", delegate (GameObject go)
                             {
                                 this.CentralView = go.GetComponent<BCCentralView>();
@@ -228,8 +230,6 @@ namespace Studio.BC
 
                             BCGameService.Api.LoginWebGame();
 
-                            var playerBase = Utils.Get<Dictionary<string, object>>(data, "playerBase");
-                            BCGameService.Api.ChangeSecretKeys(playerBase);
 
                             GetTimeServer();
                             BCChatClient.Api.Init();

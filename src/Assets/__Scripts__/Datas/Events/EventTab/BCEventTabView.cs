@@ -29,7 +29,7 @@ namespace Studio.BC
         {
             Data = data;
             name = "Tab" + data.EventType;
-            txtName.text = LanguageManager.api.GetKey("ID_GUI_EVENT_NAME_" + data.LocId);
+            txtName.text = LanguageManager.api.GetKey(data.LocId);
             NotifyGo.SetActive(data.IsHaveGiftReceive);
         }
 
