@@ -230,7 +230,6 @@ namespace Studio.BC
 
                             BCGameService.Api.LoginWebGame();
 
-
                             GetTimeServer();
                             BCChatClient.Api.Init();
 
