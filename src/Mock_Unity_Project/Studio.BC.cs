@@ -131,7 +131,7 @@ namespace Studio.BC
             }
             txtVip1.text = currentLevel.ToString();
             txtExp.text = BCModel.Api.Player.InfoBase.VIPExp + "/" + BCModel.Api.Player.InfoBase.VipLevelTotalExp;
-            sliderExp.value = (float)(BCModel.Api.Player.InfoBase.VIPExp / BCModel.Api.Player.InfoBase.VipLevelTotalExp);
+            sliderExp.value = (float)BCModel.Api.Player.InfoBase.VIPExp / BCModel.Api.Player.InfoBase.VipLevelTotalExp;
         }
 
         private VipItemData currentVip;

@@ -148,6 +148,7 @@ namespace GameServer
 				["gId"] = 1, ["errorKey"] = "", ["game_condition_url"] = "", ["max_item_mail_receive_all"] = 10,
 				["one_signal_is_disable"] = 0, ["one_signal_notification_app_id"] = "standin-onesignal-app", ["one_signal_notification_project_number"] = "",
 			};
+			LobbyServiceConfig(c);
 			return Cipher.Encrypt(c.ToString(Formatting.None));
 		}
 

@@ -12,7 +12,8 @@
 //                                    <value> is the rest of the line: text ("..." quotes optional; "" is empty), number, true/false,
 //                                    enum name, x,y[,z] vector, #RRGGBB[AA] color; for a GameObject/Component member the path of an
 //                                    object in this prefab, or @<resource path> of another prefab (e.g. an item template); for an
-//                                    array/list of them, the paths separated by ',' (an inspector list of objects placed anywhere)
+//                                    array/list of them, the paths separated by ',' (an inspector list of objects placed anywhere);
+//                                    null leaves a GameObject/Component member empty (set after the automatic filling)
 //   <path> -> <Method>               Button.onClick wiring: the Button at <path> (added if missing) calls <Method>() on the first
 //                                    component of the root that has such a method; kept by Instantiate (like a persistent call)
 // Inspector references: after the components and the reference 'set's, every public or [SerializeField] field (not [HideInInspector])
@@ -182,7 +183,8 @@ namespace UnityEngine
                     bool isRef = typeof(Object).IsAssignableFrom(mt);
                     if (refsOnly && !isRef) return false;
                     object v;
-                    try { v = Parse(root, value, mt); }
+                    if (isRef && value == "null") { if (refsOnly) return false; v = null; }   // an inspector reference left empty
+                    else try { v = Parse(root, value, mt); }
                     catch (FormatException) when (refsOnly) { return false; }
                     if (f != null) f.SetValue(c, v); else prop.SetValue(c, v);
                     return true;

@@ -10,6 +10,7 @@ public class gemiapview : MonoBehaviour
     public Text txtTitle;
     public Button btnBuy;
     public Button btnClose;
+    public Button btnVip;
     public string GemProductId = "gem_1";
     public string GoldProductId = "gold_1";
 
@@ -25,6 +26,7 @@ public class gemiapview : MonoBehaviour
     {
         BCUtils.AddClickListener(btnBuy, GetType().Name, OnClickBuy);
         BCUtils.AddClickListener(btnClose, GetType().Name, OnClickClose);
+        BCUtils.AddClickListener(btnVip, GetType().Name, OnClickVip);
     }
 
     public void Init(GameObject go, int unit, Action onCloseAction)
@@ -42,6 +44,11 @@ public class gemiapview : MonoBehaviour
             BCViewHelper.Api.HideLoading();
             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(isSuccess ? paymentkey.ID_MESSAGE_PURCHASE_SUCCESS : "ID_MESSAGE_PURCHASE_FAILED"));
         });
+    }
+
+    public void OnClickVip()
+    {
+        BCGameController.Api.ShowVipInfo();
     }
 
     public void OnClickClose()
