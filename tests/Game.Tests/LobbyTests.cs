@@ -144,6 +144,9 @@ public class LobbyTests
 		Assert.Equal(new[] { "Player One:1", "Fisher FB:2", "Player Two:3" }, names.Take(3));
 		Assert.Equal("3", Text(Popup + "LeaderboardView/txtMyRank"));
 		Assert.Equal("2", Text(Popup + "LeaderboardView/txtMyValue"));
+		server.Locked(s => s.FindAccount("player2").Player.Level = 9);
+		Play.Do("click " + Popup + "LeaderboardView/TypeTabs_0");
+		Assert.True(Play.Until(() => Text(Popup + "LeaderboardView/txtMyRank") == "1"));
 	}
 
 	[Fact]
@@ -163,10 +166,26 @@ public class LobbyTests
 	[Fact]
 	public void FeatureLocksFollowLevelAndVip()
 	{
-		LogIn("player1");
+		LogIn("player2");
 		Assert.False(Play.Find("Central/MiniGame/Feature").GetComponent<Button>().interactable);
 		Assert.True(Play.Until(() => Text("Central/MiniGame/Feature/__limitFunctionLocked(Clone)/goBotLeft/Text") == "V2"));
 		Assert.True(Play.Find("Central/ThachDau/Feature").GetComponent<Button>().interactable);
+		Assert.Null(Play.Find("Central/ThachDau/Feature/__limitFunctionLocked(Clone)"));
+	}
+
+	[Fact]
+	public void MiniGameLoadsItsCodeAndPrefabAndRuns()
+	{
+		LogIn("player1");
+		Assert.StartsWith("clicked", Play.Do("click Central/MiniGame/Feature"));
+		Assert.True(Play.Until(() => Play.Shown(Popup + "bc")));
+		Assert.Equal("Mini game bc", Text(Popup + "bc/Title"));
+		Play.Do("click " + Popup + "bc/PlayButton");
+		Play.Do("click " + Popup + "bc/PlayButton");
+		Assert.EndsWith("/2", Text(Popup + "bc/Result"));
+		Assert.False(Play.Shown("BCViewHelper/System/Loading"));
+		Play.Do("click " + Popup + "bc/CloseButton");
+		Assert.True(Play.Until(() => Play.Find(Popup + "bc") == null));
 	}
 
 	[Fact]
