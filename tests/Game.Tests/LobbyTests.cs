@@ -30,7 +30,7 @@ public class LobbyTests
 	static void WaitInLobby()
 	{
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
-		Assert.True(Play.Until(() => server.Lobby.Users.Any(u => u.Ready)));
+		Assert.True(Play.Until(() => server.Locked(s => server.Lobby.Users.Any(u => u.Ready))));
 		Play.Until(() => false, 1.2f);   // BCButtonFeature takes clicks one second after it woke
 		CloseMessageBox();
 	}
@@ -218,7 +218,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void SoundSettingsApplyAndAreKeptAcrossRestarts()
+	public void SoundSettingsApplyAreKeptAcrossRestartsAndSettingsLogOut()
 	{
 		LogIn("player1");
 		Play.Do("click Central/Setting/Feature");
@@ -241,6 +241,9 @@ public class LobbyTests
 		Frames();
 		Assert.Equal(0.25f, Play.Find(Popup + "SettingView/SoundSlider").GetComponent<Slider>().value);
 		Assert.True(Play.Find(Popup + "SettingView/MusicMuteToggle").GetComponent<Toggle>().isOn);
+		Play.Do("click " + Popup + "SettingView/LogoutButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Assert.False(Play.Shown(Popup + "SettingView"));
 	}
 
 	[Fact]
