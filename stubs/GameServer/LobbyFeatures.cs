@@ -1,5 +1,5 @@
 // Stand-in for the game's servers (not the real server): the lobby's own features. GET_LEADERBOARD (built from the players),
-// OPEN_VIP_INFO, USE_CONSUMABLE_ITEM (the item's effect from the seed's consumableEffects), the web VIEW_ADS gift with its daily
+// OPEN_VIP_INFO, USE_CONSUMABLE_ITEM, the seed's announcements after BROADCAST_READY (the item's effect from the seed's consumableEffects), the web VIEW_ADS gift with its daily
 // limit, the UPDATE_USER_RESOURCE and BROADCAST_MSG pushes, and the feature locks and ad settings of the service config.
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,8 @@ namespace GameServer
 {
 	public class ItemEffect { public long Gold; public int Gem; }
 
+	public class Announcement { public string Desc; public List<string> Param = new List<string>(); }
+
 	public partial class GameState
 	{
 		public Dictionary<int, ItemEffect> ConsumableEffects = new Dictionary<int, ItemEffect>();
@@ -18,6 +20,7 @@ namespace GameServer
 		public int AdDailyLimit = 3, AdCountDown = 1;
 		public long AdGiftGold = 1000;
 		public float VipExchangeRate = 1000;                  // money per VIP exp point (OPEN_VIP_INFO exchange_rate)
+		public List<Announcement> Announcements = new List<Announcement>();   // system broadcasts each player gets once ready
 	}
 
 	public partial class Server
@@ -26,6 +29,13 @@ namespace GameServer
 
 		partial void InitLobbyFeatures()
 		{
+			// After the lobby's own BROADCAST_READY answer, the system announcements go to the player who became ready.
+			var ready = Lobby.Handlers["BROADCAST_READY"];
+			Lobby.Handlers["BROADCAST_READY"] = (s, p) =>
+			{
+				ready(s, p);
+				foreach (var a in State.Announcements) s.Send("BROADCAST_MSG", Sfs.Obj("ec", 0, "desc", a.Desc, "param", Sfs.Arr(a.Param)));
+			};
 			// rank_list of all players by level (then exp), value = level; myRank = the asking player's row.
 			Lobby.Handlers["GET_LEADERBOARD"] = (s, p) =>
 			{

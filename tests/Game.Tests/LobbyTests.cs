@@ -129,6 +129,7 @@ public class LobbyTests
 	public void BroadcastScrollsTheServersMessage()
 	{
 		LogIn("player1");
+		Assert.True(Play.Until(() => Play.Find("BCViewHelper/System/BroadCast") != null && Play.Find("BCViewHelper/System/BroadCast").GetComponentsInChildren<Text>().Any(t => t.text == "Chào mừng đến máy chủ BC 1")));
 		Assert.Equal(1, server.Broadcast("ID_BROADCAST_BIG_FISH", "Player Two", "100"));
 		Assert.True(Play.Until(() => Play.Find("BCViewHelper/System/BroadCast") != null && Play.Find("BCViewHelper/System/BroadCast").GetComponentsInChildren<Text>().Any(t => t.text == "Player Two vừa bắt được cá lớn x100")));
 	}
