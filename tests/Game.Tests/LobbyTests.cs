@@ -1,5 +1,4 @@
 using System.Linq;
-using Studio;
 using Studio.BC;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -61,7 +60,6 @@ public class LobbyTests
 		Frames();
 		Play.Do("click " + Popup + "SettingView/CloseButton");
 		Assert.True(Play.Until(() => !Play.Shown(Popup + "SettingView")));
-		Frames();
 		Play.Do("click Central/Features/Charge");
 		Assert.True(Play.Until(() => Play.Shown(Notify + "GemView")));
 		Assert.Equal("NẠP KIM CƯƠNG", Text(Notify + "GemView/txtTitle"));
@@ -79,7 +77,6 @@ public class LobbyTests
 		Assert.Equal(BCCache.Api.DataConfig.NonBattleDatas.Count, Play.Find(Popup + "NonBattleView").GetComponentsInChildren<NonBattleItemView>().Count(v => v.gameObject.activeInHierarchy));
 		Play.Do("click " + Popup + "NonBattleView/CloseButton");
 		Assert.True(Play.Until(() => !Play.Shown(Popup + "NonBattleView")));
-		Frames();
 	}
 
 	[Fact]
@@ -231,7 +228,6 @@ public class LobbyTests
 		Assert.True(BCSound.Api.IsMusicMute);
 		Play.Do("click " + Popup + "SettingView/CloseButton");
 		Assert.True(Play.Until(() => !Play.Shown(Popup + "SettingView")));
-		Frames();
 
 		var prefs = PlayerPrefs.FilePath;
 		server = Play.Start();
