@@ -80,7 +80,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void TopUpShowsThePacksAndUnpaidBillingChangesNothing()
+	public void TopUpOpensTheGemViewAndUnpaidBillingChangesNothing()
 	{
 		LogIn("player1");
 		Play.Do("click Central/ChargeGold/PlusButton");
