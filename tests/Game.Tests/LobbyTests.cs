@@ -87,7 +87,7 @@ public class LobbyTests
 		Assert.True(Play.Until(() => Play.Shown(Notify + "GemView")));
 		Assert.Equal("NẠP VÀNG", Text(Notify + "GemView/txtTitle"));
 		Play.Do("click " + Notify + "GemView/btnBuy");
-		Assert.True(Play.Until(() => Text(MessageText) == "Giao dịch chưa được thanh toán"));
+		Assert.True(Play.Until(() => Text(MessageText) == "Giao dịch không thành công"));
 		Assert.Equal(500000, Player("player1").Gold);
 		Assert.Equal("500,000", Text("Central/ChargeGold/txtValue"));
 		CloseMessageBox();
