@@ -5,15 +5,24 @@ using WELRALIX.DynamicScroller;
 
 namespace Studio.BC
 {
-    // The friend list: friends and friend requests of FRIEND_GET_FRIEND_LIST; a cell button runs its friend action, then the list reloads.
+    // The friend list of FRIEND_GET_FRIEND_LIST and its tabs: friends (send/receive all gifts), requests (accept/deny all) and
+    // search (recommended players, search by nick or id); a cell button runs its friend action, then the list reloads.
     public class BCFriendView : FriendView, IDynamicScrollerDelegate
     {
         public DynamicScroller Scroller;
         public BCFriendCellView PrefabCell;
         public Text txtFriendCount;
         public Button btnClose;
+        public List<BCTabView> Tabs;
+        public InputField inputSearch;
+        public Button btnSearch;
+        public Button btnSendAll;
+        public Button btnReceiveAll;
+        public Button btnAcceptAll;
+        public Button btnDenyAll;
 
         private FriendData _data;
+        private EnumFeature _tab = EnumFeature.FriendList;
         private readonly List<FriendCellData> _cells = new List<FriendCellData>();
         private float _cellHeight;
 
@@ -23,15 +32,61 @@ namespace Studio.BC
             PrefabCell.gameObject.SetActive(false);
             Scroller.Delegate = this;
             BCUtils.AddClickListener(btnClose, GetType().Name, OnClickClose);
+            foreach (BCTabView tab in Tabs)
+            {
+                tab.OnClickAction = OnClickTab;
+            }
+            BCUtils.AddClickListener(btnSearch, GetType().Name, () => BCGameService.Api.FriendSearch(inputSearch.text, OnListResponse));
+            BCUtils.AddClickListener(btnSendAll, GetType().Name, () => BCGameService.Api.FriendSendGiftAll(response => Reload()));
+            BCUtils.AddClickListener(btnReceiveAll, GetType().Name, () => BCGameService.Api.FriendReceiveGiftAll(response => Reload()));
+            BCUtils.AddClickListener(btnAcceptAll, GetType().Name, () => BCGameService.Api.FriendAcceptAllRequest(response => Reload()));
+            BCUtils.AddClickListener(btnDenyAll, GetType().Name, () => BCGameService.Api.FriendDenyAllRequest(response => Reload()));
         }
 
         public void SetData(FriendData data)
         {
             _data = data;
-            _cells.Clear();
-            _cells.AddRange(data.ListFriend);
-            _cells.AddRange(data.ListRequest);
             txtFriendCount.text = data.ListFriend.Count + "/" + data.MaxFriend;
+            OnClickTab(Tabs.Find(x => x.Type == _tab));
+        }
+
+        private void OnClickTab(BCTabView tab)
+        {
+            _tab = tab.Type;
+            foreach (BCTabView view in Tabs)
+            {
+                view.EnableSelected(view == tab);
+            }
+            if (_tab == EnumFeature.FriendRequest)
+            {
+                BCGameService.Api.FriendGetRequestList(OnListResponse);
+            }
+            else if (_tab == EnumFeature.FriendSearch)
+            {
+                BCGameService.Api.FriendGetRecommendList(OnListResponse);
+            }
+            else
+            {
+                ShowList();
+            }
+        }
+
+        private void OnListResponse(Dictionary<string, object> response)
+        {
+            _data.Parse(response);
+            ShowList();
+        }
+
+        private void ShowList()
+        {
+            _cells.Clear();
+            _cells.AddRange(_tab == EnumFeature.FriendRequest ? _data.ListRequest : _tab == EnumFeature.FriendSearch ? _data.ListRecommend : _data.ListFriend);
+            btnSendAll.gameObject.SetActive(_tab == EnumFeature.FriendList);
+            btnReceiveAll.gameObject.SetActive(_tab == EnumFeature.FriendList);
+            btnAcceptAll.gameObject.SetActive(_tab == EnumFeature.FriendRequest);
+            btnDenyAll.gameObject.SetActive(_tab == EnumFeature.FriendRequest);
+            inputSearch.gameObject.SetActive(_tab == EnumFeature.FriendSearch);
+            btnSearch.gameObject.SetActive(_tab == EnumFeature.FriendSearch);
             Scroller.ReloadData();
         }
 
@@ -72,7 +127,7 @@ namespace Studio.BC
         {
             FriendCellData data = _cells[dataIndex];
             BCFriendCellView cellView = scroller.GetCellView(PrefabCell, dataIndex) as BCFriendCellView;
-            cellView.SetData(data, _data.ListRequest.Contains(data) ? EnumFeature.FriendRequest : EnumFeature.FriendList, BCChatClient.Api.UnReadMessages.ContainsKey(data.Nick));
+            cellView.SetData(data, _tab, BCChatClient.Api.UnReadMessages.ContainsKey(data.Nick));
             cellView.OnAction = OnCellAction;
             return cellView;
         }

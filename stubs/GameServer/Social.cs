@@ -1,0 +1,251 @@
+// Stand-in for the game's servers (not the real server): friends (list, requests, recommend, search, gifts, remove), the
+// other player's info and charm gifts, life quests, achievements and the achievement title (lobby zone), and the in-battle
+// quick chat (battle zone). Private messages go player to player over the chat zone (Zones.cs relays them).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sfs2X.Entities.Data;
+
+namespace GameServer
+{
+	public partial class Player
+	{
+		public List<int> Friends = new List<int>(), FriendRequests = new List<int>();   // FriendRequests: ids that asked me
+		public List<int> GiftsSent = new List<int>(), GiftsToReceive = new List<int>();  // today's gifts to / pending from friends
+		public Dictionary<int, int> QuestProgress = new Dictionary<int, int>();           // action type (e.g. 1 fish caught) -> count
+		public List<int> QuestsReceived = new List<int>(), AchievementsReceived = new List<int>();
+	}
+
+	// A life quest or an achievement: a step of a chain (Group) that needs Quantity of Type; Gold is its reward.
+	public class Quest { public int Id, QuestId, GroupId, Type, Quantity, NextQuestId; public long Gold; }
+
+	public class CharmGift { public int Id, ItemId, Gem, Charm; }
+
+	public partial class GameState
+	{
+		public int MaxFriend = 50, MaxChatTab = 3, FriendGiftGold = 1000;
+		public List<Quest> LifeQuests = new List<Quest>(), Achievements = new List<Quest>();
+		public List<CharmGift> CharmGifts = new List<CharmGift>();
+	}
+
+	public partial class Server
+	{
+		// The seat of a battle-zone session (its place in its battle room); the battle handlers may set their own.
+		public Func<Session, int> BattleStation = s => s.Rooms.Count == 0 ? 0 : s.Rooms[0].Users.IndexOf(s);
+
+		partial void InitSocial()
+		{
+			Lobby.Handlers["FRIEND_GET_FRIEND_LIST"] = (s, p) => s.Send("FRIEND_GET_FRIEND_LIST", FriendList(s.Player));
+			Lobby.Handlers["FRIEND_GET_REQUEST_LIST"] = (s, p) => s.Send("FRIEND_GET_REQUEST_LIST", Sfs.Obj("ec", 0, "list_friend_request", Cells(s.Player, s.Player.FriendRequests)));
+			Lobby.Handlers["FRIEND_GET_RECOMMEND_LIST"] = (s, p) => s.Send("FRIEND_GET_RECOMMEND_LIST", Sfs.Obj("ec", 0, "list_friend_recommend", Cells(s.Player, Strangers(s.Player).Take(10).Select(x => x.Id))));
+			Lobby.Handlers["FRIEND_SEARCH_FRIEND"] = (s, p) =>
+			{
+				var text = (p.GetUtfString("param") ?? "").Trim();
+				var found = Strangers(s.Player).Where(x => text.Length > 0 && (x.Nick.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0 || x.Id.ToString() == text));
+				s.Send("FRIEND_SEARCH_FRIEND", Sfs.Obj("ec", 0, "list_friend_recommend", Cells(s.Player, found.Select(x => x.Id))));
+			};
+			Friend("FRIEND_SEND_REQUEST", (me, o) =>
+			{
+				if (o == me || me.Friends.Contains(o.Id)) return "ID_GUI_FRIEND_ALREADY";
+				if (me.FriendRequests.Contains(o.Id)) return Befriend(me, o);
+				if (!o.FriendRequests.Contains(me.Id)) o.FriendRequests.Add(me.Id);
+				return null;
+			});
+			Friend("FRIEND_ACCEPT_REQUEST", (me, o) => me.FriendRequests.Contains(o.Id) ? Befriend(me, o) : "ID_GUI_FRIEND_NO_REQUEST");
+			Friend("FRIEND_DENY_REQUEST", (me, o) => me.FriendRequests.Remove(o.Id) ? null : "ID_GUI_FRIEND_NO_REQUEST");
+			Friend("FRIEND_REMOVE", (me, o) =>
+			{
+				if (!me.Friends.Remove(o.Id)) return "ID_GUI_FRIEND_NOT_FRIEND";
+				o.Friends.Remove(me.Id);
+				return null;
+			});
+			Friend("FRIEND_SEND_GIFT", (me, o) => SendGift(me, o), true);
+			Friend("FRIEND_RECEIVE_GIFT", (me, o) => ReceiveGift(me, o), true);
+			All("FRIEND_SEND_ALL_GIFT", me => me.Friends, SendGift);
+			All("FRIEND_RECEIVE_ALL_GIFT", me => me.GiftsToReceive, ReceiveGift);
+			All("FRIEND_ACCEPT_ALL_REQUEST", me => me.FriendRequests, Befriend);
+			All("FRIEND_DELETE_ALL_REQUEST", me => me.FriendRequests, (me, o) => { me.FriendRequests.Remove(o.Id); return null; });
+
+			Lobby.Handlers["GET_OTHER_USER_INFO"] = (s, p) =>
+			{
+				var o = State.FindPlayer(p.GetInt("UserID"));
+				if (o == null) { s.Error("GET_OTHER_USER_INFO", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				s.Send("GET_OTHER_USER_INFO", OtherInfo(s.Player, o));
+			};
+			Lobby.Handlers["USER_SEND_GIFT"] = (s, p) =>
+			{
+				var me = s.Player;
+				var o = State.FindPlayer(p.GetInt("UserID"));
+				var gift = State.CharmGifts.FirstOrDefault(g => g.ItemId == p.GetInt("ItemID"));
+				if (o == null || o == me || gift == null) { s.Error("USER_SEND_GIFT", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				var item = me.Items.FirstOrDefault(i => i.Group == 1 && i.Id == gift.ItemId && i.Quantity > 0);
+				if (item != null) item.Quantity--;
+				else if (me.Gem >= gift.Gem) me.Gem -= gift.Gem;
+				else { s.Error("USER_SEND_GIFT", "ID_GUI_GEM_NOT_ENOUGH"); return; }
+				o.Charm += gift.Charm;
+				var reply = OtherInfo(me, o);
+				reply.PutLong("charm_add", gift.Charm);
+				s.Send("USER_SEND_GIFT", reply);
+				Session from = Battle.FindPlayer(me.Id), to = Battle.FindPlayer(o.Id);
+				if (from != null && to != null && from.Rooms.Count > 0 && from.Rooms[0].Users.Contains(to))
+					foreach (var u in from.Rooms[0].Users) u.Send("SEND_GIFT_EFFECT", Sfs.Obj("ec", 0, "shop_id", gift.ItemId, "from", BattleStation(from), "to", BattleStation(to)));
+			};
+			Battle.Handlers["USER_CHAT"] = (s, p) =>
+			{
+				int id = p.GetInt("id");
+				var push = Sfs.Obj("ec", 0, "id", id, "UserID", s.Player.Id, "StationID", BattleStation(s));
+				if (s.Rooms.Count == 0) s.Send("USER_CHAT", push);
+				else foreach (var u in s.Rooms[0].Users) u.Send("USER_CHAT", push);
+			};
+
+			Lobby.Handlers["GET_LIST_LIFE_QUEST"] = (s, p) =>
+				s.Send("GET_LIST_LIFE_QUEST", Sfs.Obj("ec", 0, "items", ActiveQuests(s.Player, State.LifeQuests, s.Player.QuestsReceived).Select(q => QuestObj(s.Player, q, s.Player.QuestsReceived))));
+			Lobby.Handlers["RECEIVE_LIFE_QUEST_REWAWRD"] = (s, p) => Claim(s, "RECEIVE_LIFE_QUEST_REWAWRD", State.LifeQuests, s.Player.QuestsReceived, p.GetInt("id"));
+			Lobby.Handlers["GET_LIST_ACHIEVEMENT"] = (s, p) => s.Send("GET_LIST_ACHIEVEMENT", Sfs.Obj("ec", 0,
+				"items", ActiveQuests(s.Player, State.Achievements, s.Player.AchievementsReceived).Select(q => QuestObj(s.Player, q, s.Player.AchievementsReceived)),
+				"ids", s.Player.AchievementsReceived.ToList()));
+			Lobby.Handlers["RECEIVE_ACHIEVEMENT_REWAWRD"] = (s, p) => Claim(s, "RECEIVE_ACHIEVEMENT_REWAWRD", State.Achievements, s.Player.AchievementsReceived, p.GetInt("uaId"));
+			Lobby.Handlers["CHANGE_ACHIEVEMENT_TITLE"] = (s, p) =>
+			{
+				if (!s.Player.AchievementsReceived.Contains(p.GetInt("id"))) { s.Error("CHANGE_ACHIEVEMENT_TITLE", "ID_GUI_ACHIEVEMENT_NOT_RECEIVED"); return; }
+				s.Player.AchievementTitle = p.GetInt("id");
+				s.Send("CHANGE_ACHIEVEMENT_TITLE", Sfs.Obj("ec", 0, "id", s.Player.AchievementTitle));
+			};
+			Lobby.Handlers["USER_INFO_FULL_VIEW_NOTIFY"] = (s, p) => s.Send("USER_INFO_FULL_VIEW_NOTIFY", Sfs.Obj("ec", 0,
+				"quest", Claimable(s.Player, State.LifeQuests, s.Player.QuestsReceived) ? 1 : 0,
+				"achievement", Claimable(s.Player, State.Achievements, s.Player.AchievementsReceived) ? 1 : 0));
+		}
+
+		// Adds to the progress of the player's quests and achievements of a type (e.g. fish caught); battle handlers call it.
+		public void AddQuestProgress(Player p, int type, int count)
+		{
+			lock (Sync)
+				p.QuestProgress[type] = p.QuestProgress.GetValueOrDefault(type) + count;
+		}
+
+		// A friend command with {id}: act returns null on success or the error key; withGift answers {quantity, name}.
+		void Friend(string cmd, Func<Player, Player, string> act, bool withGift = false)
+		{
+			Lobby.Handlers[cmd] = (s, p) =>
+			{
+				var o = State.FindPlayer(p.GetInt("id"));
+				var es = o == null ? "ID_SERVICE_GET_INFO_ERROR" : act(s.Player, o);
+				if (es != null) { s.Error(cmd, es); return; }
+				s.Send(cmd, withGift ? Sfs.Obj("ec", 0, "quantity", State.FriendGiftGold, "name", "GOLD") : Sfs.Obj("ec", 0));
+			};
+		}
+
+		// A friend command over a whole list; answers how many succeeded.
+		void All(string cmd, Func<Player, List<int>> list, Func<Player, Player, string> act)
+		{
+			Lobby.Handlers[cmd] = (s, p) =>
+			{
+				int done = 0;
+				foreach (var id in list(s.Player).ToList())
+				{
+					var o = State.FindPlayer(id);
+					if (o != null && act(s.Player, o) == null) done++;
+				}
+				s.Send(cmd, Sfs.Obj("ec", 0, "quantity", done * (cmd.Contains("GIFT") ? State.FriendGiftGold : 1), "name", "GOLD"));
+			};
+		}
+
+		string Befriend(Player me, Player o)
+		{
+			if (me.Friends.Count >= State.MaxFriend || o.Friends.Count >= State.MaxFriend) return "ID_GUI_FRIEND_FULL";
+			me.FriendRequests.Remove(o.Id); o.FriendRequests.Remove(me.Id);
+			if (!me.Friends.Contains(o.Id)) me.Friends.Add(o.Id);
+			if (!o.Friends.Contains(me.Id)) o.Friends.Add(me.Id);
+			return null;
+		}
+
+		string SendGift(Player me, Player o)
+		{
+			if (!me.Friends.Contains(o.Id)) return "ID_GUI_FRIEND_NOT_FRIEND";
+			if (me.GiftsSent.Contains(o.Id)) return "ID_GUI_FRIEND_GIFT_SENT";
+			me.GiftsSent.Add(o.Id);
+			o.GiftsToReceive.Add(me.Id);
+			return null;
+		}
+
+		string ReceiveGift(Player me, Player o)
+		{
+			if (!me.GiftsToReceive.Remove(o.Id)) return "ID_GUI_FRIEND_NO_GIFT";
+			me.Gold += State.FriendGiftGold;
+			return null;
+		}
+
+		bool Online(int id) { return Lobby.FindPlayer(id) != null || Chat.FindPlayer(id) != null; }
+
+		IEnumerable<Player> Strangers(Player me)
+		{
+			return State.Players.Where(x => x != me && !me.Friends.Contains(x.Id) && !me.FriendRequests.Contains(x.Id) && !x.FriendRequests.Contains(me.Id));
+		}
+
+		SFSObject FriendList(Player me)
+		{
+			return Sfs.Obj("ec", 0, "maxFriend", State.MaxFriend, "max_chat_tab", State.MaxChatTab,
+				"list_user_friend", Cells(me, me.Friends), "list_friend_request", Cells(me, me.FriendRequests));
+		}
+
+		// Each: PlayerBaseInfo keys + isOnline, is_have_reward (a gift waits), can_send_reward (none sent today).
+		SFSArray Cells(Player me, IEnumerable<int> ids)
+		{
+			return Sfs.Arr(ids.Select(State.FindPlayer).Where(x => x != null).Select(x =>
+			{
+				var o = PlayerBase(x);
+				o.PutInt("isOnline", Online(x.Id) ? 1 : 0);
+				o.PutInt("is_have_reward", me.GiftsToReceive.Contains(x.Id) ? 1 : 0);
+				o.PutInt("can_send_reward", me.Friends.Contains(x.Id) && !me.GiftsSent.Contains(x.Id) ? 1 : 0);
+				return o;
+			}));
+		}
+
+		SFSObject OtherInfo(Player me, Player o)
+		{
+			int status = me.Friends.Contains(o.Id) ? 3 : me.FriendRequests.Contains(o.Id) ? 2 : o.FriendRequests.Contains(me.Id) ? 1 : 0;
+			return Sfs.Obj("ec", 0, "UserID", o.Id, "nick", o.Nick, "charm", o.Charm, "Level", o.Level, "vip_level", o.Vip,
+				"avatar", o.Avatar ?? "", "avatar_border", o.AvatarBorder, "achievement_title_id", o.AchievementTitle, "friend_status", status,
+				"list_charm_gift", State.CharmGifts.Select(g => Sfs.Obj("id", g.Id, "ItemID", g.ItemId, "gem", g.Gem)));
+		}
+
+		// The step of each chain the player is at: the first not received (chains start at quests no other quest leads to).
+		static IEnumerable<Quest> ActiveQuests(Player p, List<Quest> all, List<int> received)
+		{
+			foreach (var first in all.Where(q => !all.Any(x => x.NextQuestId == q.QuestId && x.GroupId == q.GroupId)))
+			{
+				var q = first;
+				while (q != null && received.Contains(q.Id)) q = all.FirstOrDefault(x => x.GroupId == q.GroupId && x.QuestId == q.NextQuestId && q.NextQuestId != 0);
+				if (q != null) yield return q;
+			}
+		}
+
+		static SFSObject QuestObj(Player p, Quest q, List<int> received)
+		{
+			return Sfs.Obj("id", q.Id, "uaId", q.Id, "quest_id", q.QuestId, "achivement_id", q.QuestId, "group_id", q.GroupId, "type", q.Type,
+				"quantity", q.Quantity, "next_quest_id", q.NextQuestId, "current", Math.Min(q.Quantity, p.QuestProgress.GetValueOrDefault(q.Type)),
+				"isReceived", received.Contains(q.Id), "is_hide", 0);
+		}
+
+		static bool Claimable(Player p, List<Quest> all, List<int> received)
+		{
+			return ActiveQuests(p, all, received).Any(q => p.QuestProgress.GetValueOrDefault(q.Type) >= q.Quantity);
+		}
+
+		// Gives a finished quest's reward once and answers the next step of its chain (quest_id 0 when the chain is done).
+		void Claim(Session s, string cmd, List<Quest> all, List<int> received, int id)
+		{
+			var p = s.Player;
+			var q = ActiveQuests(p, all, received).FirstOrDefault(x => x.Id == id);
+			if (q == null) { s.Error(cmd, "ID_GUI_QUEST_ALREADY_RECEIVED"); return; }
+			if (p.QuestProgress.GetValueOrDefault(q.Type) < q.Quantity) { s.Error(cmd, "ID_GUI_QUEST_NOT_FINISHED"); return; }
+			received.Add(q.Id);
+			p.Gold += q.Gold;
+			var next = all.FirstOrDefault(x => x.GroupId == q.GroupId && x.QuestId == q.NextQuestId && q.NextQuestId != 0);
+			var reply = next != null ? QuestObj(p, next, received) : Sfs.Obj("quest_id", 0, "group_id", q.GroupId, "is_hide", 1);
+			reply.PutInt("ec", 0);
+			reply.PutLong("Gold", p.Gold);
+			s.Send(cmd, reply);
+		}
+	}
+}
