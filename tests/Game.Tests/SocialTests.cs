@@ -25,6 +25,8 @@ public class SocialTests
 		return server;
 	}
 
+	static string BCLocalize(string key) { return Studio.LanguageManager.api.GetKey(key); }
+
 	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
 
 	static void Click(string path, float wait = 1)
@@ -100,5 +102,80 @@ public class SocialTests
 		Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold));
 		Assert.Contains(1001, server.Locked(st => st.FindAccount("fb_100004").Player.GiftsToReceive));
 		Assert.All(Play.Find(Friend).GetComponentsInChildren<BCFriendCellView>(), c => Assert.False(c.Btns[0].btn.interactable || c.Btns[1].btn.interactable));
+	}
+
+	// A second player in the chat zone (the server relays private messages between its users).
+	static Sfs2X.SmartFox ChatUser(GameServer.Server server, string name, List<string> received)
+	{
+		server.Locked(st => st.FindAccount(name).Token = "t-" + name);
+		var sfs = new Sfs2X.SmartFox();
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.CONNECTION, e => sfs.Send(new Sfs2X.Requests.LoginRequest(name, "", GameServer.Server.ChatZone, null)));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.LOGIN, e => sfs.Send(new Sfs2X.Requests.JoinRoomRequest(GameServer.Server.ChatRoom)));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.PRIVATE_MESSAGE, e => received.Add(((Sfs2X.Entities.Data.ISFSObject)e.Params["data"]).GetUtfString("message")));
+		sfs.Connect(GameServer.Server.Host, server.SfsPort);
+		Assert.True(Play.Until(() => { sfs.ProcessEvents(); return BCChatClient.Api.users.ContainsKey(name); }, 10));
+		return sfs;
+	}
+
+	const string Chat = "BCViewHelper/PopupNotify/PrivateChatView";
+
+	static string[] Messages() { return Play.Find(Chat + "/ScrollerChat").GetComponentsInChildren<BCPrivateChatCellView>().Select(c => c.txtContent.text).ToArray(); }
+
+	[Fact]
+	public void PrivateChatSendsToAnOnlineFriendOverTheChatZoneUpToTheMaxTabs()
+	{
+		var server = LogIn();
+		server.Locked(st => st.MaxChatTab = 1);
+		var received = new List<string>();
+		var friend = ChatUser(server, "player2", received);
+		Click("Central/Friend");
+		Click(Cell + "Chat/btn");
+		Assert.True(Play.Shown(Chat + "/chatTabContainer/ChatTab(Clone)"));
+		Assert.Equal("Player Two", Text(Chat + "/chatTabContainer/ChatTab(Clone)/txtName"));
+		Play.Do("type " + Chat + "/inputChat xin chao");
+		Click(Chat + "/btnSend");
+		Assert.True(Play.Until(() => { friend.ProcessEvents(); return received.Count > 0; }, 5));
+		Assert.Equal("xin chao", received[0]);
+		Assert.Equal(new[] { "Player One :xin chao" }, Messages());
+
+		Click(Chat + "/CloseButton");
+		Click(Cell + "Chat/btn");
+		Assert.Equal(BCLocalize("ID_MESSAGE_MAX_CHAT_TAB"), Text("BCViewHelper/System/MessageBox/MessageText"));
+		friend.Disconnect();
+	}
+
+	[Fact]
+	public void ChatToAnOfflineFriendIsNotOffered()
+	{
+		LogIn();
+		Click("Central/Friend");
+		Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable);
+		Assert.DoesNotContain("clicked", Play.Do("click " + Cell + "Chat/btn"));
+		Assert.Null(Play.Find(Chat));
+	}
+
+	[Fact]
+	public void PrivateMessagesLightTheFriendBadgeWaitAsUnreadAndShowInTheChat()
+	{
+		var server = LogIn();
+		var friend = ChatUser(server, "player2", new List<string>());
+		Action<string> say = text =>
+		{
+			var data = new Sfs2X.Entities.Data.SFSObject();
+			data.PutUtfString("nick", "Player Two");
+			data.PutUtfString("message", text);
+			friend.Send(new Sfs2X.Requests.PrivateMessageRequest(text, server.Locked(st => server.Chat.Find("player1").Id), data));
+			Play.Until(() => false, 1);
+		};
+		say("chao ban");
+		Assert.Equal("chao ban", BCChatClient.Api.UnReadMessages["Player Two"].Single().Message);
+		Assert.True(Play.Shown("Central/Friend/BigNotification"));
+		Click("Central/Friend");
+		Click(Cell + "Chat/btn");
+		Assert.Equal(new[] { "Player Two :chao ban" }, Messages());
+		say("lan hai");
+		Assert.Equal(new[] { "Player Two :chao ban", "Player Two :lan hai" }, Messages());
+		Assert.False(BCChatClient.Api.UnReadMessages.ContainsKey("Player Two"));
+		friend.Disconnect();
 	}
 }
