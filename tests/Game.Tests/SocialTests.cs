@@ -178,4 +178,22 @@ public class SocialTests
 		Assert.False(BCChatClient.Api.UnReadMessages.ContainsKey("Player Two"));
 		friend.Disconnect();
 	}
+
+	const string Info = "BCViewHelper/Popup/UserInfoFullView";
+
+	[Fact]
+	public void ProfileButtonOpensTheUserInfoWithItsTabs()
+	{
+		LogIn();
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Assert.True(Play.Shown(Info + "/UserInfo"));
+		Assert.Equal("Player One", Text(Info + "/UserInfo/txtName"));
+		Assert.Equal("500,000", Text(Info + "/UserInfo/txtGold"));
+		Assert.True(Play.Shown(Info + "/Tabs/Quest/QuestNotify"));
+		Click(Info + "/Tabs/Border");
+		Assert.True(Play.Shown(Info + "/Border"));
+		Assert.False(Play.Shown(Info + "/UserInfo"));
+		Click(Info + "/CloseButton");
+		Assert.False(Play.Shown(Info));
+	}
 }
