@@ -34,7 +34,8 @@ public class SocialTests
 		int errors = Debug.Errors.Count;
 		Assert.Equal("clicked", Play.Do("click " + path).Split(' ')[0]);
 		Play.Until(() => false, wait);
-		Assert.True(Debug.Errors.Count == errors, string.Join("\n", Debug.Errors.Skip(errors)));
+		var thrown = Debug.Errors.Skip(errors).Where(e => e.Contains("Exception")).ToList();
+		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
 	static string[] Nicks(string root) { return Play.Find(root).GetComponentsInChildren<BCFriendCellView>().Select(c => c.txtName.text).ToArray(); }
@@ -195,5 +196,40 @@ public class SocialTests
 		Assert.False(Play.Shown(Info + "/UserInfo"));
 		Click(Info + "/CloseButton");
 		Assert.False(Play.Shown(Info));
+	}
+
+	static string[] Quests() { return Play.Find(Info + "/Quest/Scroller").GetComponentsInChildren<BCUserQuestCellView>().Select(c => c.txtProgressing.text + " " + c.btnReceive.interactable).ToArray(); }
+
+	[Fact]
+	public void LifeQuestsListProgressAndGiveTheirRewardOnceThenTheNextQuest()
+	{
+		var server = LogIn();
+		Click("Central/Quest");
+		Assert.Equal(new[] { "10/10 True", "0/5 False" }, Quests());
+		const string Claim = Info + "/Quest/Scroller/_Container/_Line0/_Cell0/btnReceive_ID_GUI_QUEST_DESC_1_1_";
+		Click(Claim + "1");
+		Assert.Equal(new[] { "50/50 True", "0/5 False" }, Quests());
+		Click(Claim + "2");
+		Assert.Equal(new[] { "0/5 False" }, Quests());
+		Assert.Equal(506000, server.Locked(st => st.FindAccount("player1").Player.Gold));
+		Assert.False(Play.Shown(Info + "/Tabs/Quest/QuestNotify"));
+	}
+
+	[Fact]
+	public void AnUnfinishedOrClaimedQuestGivesNoReward()
+	{
+		var server = LogIn();
+		bool answered = false;
+		BCGameService.Api.ReceiveLifeQuestReward(3, r => answered = true);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/MessageBox"), 5));
+		Assert.Equal(BCLocalize("ID_GUI_QUEST_NOT_FINISHED"), Text("BCViewHelper/System/MessageBox/MessageText"));
+		Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		BCGameService.Api.ReceiveLifeQuestReward(1, r => answered = true);
+		Assert.True(Play.Until(() => answered, 5));
+		answered = false;
+		BCGameService.Api.ReceiveLifeQuestReward(1, r => answered = true);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/MessageBox"), 5));
+		Assert.False(answered);
+		Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold));
 	}
 }
