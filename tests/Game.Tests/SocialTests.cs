@@ -232,4 +232,38 @@ public class SocialTests
 		Assert.False(answered);
 		Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold));
 	}
+
+	static string[] Achievements() { return Play.Find(Info + "/Achievement/goListQuest").GetComponentsInChildren<BCUserAchievementCellView>().Select(c => c.txtProgress.text + " " + c.btnReceive.interactable).ToArray(); }
+
+	static string[] Trophies() { return Play.Find(Info + "/Achievement/goLobby").GetComponentsInChildren<BCTrophyView>().Where(t => t.SelectObject.activeSelf).Select(t => t.Data.Asset).ToArray(); }
+
+	[Fact]
+	public void AchievementsListAndGiveTheirRewardOnceAndTheFirstBecomesTheTitle()
+	{
+		var server = LogIn();
+		Func<GameServer.Player> me = () => server.Locked(st => st.FindAccount("player1").Player);
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Click(Info + "/Tabs/Achievement");
+		Assert.Equal(new[] { "100/100 True" }, Achievements());
+		Click(Info + "/Achievement/goListQuest/Scroller/_Container/_Line0/_Cell0/btnReceive");
+		Assert.Empty(Achievements());
+		Assert.Equal(503000, me().Gold);
+		Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived);
+		Assert.Equal(1, me().AchievementTitle);
+	}
+
+	[Fact]
+	public void TrophyWallSelectsAReceivedAchievementAsTitle()
+	{
+		var server = LogIn();
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Click(Info + "/Tabs/Achievement");
+		Click(Info + "/Achievement/Tabs/Trophies");
+		Assert.Empty(Trophies());
+		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell0/achi_1");
+		Assert.Equal(0, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle));
+		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell1/achi_2");
+		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle));
+		Assert.Equal(new[] { "achi_2" }, Trophies());
+	}
 }
