@@ -105,16 +105,24 @@ public class SocialTests
 		Assert.All(Play.Find(Friend).GetComponentsInChildren<BCFriendCellView>(), c => Assert.False(c.Btns[0].btn.interactable || c.Btns[1].btn.interactable));
 	}
 
-	// A second player in the chat zone (the server relays private messages between its users).
+	// Another player's client in a zone and room of the server: private messages and extension pushes go to `received`.
+	static Sfs2X.SmartFox User(GameServer.Server server, string name, string zone, string room, List<string> received)
+	{
+		var token = server.Locked(st => st.FindAccount(name).Token = st.FindAccount(name).Token ?? "t-" + name);
+		var sfs = new Sfs2X.SmartFox();
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.CONNECTION, e => sfs.Send(new Sfs2X.Requests.LoginRequest(name, token, zone, null)));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.LOGIN, e => sfs.Send(new Sfs2X.Requests.JoinRoomRequest(room)));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.PRIVATE_MESSAGE, e => received.Add(((Sfs2X.Entities.Data.ISFSObject)e.Params["data"]).GetUtfString("message")));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, e => received.Add(e.Params["cmd"] + " " + ((Sfs2X.Entities.Data.ISFSObject)e.Params["params"]).GetDump(false)));
+		sfs.Connect(GameServer.Server.Host, server.SfsPort);
+		Assert.True(Play.Until(() => { sfs.ProcessEvents(); return sfs.LastJoinedRoom != null; }, 10));
+		return sfs;
+	}
+
 	static Sfs2X.SmartFox ChatUser(GameServer.Server server, string name, List<string> received)
 	{
-		server.Locked(st => st.FindAccount(name).Token = "t-" + name);
-		var sfs = new Sfs2X.SmartFox();
-		sfs.AddEventListener(Sfs2X.Core.SFSEvent.CONNECTION, e => sfs.Send(new Sfs2X.Requests.LoginRequest(name, "", GameServer.Server.ChatZone, null)));
-		sfs.AddEventListener(Sfs2X.Core.SFSEvent.LOGIN, e => sfs.Send(new Sfs2X.Requests.JoinRoomRequest(GameServer.Server.ChatRoom)));
-		sfs.AddEventListener(Sfs2X.Core.SFSEvent.PRIVATE_MESSAGE, e => received.Add(((Sfs2X.Entities.Data.ISFSObject)e.Params["data"]).GetUtfString("message")));
-		sfs.Connect(GameServer.Server.Host, server.SfsPort);
-		Assert.True(Play.Until(() => { sfs.ProcessEvents(); return BCChatClient.Api.users.ContainsKey(name); }, 10));
+		var sfs = User(server, name, GameServer.Server.ChatZone, GameServer.Server.ChatRoom, received);
+		Assert.True(Play.Until(() => BCChatClient.Api.users.ContainsKey(name), 10));
 		return sfs;
 	}
 
@@ -265,5 +273,36 @@ public class SocialTests
 		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell1/achi_2");
 		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle));
 		Assert.Equal(new[] { "achi_2" }, Trophies());
+	}
+
+	// K-05/K-06 without the battle view: the info and charm gift the other player's popup asks for, and the pushes to the battle room.
+	[Fact]
+	public void OtherPlayersInfoCharmGiftAndQuickChatReachTheBattleRoom()
+	{
+		var server = LogIn();
+		server.Locked(st => server.Battle.AddRoom("room1"));
+		List<string> mine = new List<string>(), theirs = new List<string>();
+		var me = User(server, "player1", GameServer.Server.BattleZone, "room1", mine);
+		var other = User(server, "player2", GameServer.Server.BattleZone, "room1", theirs);
+		Dictionary<string, object> info = null, gift = null;
+		BCGameService.Api.GetOtherUserInfo(r => info = r, 1002);
+		Assert.True(Play.Until(() => info != null, 5));
+		Assert.Equal("Player Two", info["nick"]);
+		Assert.Equal((int)EnumFriendStatus.Friend, info["friend_status"]);
+		Assert.Equal(11, ((Dictionary<string, object>)((List<object>)info["list_charm_gift"])[0])["ItemID"]);
+
+		BCGameService.Api.SendOtherUserGift(r => gift = r, 1002, 11);
+		Assert.True(Play.Until(() => { other.ProcessEvents(); return gift != null && theirs.Count > 0; }, 5));
+		Assert.Equal(5L, gift["charm_add"]);
+		Assert.Equal(5, gift["charm"]);
+		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.Items.First(i => i.Id == 11).Quantity));
+		Assert.Matches("SEND_GIFT_EFFECT.*shop_id.*11.*from.*0.*to.*1", theirs[0].Replace("\n", " "));
+
+		var chat = new Sfs2X.Entities.Data.SFSObject();
+		chat.PutInt("id", 2);
+		other.Send(new Sfs2X.Requests.ExtensionRequest("USER_CHAT", chat));
+		Assert.True(Play.Until(() => { me.ProcessEvents(); return mine.Any(m => m.StartsWith("USER_CHAT")); }, 5));
+		Assert.Matches("id.*2.*UserID.*1002.*StationID.*1", mine.Last(m => m.StartsWith("USER_CHAT")).Replace("\n", " "));
+		me.Disconnect(); other.Disconnect();
 	}
 }
