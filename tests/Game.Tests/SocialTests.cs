@@ -32,10 +32,17 @@ public class SocialTests
 	static void Click(string path, float wait = 1)
 	{
 		int errors = Debug.Errors.Count;
-		Assert.Equal("clicked", Play.Do("click " + path).Split(' ')[0]);
+		var result = Play.Do("click " + path);
+		Assert.True(result.StartsWith("clicked "), result);
 		Play.Until(() => false, wait);
 		var thrown = Debug.Errors.Skip(errors).Where(e => e.Contains("Exception")).ToList();
 		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
+	}
+
+	static void OpenFriends()
+	{
+		Click("Central/Friend");
+		Assert.True(Play.Until(() => Play.Find(Friend + "/Scroller/_Container/_Line0/_Cell0") != null, 5));
 	}
 
 	static string[] Nicks(string root) { return Play.Find(root).GetComponentsInChildren<BCFriendCellView>().Select(c => c.txtName.text).ToArray(); }
@@ -46,7 +53,7 @@ public class SocialTests
 	public void FriendButtonListsTheFriendsWithLevelAndOnlineState()
 	{
 		LogIn();
-		Click("Central/Friend");
+		OpenFriends();
 		Assert.True(Play.Shown(Friend));
 		Assert.Equal("1/50", Text(Friend + "/txtFriendCount"));
 		Lists("Player Two");
@@ -59,7 +66,7 @@ public class SocialTests
 	{
 		var server = LogIn();
 		Func<string, GameServer.Player> player = name => server.Locked(st => st.FindAccount(name).Player);
-		Click("Central/Friend");
+		OpenFriends();
 		Click(Cell + "ReceiveGift/btn");
 		Assert.Equal(501000, player("player1").Gold);
 		Assert.False(Play.Find(Cell + "ReceiveGift/btn").GetComponent<Button>().interactable);
@@ -92,7 +99,7 @@ public class SocialTests
 	public void FriendTabsAcceptAllRequestsAndSendAndReceiveAllGifts()
 	{
 		var server = LogIn();
-		Click("Central/Friend");
+		OpenFriends();
 		Click(Friend + "/FriendRequest");
 		Click(Friend + "/btnAcceptAll");
 		Lists();
@@ -137,7 +144,7 @@ public class SocialTests
 		server.Locked(st => st.MaxChatTab = 1);
 		var received = new List<string>();
 		var friend = ChatUser(server, "player2", received);
-		Click("Central/Friend");
+		OpenFriends();
 		Click(Cell + "Chat/btn");
 		Assert.True(Play.Shown(Chat + "/chatTabContainer/ChatTab(Clone)"));
 		Assert.Equal("Player Two", Text(Chat + "/chatTabContainer/ChatTab(Clone)/txtName"));
@@ -157,7 +164,7 @@ public class SocialTests
 	public void ChatToAnOfflineFriendIsNotOffered()
 	{
 		LogIn();
-		Click("Central/Friend");
+		OpenFriends();
 		Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable);
 		Assert.DoesNotContain("clicked", Play.Do("click " + Cell + "Chat/btn"));
 		Assert.Null(Play.Find(Chat));
@@ -179,7 +186,7 @@ public class SocialTests
 		say("chao ban");
 		Assert.Equal("chao ban", BCChatClient.Api.UnReadMessages["Player Two"].Single().Message);
 		Assert.True(Play.Shown("Central/Friend/BigNotification"));
-		Click("Central/Friend");
+		OpenFriends();
 		Click(Cell + "Chat/btn");
 		Assert.Equal(new[] { "Player Two :chao ban" }, Messages());
 		say("lan hai");
