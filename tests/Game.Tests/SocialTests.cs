@@ -29,8 +29,16 @@ public class SocialTests
 
 	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
 
+	// Runs the game until the check passes (replies come over real sockets), at most 5 s; then checks once more.
+	static void Eventually(Action check)
+	{
+		Play.Until(() => { try { check(); return true; } catch (Exception) { return false; } }, 5);
+		check();
+	}
+
 	static void Click(string path, float wait = 1)
 	{
+		Play.Until(() => Play.Shown(path), 5);
 		int errors = Debug.Errors.Count;
 		var result = Play.Do("click " + path);
 		Assert.True(result.StartsWith("clicked "), result);
@@ -54,8 +62,8 @@ public class SocialTests
 	{
 		LogIn();
 		OpenFriends();
-		Assert.True(Play.Shown(Friend));
-		Assert.Equal("1/50", Text(Friend + "/txtFriendCount"));
+		Eventually(() => Assert.True(Play.Shown(Friend)));
+		Eventually(() => Assert.Equal("1/50", Text(Friend + "/txtFriendCount")));
 		Lists("Player Two");
 	}
 
@@ -68,11 +76,11 @@ public class SocialTests
 		Func<string, GameServer.Player> player = name => server.Locked(st => st.FindAccount(name).Player);
 		OpenFriends();
 		Click(Cell + "ReceiveGift/btn");
-		Assert.Equal(501000, player("player1").Gold);
-		Assert.False(Play.Find(Cell + "ReceiveGift/btn").GetComponent<Button>().interactable);
+		Eventually(() => Assert.Equal(501000, player("player1").Gold));
+		Eventually(() => Assert.False(Play.Find(Cell + "ReceiveGift/btn").GetComponent<Button>().interactable));
 		Click(Cell + "SendGift/btn");
-		Assert.Contains(1001, player("player2").GiftsToReceive);
-		Assert.False(Play.Find(Cell + "SendGift/btn").GetComponent<Button>().interactable);
+		Eventually(() => Assert.Contains(1001, player("player2").GiftsToReceive));
+		Eventually(() => Assert.False(Play.Find(Cell + "SendGift/btn").GetComponent<Button>().interactable));
 
 		Click(Friend + "/FriendRequest");
 		Lists("Fisher FB");
@@ -87,12 +95,12 @@ public class SocialTests
 		Play.Do("type " + Friend + "/inputSearch fisher");
 		Click(Friend + "/btnSearch");
 		Click(Cell + "SendRequest/btn");
-		Assert.Contains(1001, player("fb_100004").FriendRequests);
+		Eventually(() => Assert.Contains(1001, player("fb_100004").FriendRequests));
 
 		Click(Friend + "/FriendList");
 		Click(Cell + "UnFriend/btn");
 		Lists();
-		Assert.Empty(player("player2").Friends);
+		Eventually(() => Assert.Empty(player("player2").Friends));
 	}
 
 	[Fact]
@@ -107,9 +115,9 @@ public class SocialTests
 		Lists("Player Two", "Fisher FB");
 		Click(Friend + "/btnReceiveAll");
 		Click(Friend + "/btnSendAll");
-		Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold));
-		Assert.Contains(1001, server.Locked(st => st.FindAccount("fb_100004").Player.GiftsToReceive));
-		Assert.All(Play.Find(Friend).GetComponentsInChildren<BCFriendCellView>(), c => Assert.False(c.Btns[0].btn.interactable || c.Btns[1].btn.interactable));
+		Eventually(() => Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+		Eventually(() => Assert.Contains(1001, server.Locked(st => st.FindAccount("fb_100004").Player.GiftsToReceive)));
+		Eventually(() => Assert.All(Play.Find(Friend).GetComponentsInChildren<BCFriendCellView>(), c => Assert.False(c.Btns[0].btn.interactable || c.Btns[1].btn.interactable)));
 	}
 
 	// Another player's client in a zone and room of the server: private messages and extension pushes go to `received`.
@@ -146,17 +154,17 @@ public class SocialTests
 		var friend = ChatUser(server, "player2", received);
 		OpenFriends();
 		Click(Cell + "Chat/btn");
-		Assert.True(Play.Shown(Chat + "/chatTabContainer/ChatTab(Clone)"));
-		Assert.Equal("Player Two", Text(Chat + "/chatTabContainer/ChatTab(Clone)/txtName"));
+		Eventually(() => Assert.True(Play.Shown(Chat + "/chatTabContainer/ChatTab(Clone)")));
+		Eventually(() => Assert.Equal("Player Two", Text(Chat + "/chatTabContainer/ChatTab(Clone)/txtName")));
 		Play.Do("type " + Chat + "/inputChat xin chao");
 		Click(Chat + "/btnSend");
 		Assert.True(Play.Until(() => { friend.ProcessEvents(); return received.Count > 0; }, 5));
-		Assert.Equal("xin chao", received[0]);
-		Assert.Equal(new[] { "Player One :xin chao" }, Messages());
+		Eventually(() => Assert.Equal("xin chao", received[0]));
+		Eventually(() => Assert.Equal(new[] { "Player One :xin chao" }, Messages()));
 
 		Click(Chat + "/CloseButton");
 		Click(Cell + "Chat/btn");
-		Assert.Equal(BCLocalize("ID_MESSAGE_MAX_CHAT_TAB"), Text("BCViewHelper/System/MessageBox/MessageText"));
+		Eventually(() => Assert.Equal(BCLocalize("ID_MESSAGE_MAX_CHAT_TAB"), Text("BCViewHelper/System/MessageBox/MessageText")));
 		friend.Disconnect();
 	}
 
@@ -165,7 +173,7 @@ public class SocialTests
 	{
 		LogIn();
 		OpenFriends();
-		Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable);
+		Eventually(() => Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable));
 		Assert.DoesNotContain("clicked", Play.Do("click " + Cell + "Chat/btn"));
 		Assert.Null(Play.Find(Chat));
 	}
@@ -184,14 +192,14 @@ public class SocialTests
 			Play.Until(() => false, 1);
 		};
 		say("chao ban");
-		Assert.Equal("chao ban", BCChatClient.Api.UnReadMessages["Player Two"].Single().Message);
-		Assert.True(Play.Shown("Central/Friend/BigNotification"));
+		Eventually(() => Assert.Equal("chao ban", BCChatClient.Api.UnReadMessages["Player Two"].Single().Message));
+		Eventually(() => Assert.True(Play.Shown("Central/Friend/BigNotification")));
 		OpenFriends();
 		Click(Cell + "Chat/btn");
-		Assert.Equal(new[] { "Player Two :chao ban" }, Messages());
+		Eventually(() => Assert.Equal(new[] { "Player Two :chao ban" }, Messages()));
 		say("lan hai");
-		Assert.Equal(new[] { "Player Two :chao ban", "Player Two :lan hai" }, Messages());
-		Assert.False(BCChatClient.Api.UnReadMessages.ContainsKey("Player Two"));
+		Eventually(() => Assert.Equal(new[] { "Player Two :chao ban", "Player Two :lan hai" }, Messages()));
+		Eventually(() => Assert.False(BCChatClient.Api.UnReadMessages.ContainsKey("Player Two")));
 		friend.Disconnect();
 	}
 
@@ -202,15 +210,15 @@ public class SocialTests
 	{
 		LogIn();
 		Click("Central/PlayerInfo/ShowUserInfo");
-		Assert.True(Play.Shown(Info + "/UserInfo"));
-		Assert.Equal("Player One", Text(Info + "/UserInfo/txtName"));
-		Assert.Equal("500,000", Text(Info + "/UserInfo/txtGold"));
-		Assert.True(Play.Shown(Info + "/Tabs/Quest/QuestNotify"));
+		Eventually(() => Assert.True(Play.Shown(Info + "/UserInfo")));
+		Eventually(() => Assert.Equal("Player One", Text(Info + "/UserInfo/txtName")));
+		Eventually(() => Assert.Equal("500,000", Text(Info + "/UserInfo/txtGold")));
+		Eventually(() => Assert.True(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
 		Click(Info + "/Tabs/Border");
-		Assert.True(Play.Shown(Info + "/Border"));
-		Assert.False(Play.Shown(Info + "/UserInfo"));
+		Eventually(() => Assert.True(Play.Shown(Info + "/Border")));
+		Eventually(() => Assert.False(Play.Shown(Info + "/UserInfo")));
 		Click(Info + "/CloseButton");
-		Assert.False(Play.Shown(Info));
+		Eventually(() => Assert.False(Play.Shown(Info)));
 	}
 
 	static string[] Quests() { return Play.Find(Info + "/Quest/Scroller").GetComponentsInChildren<BCUserQuestCellView>().Select(c => c.txtProgressing.text + " " + c.btnReceive.interactable).ToArray(); }
@@ -220,14 +228,14 @@ public class SocialTests
 	{
 		var server = LogIn();
 		Click("Central/Quest");
-		Assert.Equal(new[] { "10/10 True", "0/5 False" }, Quests());
+		Eventually(() => Assert.Equal(new[] { "10/10 True", "0/5 False" }, Quests()));
 		const string Claim = Info + "/Quest/Scroller/_Container/_Line0/_Cell0/btnReceive_ID_GUI_QUEST_DESC_1_1_";
 		Click(Claim + "1");
-		Assert.Equal(new[] { "50/50 True", "0/5 False" }, Quests());
+		Eventually(() => Assert.Equal(new[] { "50/50 True", "0/5 False" }, Quests()));
 		Click(Claim + "2");
-		Assert.Equal(new[] { "0/5 False" }, Quests());
-		Assert.Equal(506000, server.Locked(st => st.FindAccount("player1").Player.Gold));
-		Assert.False(Play.Shown(Info + "/Tabs/Quest/QuestNotify"));
+		Eventually(() => Assert.Equal(new[] { "0/5 False" }, Quests()));
+		Eventually(() => Assert.Equal(506000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+		Eventually(() => Assert.False(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
 	}
 
 	[Fact]
@@ -237,7 +245,7 @@ public class SocialTests
 		bool answered = false;
 		BCGameService.Api.ReceiveLifeQuestReward(3, r => answered = true);
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/MessageBox"), 5));
-		Assert.Equal(BCLocalize("ID_GUI_QUEST_NOT_FINISHED"), Text("BCViewHelper/System/MessageBox/MessageText"));
+		Eventually(() => Assert.Equal(BCLocalize("ID_GUI_QUEST_NOT_FINISHED"), Text("BCViewHelper/System/MessageBox/MessageText")));
 		Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
 		BCGameService.Api.ReceiveLifeQuestReward(1, r => answered = true);
 		Assert.True(Play.Until(() => answered, 5));
@@ -245,7 +253,7 @@ public class SocialTests
 		BCGameService.Api.ReceiveLifeQuestReward(1, r => answered = true);
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/MessageBox"), 5));
 		Assert.False(answered);
-		Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold));
+		Eventually(() => Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
 	}
 
 	static string[] Achievements() { return Play.Find(Info + "/Achievement/goListQuest").GetComponentsInChildren<BCUserAchievementCellView>().Select(c => c.txtProgress.text + " " + c.btnReceive.interactable).ToArray(); }
@@ -259,12 +267,12 @@ public class SocialTests
 		Func<GameServer.Player> me = () => server.Locked(st => st.FindAccount("player1").Player);
 		Click("Central/PlayerInfo/ShowUserInfo");
 		Click(Info + "/Tabs/Achievement");
-		Assert.Equal(new[] { "100/100 True" }, Achievements());
+		Eventually(() => Assert.Equal(new[] { "100/100 True" }, Achievements()));
 		Click(Info + "/Achievement/goListQuest/Scroller/_Container/_Line0/_Cell0/btnReceive");
-		Assert.Empty(Achievements());
-		Assert.Equal(503000, me().Gold);
-		Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived);
-		Assert.Equal(1, me().AchievementTitle);
+		Eventually(() => Assert.Empty(Achievements()));
+		Eventually(() => Assert.Equal(503000, me().Gold));
+		Eventually(() => Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived));
+		Eventually(() => Assert.Equal(1, me().AchievementTitle));
 	}
 
 	[Fact]
@@ -274,12 +282,12 @@ public class SocialTests
 		Click("Central/PlayerInfo/ShowUserInfo");
 		Click(Info + "/Tabs/Achievement");
 		Click(Info + "/Achievement/Tabs/Trophies");
-		Assert.Empty(Trophies());
+		Eventually(() => Assert.Empty(Trophies()));
 		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell0/achi_1");
-		Assert.Equal(0, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle));
+		Eventually(() => Assert.Equal(0, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle)));
 		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell1/achi_2");
-		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle));
-		Assert.Equal(new[] { "achi_2" }, Trophies());
+		Eventually(() => Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle)));
+		Eventually(() => Assert.Equal(new[] { "achi_2" }, Trophies()));
 	}
 
 	// K-05/K-06 without the battle view: the info and charm gift the other player's popup asks for, and the pushes to the battle room.
