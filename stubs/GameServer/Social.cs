@@ -12,7 +12,8 @@ namespace GameServer
 	{
 		public List<int> Friends = new List<int>(), FriendRequests = new List<int>();   // FriendRequests: ids that asked me
 		public List<int> GiftsSent = new List<int>(), GiftsToReceive = new List<int>();  // today's gifts to / pending from friends
-		public Dictionary<int, int> QuestProgress = new Dictionary<int, int>();           // action type (e.g. 1 fish caught) -> count
+		public Dictionary<int, int> QuestProgress = new Dictionary<int, int>();           // life quest type (e.g. 1 fish caught) -> count
+		public Dictionary<int, int> AchievementProgress = new Dictionary<int, int>();     // achievement type (e.g. 6 friends made) -> count
 		public List<int> QuestsReceived = new List<int>(), AchievementsReceived = new List<int>();
 	}
 
@@ -116,12 +117,15 @@ namespace GameServer
 				"achievement", Claimable(s.Player, State.Achievements, s.Player.AchievementsReceived) ? 1 : 0));
 		}
 
-		// Adds to the progress of the player's quests and achievements of a type (e.g. fish caught); battle handlers call it.
-		public void AddQuestProgress(Player p, int type, int count)
+		public const int InviteFriends = 6;   // Constants.Achievement.InviteFriends
+
+		// Counts a player's action for the quests (Player.QuestProgress, e.g. fish caught in battle) or achievements of its type.
+		public void AddProgress(Dictionary<int, int> progress, int type, int count)
 		{
-			lock (Sync)
-				p.QuestProgress[type] = p.QuestProgress.GetValueOrDefault(type) + count;
+			lock (Sync) progress[type] = progress.GetValueOrDefault(type) + count;
 		}
+
+		int Progress(Player p, Quest q) { return (State.Achievements.Contains(q) ? p.AchievementProgress : p.QuestProgress).GetValueOrDefault(q.Type); }
 
 		// A friend command with {id}: act returns null on success or the error key; withGift answers {quantity, name}.
 		void Friend(string cmd, Func<Player, Player, string> act, bool withGift = false)
@@ -154,8 +158,8 @@ namespace GameServer
 		{
 			if (me.Friends.Count >= State.MaxFriend || o.Friends.Count >= State.MaxFriend) return "ID_GUI_FRIEND_FULL";
 			me.FriendRequests.Remove(o.Id); o.FriendRequests.Remove(me.Id);
-			if (!me.Friends.Contains(o.Id)) me.Friends.Add(o.Id);
-			if (!o.Friends.Contains(me.Id)) o.Friends.Add(me.Id);
+			if (!me.Friends.Contains(o.Id)) { me.Friends.Add(o.Id); AddProgress(me.AchievementProgress, InviteFriends, 1); }
+			if (!o.Friends.Contains(me.Id)) { o.Friends.Add(me.Id); AddProgress(o.AchievementProgress, InviteFriends, 1); }
 			return null;
 		}
 
@@ -220,16 +224,16 @@ namespace GameServer
 			}
 		}
 
-		static SFSObject QuestObj(Player p, Quest q, List<int> received)
+		SFSObject QuestObj(Player p, Quest q, List<int> received)
 		{
 			return Sfs.Obj("id", q.Id, "uaId", q.Id, "quest_id", q.QuestId, "achivement_id", q.QuestId, "group_id", q.GroupId, "type", q.Type,
-				"quantity", q.Quantity, "next_quest_id", q.NextQuestId, "current", Math.Min(q.Quantity, p.QuestProgress.GetValueOrDefault(q.Type)),
+				"quantity", q.Quantity, "next_quest_id", q.NextQuestId, "current", Math.Min(q.Quantity, Progress(p, q)),
 				"isReceived", received.Contains(q.Id), "is_hide", 0);
 		}
 
-		static bool Claimable(Player p, List<Quest> all, List<int> received)
+		bool Claimable(Player p, List<Quest> all, List<int> received)
 		{
-			return ActiveQuests(p, all, received).Any(q => p.QuestProgress.GetValueOrDefault(q.Type) >= q.Quantity);
+			return ActiveQuests(p, all, received).Any(q => Progress(p, q) >= q.Quantity);
 		}
 
 		// Gives a finished quest's reward once and answers the next step of its chain (quest_id 0 when the chain is done).
@@ -238,7 +242,7 @@ namespace GameServer
 			var p = s.Player;
 			var q = ActiveQuests(p, all, received).FirstOrDefault(x => x.Id == id);
 			if (q == null) { s.Error(cmd, "ID_GUI_QUEST_ALREADY_RECEIVED"); return; }
-			if (p.QuestProgress.GetValueOrDefault(q.Type) < q.Quantity) { s.Error(cmd, "ID_GUI_QUEST_NOT_FINISHED"); return; }
+			if (Progress(p, q) < q.Quantity) { s.Error(cmd, "ID_GUI_QUEST_NOT_FINISHED"); return; }
 			received.Add(q.Id);
 			p.Gold += q.Gold;
 			var next = all.FirstOrDefault(x => x.GroupId == q.GroupId && x.QuestId == q.NextQuestId && q.NextQuestId != 0);

@@ -267,12 +267,26 @@ public class SocialTests
 		Func<GameServer.Player> me = () => server.Locked(st => st.FindAccount("player1").Player);
 		Click("Central/PlayerInfo/ShowUserInfo");
 		Click(Info + "/Tabs/Achievement");
-		Eventually(() => Assert.Equal(new[] { "100/100 True" }, Achievements()));
+		Eventually(() => Assert.Equal(new[] { "100/100 True", "1/2 False" }, Achievements()));
 		Click(Info + "/Achievement/goListQuest/Scroller/_Container/_Line0/_Cell0/btnReceive");
-		Eventually(() => Assert.Empty(Achievements()));
+		Eventually(() => Assert.Equal(new[] { "1/2 False" }, Achievements()));
 		Eventually(() => Assert.Equal(503000, me().Gold));
 		Eventually(() => Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived));
 		Eventually(() => Assert.Equal(1, me().AchievementTitle));
+	}
+
+	[Fact]
+	public void MakingAFriendCountsForTheFriendAchievement()
+	{
+		LogIn();
+		OpenFriends();
+		Click(Friend + "/FriendRequest");
+		Click(Cell + "AcceptRequest/btn");
+		Lists();
+		Click(Friend + "/btnClose");
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Click(Info + "/Tabs/Achievement");
+		Eventually(() => Assert.Equal(new[] { "2/2 True", "100/100 True" }, Achievements()));
 	}
 
 	[Fact]
