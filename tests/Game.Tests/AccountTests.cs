@@ -59,7 +59,7 @@ public class AccountTests
 		Assert.True(Play.Until(CentralShown));
 		CloseMessageBoxes();
 		Wait(1);
-		Click("Central/PlayerInfo/UserInfo");
+		Click("Central/PlayerInfo/ShowUserInfo");
 		Assert.True(Play.Until(() => Play.Shown(Info)));
 		CloseMessageBoxes();
 		return server;

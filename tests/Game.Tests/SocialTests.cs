@@ -1,0 +1,337 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs K-01..K-05 and L-01..L-04: friends, private chat, the other player's info, the user info tabs, quests and achievements.
+public class SocialTests
+{
+	const string Friend = "BCViewHelper/Popup/FriendView";
+
+	static GameServer.Server LogIn(string user = "player1")
+	{
+		var server = Play.Start();
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount " + user);
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 2.5f);
+		while (Play.Find("BCViewHelper/System/MessageBox") != null) { Play.Do("click BCViewHelper/System/MessageBox/CloseButton"); Play.Until(() => false, 0.1f); }
+		return server;
+	}
+
+	static string BCLocalize(string key) { return Studio.LanguageManager.api.GetKey(key); }
+
+	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
+
+	// Runs the game until the check passes (replies come over real sockets), at most 5 s; then checks once more.
+	static void Eventually(Action check)
+	{
+		Play.Until(() => { try { check(); return true; } catch (Exception) { return false; } }, 5);
+		check();
+	}
+
+	static void Click(string path, float wait = 1)
+	{
+		Play.Until(() => Play.Shown(path), 5);
+		int errors = Debug.Errors.Count;
+		var result = Play.Do("click " + path);
+		Assert.True(result.StartsWith("clicked "), result);
+		Play.Until(() => false, wait);
+		var thrown = Debug.Errors.Skip(errors).Where(e => e.Contains("Exception")).ToList();
+		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
+	}
+
+	static void OpenFriends()
+	{
+		Click("Central/Friend");
+		Assert.True(Play.Until(() => Play.Find(Friend + "/Scroller/_Container/_Line0/_Cell0") != null, 5));
+	}
+
+	static string[] Nicks(string root) { return Play.Find(root).GetComponentsInChildren<BCFriendCellView>().Select(c => c.txtName.text).ToArray(); }
+
+	static void Lists(params string[] nicks) { Assert.True(Play.Until(() => Nicks(Friend).SequenceEqual(nicks), 5), string.Join(", ", Nicks(Friend))); }
+
+	[Fact]
+	public void FriendButtonListsTheFriendsWithLevelAndOnlineState()
+	{
+		LogIn();
+		OpenFriends();
+		Eventually(() => Assert.True(Play.Shown(Friend)));
+		Eventually(() => Assert.Equal("1/50", Text(Friend + "/txtFriendCount")));
+		Lists("Player Two");
+	}
+
+	const string Cell = Friend + "/Scroller/_Container/_Line0/_Cell0/";
+
+	[Fact]
+	public void FriendCellsReceiveAndSendGiftsDenyRequestsSearchAddAndRemoveFriends()
+	{
+		var server = LogIn();
+		Func<string, GameServer.Player> player = name => server.Locked(st => st.FindAccount(name).Player);
+		OpenFriends();
+		Click(Cell + "ReceiveGift/btn");
+		Eventually(() => Assert.Equal(501000, player("player1").Gold));
+		Eventually(() => Assert.False(Play.Find(Cell + "ReceiveGift/btn").GetComponent<Button>().interactable));
+		Click(Cell + "SendGift/btn");
+		Eventually(() => Assert.Contains(1001, player("player2").GiftsToReceive));
+		Eventually(() => Assert.False(Play.Find(Cell + "SendGift/btn").GetComponent<Button>().interactable));
+
+		Click(Friend + "/FriendRequest");
+		Lists("Fisher FB");
+		Click(Cell + "DenyRequest/btn");
+		Lists();
+
+		Click(Friend + "/FriendSearch");
+		Lists("Fisher FB");
+		Play.Do("type " + Friend + "/inputSearch Player");
+		Click(Friend + "/btnSearch");
+		Lists();
+		Play.Do("type " + Friend + "/inputSearch fisher");
+		Click(Friend + "/btnSearch");
+		Click(Cell + "SendRequest/btn");
+		Eventually(() => Assert.Contains(1001, player("fb_100004").FriendRequests));
+
+		Click(Friend + "/FriendList");
+		Click(Cell + "UnFriend/btn");
+		Lists();
+		Eventually(() => Assert.Empty(player("player2").Friends));
+	}
+
+	[Fact]
+	public void FriendTabsAcceptAllRequestsAndSendAndReceiveAllGifts()
+	{
+		var server = LogIn();
+		OpenFriends();
+		Click(Friend + "/FriendRequest");
+		Click(Friend + "/btnAcceptAll");
+		Lists();
+		Click(Friend + "/FriendList");
+		Lists("Player Two", "Fisher FB");
+		Click(Friend + "/btnReceiveAll");
+		Click(Friend + "/btnSendAll");
+		Eventually(() => Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+		Eventually(() => Assert.Contains(1001, server.Locked(st => st.FindAccount("fb_100004").Player.GiftsToReceive)));
+		Eventually(() => Assert.All(Play.Find(Friend).GetComponentsInChildren<BCFriendCellView>(), c => Assert.False(c.Btns[0].btn.interactable || c.Btns[1].btn.interactable)));
+	}
+
+	// Another player's client in a zone and room of the server: private messages and extension pushes go to `received`.
+	static Sfs2X.SmartFox User(GameServer.Server server, string name, string zone, string room, List<string> received)
+	{
+		var token = server.Locked(st => st.FindAccount(name).Token = st.FindAccount(name).Token ?? "t-" + name);
+		var sfs = new Sfs2X.SmartFox();
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.CONNECTION, e => sfs.Send(new Sfs2X.Requests.LoginRequest(name, token, zone, null)));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.LOGIN, e => sfs.Send(new Sfs2X.Requests.JoinRoomRequest(room)));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.PRIVATE_MESSAGE, e => received.Add(((Sfs2X.Entities.Data.ISFSObject)e.Params["data"]).GetUtfString("message")));
+		sfs.AddEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, e => received.Add(e.Params["cmd"] + " " + ((Sfs2X.Entities.Data.ISFSObject)e.Params["params"]).GetDump(false)));
+		sfs.Connect(GameServer.Server.Host, server.SfsPort);
+		Assert.True(Play.Until(() => { sfs.ProcessEvents(); return sfs.LastJoinedRoom != null; }, 10));
+		return sfs;
+	}
+
+	static Sfs2X.SmartFox ChatUser(GameServer.Server server, string name, List<string> received)
+	{
+		var sfs = User(server, name, GameServer.Server.ChatZone, GameServer.Server.ChatRoom, received);
+		Assert.True(Play.Until(() => BCChatClient.Api.users.ContainsKey(name), 10));
+		return sfs;
+	}
+
+	const string Chat = "BCViewHelper/PopupNotify/PrivateChatView";
+
+	static string[] Messages() { return Play.Find(Chat + "/ScrollerChat").GetComponentsInChildren<BCPrivateChatCellView>().Select(c => c.txtContent.text).ToArray(); }
+
+	[Fact]
+	public void PrivateChatSendsToAnOnlineFriendOverTheChatZoneUpToTheMaxTabs()
+	{
+		var server = LogIn();
+		server.Locked(st => st.MaxChatTab = 1);
+		var received = new List<string>();
+		var friend = ChatUser(server, "player2", received);
+		OpenFriends();
+		Click(Cell + "Chat/btn");
+		Eventually(() => Assert.True(Play.Shown(Chat + "/chatTabContainer/ChatTab(Clone)")));
+		Eventually(() => Assert.Equal("Player Two", Text(Chat + "/chatTabContainer/ChatTab(Clone)/txtName")));
+		Play.Do("type " + Chat + "/inputChat xin chao");
+		Click(Chat + "/btnSend");
+		Assert.True(Play.Until(() => { friend.ProcessEvents(); return received.Count > 0; }, 5));
+		Eventually(() => Assert.Equal("xin chao", received[0]));
+		Eventually(() => Assert.Equal(new[] { "Player One :xin chao" }, Messages()));
+
+		Click(Chat + "/CloseButton");
+		Click(Cell + "Chat/btn");
+		Eventually(() => Assert.Equal(BCLocalize("ID_MESSAGE_MAX_CHAT_TAB"), Text("BCViewHelper/System/MessageBox/MessageText")));
+		friend.Disconnect();
+	}
+
+	[Fact]
+	public void ChatToAnOfflineFriendIsNotOffered()
+	{
+		LogIn();
+		OpenFriends();
+		Eventually(() => Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable));
+		Assert.DoesNotContain("clicked", Play.Do("click " + Cell + "Chat/btn"));
+		Assert.Null(Play.Find(Chat));
+	}
+
+	[Fact]
+	public void PrivateMessagesLightTheFriendBadgeWaitAsUnreadAndShowInTheChat()
+	{
+		var server = LogIn();
+		var friend = ChatUser(server, "player2", new List<string>());
+		Action<string> say = text =>
+		{
+			var data = new Sfs2X.Entities.Data.SFSObject();
+			data.PutUtfString("nick", "Player Two");
+			data.PutUtfString("message", text);
+			friend.Send(new Sfs2X.Requests.PrivateMessageRequest(text, server.Locked(st => server.Chat.Find("player1").Id), data));
+			Play.Until(() => false, 1);
+		};
+		say("chao ban");
+		Eventually(() => Assert.Equal("chao ban", BCChatClient.Api.UnReadMessages["Player Two"].Single().Message));
+		Eventually(() => Assert.True(Play.Shown("Central/Friend/BigNotification")));
+		OpenFriends();
+		Click(Cell + "Chat/btn");
+		Eventually(() => Assert.Equal(new[] { "Player Two :chao ban" }, Messages()));
+		say("lan hai");
+		Eventually(() => Assert.Equal(new[] { "Player Two :chao ban", "Player Two :lan hai" }, Messages()));
+		Eventually(() => Assert.False(BCChatClient.Api.UnReadMessages.ContainsKey("Player Two")));
+		friend.Disconnect();
+	}
+
+	const string Info = "BCViewHelper/Popup/UserInfoFullView";
+
+	[Fact]
+	public void ProfileButtonOpensTheUserInfoWithItsTabs()
+	{
+		LogIn();
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Eventually(() => Assert.True(Play.Shown(Info + "/UserInfo")));
+		Eventually(() => Assert.Equal("Player One", Text(Info + "/UserInfo/txtName")));
+		Eventually(() => Assert.Equal("500,000", Text(Info + "/UserInfo/txtGold")));
+		Eventually(() => Assert.True(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
+		Click(Info + "/Tabs/Border");
+		Eventually(() => Assert.True(Play.Shown(Info + "/Border")));
+		Eventually(() => Assert.False(Play.Shown(Info + "/UserInfo")));
+		Click(Info + "/CloseButton");
+		Eventually(() => Assert.False(Play.Shown(Info)));
+	}
+
+	static string[] Quests() { return Play.Find(Info + "/Quest/Scroller").GetComponentsInChildren<BCUserQuestCellView>().Select(c => c.txtProgressing.text + " " + c.btnReceive.interactable).ToArray(); }
+
+	[Fact]
+	public void LifeQuestsListProgressAndGiveTheirRewardOnceThenTheNextQuest()
+	{
+		var server = LogIn();
+		Click("Central/Quest");
+		Eventually(() => Assert.Equal(new[] { "10/10 True", "0/5 False" }, Quests()));
+		const string Claim = Info + "/Quest/Scroller/_Container/_Line0/_Cell0/btnReceive_ID_GUI_QUEST_DESC_1_1_";
+		Click(Claim + "1");
+		Eventually(() => Assert.Equal(new[] { "50/50 True", "0/5 False" }, Quests()));
+		Click(Claim + "2");
+		Eventually(() => Assert.Equal(new[] { "0/5 False" }, Quests()));
+		Eventually(() => Assert.Equal(506000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+		Eventually(() => Assert.False(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
+	}
+
+	[Fact]
+	public void AnUnfinishedOrClaimedQuestGivesNoReward()
+	{
+		var server = LogIn();
+		bool answered = false;
+		BCGameService.Api.ReceiveLifeQuestReward(3, r => answered = true);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/MessageBox"), 5));
+		Eventually(() => Assert.Equal(BCLocalize("ID_GUI_QUEST_NOT_FINISHED"), Text("BCViewHelper/System/MessageBox/MessageText")));
+		Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		BCGameService.Api.ReceiveLifeQuestReward(1, r => answered = true);
+		Assert.True(Play.Until(() => answered, 5));
+		answered = false;
+		BCGameService.Api.ReceiveLifeQuestReward(1, r => answered = true);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/MessageBox"), 5));
+		Assert.False(answered);
+		Eventually(() => Assert.Equal(501000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+	}
+
+	static string[] Achievements() { return Play.Find(Info + "/Achievement/goListQuest").GetComponentsInChildren<BCUserAchievementCellView>().Select(c => c.txtProgress.text + " " + c.btnReceive.interactable).ToArray(); }
+
+	static string[] Trophies() { return Play.Find(Info + "/Achievement/goLobby").GetComponentsInChildren<BCTrophyView>().Where(t => t.SelectObject.activeSelf).Select(t => t.Data.Asset).ToArray(); }
+
+	[Fact]
+	public void AchievementsListAndGiveTheirRewardOnceAndTheFirstBecomesTheTitle()
+	{
+		var server = LogIn();
+		Func<GameServer.Player> me = () => server.Locked(st => st.FindAccount("player1").Player);
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Click(Info + "/Tabs/Achievement");
+		Eventually(() => Assert.Equal(new[] { "100/100 True", "1/2 False" }, Achievements()));
+		Click(Info + "/Achievement/goListQuest/Scroller/_Container/_Line0/_Cell0/btnReceive");
+		Eventually(() => Assert.Equal(new[] { "1/2 False" }, Achievements()));
+		Eventually(() => Assert.Equal(503000, me().Gold));
+		Eventually(() => Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived));
+		Eventually(() => Assert.Equal(1, me().AchievementTitle));
+	}
+
+	[Fact]
+	public void MakingAFriendCountsForTheFriendAchievement()
+	{
+		LogIn();
+		OpenFriends();
+		Click(Friend + "/FriendRequest");
+		Click(Cell + "AcceptRequest/btn");
+		Lists();
+		Click(Friend + "/btnClose");
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Click(Info + "/Tabs/Achievement");
+		Eventually(() => Assert.Equal(new[] { "2/2 True", "100/100 True" }, Achievements()));
+	}
+
+	[Fact]
+	public void TrophyWallSelectsAReceivedAchievementAsTitle()
+	{
+		var server = LogIn();
+		Click("Central/PlayerInfo/ShowUserInfo");
+		Click(Info + "/Tabs/Achievement");
+		Click(Info + "/Achievement/Tabs/Trophies");
+		Eventually(() => Assert.Empty(Trophies()));
+		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell0/achi_1");
+		Eventually(() => Assert.Equal(0, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle)));
+		Click(Info + "/Achievement/goLobby/ScrollerLobby/_Container/_Line0/_Cell1/achi_2");
+		Eventually(() => Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.AchievementTitle)));
+		Eventually(() => Assert.Equal(new[] { "achi_2" }, Trophies()));
+	}
+
+	// K-05/K-06 without the battle view: the info and charm gift the other player's popup asks for, and the pushes to the battle room.
+	[Fact]
+	public void OtherPlayersInfoCharmGiftAndQuickChatReachTheBattleRoom()
+	{
+		var server = LogIn();
+		server.Locked(st => server.Battle.AddRoom("room1"));
+		List<string> mine = new List<string>(), theirs = new List<string>();
+		var me = User(server, "player1", GameServer.Server.BattleZone, "room1", mine);
+		var other = User(server, "player2", GameServer.Server.BattleZone, "room1", theirs);
+		Dictionary<string, object> info = null, gift = null;
+		BCGameService.Api.GetOtherUserInfo(r => info = r, 1002);
+		Assert.True(Play.Until(() => info != null, 5));
+		Assert.Equal("Player Two", info["nick"]);
+		Assert.Equal((int)EnumFriendStatus.Friend, info["friend_status"]);
+		Assert.Equal(11, ((Dictionary<string, object>)((List<object>)info["list_charm_gift"])[0])["ItemID"]);
+
+		BCGameService.Api.SendOtherUserGift(r => gift = r, 1002, 11);
+		Assert.True(Play.Until(() => { other.ProcessEvents(); return gift != null && theirs.Count > 0; }, 5));
+		Assert.Equal(5L, gift["charm_add"]);
+		Assert.Equal(5, gift["charm"]);
+		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.Items.First(i => i.Id == 11).Quantity));
+		Assert.Matches("SEND_GIFT_EFFECT.*shop_id.*11.*from.*0.*to.*1", theirs[0].Replace("\n", " "));
+
+		var chat = new Sfs2X.Entities.Data.SFSObject();
+		chat.PutInt("id", 2);
+		other.Send(new Sfs2X.Requests.ExtensionRequest("USER_CHAT", chat));
+		Assert.True(Play.Until(() => { me.ProcessEvents(); return mine.Any(m => m.StartsWith("USER_CHAT")); }, 5));
+		Assert.Matches("id.*2.*UserID.*1002.*StationID.*1", mine.Last(m => m.StartsWith("USER_CHAT")).Replace("\n", " "));
+		me.Disconnect(); other.Disconnect();
+	}
+}
