@@ -1,0 +1,244 @@
+// Stand-in for the game's servers (not the real server): the battle zone (normal "Bắn cá" rooms). Rooms of four seats;
+// fish spawned along the client's paths with ids and hit points; shots paid from the gold; a catch decided from the fish's
+// rate and the bet by the room's seeded random; gold, exp, level and energy pushed; other players' actions pushed to the room.
+// Lobby: JOINED_EXTEND_SERVER / LEFT_EXTEND_SERVER {type} (no answer) record which extend server the player is in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Sfs2X.Entities.Data;
+
+namespace GameServer
+{
+	// Seed "battle": the fish kinds (rate % per hit once the hit points are gone, payout multiple range), paths, wave size.
+	public class BattleSetup
+	{
+		public int Seed = 1, Seats = 4, WaveSize = 4, Energy = 100;
+		public long FishLifeMs = 30000;
+		public List<int> Paths = new List<int> { 1, 2 };
+		public List<BattleFishKind> Fish = new List<BattleFishKind>();
+		public BattleQuest Quest = new BattleQuest();
+	}
+
+	public class BattleFishKind { public int Kind, Rate = 100, Hp = 1, MultipleMin = 1, MultipleMax = 1; }
+
+	// The room quest: catch Quantity fish of kind Target to summon BossId.
+	public class BattleQuest { public int Id = 1, Target = 1, Quantity = 10, BossId; }
+
+	public class BattleFish { public int Id, Kind, Hp, Path; public float X, Y; public long BornMs; }
+
+	public class BattleRoom
+	{
+		public int Id, NextFishId, QuestDone;
+		public Session[] Seats;
+		public Random Random;
+		public readonly Dictionary<int, BattleFish> Fish = new Dictionary<int, BattleFish>();
+		public IEnumerable<Session> Users { get { return Seats.Where(s => s != null); } }
+		public int StationOf(Session s) { return Array.IndexOf(Seats, s); }
+	}
+
+	public partial class GameState
+	{
+		public BattleSetup Battle = new BattleSetup();
+		[JsonIgnore] public List<BattleRoom> BattleRooms = new List<BattleRoom>();
+	}
+
+	public partial class Player
+	{
+		public int Energy;
+		[JsonIgnore] public int ExtendServer;
+		[JsonIgnore] public string[] BattleKeys;
+	}
+
+	public partial class Server
+	{
+		partial void InitBattle()
+		{
+			Lobby.Handlers.TryAdd("JOINED_EXTEND_SERVER", (s, p) => { if (s.Player != null) s.Player.ExtendServer = p.ContainsKey("type") ? p.GetInt("type") : 1; });
+			Lobby.Handlers.TryAdd("LEFT_EXTEND_SERVER", (s, p) => { if (s.Player != null) s.Player.ExtendServer = 0; });
+
+			Battle.OnLogin = s =>
+			{
+				if (s.Player == null) { Kick(s, "idle"); return; }
+				s.Player.BattleKeys = new[] { NewKey(), NewKey(), NewKey() };
+				s.Send("GET_USER_INFO", Sfs.Obj("ec", 0, "key1", s.Player.BattleKeys[0], "key2", s.Player.BattleKeys[1], "key3", s.Player.BattleKeys[2]));
+			};
+			Battle.OnLogout = s => LeaveBattle(s);
+			Battle.Handlers["QUICK_PLAY"] = (s, p) =>
+			{
+				if (RoomOf(s) != null) { s.Error("QUICK_PLAY", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				var setup = State.Battle;
+				var room = State.BattleRooms.FirstOrDefault(r => r.Seats.Contains(null));
+				if (room == null)
+				{
+					room = new BattleRoom { Id = State.BattleRooms.Count + 1, Seats = new Session[setup.Seats] };
+					room.Random = new Random(setup.Seed + room.Id);
+					State.BattleRooms.Add(room);
+				}
+				int station = Array.IndexOf(room.Seats, null);
+				room.Seats[station] = s;
+				s.Ready = false;
+				s.Send("LOGIN_BATTLE", DeskInfo(s.Player, station, true));
+				var join = DeskInfo(s.Player, station, false);
+				join.PutInt("total_player", room.Users.Count());
+				foreach (var u in room.Users.Where(u => u != s && u.Ready)) u.Send("USER_JOIN", join);
+			};
+			Battle.Handlers["BROADCAST_READY"] = (s, p) =>
+			{
+				var room = RoomOf(s);
+				s.Ready = true;
+				s.Send("BROADCAST_READY", Sfs.Obj("ec", 0));
+				if (room == null) return;
+				var q = State.Battle.Quest;
+				s.Send("ROOM_INFO", Sfs.Obj("ec", 0,
+					"UserInfoInDesk", room.Users.Where(u => u != s).Select(u => DeskInfo(u.Player, room.StationOf(u), false)),
+					"quest_data", Sfs.Obj("ID", q.Id, "quest_target", q.Target, "current_quantity", room.QuestDone, "quest_quantity", q.Quantity, "BossID", q.BossId),
+					"nTSP", 0f, "NextBossKind", 0));
+				long now = NowMs();
+				var alive = room.Fish.Values.Where(f => f.BornMs + State.Battle.FishLifeMs > now).ToList();
+				if (alive.Count > 0) s.Send("SPAWN_FISH", SpawnFish(alive));
+				TopUpFish(room);
+			};
+			Battle.Handlers["USER_FIRE"] = (s, p) =>
+			{
+				var room = RoomOf(s);
+				if (room == null) { s.Error("USER_FIRE", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				var pl = s.Player;
+				int bet = p.GetInt("BulletMultiple");
+				var answer = Sfs.Obj("StationID", room.StationOf(s), "BulletMultiple", bet, "GunID", p.GetInt("GunID"), "Angle", p.GetFloat("Angle"), "LockedFishID", p.GetInt("LockedFishID"));
+				if (bet <= 0 || bet > pl.Gold)
+				{
+					// Not paid: only the shooter hears it, with the gold as it stands.
+					answer.PutInt("ec", 1); answer.PutUtfString("es", "ID_GUI_BATTLE_NOT_ENOUGH_MONEY"); answer.PutLong("Gold", pl.Gold);
+					s.Send("USER_FIRE", answer);
+					return;
+				}
+				pl.Gold -= bet;
+				answer.PutInt("ec", 0); answer.PutLong("Gold", pl.Gold);
+				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_FIRE", answer);
+				TopUpFish(room);
+			};
+			Battle.Handlers["USER_CATCH_FISH"] = (s, p) =>
+			{
+				var room = RoomOf(s);
+				if (room == null) { s.Error("USER_CATCH_FISH", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				var pl = s.Player;
+				int bet = p.GetInt("BulletMultiple"), id = p.GetInt("FishID");
+				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "GunID", p.GetInt("GunID"), "FishID", 0, "GoldReward", 0L);
+				BattleFish fish;
+				if (!room.Fish.TryGetValue(id, out fish) || fish.BornMs + State.Battle.FishLifeMs <= NowMs() || bet <= 0)
+				{
+					// The fish is gone (caught by someone else or swum away): not caught.
+					answer.PutLong("TotalGold", pl.Gold);
+					s.Send("USER_CATCH_FISH", answer);
+					return;
+				}
+				var kind = FishKind(fish.Kind);
+				fish.Hp--;
+				if (fish.Hp > 0 || room.Random.Next(100) >= kind.Rate)
+				{
+					answer.PutLong("TotalGold", pl.Gold);
+					s.Send("USER_CATCH_FISH", answer);
+					return;
+				}
+				room.Fish.Remove(id);
+				int multiple = room.Random.Next(kind.MultipleMin, kind.MultipleMax + 1);
+				long reward = (long)bet * multiple;
+				pl.Gold += reward;
+				pl.Exp += multiple;
+				while (pl.Exp >= State.LevelTotalExp(pl.Level)) { pl.Exp -= State.LevelTotalExp(pl.Level); pl.Level++; }
+				pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
+				answer.PutInt("FishID", id); answer.PutLong("GoldReward", reward); answer.PutLong("TotalGold", pl.Gold);
+				answer.PutInt("Level", pl.Level); answer.PutLong("Exp", pl.Exp); answer.PutInt("energy", pl.Energy);
+				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_FISH", answer);
+				var q = State.Battle.Quest;
+				if (fish.Kind == q.Target && room.QuestDone < q.Quantity)
+				{
+					room.QuestDone++;
+					var quest = Sfs.Obj("ec", 0, "ID", q.Id, "quest_target", q.Target, "current_quantity", room.QuestDone, "quest_quantity", q.Quantity, "reward", 0);
+					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("ROOM_QUEST", quest);
+				}
+				TopUpFish(room);
+			};
+			Battle.Handlers["USER_QUIT_BATTLE"] = (s, p) =>
+			{
+				LeaveBattle(s);
+				s.Send("USER_QUIT_BATTLE", Sfs.Obj("ec", 0));
+			};
+		}
+
+		BattleRoom RoomOf(Session s) { return State.BattleRooms.FirstOrDefault(r => r.Seats.Contains(s)); }
+
+		BattleFishKind FishKind(int kind) { return State.Battle.Fish.FirstOrDefault(k => k.Kind == kind) ?? new BattleFishKind { Kind = kind }; }
+
+		void LeaveBattle(Session s)
+		{
+			var room = RoomOf(s);
+			if (room == null) return;
+			int station = room.StationOf(s);
+			room.Seats[station] = null;
+			var left = Sfs.Obj("ec", 0, "StationID", station, "total_player", room.Users.Count());
+			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_LEFT", left);
+			if (!room.Users.Any()) { room.Fish.Clear(); }
+		}
+
+		// LOGIN_BATTLE (mine: with level, exp and what I own) or an entry of UserInfoInDesk / USER_JOIN.
+		SFSObject DeskInfo(Player p, int station, bool mine)
+		{
+			var o = Sfs.Obj("ec", 0, "UserID", p.Id, "Gold", p.Gold, "gem", (long)p.Gem, "Nickname", p.Nick, "vip_level", p.Vip, "StationID", station,
+				"avatar", p.Avatar ?? "", "avatar_border", p.AvatarBorder, "active_gun_group", p.ActiveGunGroup, "active_gun", p.ActiveGun,
+				"active_wing", p.ActiveWing, "active_frame", p.ActiveFrame, "Level", p.Level);
+			if (mine)
+			{
+				o.PutLong("Exp", p.Exp);
+				o.PutIntArray("gun_group", p.GunGroups.ToArray()); o.PutIntArray("gun", p.Guns.Select(g => g.Id).ToArray());
+				o.PutIntArray("wing", p.Wings.Select(w => w.Id).ToArray()); o.PutIntArray("frame", p.Frames.ToArray()); o.PutIntArray("border", p.Borders.ToArray());
+			}
+			return o;
+		}
+
+		// Fills the room up to the wave size with new fish (kinds and paths in turn from the room's random) and pushes them.
+		void TopUpFish(BattleRoom room)
+		{
+			var setup = State.Battle;
+			long now = NowMs();
+			foreach (var gone in room.Fish.Values.Where(f => f.BornMs + setup.FishLifeMs <= now).Select(f => f.Id).ToList()) room.Fish.Remove(gone);
+			if (setup.Fish.Count == 0 || setup.Paths.Count == 0 || room.Fish.Count >= setup.WaveSize) return;
+			var spawned = new List<BattleFish>();
+			while (room.Fish.Count < setup.WaveSize)
+			{
+				var kind = setup.Fish[room.Random.Next(setup.Fish.Count)];
+				var f = new BattleFish { Id = ++room.NextFishId, Kind = kind.Kind, Hp = kind.Hp, Path = setup.Paths[room.Random.Next(setup.Paths.Count)], BornMs = now };
+				f.X = 240 + room.Random.Next(800); f.Y = 250 + room.Random.Next(300);
+				room.Fish[f.Id] = f;
+				spawned.Add(f);
+			}
+			var push = SpawnFish(spawned);
+			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("SPAWN_FISH", push);
+		}
+
+		SFSObject SpawnFish(List<BattleFish> fish)
+		{
+			return Sfs.Obj("ec", 0, "separation", 0f, "time_server", fish.Min(f => f.BornMs), "ListFish", fish.Select(f => Sfs.Obj(
+				"FishID", f.Id, "FishKind", f.Kind, "SpecialKind", 0, "PosX", f.X, "PosY", f.Y, "PosZ", 0f, "PathKind", f.Path, "shop_id", 0, "itemGroupType", 0)));
+		}
+
+		// UPDATE_USER_RESOURCE to a player in battle (after their gold or gems changed elsewhere); false when not in a room.
+		public bool PushBattleResources(Player p)
+		{
+			lock (Sync)
+			{
+				var s = Battle.FindPlayer(p.Id);
+				if (s == null || RoomOf(s) == null) return false;
+				s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", p.Gold, "gem", (long)p.Gem));
+				return true;
+			}
+		}
+
+		// BATTLE_NOTIFY KickUser with a message (the client confirms, quits the battle and logs out).
+		public bool KickFromBattle(Player p, string message)
+		{
+			lock (Sync) return Push(BattleZone, p.SfsName, "BATTLE_NOTIFY", Sfs.Obj("ec", 0, "type", 1, "message", message));
+		}
+	}
+}
