@@ -79,8 +79,8 @@ namespace GameServer
 				room.Seats[station] = s;
 				s.Ready = false;
 				s.Send("LOGIN_BATTLE", DeskInfo(s.Player, station, true));
+				// no total_player here: the client shows it only in challenge rooms (BCBattleView has no such text in a normal room)
 				var join = DeskInfo(s.Player, station, false);
-				join.PutInt("total_player", room.Users.Count());
 				foreach (var u in room.Users.Where(u => u != s && u.Ready)) u.Send("USER_JOIN", join);
 			};
 			Battle.Handlers["BROADCAST_READY"] = (s, p) =>
@@ -177,7 +177,7 @@ namespace GameServer
 			if (room == null) return;
 			int station = room.StationOf(s);
 			room.Seats[station] = null;
-			var left = Sfs.Obj("ec", 0, "StationID", station, "total_player", room.Users.Count());
+			var left = Sfs.Obj("ec", 0, "StationID", station);
 			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_LEFT", left);
 			if (!room.Users.Any()) { room.Fish.Clear(); }
 		}

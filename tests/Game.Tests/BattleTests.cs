@@ -1,0 +1,186 @@
+using System.Collections.Generic;
+using System.Linq;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs N-01..N-04, N-10..N-13 and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+public class BattleTests
+{
+	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
+
+	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
+
+	static GameServer.Player Player(GameServer.Server server, string user) { return server.Locked(s => s.FindAccount(user).Player); }
+
+	static bool Seated(GameServer.Server server, string user)
+	{
+		return server.Locked(s => s.BattleRooms.Any(r => r.Users.Any(u => u.Name == user && u.Ready)));
+	}
+
+	// From the start to the lobby as `user`, with the lobby's own message boxes closed.
+	static GameServer.Server Lobby(string user = "player1", System.Action<GameServer.GameState> setup = null)
+	{
+		var server = Play.Start();
+		if (setup != null) server.Locked(setup);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount " + user);
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 1.2f);   // a feature button takes clicks one second after it shows
+		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		return server;
+	}
+
+	static GameServer.Server Enter(string user = "player1", System.Action<GameServer.GameState> setup = null)
+	{
+		var server = Lobby(user, setup);
+		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
+		Assert.True(Play.Until(() => Seated(server, user) && !Play.Shown("BCViewHelper/Main/Central")), "not seated");
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Count > 0), "no fish");
+		Play.Until(() => false, 1);
+		return server;
+	}
+
+	// The screen point of a fish (the battle camera is the main camera).
+	static string At(BCFish fish)
+	{
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	[Fact]
+	public void BanCaEntersTheRoomAfterThePreloadAndTakesASeatWithGoldGemAndRoomQuest()
+	{
+		var server = Enter();
+		Assert.True(Play.Find("BCViewHelper/System/InGameLoading").GetComponent<BCIngameLoading>().ResourceComplete.Values.All(done => done));
+		Assert.Equal(GAME_STATE.BATTLE, BCConfig.Api.GameState);
+		Assert.Equal(1, Player(server, "player1").ExtendServer);
+		Assert.Equal("Player One", Text(Seat + "0/NameText"));
+		Assert.Equal("500,000", Text(Seat + "0/GoldText"));
+		Assert.Equal("120", Text(Seat + "0/GemText"));
+		Assert.False(Play.Shown(Seat + "1"));
+		Assert.Equal("<color=yellow>0/10</color>", Text("BCViewHelper/Battle/Battle/RoomQuest/QuestProcessText"));
+		Assert.Equal("Bắt Cá nhỏ", Text("BCViewHelper/Battle/Battle/RoomQuest/QuestText"));
+		Assert.Equal(server.Locked(s => s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
+	}
+
+	[Fact]
+	public void WithoutGoldForTheSmallestBetBanCaOffersTheGemShopInstead()
+	{
+		var server = Lobby("player1", s => s.FindAccount("player1").Player.Gold = 50);
+		Play.Do("click Central/BanCa/Feature");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/ConfirmBox")));
+		Assert.Equal("Bạn không đủ vàng để bắn. Nạp thêm kim cương?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+		Assert.False(Seated(server, "player1"));
+	}
+
+	[Fact]
+	public void TapAndHoldFireBulletsThatCostTheBet()
+	{
+		var server = Enter();
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "499,900"));
+		Assert.Equal(499900, Player(server, "player1").Gold);
+		Play.Do("hold 640 700 30");
+		Assert.True(Play.Until(() => Player(server, "player1").Gold < 499900));
+		long gold = Player(server, "player1").Gold;
+		Assert.True((500000 - gold) % 100 == 0 && 500000 - gold >= 300);
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
+	public void ABulletOnAFishCatchesItAndPaysTheBetTimesItsMultiple()
+	{
+		var server = Enter("player1", s => s.Battle.Fish.ForEach(k => { k.Rate = 100; k.Hp = 1; }));
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		int id = fish.FishId, kind = server.Locked(s => s.BattleRooms[0].Fish[id].Kind);
+		Play.Do("tap " + At(fish));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(id)), "the fish is not caught");
+		int multiple = kind == 1 ? 2 : 0;
+		long gold = Player(server, "player1").Gold;
+		if (kind == 1) Assert.Equal(500000 - 100 + 100 * multiple, gold);
+		else Assert.InRange(gold, 500000 - 100 + 1000, 500000 - 100 + 2000);
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id)));
+
+		// A catch of a fish that is gone pays nothing.
+		BCBattleController.Api.SendCatchFish(id, 100, 2);
+		Play.Until(() => false, 0.5f);
+		Assert.Equal(gold, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void ABetAboveTheGoldIsRefusedAndTheSeatShowsTheServersGold()
+	{
+		var server = Enter();
+		server.Locked(s => s.FindAccount("player1").Player.Gold = 50);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "50"));
+		Assert.Equal(50, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void RunningOutOfGoldInBattleConfirmsAndQuitsTheRoom()
+	{
+		var server = Enter("player1", s => s.FindAccount("player1").Player.Gold = 150);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "50"));
+		Play.Until(() => false, 0.5f);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/ConfirmBox")));
+		Assert.Equal("Bạn không đủ vàng để bắn. Nạp thêm kim cương?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Assert.False(Seated(server, "player1"));
+		Assert.Equal(50, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void ExitConfirmsThenLeavesTheSeatAndShowsTheLobby()
+	{
+		var server = Enter();
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/ExitButton"));
+		Assert.Equal("Bạn có muốn rời phòng?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find("BCViewHelper/Battle/Battle") == null));
+		Assert.False(Seated(server, "player1"));
+		Assert.True(Play.Until(() => Player(server, "player1").ExtendServer == 0));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+	}
+
+	[Fact]
+	public void OtherPlayersJoinFireAndLeaveTheRoom()
+	{
+		var server = Enter();
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
+		other.Send("QUICK_PLAY");
+		other.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Play.Shown(Seat + "1") && Text(Seat + "1/NameText") == "Player Two"));
+		Assert.Equal("20,000", Text(Seat + "1/GoldText"));
+
+		other.Send("USER_FIRE", "GunID", 1, "BulletMultiple", 10, "Angle", 80f, "LockedFishID", 0);
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "19,990"));
+
+		other.Send("USER_QUIT_BATTLE");
+		Assert.True(Play.Until(() => !Play.Shown(Seat + "1")));
+		Assert.True(Play.Shown(Seat + "0"));
+	}
+
+	[Fact]
+	public void ResourcePushesUpdateTheSeat()
+	{
+		var server = Enter();
+		var p = Player(server, "player1");
+		server.Locked(s => { p.Gem = 300; p.Gold = 123456; });
+		Assert.True(server.PushBattleResources(p));
+		Assert.True(Play.Until(() => Text(Seat + "0/GemText") == "300" && Text(Seat + "0/GoldText") == "123,456"));
+	}
+}
