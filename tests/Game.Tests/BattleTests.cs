@@ -94,24 +94,62 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ABulletOnAFishCatchesItAndPaysTheBetTimesItsMultiple()
+	public void ABulletOnAFishCatchesItPaysTheBetTimesItsMultipleAndCountsForTheRoomQuest()
 	{
-		var server = Enter("player1", s => s.Battle.Fish.ForEach(k => { k.Rate = 100; k.Hp = 1; }));
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
 		var fish = BCBattleController.Api.FishManager.Values.First();
-		int id = fish.FishId, kind = server.Locked(s => s.BattleRooms[0].Fish[id].Kind);
+		int id = fish.FishId;
 		Play.Do("tap " + At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(id)), "the fish is not caught");
-		int multiple = kind == 1 ? 2 : 0;
-		long gold = Player(server, "player1").Gold;
-		if (kind == 1) Assert.Equal(500000 - 100 + 100 * multiple, gold);
-		else Assert.InRange(gold, 500000 - 100 + 1000, 500000 - 100 + 2000);
-		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.Equal(500000 - 100 + 100 * 2, Player(server, "player1").Gold);
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "500,100"));
 		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id)));
+		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/RoomQuest/QuestProcessText") == "<color=yellow>1/10</color>"));
 
 		// A catch of a fish that is gone pays nothing.
 		BCBattleController.Api.SendCatchFish(id, 100, 2);
 		Play.Until(() => false, 0.5f);
-		Assert.Equal(gold, Player(server, "player1").Gold);
+		Assert.Equal(500100, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void ALockedFishDrawsTheGunsFireOnItself()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
+		var fish = BCBattleController.Api.FishManager.Values.Last();
+		int id = fish.FishId;
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(fish));
+		Assert.Equal(id, BCBattleController.Api.LockFishId);
+		Assert.True(BCBattleController.Api.IsAutoFire);
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id))), "the locked fish is not caught");
+		Assert.True(Play.Until(() => BCBattleController.Api.LockFishId != id));
+	}
+
+	[Fact]
+	public void IdlingTooLongQuitsTheRoomWithAMessage()
+	{
+		var server = Enter();
+		BCBattleController.Api.AFKKickTimer = BCConfig.Api.AFKKickThreshHold;
+		Assert.True(Play.Until(() => Text("BCViewHelper/System/MessageBox/MessageText") == "Bạn đã không hoạt động quá lâu"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Assert.False(Seated(server, "player1"));
+	}
+
+	[Fact]
+	public void TheServersKickLogsOutAndALostConnectionGoesBackToTheLobby()
+	{
+		var server = Enter();
+		Assert.True(server.KickFromBattle(Player(server, "player1"), "Kicked by admin"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/System/ConfirmBox/MessageText") == "Kicked by admin"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Assert.False(Seated(server, "player1"));
+
+		server = Enter();
+		server.Kick(server.Battle.Find("player1"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/System/MessageBox/MessageText") == "Bạn đã bị ngắt kết nối khỏi máy chủ"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find("BCViewHelper/Battle/Battle") == null));
 	}
 
 	[Fact]
