@@ -14,6 +14,7 @@ namespace GameServer
 	public class BattleSetup
 	{
 		public int Seed = 1, Seats = 4, WaveSize = 4, Energy = 100;
+		public int ParadeEvery, ParadePath, ParadeKind, ParadeSize;   // every ParadeEvery-th wave the room is cleared for a parade
 		public long FishLifeMs = 30000;
 		public List<int> Paths = new List<int> { 1, 2 };
 		public List<BattleFishKind> Fish = new List<BattleFishKind>();
@@ -29,7 +30,7 @@ namespace GameServer
 
 	public class BattleRoom
 	{
-		public int Id, NextFishId, QuestDone;
+		public int Id, NextFishId, QuestDone, Waves;
 		public Session[] Seats;
 		public Random Random;
 		public readonly Dictionary<int, BattleFish> Fish = new Dictionary<int, BattleFish>();
@@ -204,6 +205,7 @@ namespace GameServer
 			long now = NowMs();
 			foreach (var gone in room.Fish.Values.Where(f => f.BornMs + setup.FishLifeMs <= now).Select(f => f.Id).ToList()) room.Fish.Remove(gone);
 			if (setup.Fish.Count == 0 || setup.Paths.Count == 0 || room.Fish.Count >= setup.WaveSize) return;
+			if (setup.ParadeEvery > 0 && ++room.Waves % setup.ParadeEvery == 0) { Parade(room); return; }
 			var spawned = new List<BattleFish>();
 			while (room.Fish.Count < setup.WaveSize)
 			{
@@ -215,6 +217,19 @@ namespace GameServer
 			}
 			var push = SpawnFish(spawned);
 			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("SPAWN_FISH", push);
+		}
+
+		// CLEAR_FISH, then a parade of ParadeSize fish along the parade path (one fish a bone), pushed to the room.
+		void Parade(BattleRoom room)
+		{
+			var setup = State.Battle;
+			long now = NowMs();
+			room.Fish.Clear();
+			var fish = Enumerable.Range(0, setup.ParadeSize).Select(i => new BattleFish { Id = ++room.NextFishId, Kind = setup.ParadeKind, Hp = FishKind(setup.ParadeKind).Hp, Path = setup.ParadePath, BornMs = now }).ToList();
+			foreach (var f in fish) room.Fish[f.Id] = f;
+			var push = Sfs.Obj("ec", 0, "PathKind", setup.ParadePath, "BirthTime", 0, "time_server", now,
+				"ListFish", fish.Select(f => Sfs.Obj("FishID", f.Id, "FishKind", f.Kind, "SpecialKind", 0)));
+			foreach (var u in room.Users.Where(u => u.Ready)) { u.Send("CLEAR_FISH", Sfs.Obj("ec", 0)); u.Send("SPAWN_PARADE_FISH", push); }
 		}
 
 		SFSObject SpawnFish(List<BattleFish> fish)

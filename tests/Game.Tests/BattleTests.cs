@@ -113,6 +113,19 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void EveryFewWavesTheRoomIsClearedForAParade()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.ParadeEvery = 2; });
+		var first = BCBattleController.Api.FishManager.Keys.ToList();
+		Assert.Equal(4, first.Count);
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		var parade = Enumerable.Range(first.Max() + 1, 5).ToList();
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Keys.OrderBy(k => k).SequenceEqual(parade)), "no parade");
+		Assert.Equal(parade, server.Locked(s => s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList()));
+		Assert.Equal(5, Play.Find("BCViewHelper/Battle/Battle/FishContent/3").GetComponent<BCFishPath>().ListBone.Count(b => b.childCount == 1));
+	}
+
+	[Fact]
 	public void ALockedFishDrawsTheGunsFireOnItself()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
