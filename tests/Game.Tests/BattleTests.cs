@@ -140,6 +140,18 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void TheSettingButtonSlidesTheSideMenuInAndOut()
+	{
+		Enter();
+		const string Menu = "BCViewHelper/Battle/Battle/SettingPanelGo";
+		Assert.False(Play.Shown(Menu));
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/SettingButton"));
+		Assert.True(Play.Shown(Menu));
+		Play.Do("click BCViewHelper/Battle/Battle/SettingButton");
+		Assert.False(Play.Shown(Menu));
+	}
+
+	[Fact]
 	public void IdlingTooLongQuitsTheRoomWithAMessage()
 	{
 		var server = Enter();
