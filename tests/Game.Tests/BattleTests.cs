@@ -102,6 +102,7 @@ public class BattleTests
 		Play.Do("tap " + At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(id)), "the fish is not caught");
 		Assert.Equal(500000 - 100 + 100 * 2, Player(server, "player1").Gold);
+		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/EffectContent/SmallFishFX/CoinText") == "+200"));
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "500,100"));
 		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id)));
 		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/RoomQuest/QuestProcessText") == "<color=yellow>1/10</color>"));
