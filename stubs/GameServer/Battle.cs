@@ -14,7 +14,8 @@ namespace GameServer
 	public class BattleSetup
 	{
 		public int Seed = 1, Seats = 4, WaveSize = 4, Energy = 100;
-		public int ParadeEvery, ParadePath, ParadeKind, ParadeSize;   // every ParadeEvery-th wave the room is cleared for a parade
+		public int ParadeEvery, ParadePath, ParadeKind, ParadeSize;
+		public int BossPath;                                           // the path of the boss the room quest summons   // every ParadeEvery-th wave the room is cleared for a parade
 		public long FishLifeMs = 30000;
 		public List<int> Paths = new List<int> { 1, 2 };
 		public List<BattleFishKind> Fish = new List<BattleFishKind>();
@@ -26,7 +27,7 @@ namespace GameServer
 	// The room quest: catch Quantity fish of kind Target to summon BossId.
 	public class BattleQuest { public int Id = 1, Target = 1, Quantity = 10, BossId; }
 
-	public class BattleFish { public int Id, Kind, Hp, Path; public float X, Y; public long BornMs; }
+	public class BattleFish { public int Id, Kind, Hp, Path; public float X, Y; public long BornMs; public bool Boss; }
 
 	public class BattleRoom
 	{
@@ -149,6 +150,14 @@ namespace GameServer
 				pl.Exp += multiple;
 				while (pl.Exp >= State.LevelTotalExp(pl.Level)) { pl.Exp -= State.LevelTotalExp(pl.Level); pl.Level++; }
 				pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
+				if (fish.Boss)
+				{
+					// a boss dies for the whole room (C_BD); the catcher's seat gets the new gold
+					var die = Sfs.Obj("ec", 0, "BossID", id, "UserID", pl.Id, "GoldReward", (int)reward);
+					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("C_BD", die);
+					s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", pl.Gold, "gem", (long)pl.Gem));
+					return;
+				}
 				answer.PutInt("FishID", id); answer.PutLong("GoldReward", reward); answer.PutLong("TotalGold", pl.Gold);
 				answer.PutInt("Level", pl.Level); answer.PutLong("Exp", pl.Exp); answer.PutInt("energy", pl.Energy);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_FISH", answer);
@@ -158,6 +167,7 @@ namespace GameServer
 					room.QuestDone++;
 					var quest = Sfs.Obj("ec", 0, "ID", q.Id, "quest_target", q.Target, "current_quantity", room.QuestDone, "quest_quantity", q.Quantity, "reward", 0);
 					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("ROOM_QUEST", quest);
+					if (room.QuestDone == q.Quantity && q.BossId > 0) SpawnBoss(room, q.BossId);
 				}
 				TopUpFish(room);
 			};
@@ -230,6 +240,18 @@ namespace GameServer
 			var push = Sfs.Obj("ec", 0, "PathKind", setup.ParadePath, "BirthTime", 0, "time_server", now,
 				"ListFish", fish.Select(f => Sfs.Obj("FishID", f.Id, "FishKind", f.Kind, "SpecialKind", 0)));
 			foreach (var u in room.Users.Where(u => u.Ready)) { u.Send("CLEAR_FISH", Sfs.Obj("ec", 0)); u.Send("SPAWN_PARADE_FISH", push); }
+		}
+
+		// SPAWN_BOSS: the boss the room quest summoned, on the boss path; the quest starts over.
+		void SpawnBoss(BattleRoom room, int kind)
+		{
+			long now = NowMs();
+			var boss = new BattleFish { Id = ++room.NextFishId, Kind = kind, Hp = FishKind(kind).Hp, Path = State.Battle.BossPath, BornMs = now, Boss = true };
+			room.Fish[boss.Id] = boss;
+			room.QuestDone = 0;
+			var push = Sfs.Obj("ec", 0, "BossID", boss.Id, "FishKind", kind, "BossPathKind", boss.Path, "BirthTime", 0, "ItemID", 0,
+				"nTSP", 0f, "NextBossKind", 0, "remaining_time", 0, "time_server", now);
+			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("SPAWN_BOSS", push);
 		}
 
 		SFSObject SpawnFish(List<BattleFish> fish)

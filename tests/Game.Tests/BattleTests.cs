@@ -127,6 +127,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void TheRoomQuestSummonsABossThatDiesForTheWholeRoom()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
+		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
+		Assert.Equal(2, boss.FishKind);
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(boss));
+		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the boss is not caught");
+		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(boss.FishId)));
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
 	public void ALockedFishDrawsTheGunsFireOnItself()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
