@@ -191,6 +191,10 @@ namespace GameServer
 			var left = Sfs.Obj("ec", 0, "StationID", station);
 			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_LEFT", left);
 			if (!room.Users.Any()) { room.Fish.Clear(); }
+			// the lobby learns what the battle did to the player's gold, level and exp
+			var p = s.Player;
+			var lobby = Lobby.FindPlayer(p.Id);
+			if (lobby != null) lobby.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", p.Gold, "gem", (long)p.Gem, "Level", p.Level, "Exp", p.Exp, "level_total_exp", State.LevelTotalExp(p.Level)));
 		}
 
 		// LOGIN_BATTLE (mine: with level, exp and what I own) or an entry of UserInfoInDesk / USER_JOIN.

@@ -223,12 +223,15 @@ public class BattleTests
 	public void ExitConfirmsThenLeavesTheSeatAndShowsTheLobby()
 	{
 		var server = Enter();
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "499,900"));
 		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/ExitButton"));
 		Assert.Equal("Bạn có muốn rời phòng?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
 		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find("BCViewHelper/Battle/Battle") == null));
 		Assert.False(Seated(server, "player1"));
 		Assert.True(Play.Until(() => Player(server, "player1").ExtendServer == 0));
+		Assert.True(Play.Until(() => Text("Central/ChargeGold/txtValue") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
 	}
 
