@@ -22,7 +22,8 @@ namespace GameServer
 		public BattleQuest Quest = new BattleQuest();
 	}
 
-	public class BattleFishKind { public int Kind, Rate = 100, Hp = 1, MultipleMin = 1, MultipleMax = 1; }
+	// Special: a catch takes with it the fish the client names (USER_CATCH_SPECIAL_FISH: bomb, king, ...).
+	public class BattleFishKind { public int Kind, Rate = 100, Hp = 1, MultipleMin = 1, MultipleMax = 1; public bool Special; }
 
 	// The room quest: catch Quantity fish of kind Target to summon BossId.
 	public class BattleQuest { public int Id = 1, Target = 1, Quantity = 10, BossId; }
@@ -35,6 +36,7 @@ namespace GameServer
 		public Session[] Seats;
 		public Random Random;
 		public readonly Dictionary<int, BattleFish> Fish = new Dictionary<int, BattleFish>();
+		public readonly Dictionary<int, KeyValuePair<Session, int>> Specials = new Dictionary<int, KeyValuePair<Session, int>>();   // caught special fish -> catcher, bet
 		public IEnumerable<Session> Users { get { return Seats.Where(s => s != null); } }
 		public int StationOf(Session s) { return Array.IndexOf(Seats, s); }
 	}
@@ -143,13 +145,8 @@ namespace GameServer
 					s.Send("USER_CATCH_FISH", answer);
 					return;
 				}
-				room.Fish.Remove(id);
-				int multiple = room.Random.Next(kind.MultipleMin, kind.MultipleMax + 1);
-				long reward = (long)bet * multiple;
-				pl.Gold += reward;
-				pl.Exp += multiple;
-				while (pl.Exp >= State.LevelTotalExp(pl.Level)) { pl.Exp -= State.LevelTotalExp(pl.Level); pl.Level++; }
-				pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
+				long reward = Catch(room, fish, pl, bet);
+				if (kind.Special) room.Specials[id] = new KeyValuePair<Session, int>(s, bet);
 				if (fish.Boss)
 				{
 					// a boss dies for the whole room (C_BD); the catcher's seat gets the new gold
@@ -171,11 +168,46 @@ namespace GameServer
 				}
 				TopUpFish(room);
 			};
+			// The fish a special fish took with it: each pays the bet of the special catch times its multiple.
+			Battle.Handlers["USER_CATCH_SPECIAL_FISH"] = (s, p) =>
+			{
+				var room = RoomOf(s);
+				KeyValuePair<Session, int> special;
+				if (room == null || !room.Specials.TryGetValue(p.GetInt("FishID"), out special) || special.Key != s)
+				{ s.Error("USER_CATCH_SPECIAL_FISH", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				room.Specials.Remove(p.GetInt("FishID"));
+				var pl = s.Player;
+				var ids = p.GetSFSArray("ids");
+				var caught = new List<SFSObject>();
+				for (int i = 0; ids != null && i < ids.Size(); i++)
+				{
+					BattleFish fish;
+					if (!room.Fish.TryGetValue(ids.GetInt(i), out fish) || fish.Boss) continue;
+					caught.Add(Sfs.Obj("FishID", fish.Id, "GoldReward", Catch(room, fish, pl, special.Value)));
+				}
+				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "energy", pl.Energy, "catched_fish", caught, "TotalGold", pl.Gold, "Level", pl.Level);
+				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_SPECIAL_FISH", answer);
+				TopUpFish(room);
+			};
 			Battle.Handlers["USER_QUIT_BATTLE"] = (s, p) =>
 			{
 				LeaveBattle(s);
 				s.Send("USER_QUIT_BATTLE", Sfs.Obj("ec", 0));
 			};
+		}
+
+		// Takes a caught fish out of the room and pays the player: gold (bet x a multiple from the room's random), exp, level, energy.
+		long Catch(BattleRoom room, BattleFish fish, Player pl, int bet)
+		{
+			var kind = FishKind(fish.Kind);
+			room.Fish.Remove(fish.Id);
+			int multiple = room.Random.Next(kind.MultipleMin, kind.MultipleMax + 1);
+			long reward = (long)bet * multiple;
+			pl.Gold += reward;
+			pl.Exp += multiple;
+			while (pl.Exp >= State.LevelTotalExp(pl.Level)) { pl.Exp -= State.LevelTotalExp(pl.Level); pl.Level++; }
+			pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
+			return reward;
 		}
 
 		BattleRoom RoomOf(Session s) { return State.BattleRooms.FirstOrDefault(r => r.Seats.Contains(s)); }

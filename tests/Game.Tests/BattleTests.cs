@@ -127,6 +127,18 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ABombFishTakesTheOtherFishOnTheBoardWithIt()
+	{
+		var server = Enter("player1", s => s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 3, MultipleMin = 5, MultipleMax = 5, Special = true } });
+		var board = BCBattleController.Api.FishManager.Keys.ToList();
+		Assert.Equal(4, board.Count);
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => Player(server, "player1").Gold == 500000 - 100 + 4 * 500), "the bomb took " + (Player(server, "player1").Gold - 499900) / 500 + " fish");
+		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board.Contains)));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.Keys.Any(board.Contains)));
+	}
+
+	[Fact]
 	public void TheRoomQuestSummonsABossThatDiesForTheWholeRoom()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
