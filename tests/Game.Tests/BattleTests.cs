@@ -56,7 +56,6 @@ public class BattleTests
 	public void BanCaEntersTheRoomAfterThePreloadAndTakesASeatWithGoldGemAndRoomQuest()
 	{
 		var server = Enter();
-		Assert.True(Play.Find("BCViewHelper/System/InGameLoading").GetComponent<BCIngameLoading>().ResourceComplete.Values.All(done => done));
 		Assert.Equal(GAME_STATE.BATTLE, BCConfig.Api.GameState);
 		Assert.Equal(1, Player(server, "player1").ExtendServer);
 		Assert.Equal("Player One", Text(Seat + "0/NameText"));
@@ -66,6 +65,18 @@ public class BattleTests
 		Assert.Equal("<color=yellow>0/10</color>", Text("BCViewHelper/Battle/Battle/RoomQuest/QuestProcessText"));
 		Assert.Equal("Bắt Cá nhỏ", Text("BCViewHelper/Battle/Battle/RoomQuest/QuestText"));
 		Assert.Equal(server.Locked(s => s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
+	}
+
+	[Fact]
+	public void TheLobbyPreloadsTheBattleResourcesInTheBackground()
+	{
+		Lobby();
+		var loading = Play.Find("BCViewHelper/System/InGameLoading").GetComponent<BCIngameLoading>();
+		Assert.True(loading.ResourceComplete.Count == 6 && loading.ResourceComplete.Values.All(done => done));
+		Assert.True(BCViewHelper.Api.isLoadedIngameResource);
+		Assert.False(loading.BackgroundImage.enabled);
+		Assert.NotEmpty(BCCache.Api.DataConfig.SkillHint);
+		Assert.True(Play.Shown("BCViewHelper/Main/Central"));
 	}
 
 	[Fact]
