@@ -14,8 +14,8 @@ namespace GameServer
 	public class BattleSetup
 	{
 		public int Seed = 1, Seats = 4, WaveSize = 4, Energy = 100;
-		public int ParadeEvery, ParadePath, ParadeKind, ParadeSize;
-		public int BossPath;                                           // the path of the boss the room quest summons   // every ParadeEvery-th wave the room is cleared for a parade
+		public int ParadeEvery, ParadePath, ParadeKind, ParadeSize;   // every ParadeEvery-th wave the room is cleared for a parade
+		public int BossPath;                                           // the path of the boss the room quest summons
 		public long FishLifeMs = 30000;
 		public List<int> Paths = new List<int> { 1, 2 };
 		public List<BattleFishKind> Fish = new List<BattleFishKind>();

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs N-01..N-04, N-10..N-13 and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+// Jobs N-01..N-15 (not N-16/N-17) and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
 public class BattleTests
 {
 	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
