@@ -1,0 +1,291 @@
+using System.Collections.Generic;
+using System.Linq;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs N-01..N-15 (not N-16/N-17) and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+public class BattleTests
+{
+	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
+
+	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
+
+	static GameServer.Player Player(GameServer.Server server, string user) { return server.Locked(s => s.FindAccount(user).Player); }
+
+	static bool Seated(GameServer.Server server, string user)
+	{
+		return server.Locked(s => s.BattleRooms.Any(r => r.Users.Any(u => u.Name == user && u.Ready)));
+	}
+
+	// From the start to the lobby as `user`, with the lobby's own message boxes closed.
+	static GameServer.Server Lobby(string user = "player1", System.Action<GameServer.GameState> setup = null)
+	{
+		var server = Play.Start();
+		if (setup != null) server.Locked(setup);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount " + user);
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 1.2f);   // a feature button takes clicks one second after it shows
+		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		return server;
+	}
+
+	static GameServer.Server Enter(string user = "player1", System.Action<GameServer.GameState> setup = null)
+	{
+		var server = Lobby(user, setup);
+		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
+		Assert.True(Play.Until(() => Seated(server, user) && !Play.Shown("BCViewHelper/Main/Central")), "not seated");
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Count > 0), "no fish");
+		Play.Until(() => false, 1);
+		return server;
+	}
+
+	// The screen point of a fish (the battle camera is the main camera).
+	static string At(BCFish fish)
+	{
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	[Fact]
+	public void BanCaEntersTheRoomAfterThePreloadAndTakesASeatWithGoldGemAndRoomQuest()
+	{
+		var server = Enter();
+		Assert.Equal(GAME_STATE.BATTLE, BCConfig.Api.GameState);
+		Assert.Equal(1, Player(server, "player1").ExtendServer);
+		Assert.Equal("Player One", Text(Seat + "0/NameText"));
+		Assert.Equal("500,000", Text(Seat + "0/GoldText"));
+		Assert.Equal("120", Text(Seat + "0/GemText"));
+		Assert.False(Play.Shown(Seat + "1"));
+		Assert.Equal("<color=yellow>0/10</color>", Text("BCViewHelper/Battle/Battle/RoomQuest/QuestProcessText"));
+		Assert.Equal("Bắt Cá nhỏ", Text("BCViewHelper/Battle/Battle/RoomQuest/QuestText"));
+		Assert.Equal(server.Locked(s => s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
+	}
+
+	[Fact]
+	public void TheLobbyPreloadsTheBattleResourcesInTheBackground()
+	{
+		Lobby();
+		var loading = Play.Find("BCViewHelper/System/InGameLoading").GetComponent<BCIngameLoading>();
+		Assert.True(loading.ResourceComplete.Count == 6 && loading.ResourceComplete.Values.All(done => done));
+		Assert.True(BCViewHelper.Api.isLoadedIngameResource);
+		Assert.False(loading.BackgroundImage.enabled);
+		Assert.NotEmpty(BCCache.Api.DataConfig.SkillHint);
+		Assert.True(Play.Shown("BCViewHelper/Main/Central"));
+	}
+
+	[Fact]
+	public void WithoutGoldForTheSmallestBetBanCaOffersTheGemShopInstead()
+	{
+		var server = Lobby("player1", s => s.FindAccount("player1").Player.Gold = 50);
+		Play.Do("click Central/BanCa/Feature");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/ConfirmBox")));
+		Assert.Equal("Bạn không đủ vàng để bắn. Nạp thêm kim cương?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+		Assert.False(Seated(server, "player1"));
+	}
+
+	[Fact]
+	public void TapAndHoldFireBulletsThatCostTheBet()
+	{
+		var server = Enter();
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "499,900"));
+		Assert.Equal(499900, Player(server, "player1").Gold);
+		Play.Do("hold 640 700 30");
+		Assert.True(Play.Until(() => Player(server, "player1").Gold < 499900));
+		long gold = Player(server, "player1").Gold;
+		Assert.True((500000 - gold) % 100 == 0 && 500000 - gold >= 300);
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
+	public void ABulletOnAFishCatchesItPaysTheBetTimesItsMultipleAndCountsForTheRoomQuest()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		int id = fish.FishId;
+		Play.Do("tap " + At(fish));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(id)), "the fish is not caught");
+		Assert.Equal(500000 - 100 + 100 * 2, Player(server, "player1").Gold);
+		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/EffectContent/SmallFishFX/CoinText") == "+200"));
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "500,100"));
+		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id)));
+		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/RoomQuest/QuestProcessText") == "<color=yellow>1/10</color>"));
+
+		// A catch of a fish that is gone pays nothing.
+		BCBattleController.Api.SendCatchFish(id, 100, 2);
+		Play.Until(() => false, 0.5f);
+		Assert.Equal(500100, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void EveryFewWavesTheRoomIsClearedForAParade()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.ParadeEvery = 2; });
+		var first = BCBattleController.Api.FishManager.Keys.ToList();
+		Assert.Equal(4, first.Count);
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		var parade = Enumerable.Range(first.Max() + 1, 5).ToList();
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Keys.OrderBy(k => k).SequenceEqual(parade)), "no parade");
+		Assert.Equal(parade, server.Locked(s => s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList()));
+		Assert.Equal(5, Play.Find("BCViewHelper/Battle/Battle/FishContent/3").GetComponent<BCFishPath>().ListBone.Count(b => b.childCount == 1));
+	}
+
+	[Fact]
+	public void ABombFishTakesTheOtherFishOnTheBoardWithIt()
+	{
+		var server = Enter("player1", s => s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 3, MultipleMin = 5, MultipleMax = 5, Special = true } });
+		var board = BCBattleController.Api.FishManager.Keys.ToList();
+		Assert.Equal(4, board.Count);
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => Player(server, "player1").Gold == 500000 - 100 + 4 * 500), "the bomb took " + (Player(server, "player1").Gold - 499900) / 500 + " fish");
+		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board.Contains)));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.Keys.Any(board.Contains)));
+	}
+
+	[Fact]
+	public void TheRoomQuestSummonsABossThatDiesForTheWholeRoom()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
+		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
+		Assert.Equal(2, boss.FishKind);
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(boss));
+		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the boss is not caught");
+		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(boss.FishId)));
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
+	public void ALockedFishDrawsTheGunsFireOnItself()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
+		var fish = BCBattleController.Api.FishManager.Values.Last();
+		int id = fish.FishId;
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(fish));
+		Assert.Equal(id, BCBattleController.Api.LockFishId);
+		Assert.True(BCBattleController.Api.IsAutoFire);
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id))), "the locked fish is not caught");
+		Assert.True(Play.Until(() => BCBattleController.Api.LockFishId != id));
+	}
+
+	[Fact]
+	public void TheSettingButtonSlidesTheSideMenuInAndOut()
+	{
+		Enter();
+		const string Menu = "BCViewHelper/Battle/Battle/SettingPanelGo";
+		Assert.False(Play.Shown(Menu));
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/SettingButton"));
+		Assert.True(Play.Shown(Menu));
+		Play.Do("click BCViewHelper/Battle/Battle/SettingButton");
+		Assert.False(Play.Shown(Menu));
+	}
+
+	[Fact]
+	public void IdlingTooLongQuitsTheRoomWithAMessage()
+	{
+		var server = Enter();
+		BCBattleController.Api.AFKKickTimer = BCConfig.Api.AFKKickThreshHold;
+		Assert.True(Play.Until(() => Text("BCViewHelper/System/MessageBox/MessageText") == "Bạn đã không hoạt động quá lâu"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Assert.False(Seated(server, "player1"));
+	}
+
+	[Fact]
+	public void TheServersKickLogsOutAndALostConnectionGoesBackToTheLobby()
+	{
+		var server = Enter();
+		Assert.True(server.KickFromBattle(Player(server, "player1"), "Kicked by admin"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/System/ConfirmBox/MessageText") == "Kicked by admin"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Assert.False(Seated(server, "player1"));
+
+		server = Enter();
+		server.Kick(server.Battle.Find("player1"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/System/MessageBox/MessageText") == "Bạn đã bị ngắt kết nối khỏi máy chủ"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find("BCViewHelper/Battle/Battle") == null));
+	}
+
+	[Fact]
+	public void ABetAboveTheGoldIsRefusedAndTheSeatShowsTheServersGold()
+	{
+		var server = Enter();
+		server.Locked(s => s.FindAccount("player1").Player.Gold = 50);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "50"));
+		Assert.Equal(50, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void RunningOutOfGoldInBattleConfirmsAndQuitsTheRoom()
+	{
+		var server = Enter("player1", s => s.FindAccount("player1").Player.Gold = 150);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "50"));
+		Play.Until(() => false, 0.5f);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/ConfirmBox")));
+		Assert.Equal("Bạn không đủ vàng để bắn. Nạp thêm kim cương?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Assert.False(Seated(server, "player1"));
+		Assert.Equal(50, Player(server, "player1").Gold);
+	}
+
+	[Fact]
+	public void ExitConfirmsThenLeavesTheSeatAndShowsTheLobby()
+	{
+		var server = Enter();
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "499,900"));
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/ExitButton"));
+		Assert.Equal("Bạn có muốn rời phòng?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find("BCViewHelper/Battle/Battle") == null));
+		Assert.False(Seated(server, "player1"));
+		Assert.True(Play.Until(() => Player(server, "player1").ExtendServer == 0));
+		Assert.True(Play.Until(() => Text("Central/ChargeGold/txtValue") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+	}
+
+	[Fact]
+	public void OtherPlayersJoinFireAndLeaveTheRoom()
+	{
+		var server = Enter();
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
+		other.Send("QUICK_PLAY");
+		other.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Play.Shown(Seat + "1") && Text(Seat + "1/NameText") == "Player Two"));
+		Assert.Equal("20,000", Text(Seat + "1/GoldText"));
+
+		other.Send("USER_FIRE", "GunID", 1, "BulletMultiple", 10, "Angle", 80f, "LockedFishID", 0);
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "19,990"));
+
+		other.Send("USER_QUIT_BATTLE");
+		Assert.True(Play.Until(() => !Play.Shown(Seat + "1")));
+		Assert.True(Play.Shown(Seat + "0"));
+	}
+
+	[Fact]
+	public void ResourcePushesUpdateTheSeat()
+	{
+		var server = Enter();
+		var p = Player(server, "player1");
+		server.Locked(s => { p.Gem = 300; p.Gold = 123456; });
+		Assert.True(server.PushBattleResources(p));
+		Assert.True(Play.Until(() => Text(Seat + "0/GemText") == "300" && Text(Seat + "0/GoldText") == "123,456"));
+	}
+}
