@@ -45,11 +45,6 @@ namespace GameServer
 		[JsonIgnore] public List<PkRoom> PkRooms = new List<PkRoom>();
 	}
 
-	public partial class Player
-	{
-		[JsonIgnore] public int ExtendServer;   // lobby JOINED_EXTEND_SERVER type (7 = PK), 0 when left
-	}
-
 	public partial class Server
 	{
 		partial void InitPk()
@@ -60,8 +55,6 @@ namespace GameServer
 				if (lobbyLogin != null) lobbyLogin(s);
 				if (s.Player != null && State.PkEvent != null) s.Send("PK_EVENT_START", Sfs.Obj("ec", 0, "id", State.PkEvent.Id));
 			};
-			if (!Lobby.Handlers.ContainsKey("JOINED_EXTEND_SERVER")) Lobby.Handlers["JOINED_EXTEND_SERVER"] = (s, p) => { if (s.Player != null) s.Player.ExtendServer = p.GetInt("type"); };
-			if (!Lobby.Handlers.ContainsKey("LEFT_EXTEND_SERVER")) Lobby.Handlers["LEFT_EXTEND_SERVER"] = (s, p) => { if (s.Player != null) s.Player.ExtendServer = 0; };
 
 			WebHandlers["GET_PK_INFO"] = q =>
 			{
