@@ -1,15 +1,28 @@
 // Stand-in for the game's servers (not the real server): the lobby's own features. GET_LEADERBOARD (built from the players),
 // OPEN_VIP_INFO, USE_CONSUMABLE_ITEM, the seed's announcements after BROADCAST_READY (the item's effect from the seed's consumableEffects), the web VIEW_ADS gift with its daily
 // limit, the UPDATE_USER_RESOURCE and BROADCAST_MSG pushes, and the feature locks and ad settings of the service config.
+// The top-up packs: GET_LIST_PAYMENT_IAP_INFO lists the seed's iapPacks {gem:[...], gold:[...]}; PAYMENT_IAP {id, receipt} credits
+// the pack's quantity to gems or gold once per receipt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Sfs2X.Entities.Data;
 
 namespace GameServer
 {
 	public class ItemEffect { public long Gold; public int Gem; }
+
+	public class IapPack
+	{
+		public int Id, Quantity;
+		public string ProductId, Unit = "VND", Asset;
+		[JsonProperty("cost_original")] public int CostOriginal;
+		[JsonProperty("cost_discount")] public int CostDiscount;
+		[JsonProperty("is_discount")] public int IsDiscount;
+		public SFSObject Row() { return Sfs.Obj("id", Id, "productId", ProductId, "cost_original", CostOriginal, "cost_discount", CostDiscount, "is_discount", IsDiscount, "unit", Unit, "asset", Asset, "quantity", Quantity); }
+	}
 
 	public class Announcement { public string Desc; public List<string> Param = new List<string>(); }
 
@@ -21,6 +34,8 @@ namespace GameServer
 		public long AdGiftGold = 1000;
 		public float VipExchangeRate = 1000;                  // money per VIP exp point (OPEN_VIP_INFO exchange_rate)
 		public List<Announcement> Announcements = new List<Announcement>();   // system broadcasts each player gets once ready
+		public List<IapPack> IapGemPacks = new List<IapPack>(), IapGoldPacks = new List<IapPack>();
+		[JsonIgnore] public HashSet<string> IapReceipts = new HashSet<string>();   // receipts already credited
 	}
 
 	public partial class Server
@@ -71,6 +86,23 @@ namespace GameServer
 				var delta = ItemObj(item); delta.PutInt("quantity", -quantity);
 				s.Send("USE_CONSUMABLE_ITEM", Sfs.Obj("ec", 0, "id", id, "quantity", item.Quantity));
 				s.Send("UPDATE_INVENTORY", Sfs.Obj("ec", 0, "consumable_data", new[] { delta }));
+				PushResources(pl);
+			};
+			Lobby.Handlers["GET_LIST_PAYMENT_IAP_INFO"] = (s, p) =>
+			{
+				if (s.Player == null) { s.Error("GET_LIST_PAYMENT_IAP_INFO", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				s.Send("GET_LIST_PAYMENT_IAP_INFO", Sfs.Obj("ec", 0, "gem", State.IapGemPacks.Select(x => x.Row()), "gold", State.IapGoldPacks.Select(x => x.Row())));
+			};
+			Lobby.Handlers["PAYMENT_IAP"] = (s, p) =>
+			{
+				var pl = s.Player;
+				int id = p.ContainsKey("id") ? p.GetInt("id") : 0;
+				string receipt = p.ContainsKey("receipt") ? p.GetUtfString("receipt") : null;
+				var gem = State.IapGemPacks.FirstOrDefault(x => x.Id == id);
+				var gold = State.IapGoldPacks.FirstOrDefault(x => x.Id == id);
+				if (pl == null || (gem == null && gold == null) || string.IsNullOrEmpty(receipt) || !State.IapReceipts.Add(receipt)) { s.Error("PAYMENT_IAP", "ID_MESSAGE_PURCHASE_FAILED"); return; }
+				if (gem != null) pl.Gem += gem.Quantity; else pl.Gold += gold.Quantity;
+				s.Send("PAYMENT_IAP", Sfs.Obj("ec", 0, "id", id, "quantity", (gem ?? gold).Quantity));
 				PushResources(pl);
 			};
 			WebHandlers["VIEW_ADS"] = q =>

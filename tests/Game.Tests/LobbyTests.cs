@@ -84,16 +84,26 @@ public class LobbyTests
 	{
 		LogIn("player1");
 		Play.Do("click Central/ChargeGold/PlusButton");
-		Assert.True(Play.Until(() => Play.Shown(Notify + "GemView")));
+		Assert.True(Play.Until(() => Play.Shown(Notify + "GemView/content/gold_2")));
 		Assert.Equal("NẠP VÀNG", Text(Notify + "GemView/txtTitle"));
-		Play.Do("click " + Notify + "GemView/btnBuy");
+		Assert.Equal(new[] { "gold_1", "gold_2" }, Play.Find(Notify + "GemView/content").GetComponentsInChildren<BCItemView>().Select(v => v.transform.parent.name));
+		Assert.Equal("x600,000", Text(Notify + "GemView/content/gold_2/txtQuanlity"));
+		const string Buy = "click " + Notify + "GemView/content/gold_2/ProductId: gold_2_quantity: x600000_cost: 100000VND";
+		Assert.Equal("80,000 VND", Text(Buy.Substring(6) + "/txtCost"));
+		Play.Do(Buy);
 		Assert.True(Play.Until(() => Text(MessageText) == "Giao dịch không thành công"));
 		Assert.Equal(500000, Player("player1").Gold);
-		Assert.Equal("500,000", Text("Central/ChargeGold/txtValue"));
 		CloseMessageBox();
-		IapManager.Api.SetTestPurchase("gold_1", "receipt-1");
-		Play.Do("click " + Notify + "GemView/btnBuy");
+		IapManager.Api.SetTestPurchase("gold_2", "receipt-1");
+		Play.Do(Buy);
 		Assert.True(Play.Until(() => Text(MessageText) == "Nạp thành công"));
+		Assert.Equal(1100000, Player("player1").Gold);
+		Assert.True(Play.Until(() => Text("Central/ChargeGold/txtValue") == "1,100,000"));
+		CloseMessageBox();
+		IapManager.Api.SetTestPurchase("gold_2", "receipt-1");
+		Play.Do(Buy);
+		Assert.True(Play.Until(() => Text(MessageText) == "Giao dịch không thành công"));
+		Assert.Equal(1100000, Player("player1").Gold);
 	}
 
 	[Fact]

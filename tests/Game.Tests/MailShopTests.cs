@@ -242,7 +242,8 @@ public class MailShopTests
 		Assert.StartsWith("clicked", Play.Do("click Central/ChargeGold/PlusButton"));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/GemView")));
 		Assert.Equal("NẠP VÀNG", Text("BCViewHelper/PopupNotify/GemView/txtTitle"));
-		Play.Do("click BCViewHelper/PopupNotify/GemView/btnBuy");
+		var buy = "click BCViewHelper/PopupNotify/GemView/content/gold_1/ProductId: gold_1_quantity: x100000_cost: 20000VND";
+		Assert.True(Play.Until(() => Play.Do(buy).StartsWith("clicked")));
 		Assert.True(Play.Until(() => Play.Shown(MessageBox)));
 		Assert.Equal("Giao dịch không thành công", Text(MessageBox + "/MessageText"));
 		Assert.Equal(500000, server.Locked(s => Player(server, "player1").Gold));

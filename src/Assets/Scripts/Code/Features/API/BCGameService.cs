@@ -733,6 +733,16 @@ namespace Studio.BC
                 );
         }
 
+        public void GetListPaymentIAPInfo(Action<Dictionary<string, object>> onCompleteAction)
+        {
+            this.SendServerRequest(onCompleteAction, paymentkey.GET_LIST_PAYMENT_IAP_INFO);
+        }
+
+        public void PaymentIAP(int id, string receipt, Action<Dictionary<string, object>> onCompleteAction)
+        {
+            this.SendServerRequest(onCompleteAction, paymentkey.PAYMENT_IAP, "id", id, paymentkey.receip, receipt);
+        }
+
         public void GetListChallenge(Action<Dictionary<string, object>> onCompleteAction)
         {
             this.SendWebRequest(
