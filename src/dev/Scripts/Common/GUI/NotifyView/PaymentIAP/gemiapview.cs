@@ -36,7 +36,6 @@ public class gemiapview : MonoBehaviour
         _unit = unit;
         _onCloseAction = onCloseAction;
         txtTitle.text = LanguageManager.api.GetKey(IsGem ? paymentkey.ID_GUI_PURCHASE_GEM_UPPER : "ID_GUI_PURCHASE_GOLD_UPPER");
-        itemTemplate.SetActive(false);
         BCViewHelper.Api.ShowLoading();
         BCGameService.Api.GetListPaymentIAPInfo(delegate (Dictionary<string, object> response)
         {
