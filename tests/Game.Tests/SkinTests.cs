@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs M-01..M-10: the weapon room (Central's Weapon button -> BattleShopDemo: ChangeSkinView on a demo battle view) and the
+// skin popups, from the start of the player, through the skin commands of the GameServer stand-in (stubs/GameServer/Skins.cs).
+public class SkinTests
+{
+	const string Room = "BCViewHelper/Battle/BattleShopDemo", Box = "BCViewHelper/System/MessageBox";
+
+	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
+
+	static GameServer.Server Open(string user = "player1", Action<GameServer.GameState> setup = null)
+	{
+		var server = Play.Start();
+		if (setup != null) server.Locked(setup);
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount " + user);
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 1);
+		CloseBoxes();
+		Assert.StartsWith("clicked", Play.Do("click Central/Weapon"));
+		Assert.True(Play.Until(() => Play.Shown(Room)));
+		Play.Until(() => false, 0.5f);
+		return server;
+	}
+
+	static void CloseBoxes()
+	{
+		for (int i = 0; i < 5 && Play.Find(Box) != null; i++) { Play.Do("click " + Box + "/CloseButton"); Play.Until(() => false, 0.1f); }
+	}
+
+	static GameServer.Player Me(GameServer.Server server, string user = "player1") { return server.Locked(s => s.FindAccount(user).Player); }
+
+	// The path of the object named name under the room (the list cells, the renamed purchase button), null if none.
+	static string Under(string name)
+	{
+		Transform t = null;
+		Play.Until(() => (t = Play.Find(Room)?.GetComponentsInChildren<Transform>().FirstOrDefault(x => x.name == name && x.gameObject.activeInHierarchy)) != null, 2);
+		if (t == null) return null;
+		var path = t.name;
+		for (var p = t.parent; p != null; p = p.parent) path = p.name + "/" + path;
+		return path;
+	}
+
+	static string Click(string name) { var path = Under(name); return path == null ? "not found " + name : Play.Do("click " + path); }
+
+	static bool Ticked(string item) { var path = Under(item); return path != null && Play.Shown(path.Substring(0, path.LastIndexOf('/')) + "/TickIcon"); }
+
+	// M-02: the group arrows change the shown gun group and its guns; the tabs list the wings, borders and frames.
+	[Fact]
+	public void GroupArrowsAndTabsBrowseTheGunGroupsWingsBordersAndFrames()
+	{
+		Open();
+		Assert.Contains("Nhóm súng Đồng", Text(Room + "/GroupName"));
+		Assert.NotNull(Under("ClickItem_gun_2"));
+		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/ChangeRightGroupButton"));
+		Assert.Contains("Nhóm súng Bạc", Text(Room + "/GroupName"));
+		Assert.NotNull(Under("ClickItem_gun_3"));
+		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/WingTabButton"));
+		Assert.NotNull(Under("ClickItem_wing_2"));
+		Assert.True(Ticked("ClickItem_wing_1"));
+		Click("ClickItem_wing_2");
+		Assert.Equal("Đôi cánh của rồng biển", Text(Room + "/DescriptionText"));
+		Assert.Contains("50", Text(Room + "/CostText"));
+		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/BorderTabButton"));
+		Assert.NotNull(Under("ClickItem_border_1"));
+		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/FrameTabButton"));
+		Assert.NotNull(Under("ClickItem_frame_1"));
+	}
+
+	// M-03: buying a wing takes its price from the player on the server, and the wing becomes the one in use.
+	[Fact]
+	public void BuyingAWingPaysItsPriceAndPutsItInUse()
+	{
+		var server = Open();
+		Play.Do("click BattleShopDemo/WingTabButton");
+		Click("ClickItem_wing_2");
+		Assert.StartsWith("clicked", Click("PurchaseButton_Wing_2_ID_GUI_BUY"));
+		Assert.True(Play.Until(() => Me(server).ActiveWing == 2 && Text(Room + "/ResourcesTexts_1") == "70"));
+		Assert.Equal(70, Me(server).Gem);
+		Assert.Contains(Me(server).Wings, w => w.Id == 2);
+		Assert.True(Play.Until(() => Ticked("ClickItem_wing_2")));
+		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Wing);
+	}
+
+	// M-03: below the gun's VIP level the buy button is closed and says so; the server refuses BUY_GUN as well.
+	[Fact]
+	public void AVipGatedGunCannotBeBoughtBelowItsVipLevel()
+	{
+		var server = Open("player2", s => s.FindAccount("player2").Player.GunGroups.Add(2));
+		Play.Do("click BattleShopDemo/ChangeRightGroupButton");
+		Assert.StartsWith("clicked", Click("ClickItem_gun_3"));
+		var buy = Play.Find(Room).GetComponent<ChangeSkinView>().PurchaseButton;
+		Assert.False(buy.interactable);
+		Assert.Equal("Cần VIP 1", buy.transform.Find("Text").GetComponent<Text>().text);
+		Assert.DoesNotContain(Me(server, "player2").Guns, g => g.Id == 3);
+		BCGameService.Api.BuyGun(3, d => { });
+		Assert.True(Play.Until(() => Play.Find(Box) != null));
+		Assert.Equal("Không đủ cấp VIP", Text(Box + "/MessageText"));
+		Assert.DoesNotContain(Me(server, "player2").Guns, g => g.Id == 3);
+	}
+
+	// M-04: using an owned gun equips it (and its group) on the server and moves the tick.
+	[Fact]
+	public void UsingAnOwnedGunEquipsItOnTheServer()
+	{
+		var server = Open();
+		Assert.Equal(2, Me(server).ActiveGun);
+		Click("ClickItem_gun_1");
+		Assert.StartsWith("clicked", Click("PurchaseButton_Gun_1_ID_GUI_USE"));
+		Assert.True(Play.Until(() => Me(server).ActiveGun == 1 && Ticked("ClickItem_gun_1")));
+		Assert.Equal(1, Me(server).ActiveGunGroup);
+		Assert.False(Ticked("ClickItem_gun_2"));
+	}
+
+	// M-04: an item the server no longer counts as owned is not equipped: the server's message shows, the old one stays.
+	[Fact]
+	public void EquippingAnItemNotOwnedIsRefused()
+	{
+		var server = Open();
+		Click("ClickItem_gun_1");
+		server.Locked(s => s.FindAccount("player1").Player.Guns.RemoveAll(g => g.Id == 1));
+		Assert.StartsWith("clicked", Click("PurchaseButton_Gun_1_ID_GUI_USE"));
+		Assert.True(Play.Until(() => Play.Find(Box) != null));
+		Assert.Equal("Bạn chưa sở hữu vật phẩm này", Text(Box + "/MessageText"));
+		Assert.Equal(2, Me(server).ActiveGun);
+		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Gun);
+	}
+
+	// M-10: the back button leaves the weapon room for the lobby.
+	[Fact]
+	public void BackLeavesTheWeaponRoomForTheLobby()
+	{
+		Open();
+		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/BackButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(Room) == null));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+	}
+}
