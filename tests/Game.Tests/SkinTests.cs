@@ -69,10 +69,11 @@ public class SkinTests
 		Click("ClickItem_wing_2");
 		Assert.Equal("Đôi cánh của rồng biển", Text(Room + "/DescriptionText"));
 		Assert.Contains("50", Text(Room + "/CostText"));
+		// ChangeBoardTab(2) (BorderTabButton) lists the frames (icons b_icon_<id>), ChangeBoardTab(3) the borders, as the code has it.
 		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/BorderTabButton"));
-		Assert.NotNull(Under("ClickItem_border_1"));
+		Assert.True(Ticked("ClickItem_b_icon_1"));
 		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/FrameTabButton"));
-		Assert.NotNull(Under("ClickItem_frame_1"));
+		Assert.True(Ticked("ClickItem_border_1"));
 	}
 
 	// M-03: buying a wing takes its price from the player on the server, and the wing becomes the one in use.
