@@ -91,6 +91,22 @@ public class SkinTests
 		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Wing);
 	}
 
+	// M-07: a bought wing is celebrated ("NewWing": its name); its use button closes the celebration.
+	[Fact]
+	public void ABoughtWingIsCelebratedUntilUsed()
+	{
+		Open();
+		Play.Do("click BattleShopDemo/WingTabButton");
+		Click("ClickItem_wing_2");
+		Debug.Errors.Clear();
+		Assert.StartsWith("clicked", Click("PurchaseButton_Wing_2_ID_GUI_BUY"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/NewWing(Clone)")));
+		Assert.Equal("Cánh Rồng", Text("BCViewHelper/System/NewWing(Clone)/GunNameText"));
+		Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/System/NewWing(Clone)/WING_2"));
+		Assert.True(Play.Until(() => Play.Find("BCViewHelper/System/NewWing(Clone)") == null));
+	}
+
 	// M-03: below the gun's VIP level the buy button is closed and says so; the server refuses BUY_GUN as well.
 	[Fact]
 	public void AVipGatedGunCannotBeBoughtBelowItsVipLevel()
