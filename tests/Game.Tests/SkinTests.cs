@@ -107,6 +107,47 @@ public class SkinTests
 		Assert.True(Play.Until(() => Play.Find("BCViewHelper/System/NewWing(Clone)") == null));
 	}
 
+	const string List = "BCViewHelper/Popup/ChangeSkinItemView", ListCells = List + "/Scroller/_Container/_Line0/";
+
+	// M-05: the gun list; a gun not owned is bought through the confirmation (BUY_GUN), and the room shows its group in use.
+	[Fact]
+	public void TheGunListBuysAGunThroughTheConfirmation()
+	{
+		var server = Open();
+		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/ShowAllGroupButton"));
+		Assert.True(Play.Until(() => Play.Shown(ListCells + "_Cell2/ItemSelectButton")));
+		Assert.Equal("Súng Bạc", Text(ListCells + "_Cell2/SkinName"));
+		Assert.Equal("100", Text(ListCells + "_Cell2/Cost"));
+		Assert.True(Play.Shown(ListCells + "_Cell1/TickIcon"));
+		Play.Do("click " + ListCells + "_Cell2/ItemSelectButton");
+		Assert.Equal("Mua", Text(List + "/PurchaseButton/Text"));
+		Assert.StartsWith("clicked", Play.Do("click " + List + "/PurchaseButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/BuySkinItemConfirm")));
+		Assert.Equal("Súng Bạc", Text("BuySkinItemConfirm/ItemName"));
+		Assert.Equal("100", Text("BuySkinItemConfirm/PurchaseValue"));
+		Assert.StartsWith("clicked", Play.Do("click BuySkinItemConfirm/PurchaseButton"));
+		Assert.True(Play.Until(() => Me(server).Guns.Any(g => g.Id == 3) && !Play.Shown(List)));
+		Assert.Equal(20, Me(server).Gem);
+		Assert.Equal(3, Me(server).ActiveGun);
+		Assert.True(Play.Until(() => Me(server).ActiveGunGroup == 2 && Text(Room + "/GroupName").Contains("Nhóm súng Bạc")));
+		Assert.Equal(3, BCModel.Api.Player.InfoBase.Active_Gun);
+	}
+
+	// M-06: a gun list cell's info button describes the gun: group, name; closing hides it.
+	[Fact]
+	public void TheInfoButtonDescribesAGun()
+	{
+		Open();
+		Play.Do("click BattleShopDemo/ShowAllGroupButton");
+		Assert.True(Play.Until(() => Play.Shown(ListCells + "_Cell2/SkinInfoButton")));
+		Assert.StartsWith("clicked", Play.Do("click " + ListCells + "_Cell2/SkinInfoButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChangeSkinItemInfoView/GunGo")));
+		Assert.Equal("Nhóm súng Bạc", Text("ChangeSkinItemInfoView/GroupName"));
+		Assert.Equal("Súng Bạc", Text("ChangeSkinItemInfoView/GunName"));
+		Assert.StartsWith("clicked", Play.Do("click ChangeSkinItemInfoView/CloseButton"));
+		Assert.True(Play.Until(() => !Play.Shown("BCViewHelper/PopupNotify/ChangeSkinItemInfoView")));
+	}
+
 	// M-03: below the gun's VIP level the buy button is closed and says so; the server refuses BUY_GUN as well.
 	[Fact]
 	public void AVipGatedGunCannotBeBoughtBelowItsVipLevel()
