@@ -53,6 +53,20 @@ public class SkinTests
 
 	static bool Ticked(string item) { var path = Under(item); return path != null && Play.Shown(path.Substring(0, path.LastIndexOf('/')) + "/TickIcon"); }
 
+	// M-01 (the room itself): the Weapon button opens the demo room over the lobby; the demo seat and the resource bars show the player.
+	[Fact]
+	public void TheWeaponButtonOpensTheDemoRoomWithThePlayersSeat()
+	{
+		Open();
+		Assert.Equal(GAME_STATE.DEMO, BCConfig.Api.GameState);
+		Assert.False(Play.Shown("BCViewHelper/Main/Central"));
+		Assert.Equal("Player One", Text(Room + "/UserInDeskList_0/NameText"));
+		Assert.Equal("500,000", Text(Room + "/UserInDeskList_0/GoldText"));
+		Assert.Equal("500,000", Text(Room + "/ResourcesTexts_0"));
+		Assert.Equal("120", Text(Room + "/ResourcesTexts_1"));
+		Assert.Equal(2, Play.Find(Room).GetComponent<BCBattleView>().UserInDeskList[0].CurrentGunKindInfo.ID);
+	}
+
 	// M-02: the group arrows change the shown gun group and its guns; the tabs list the wings, borders and frames.
 	[Fact]
 	public void GroupArrowsAndTabsBrowseTheGunGroupsWingsBordersAndFrames()
