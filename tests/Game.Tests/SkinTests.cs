@@ -105,6 +105,26 @@ public class SkinTests
 		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Wing);
 	}
 
+	// M-03: a frame (BUY_FRAME, gold) and a border (BUY_BORDER, gems) are bought at the config's prices and put in use.
+	[Fact]
+	public void BuyingAFrameAndABorderPaysAndPutsThemInUse()
+	{
+		var server = Open();
+		Play.Do("click BattleShopDemo/BorderTabButton");
+		Click("ClickItem_b_icon_2");
+		Assert.Equal("Khung vàng lấp lánh", Text(Room + "/DescriptionText"));
+		Assert.StartsWith("clicked", Click("PurchaseButton_frame_2_ID_GUI_BUY"));
+		Assert.True(Play.Until(() => Me(server).ActiveFrame == 2 && Ticked("ClickItem_b_icon_2")));
+		Assert.Equal(500000 - 500, Me(server).Gold);
+		Assert.Contains(2, Me(server).Frames);
+		Play.Do("click BattleShopDemo/FrameTabButton");
+		Click("ClickItem_border_2");
+		Assert.StartsWith("clicked", Click("PurchaseButton_Border_2_ID_GUI_BUY"));
+		Assert.True(Play.Until(() => Me(server).AvatarBorder == 2 && Ticked("ClickItem_border_2")));
+		Assert.Equal(120 - 10, Me(server).Gem);
+		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Border);
+	}
+
 	// M-07: a bought wing is celebrated ("NewWing": its name); its use button closes the celebration.
 	[Fact]
 	public void ABoughtWingIsCelebratedUntilUsed()
