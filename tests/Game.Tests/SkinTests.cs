@@ -182,7 +182,8 @@ public class SkinTests
 		Assert.True(Play.Until(() => !Play.Shown("BCViewHelper/PopupNotify/ChangeSkinItemInfoView")));
 	}
 
-	// M-03: below the gun's VIP level the buy button is closed and says so; the server refuses BUY_GUN as well.
+	// M-03: below the gun's VIP level the buy button is closed and says so; a client that still thinks its VIP level is enough
+	// sends BUY_GUN, and the server (VIP level from its own state, the requirement from gun_config) refuses it.
 	[Fact]
 	public void AVipGatedGunCannotBeBoughtBelowItsVipLevel()
 	{
@@ -192,11 +193,16 @@ public class SkinTests
 		var buy = Play.Find(Room).GetComponent<ChangeSkinView>().PurchaseButton;
 		Assert.False(buy.interactable);
 		Assert.Equal("Cần VIP 1", buy.transform.Find("Text").GetComponent<Text>().text);
-		Assert.DoesNotContain(Me(server, "player2").Guns, g => g.Id == 3);
-		BCGameService.Api.BuyGun(3, d => { });
+
+		server = Open();
+		server.Locked(s => s.FindAccount("player1").Player.Vip = 0);
+		Play.Do("click BattleShopDemo/ChangeRightGroupButton");
+		Click("ClickItem_gun_3");
+		Assert.StartsWith("clicked", Click("PurchaseButton_Gun_3_ID_GUI_BUY"));
 		Assert.True(Play.Until(() => Play.Find(Box) != null));
 		Assert.Equal("Không đủ cấp VIP", Text(Box + "/MessageText"));
-		Assert.DoesNotContain(Me(server, "player2").Guns, g => g.Id == 3);
+		Assert.DoesNotContain(Me(server).Guns, g => g.Id == 3);
+		Assert.Equal(120, Me(server).Gem);
 	}
 
 	// M-04: using an owned gun equips it (and its group) on the server and moves the tick.
