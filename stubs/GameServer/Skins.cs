@@ -1,13 +1,13 @@
 // Stand-in for the game's servers (not the real server): skins in the lobby zone. BUY_GUNGROUP/BUY_GUN/BUY_WING/BUY_FRAME/BUY_BORDER
 // take the price (and check the VIP level) from the gun config the client reads (Resources/Config/Global/gun_config.json);
 // CHANGE_GUN_GROUP/CHANGE_GUN/CHANGE_WING/CHANGE_FRAME/CHANGE_BORDER equip only what the player owns (a rented gun/wing until it runs out).
-// Replies: {ec 0, id} or {ec, es, loc_param[text]}; a purchase pushes UPDATE_USER_RESOURCE.
+// Replies: {ec 0, id} or {ec, es} (the client shows es through LanguageManager); a purchase pushes UPDATE_USER_RESOURCE.
+// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Sfs2X.Entities.Data;
 
 namespace GameServer
 {
@@ -38,8 +38,6 @@ namespace GameServer
 			}
 		}
 
-		static void SkinError(Session s, string cmd, string es, string text, int ec = 1) { s.Send(cmd, Sfs.Obj("ec", ec, "es", es, "loc_param", new[] { text })); }
-
 		bool OwnsSkin(Player p, string kind, int id)
 		{
 			long now = NowMs();
@@ -58,15 +56,15 @@ namespace GameServer
 			var cmd = "BUY_" + kind;
 			var p = s.Player;
 			(long price, int currency, int vip) cost;
-			if (p == null || !SkinPrices[kind].TryGetValue(id, out cost)) { SkinError(s, cmd, "ID_SERVICE_ITEM_NOT_FOUND", "Vật phẩm không tồn tại"); return; }
-			if (OwnsSkin(p, kind, id)) { SkinError(s, cmd, "ID_SERVICE_ITEM_OWNED", "Bạn đã có vật phẩm này", 2); return; }
-			if (p.Vip < cost.vip) { SkinError(s, cmd, "ID_GUI_NOT_ENOUGH_VIP", "Cần VIP " + cost.vip, 3); return; }
-			if (kind == "GUN" && !p.GunGroups.Contains(GunGroupOf(id))) { SkinError(s, cmd, "ID_GUI_GUNGROUP_UNLOCK_GROUP_REQUIRE", "Chưa mở khóa nhóm súng", 4); return; }
-			if ((cost.currency == 2 ? p.Gem : p.Gold) < cost.price) { SkinError(s, cmd, cost.currency == 2 ? "ID_SERVICE_NOT_ENOUGH_GEM" : "ID_SERVICE_NOT_ENOUGH_GOLD", cost.currency == 2 ? "Không đủ kim cương" : "Không đủ vàng", 5); return; }
+			if (p == null || !SkinPrices[kind].TryGetValue(id, out cost)) { s.Error(cmd, "ID_SERVICE_ITEM_NOT_FOUND"); return; }
+			if (OwnsSkin(p, kind, id)) { s.Error(cmd, "ID_SERVICE_ITEM_OWNED", 2); return; }
+			if (p.Vip < cost.vip) { s.Error(cmd, "ID_GUI_NOT_ENOUGH_VIP", 3); return; }
+			if (kind == "GUN" && !p.GunGroups.Contains(GunGroupOf(id))) { s.Error(cmd, "ID_GUI_GUNGROUP_UNLOCK_GROUP_REQUIRE", 4); return; }
+			if ((cost.currency == 2 ? p.Gem : p.Gold) < cost.price) { s.Error(cmd, cost.currency == 2 ? "ID_SERVICE_NOT_ENOUGH_GEM" : "ID_SERVICE_NOT_ENOUGH_GOLD", 5); return; }
 			if (cost.currency == 2) p.Gem -= (int)cost.price; else p.Gold -= cost.price;
 			switch (kind)
 			{
-				case "GUNGROUP": p.GunGroups.Add(id); break;
+				case "GUNGROUP": p.GunGroups.Add(id); var first = gunGroupOfGun.Where(g => g.Value == id).Select(g => g.Key).FirstOrDefault(); if (first > 0 && !OwnsSkin(p, "GUN", first)) p.Guns.Add(new Equip { Id = first }); break;
 				case "GUN": p.Guns.RemoveAll(e => e.Id == id); p.Guns.Add(new Equip { Id = id }); p.ActiveGun = id; p.ActiveGunGroup = GunGroupOf(id); break;
 				case "WING": p.Wings.RemoveAll(e => e.Id == id); p.Wings.Add(new Equip { Id = id }); p.ActiveWing = id; break;
 				case "FRAME": p.Frames.Add(id); p.ActiveFrame = id; break;
@@ -80,7 +78,7 @@ namespace GameServer
 		{
 			var cmd = "CHANGE_" + (kind == "GUNGROUP" ? "GUN_GROUP" : kind);
 			var p = s.Player;
-			if (p == null || !OwnsSkin(p, kind, id)) { SkinError(s, cmd, kind == "WING" ? "ID_GUI_NO_WING" : "ID_SERVICE_ITEM_NOT_OWNED", "Bạn chưa sở hữu vật phẩm này"); return; }
+			if (p == null || !OwnsSkin(p, kind, id)) { s.Error(cmd, kind == "WING" ? "ID_GUI_NO_WING" : "ID_SERVICE_ITEM_NOT_OWNED"); return; }
 			switch (kind)
 			{
 				case "GUNGROUP": p.ActiveGunGroup = id; break;
