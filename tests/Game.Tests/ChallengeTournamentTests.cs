@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs H-01..H-09 (challenge) and I-01..I-09 (tournament): the lobby side from the start through the console; the in-battle
+// commands (the battle view is issue 15's) against the GameServer stand-in's external zone, as the battle would send them.
+public class ChallengeTournamentTests
+{
+	const string Cells = "BCViewHelper/Popup/ChallengeView/Scroller/_Container/_Line0/";
+	const string Tv = "BCViewHelper/Popup/TournamentView/";
+	const string Box = "BCViewHelper/System/MessageBox/";
+
+	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
+
+	static Server LogIn(string user)
+	{
+		var server = Play.Start();
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount " + user);
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		CloseBox();
+		return server;
+	}
+
+	// Reads and closes the message box (the lobby's own event popup answer too); null when none comes.
+	static string CloseBox(float wait = 0.5f)
+	{
+		Play.Until(() => Play.Find(Box + "MessageText") != null, wait);
+		var text = Text(Box + "MessageText");
+		for (int i = 0; i < 5 && Play.Find(Box + "CloseButton") != null; i++) { Play.Do("click " + Box + "CloseButton"); Play.Until(() => false, 0.1f); }
+		return text;
+	}
+
+	// The lobby opens its event popup on its own at first: retried until the non-battle menu stays up.
+	static void OpenMenu(string item)
+	{
+		for (int i = 0; i < 3 && !Play.Shown("NonBattleView/Scroller/_Container/_Line0/_Cell0"); i++)
+		{
+			CloseBox();
+			Assert.StartsWith("clicked", Play.Do("click Central/ThachDau/Feature"));
+			Play.Until(() => Play.Shown("NonBattleView/Scroller/_Container/_Line0/_Cell0"), 3);
+		}
+		Assert.StartsWith("clicked", Play.Do("click NonBattleView/Scroller/_Container/_Line0/" + item));
+	}
+
+	static Server OpenChallenge(string user = "player1")
+	{
+		var server = LogIn(user);
+		OpenMenu("_Cell0/ChallengeView");
+		Assert.True(Play.Until(() => Play.Shown(Cells + "_Cell1")));
+		return server;
+	}
+
+	static Server OpenTournament()
+	{
+		var server = LogIn("player1");
+		OpenMenu("_Cell1/TournamentView");
+		Assert.True(Play.Until(() => Play.Shown(Tv + "Scroller/_Container/_Line0/_Cell2")));
+		return server;
+	}
+
+	static T On<T>(Server server, Func<GameState, T> f) { return server.Locked(f); }
+	static Challenge C(GameState st, int id) { return st.Challenges.Single(c => c.Id == id); }
+
+	[Fact]
+	public void H01_TheChallengeLobbyListsTheServersChallengesThroughTheExternalZone()
+	{
+		var server = OpenChallenge();
+		Assert.True(Play.Shown(Cells + "_Cell0/ID_GUI_ENTER_CHALLENGE"));   // 101: running, registered
+		Assert.Equal("2", Text(Cells + "_Cell0/txtUserCount"));
+		Assert.True(Play.Shown(Cells + "_Cell1/ID_GUI_JOIN"));              // 102: later today, open for registration
+		Assert.Equal("50000", Text(Cells + "_Cell1/txtCondition"));
+		Assert.Equal("Hôm nay", Text(Cells + "_Cell1/txtDay"));
+		Assert.Equal(GAME_STATE.CHALLENGE, BCConfig.Api.LobbyState);
+		Assert.True(On(server, st => server.External.Find("player1") != null && st.FindPlayer(1001).ExtJoinedType == 2));
+	}
+
+	[Fact]
+	public void H02_RegisteringPaysTheFeeAndWithoutTheFeeIsRefused()
+	{
+		var server = OpenChallenge();
+		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
+		Assert.Equal("Đăng ký thành công", CloseBox(5));
+		Assert.True(Play.Shown(Cells + "_Cell1/ID_GUI_REGISTRED"));
+		Assert.Equal("2", Text(Cells + "_Cell1/txtUserCount"));
+		Assert.True(On(server, st => C(st, 102).Registered.Contains(1001) && st.FindPlayer(1001).Gold == 450000));
+
+		server = OpenChallenge("player2");                                  // 20,000 gold, the fee is 50,000
+		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
+		Assert.Equal("Không đủ vàng", CloseBox(5));
+		Assert.True(Play.Shown(Cells + "_Cell1/ID_GUI_JOIN"));
+		Assert.True(On(server, st => !C(st, 102).Registered.Contains(1002) && st.FindPlayer(1002).Gold == 20000));
+	}
+
+	[Fact]
+	public void H03_EnteringARunningChallengeGivesItsBattleGoldAndOnlyToTheRegistered()
+	{
+		using (var ext = new Ext("player1"))
+		{
+			var login = ext.Ask("CHALLENGE_ENTER", "id", 101);
+			Assert.Equal(10000L, login["battle_gold"]);
+			var room = ext.Wait("CHALLENGE_ROOM_INFO");
+			Assert.Equal(2, room["total_player"]);
+			Assert.True((long)room["timeLeft"] > 2900);
+			Assert.Equal(9990L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10, "Angle", 0.5f, "LockedFishID", 0)["battle_gold"]);
+			var caught = ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 10, "GunID", 2);
+			Assert.Equal(20L, caught["battle_point_reward"]);
+			Assert.Equal(20L, ext.Server.Locked(st => C(st, 101).Points[1001]));
+		}
+		using (var ext = new Ext("fb_100004"))                              // registered for 102 only
+			Assert.Equal("ID_GUI_CHALLENGE_NOT_REGISTERED", ext.Ask("CHALLENGE_ENTER", "id", 101)["es"]);
+	}
+
+	[Fact]
+	public void H04_DetailsShowRewardsRulesAndTheLeaderboard()
+	{
+		var server = OpenChallenge();
+		server.Locked(st => C(st, 101).Points[1002] = 500);
+		const string D = "BCViewHelper/PopupNotify/ChallengeDetailView/";
+		Play.Do("click " + Cells + "_Cell0/Detail_101");
+		Assert.True(Play.Until(() => Play.Shown(D + "Reward/Scroller/_Container/_Line0/_Cell1")));
+		Assert.Equal("2-5", Text(D + "Reward/Scroller/_Container/_Line0/_Cell1/txtRank"));
+		Play.Do("click " + D + "Tabs_1");
+		Assert.Equal("3", Text(D + "Content/txtLimitJoin"));
+		Play.Do("click " + D + "Tabs_2");
+		Assert.True(Play.Until(() => Play.Shown(D + "Leaderboard/Scroller/_Container/_Line0/_Cell1")));
+		Assert.Equal("Player Two", Text(D + "Leaderboard/Scroller/_Container/_Line0/_Cell0/txtName"));
+		Assert.Equal("500", Text(D + "Leaderboard/Scroller/_Container/_Line0/_Cell0/txtAchievement"));
+		Assert.Equal("2", Text(D + "Leaderboard/Scroller/_Container/_Line0/_Cell1/txtRank"));
+	}
+
+	[Fact]
+	public void H05_ClosingTheLobbyLeavesTheExternalZone()
+	{
+		var server = OpenChallenge();
+		Play.Do("click BCViewHelper/Popup/ChallengeView/CloseButton");
+		Assert.True(Play.Until(() => Play.Find("BCViewHelper/Popup/ChallengeView") == null || !Play.Shown("BCViewHelper/Popup/ChallengeView")));
+		Assert.True(Play.Until(() => On(server, st => server.External.Find("player1") == null && st.FindPlayer(1001).ExtJoinedType == 0), 5));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
+	}
+
+	[Fact]
+	public void H06_TheStartNoticeOpensAndMarksTheChallengeActive()
+	{
+		var server = OpenChallenge();
+		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
+		CloseBox(5);
+		server.Locked(st => C(st, 102).StartMs = Server.NowMs());
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), 5));
+		Assert.True(Play.Until(() => Play.Shown(Cells + "_Cell1/ID_GUI_ENTER_CHALLENGE"), 2));
+	}
+
+	[Fact]
+	public void H07_OutOfBattleGoldQuickBuysOnceForGold()
+	{
+		using (var ext = new Ext("player1"))
+		{
+			ext.Ask("CHALLENGE_ENTER", "id", 101);
+			Assert.Equal(0L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10000)["battle_gold"]);
+			Assert.Equal("ID_GUI_BATTLE_NOT_ENOUGH_MONEY", ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10)["es"]);
+			var buy = ext.Ask("CHALLENGE_QUICK_BUY", "id", 101);
+			Assert.Equal(1000L, buy["battle_gold"]);
+			Assert.Equal(1, buy["num_buy"]);
+			Assert.Equal(499500L, ext.Server.Locked(st => st.FindPlayer(1001).Gold));
+			Assert.Equal("ID_GUI_OUT_OF_QUICK_BUY", ext.Ask("CHALLENGE_QUICK_BUY", "id", 101)["es"]);
+		}
+	}
+
+	[Fact]
+	public void H08_WhenTheTimeRunsOutTheEndShowsPointsAndRankAndPaysTheReward()
+	{
+		var server = OpenChallenge();
+		server.Locked(st =>
+		{
+			var c = C(st, 101);
+			st.FindPlayer(1001).Run = new ExtRun { Challenge = c, Gold = 100 };
+			c.Points[1001] = 300; c.Points[1002] = 100;
+			c.EndMs = Server.NowMs();
+		});
+		const string E = "BCViewHelper/PopupNotify/EndChallengeView/";
+		Assert.True(Play.Until(() => Play.Shown(E + "EndChallengeText"), 5));
+		Assert.Equal("Thách đấu kết thúc! Điểm: 300 - Hạng: 1", Text(E + "EndChallengeText"));
+		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 501000 && st.FindPlayer(1001).Medal == 20 && st.FindPlayer(1001).Run == null));
+		Play.Do("click " + E + "AcceptButton");
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
+	}
+
+	[Fact]
+	public void H09_QuittingTheBattleEndsItOnTheServerAndShowsTheListAgain()
+	{
+		var server = OpenChallenge();
+		server.Locked(st => { st.FindPlayer(1001).Run = new ExtRun { Challenge = C(st, 101), Gold = 100 }; C(st, 102).Registered.Add(1003); });
+		BCChallengeController.Api.QuitBattleChallenge();                     // what the battle's exit calls (N-13)
+		Assert.True(Play.Until(() => On(server, st => st.FindPlayer(1001).Run == null), 5));
+		Assert.True(Play.Until(() => Text(Cells + "_Cell1/txtUserCount") == "2", 5));   // the list asked for again
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+	}
+
+	[Fact]
+	public void I01_I02_TheTournamentLobbyShowsTheTiersAndOpensJoinOnlyInsideTheirWindow()
+	{
+		var server = OpenTournament();
+		Assert.Equal("Giải đấu hạng Đồng", Text(Tv + "TitleText"));
+		Assert.Equal("Phí tham gia: 1,000", Text(Tv + "FeeText"));
+		Assert.Equal("0/3 người chơi", Text(Tv + "PlayerCountText"));
+		Assert.Equal(GAME_STATE.TOURNAMENT, BCConfig.Api.LobbyState);
+		Assert.Equal(6, server.Locked(st => st.FindPlayer(1001).ExtJoinedType));
+
+		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell2/ID_TOURNAMENT_3");
+		Assert.Equal("Giải đấu hạng Vàng", Text(Tv + "TitleText"));
+		Assert.False(Play.Find(Tv + "ID_GUI_TOURNAMENT_REGISTER").GetComponent<Button>().interactable);
+		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell1/ID_TOURNAMENT_2");
+		Assert.Equal("0/2 người chơi", Text(Tv + "PlayerCountText"));
+		Assert.True(Play.Find(Tv + "ID_GUI_TOURNAMENT_REGISTER").GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void I03_I04_RegisterCountsAndPaysMinimiseToTheFloatThenCancelRefunds()
+	{
+		var server = OpenTournament();
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
+		Assert.Equal("Đăng ký thành công", CloseBox(5));
+		Assert.Equal("2/3 người chơi", Text(Tv + "PlayerCountText"));
+		Assert.Equal(499000L, server.Locked(st => st.FindPlayer(1001).Gold));
+
+		Play.Do("click " + Tv + "CloseButton");
+		const string F = "BCViewHelper/PopupNotify/TournamentFloat(Clone)/";
+		Assert.True(Play.Until(() => Play.Shown(F + "PlayerCountText")));
+		Assert.Equal("2/3", Text(F + "PlayerCountText"));
+		Assert.False(Play.Shown("BCViewHelper/Popup/TournamentView"));
+		Play.Do("click " + F + "OpenButton");
+		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_CANCEL_REGISTER")));
+
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_CANCEL_REGISTER");
+		Assert.Equal("Hủy đăng ký", CloseBox(5));
+		Assert.True(Play.Shown(Tv + "ID_GUI_TOURNAMENT_REGISTER"));
+		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 500000 && !st.TournamentTiers[0].Waiting.Contains(1001)));
+	}
+
+	[Fact]
+	public void I06_AFullRoomSendsTheStartNoticeAndTurnsTheButtonToJoin()
+	{
+		var server = OpenTournament();
+		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell1/ID_TOURNAMENT_2");
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), 5));
+		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_JOIN"), 5));
+		Assert.True(BCTournamentController.Api.IsJoined);
+		Assert.True(On(server, st => st.TournamentRooms.Single().Players.SequenceEqual(new[] { 1004, 1001 })
+			&& st.FindPlayer(1001).Notifies.Any(n => n.Type == NotifyType.Tournament && n.TournamentType == 2)));
+	}
+
+	[Fact]
+	public void I05_I07_I08_TheTournamentBattlePlaysWithAmmoRanksLiveAndEndsWithPrizes()
+	{
+		using (var ext = new Ext("player1"))
+		{
+			ext.Ask("CHALLENGE_REGISTER", "type", 2);                          // fb_100004 waits already: the room is full
+			var info = ext.Wait("CHALLENGE_EVENT_INFO");
+			var login = ext.Ask("CHALLENGE_ENTER", "id", info["id"], "type", 2);
+			Assert.Equal(300L, login["bullet_left"]);
+			Assert.Equal(299L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 1, "BulletMultiple", 50)["bullet_left"]);
+			ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 3, "BulletMultiple", 5, "GunID", 1);
+			var board = ext.Ask("TOURNAMENT_GET_LEADERBOARD", "id", info["id"]);
+			var me = (Dictionary<string, object>)board["myRank"];
+			Assert.Equal(1, me["rank"]);
+			Assert.Equal(10L, me["battle_point"]);
+			Assert.Equal(2, ((List<object>)board["items"]).Count);
+			Assert.Equal(399L, ext.Ask("CHALLENGE_QUICK_BUY", "id", info["id"])["bullet_left"]);
+
+			ext.Server.Locked(st => st.TournamentRooms[0].EndMs = Server.NowMs());
+			var end = ext.Wait("CHALLENGE_BATTLE_END");
+			var first = (Dictionary<string, object>)((List<object>)end["items"])[0];
+			Assert.Equal(1001, first["UserID"]);
+			Assert.Equal(500000L - 2000 - 500 + 6000, ext.Server.Locked(st => st.FindPlayer(1001).Gold));
+		}
+	}
+
+	[Fact]
+	public void I09_TheTiersEventEndSendsTheWaitingHomeWithTheirFee()
+	{
+		var server = OpenTournament();
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
+		CloseBox(5);
+		server.Locked(st => { st.TournamentTiers[0].EndHour = 0; st.TournamentTiers[0].EndMinute = 0; });
+		Assert.True(Play.Until(() => Text(Box + "MessageText") == "Giải đấu đã kết thúc", 5));
+		Assert.True(Play.Shown(Tv + "ID_GUI_TOURNAMENT_REGISTER"));
+		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 500000 && st.TournamentTiers[0].Waiting.Count == 0));
+	}
+
+	// A second client on the external zone, as the battle would use it: every reply and push by command.
+	sealed class Ext : IDisposable
+	{
+		public readonly Server Server;
+		readonly List<KeyValuePair<string, Dictionary<string, object>>> got = new List<KeyValuePair<string, Dictionary<string, object>>>();
+		readonly SmartfoxServerClient client;
+
+		public Ext(string user)
+		{
+			Loop.Reset();
+			Server = new Server();
+			Server.Start();
+			Server.Locked(st => st.FindAccount(user).Token = "t-" + user);
+			client = new GameObject("ext").AddComponent<SmartfoxServerClient>();
+			client.RegisterDispatchEvent((cmd, d, cb) => got.Add(new KeyValuePair<string, Dictionary<string, object>>(cmd, d)));
+			client.Init("127.0.0.1", Server.SfsPort, user, 1, "t-" + user, Server.ExternalZone, "", "vn", "1.0.0");
+			Wait("GET_USER_INFO");
+		}
+
+		public Dictionary<string, object> Wait(string cmd, int from = 0)
+		{
+			Assert.True(Loop.RunUntil(() => got.Skip(from).Any(g => g.Key == cmd), 10), cmd);
+			return got.Skip(from).First(g => g.Key == cmd).Value;
+		}
+
+		// CHALLENGE_ENTER is answered by LOGIN_BATTLE (or by its own name with an error)
+		public Dictionary<string, object> Ask(string cmd, params object[] kv)
+		{
+			int n = got.Count;
+			client.Send(cmd, kv);
+			Assert.True(Loop.RunUntil(() => got.Skip(n).Any(g => g.Key == cmd || cmd == "CHALLENGE_ENTER" && g.Key == "LOGIN_BATTLE"), 10), cmd);
+			return got.Skip(n).First(g => g.Key == cmd || cmd == "CHALLENGE_ENTER" && g.Key == "LOGIN_BATTLE").Value;
+		}
+
+		public void Dispose() { Server.Dispose(); }
+	}
+}
