@@ -145,7 +145,6 @@ namespace GameServer
 			External.Handlers["CHALLENGE_USER_QUIT_BATTLE"] = (s, p) => { s.Player.Run = null; s.Send("CHALLENGE_USER_QUIT_BATTLE", Sfs.Obj("ec", 0)); };
 			External.Handlers["CHALLENGE_USER_CHAT"] = (s, p) => s.Send("CHALLENGE_USER_CHAT", Sfs.Obj("ec", 0, "StationID", 0, "id", p.GetInt("id")));
 			External.OnLogout = s => { if (s.Player != null) s.Player.Run = null; };
-			extClock = new Timer(_ => ExtTick(), null, 200, 200);
 		}
 
 		JObject ExtInfo(JObject q, int type)
@@ -156,9 +155,10 @@ namespace GameServer
 			return new JObject { ["serverData"] = ZoneAddress(ExternalZone) };
 		}
 
-		// Seed times are relative to the first use of this state.
+		// Seed times are relative to the first use of this state; the clock starts then too.
 		void ExtTimes()
 		{
+			if (extClock == null) extClock = new Timer(_ => ExtTick(), null, 200, 200);
 			if (extTimed == State) return;
 			extTimed = State;
 			long now = NowMs();

@@ -82,7 +82,7 @@ public class BCChallengeNotifyView : BaseView
                                 BCConfig.Api.GameBattleData.QuitBattle(() =>
                                 {
                                     BCViewHelper.Api.Reset();
-                                    BCTournamentController.Api.CmdEnterTournament(_challengeId, _tournamentType);
+                                    BCChallengeController.Api.CmdEnterChallenge(_challengeId);
                                 });
                             }
                             else
