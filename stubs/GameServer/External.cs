@@ -17,10 +17,11 @@ namespace GameServer
 
 	public class Reward { public int From, To; public long Gold; public int Medal; }
 
-	// A challenge: battleId = the client's challenge_config battle_id; StartMinutes from the seed's load.
+	// A challenge: battleId = the client's challenge_config battle_id; open StartMinutes from the seed's load for Minutes; one battle
+	// lasts BattleSeconds (at most to the close); Points = each player's best battle, ranked and paid at the close.
 	public class Challenge
 	{
-		public int Id, BattleId, StartMinutes, Minutes = 60, Fee, MaxJoin, BattleGold = 10000, Multiple = 2;
+		public int Id, BattleId, StartMinutes, Minutes = 60, BattleSeconds = 300, Fee, MaxJoin, BattleGold = 10000, Multiple = 2;
 		public List<int> Registered = new List<int>();
 		public List<Reward> Rewards = new List<Reward>();
 		public BuyMore BuyMore = new BuyMore();
@@ -54,7 +55,7 @@ namespace GameServer
 	}
 
 	// One player's challenge or tournament battle.
-	public class ExtRun { public Challenge Challenge; public TournamentRoom Room; public long Gold; public int NumBuy; }
+	public class ExtRun { public Challenge Challenge; public TournamentRoom Room; public long Gold, Points, EndMs; public int NumBuy; }
 
 	public partial class Player
 	{
@@ -211,14 +212,13 @@ namespace GameServer
 			int joins = c.Joins.GetValueOrDefault(pl.Id);
 			if (c.MaxJoin > 0 && joins >= c.MaxJoin) { s.Error("CHALLENGE_ENTER", "ID_GUI_CHALLENGE_MAX_JOIN"); return; }
 			c.Joins[pl.Id] = joins + 1;
-			pl.Run = new ExtRun { Challenge = c, Gold = c.BattleGold };
-			c.Points[pl.Id] = 0;
+			pl.Run = new ExtRun { Challenge = c, Gold = c.BattleGold, EndMs = Math.Min(c.EndMs, NowMs() + c.BattleSeconds * 1000L) };
 			var login = BattleUser(pl, "battle_gold", pl.Run.Gold);
 			login.PutLong("battle_point", 0); login.PutInt("num_buy", 0);
 			s.Send("LOGIN_BATTLE", login);
 			var ranks = Ranking(c.Registered, c.Points);
 			s.Send("CHALLENGE_ROOM_INFO", Sfs.Obj("ec", 0, "UserInfoInDesk", new SFSObject[0], "total_player", c.Registered.Count,
-				"rank", ranks.First(r => r.Item1 == pl).Item2, "timeLeft", (c.EndMs - NowMs()) / 1000, "battle_id", c.BattleId));
+				"rank", ranks.First(r => r.Item1 == pl).Item2, "timeLeft", (pl.Run.EndMs - NowMs()) / 1000, "battle_id", c.BattleId));
 		}
 
 		void TournamentRegister(Session s, int type)
@@ -272,7 +272,7 @@ namespace GameServer
 			var pl = s.Player;
 			var room = State.TournamentRooms.FirstOrDefault(r => r.Id == id && !r.Ended);
 			if (room == null || !room.Players.Contains(pl.Id)) { s.Error("CHALLENGE_ENTER", "ID_GUI_TOURNAMENT_NOT_REGISTERED"); return; }
-			pl.Run = new ExtRun { Room = room, Gold = room.Tier.Ammo };
+			pl.Run = new ExtRun { Room = room, Gold = room.Tier.Ammo, Points = room.Points.GetValueOrDefault(pl.Id), EndMs = room.EndMs };
 			var login = BattleUser(pl, "bullet_left", pl.Run.Gold);
 			login.PutLong("battle_point", room.Points.GetValueOrDefault(pl.Id)); login.PutInt("num_buy", 0);
 			s.Send("LOGIN_BATTLE", login);
@@ -295,9 +295,10 @@ namespace GameServer
 			var run = s.Player.Run;
 			if (run == null) { s.Error(cmd, "ID_GUI_NOT_IN_BATTLE"); return; }
 			long reward = Math.Max(1, p.GetInt("BulletMultiple")) * (run.Room != null ? run.Room.Tier.Multiple : run.Challenge.Multiple) * fish;
-			var points = run.Room != null ? run.Room.Points : run.Challenge.Points;
-			points[s.Player.Id] = points.GetValueOrDefault(s.Player.Id) + reward;
-			s.Send(cmd, Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", points[s.Player.Id]));
+			run.Points += reward;
+			if (run.Room != null) run.Room.Points[s.Player.Id] = run.Points;
+			else run.Challenge.Points[s.Player.Id] = Math.Max(run.Challenge.Points.GetValueOrDefault(s.Player.Id), run.Points);
+			s.Send(cmd, Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", run.Points));
 		}
 
 		static int Count(SFSDataWrapper w) { return w == null ? 0 : w.Data is System.Collections.ICollection c ? c.Count : w.Data is ISFSArray a ? a.Size() : 0; }
@@ -340,16 +341,15 @@ namespace GameServer
 						foreach (var id in c.Registered) { var l = Lobby.FindPlayer(id); if (l != null) l.Send("CHALLENGE_NOTIFY_START", Sfs.Obj("ec", 0, "id", c.Id)); }
 					}
 					if (c.Ended || now < c.EndMs) continue;
-					c.Ended = true;
-					var ranks = Ranking(c.Registered, c.Points);
-					foreach (var r in ranks.Where(r => r.Item1.Run != null && r.Item1.Run.Challenge == c))
-					{
-						r.Item1.Run = null;
-						Prize(c.Rewards, r.Item2, r.Item1);
-						PushGold(r.Item1);
-						var ext = External.FindPlayer(r.Item1.Id);
-						if (ext != null) ext.Send("CHALLENGE_BATTLE_END", Sfs.Obj("ec", 0, "rank", r.Item2, "battle_point", r.Item3));
-					}
+					c.Ended = true;                                    // the close: every player who scored is paid by rank
+					foreach (var r in Ranking(c.Registered, c.Points).Where(r => c.Points.ContainsKey(r.Item1.Id))) { Prize(c.Rewards, r.Item2, r.Item1); PushGold(r.Item1); }
+				}
+				foreach (var p in State.Players.Where(p => p.Run != null && p.Run.Challenge != null && now >= Math.Min(p.Run.EndMs, p.Run.Challenge.EndMs)).ToList())
+				{
+					var run = p.Run;
+					p.Run = null;
+					var ext = External.FindPlayer(p.Id);
+					if (ext != null) ext.Send("CHALLENGE_BATTLE_END", Sfs.Obj("ec", 0, "rank", Ranking(run.Challenge.Registered, run.Challenge.Points).First(r => r.Item1 == p).Item2, "battle_point", run.Points));
 				}
 				foreach (var room in State.TournamentRooms.Where(r => !r.Ended && now >= r.EndMs))
 				{

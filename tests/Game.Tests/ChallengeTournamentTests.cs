@@ -78,7 +78,7 @@ public class ChallengeTournamentTests
 		Assert.Equal("2", Text(Cells + "_Cell0/txtUserCount"));
 		Assert.True(Play.Shown(Cells + "_Cell1/ID_GUI_JOIN"));              // 102: later today, open for registration
 		Assert.Equal("50000", Text(Cells + "_Cell1/txtCondition"));
-		Assert.Equal("Hôm nay", Text(Cells + "_Cell1/txtDay"));
+		Assert.Equal(DateTime.Now.AddMinutes(60).Date == DateTime.Today ? "Hôm nay" : "Ngày mai", Text(Cells + "_Cell1/txtDay"));
 		Assert.Equal(GAME_STATE.CHALLENGE, BCConfig.Api.LobbyState);
 		Assert.True(On(server, st => server.External.Find("player1") != null && st.FindPlayer(1001).ExtJoinedType == 2));
 	}
@@ -109,7 +109,7 @@ public class ChallengeTournamentTests
 			Assert.Equal(10000L, login["battle_gold"]);
 			var room = ext.Wait("CHALLENGE_ROOM_INFO");
 			Assert.Equal(2, room["total_player"]);
-			Assert.True((long)room["timeLeft"] > 2900);
+			Assert.InRange((long)room["timeLeft"], 290L, 300L);                 // one battle: challenge_config battle_duration
 			Assert.Equal(9990L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10, "Angle", 0.5f, "LockedFishID", 0)["battle_gold"]);
 			var caught = ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 10, "GunID", 2);
 			Assert.Equal(20L, caught["battle_point_reward"]);
@@ -181,7 +181,7 @@ public class ChallengeTournamentTests
 		server.Locked(st =>
 		{
 			var c = C(st, 101);
-			st.FindPlayer(1001).Run = new ExtRun { Challenge = c, Gold = 100 };
+			st.FindPlayer(1001).Run = new ExtRun { Challenge = c, Gold = 100, Points = 300, EndMs = Server.NowMs() + 60000 };
 			c.Points[1001] = 300; c.Points[1002] = 100;
 			c.EndMs = Server.NowMs();
 		});
@@ -197,7 +197,7 @@ public class ChallengeTournamentTests
 	public void H09_QuittingTheBattleEndsItOnTheServerAndShowsTheListAgain()
 	{
 		var server = OpenChallenge();
-		server.Locked(st => { st.FindPlayer(1001).Run = new ExtRun { Challenge = C(st, 101), Gold = 100 }; C(st, 102).Registered.Add(1003); });
+		server.Locked(st => { st.FindPlayer(1001).Run = new ExtRun { Challenge = C(st, 101), Gold = 100, EndMs = Server.NowMs() + 60000 }; C(st, 102).Registered.Add(1003); });
 		BCChallengeController.Api.QuitBattleChallenge();                     // what the battle's exit calls (N-13)
 		Assert.True(Play.Until(() => On(server, st => st.FindPlayer(1001).Run == null), 5));
 		Assert.True(Play.Until(() => Text(Cells + "_Cell1/txtUserCount") == "2", 5));   // the list asked for again
