@@ -159,7 +159,7 @@ namespace GameServer
 		// Seed times are relative to the first use of this state; the clock starts then too.
 		void ExtTimes()
 		{
-			if (extClock == null) extClock = new Timer(_ => ExtTick(), null, 200, 200);
+			if (extClock == null) extClock = new Timer(_ => ExtTick(), null, 100, 100);
 			if (extTimed == State) return;
 			extTimed = State;
 			long now = NowMs();

@@ -30,13 +30,12 @@ public class ChallengeTournamentTests
 		return server;
 	}
 
-	// Reads and closes the message box (the lobby's own event popup answer too); null when none comes.
-	static string CloseBox(float wait = 0.5f)
+	// Closes the message boxes (the lobby's own event popup answer too), once one says `text` when given.
+	static bool CloseBox(string text = null)
 	{
-		Play.Until(() => Play.Find(Box + "MessageText") != null, wait);
-		var text = Text(Box + "MessageText");
+		bool seen = Play.Until(() => text == null ? Play.Find(Box + "MessageText") != null : Text(Box + "MessageText") == text, text == null ? 0.5f : Clock);
 		for (int i = 0; i < 5 && Play.Find(Box + "CloseButton") != null; i++) { Play.Do("click " + Box + "CloseButton"); Play.Until(() => false, 0.1f); }
-		return text;
+		return seen;
 	}
 
 	// The lobby opens its event popup on its own at first: retried until the non-battle menu stays up.
@@ -46,7 +45,7 @@ public class ChallengeTournamentTests
 		{
 			CloseBox();
 			Assert.StartsWith("clicked", Play.Do("click Central/ThachDau/Feature"));
-			Play.Until(() => Play.Shown("NonBattleView/Scroller/_Container/_Line0/_Cell0"), 3);
+			Play.Until(() => Play.Shown("NonBattleView/Scroller/_Container/_Line0/_Cell0"), 10);
 		}
 		Assert.StartsWith("clicked", Play.Do("click NonBattleView/Scroller/_Container/_Line0/" + item));
 	}
@@ -67,7 +66,10 @@ public class ChallengeTournamentTests
 		return server;
 	}
 
-	static T On<T>(Server server, Func<GameState, T> f) { return server.Locked(f); }
+	// The server state the game's requests lead to (the lobby and external connections answer in their own time). A frame
+	// is 1/30 s of game time but about 1 ms of real time: what the server's clock (real time) sends is waited for longer.
+	const float Clock = 120;
+	static bool On(Server server, Func<GameState, bool> f) { return Play.Until(() => server.Locked(f), Clock); }
 	static Challenge C(GameState st, int id) { return st.Challenges.Single(c => c.Id == id); }
 
 	[Fact]
@@ -88,14 +90,14 @@ public class ChallengeTournamentTests
 	{
 		var server = OpenChallenge();
 		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
-		Assert.Equal("Đăng ký thành công", CloseBox(5));
+		Assert.True(CloseBox("Đăng ký thành công"));
 		Assert.True(Play.Shown(Cells + "_Cell1/ID_GUI_REGISTRED"));
 		Assert.Equal("2", Text(Cells + "_Cell1/txtUserCount"));
 		Assert.True(On(server, st => C(st, 102).Registered.Contains(1001) && st.FindPlayer(1001).Gold == 450000));
 
 		server = OpenChallenge("player2");                                  // 20,000 gold, the fee is 50,000
 		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
-		Assert.Equal("Không đủ vàng", CloseBox(5));
+		Assert.True(CloseBox("Không đủ vàng"));
 		Assert.True(Play.Shown(Cells + "_Cell1/ID_GUI_JOIN"));
 		Assert.True(On(server, st => !C(st, 102).Registered.Contains(1002) && st.FindPlayer(1002).Gold == 20000));
 	}
@@ -143,7 +145,7 @@ public class ChallengeTournamentTests
 		var server = OpenChallenge();
 		Play.Do("click BCViewHelper/Popup/ChallengeView/CloseButton");
 		Assert.True(Play.Until(() => Play.Find("BCViewHelper/Popup/ChallengeView") == null || !Play.Shown("BCViewHelper/Popup/ChallengeView")));
-		Assert.True(Play.Until(() => On(server, st => server.External.Find("player1") == null && st.FindPlayer(1001).ExtJoinedType == 0), 5));
+		Assert.True(On(server, st => server.External.Find("player1") == null && st.FindPlayer(1001).ExtJoinedType == 0));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
 	}
 
@@ -152,10 +154,10 @@ public class ChallengeTournamentTests
 	{
 		var server = OpenChallenge();
 		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
-		CloseBox(5);
+		CloseBox("Đăng ký thành công");
 		server.Locked(st => C(st, 102).StartMs = Server.NowMs());
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), 5));
-		Assert.True(Play.Until(() => Play.Shown(Cells + "_Cell1/ID_GUI_ENTER_CHALLENGE"), 2));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), Clock));
+		Assert.True(Play.Until(() => Play.Shown(Cells + "_Cell1/ID_GUI_ENTER_CHALLENGE"), Clock));
 	}
 
 	[Fact]
@@ -186,8 +188,7 @@ public class ChallengeTournamentTests
 			c.EndMs = Server.NowMs();
 		});
 		const string E = "BCViewHelper/PopupNotify/EndChallengeView/";
-		Assert.True(Play.Until(() => Play.Shown(E + "EndChallengeText"), 5));
-		Assert.Equal("Thách đấu kết thúc! Điểm: 300 - Hạng: 1", Text(E + "EndChallengeText"));
+		Assert.True(Play.Until(() => Play.Shown(E + "EndChallengeText") && Text(E + "EndChallengeText") == "Thách đấu kết thúc! Điểm: 300 - Hạng: 1", Clock));
 		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 501000 && st.FindPlayer(1001).Medal == 20 && st.FindPlayer(1001).Run == null));
 		Play.Do("click " + E + "AcceptButton");
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
@@ -199,8 +200,8 @@ public class ChallengeTournamentTests
 		var server = OpenChallenge();
 		server.Locked(st => { st.FindPlayer(1001).Run = new ExtRun { Challenge = C(st, 101), Gold = 100, EndMs = Server.NowMs() + 60000 }; C(st, 102).Registered.Add(1003); });
 		BCChallengeController.Api.QuitBattleChallenge();                     // what the battle's exit calls (N-13)
-		Assert.True(Play.Until(() => On(server, st => st.FindPlayer(1001).Run == null), 5));
-		Assert.True(Play.Until(() => Text(Cells + "_Cell1/txtUserCount") == "2", 5));   // the list asked for again
+		Assert.True(On(server, st => st.FindPlayer(1001).Run == null));
+		Assert.True(Play.Until(() => Text(Cells + "_Cell1/txtUserCount") == "2", Clock));   // the list asked for again
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
 	}
 
@@ -212,7 +213,7 @@ public class ChallengeTournamentTests
 		Assert.Equal("Phí tham gia: 1,000", Text(Tv + "FeeText"));
 		Assert.Equal("0/3 người chơi", Text(Tv + "PlayerCountText"));
 		Assert.Equal(GAME_STATE.TOURNAMENT, BCConfig.Api.LobbyState);
-		Assert.Equal(6, server.Locked(st => st.FindPlayer(1001).ExtJoinedType));
+		Assert.True(On(server, st => st.FindPlayer(1001).ExtJoinedType == 6));
 
 		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell2/ID_TOURNAMENT_3");
 		Assert.Equal("Giải đấu hạng Vàng", Text(Tv + "TitleText"));
@@ -227,9 +228,9 @@ public class ChallengeTournamentTests
 	{
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
-		Assert.Equal("Đăng ký thành công", CloseBox(5));
+		Assert.True(CloseBox("Đăng ký thành công"));
 		Assert.Equal("2/3 người chơi", Text(Tv + "PlayerCountText"));
-		Assert.Equal(499000L, server.Locked(st => st.FindPlayer(1001).Gold));
+		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 499000));
 
 		Play.Do("click " + Tv + "CloseButton");
 		const string F = "BCViewHelper/PopupNotify/TournamentFloat(Clone)/";
@@ -240,7 +241,7 @@ public class ChallengeTournamentTests
 		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_CANCEL_REGISTER")));
 
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_CANCEL_REGISTER");
-		Assert.Equal("Hủy đăng ký", CloseBox(5));
+		Assert.True(CloseBox("Hủy đăng ký"));
 		Assert.True(Play.Shown(Tv + "ID_GUI_TOURNAMENT_REGISTER"));
 		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 500000 && !st.TournamentTiers[0].Waiting.Contains(1001)));
 	}
@@ -251,8 +252,8 @@ public class ChallengeTournamentTests
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell1/ID_TOURNAMENT_2");
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), 5));
-		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_JOIN"), 5));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), Clock));
+		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_JOIN"), Clock));
 		Assert.True(BCTournamentController.Api.IsJoined);
 		Assert.True(On(server, st => st.TournamentRooms.Single().Players.SequenceEqual(new[] { 1004, 1001 })
 			&& st.FindPlayer(1001).Notifies.Any(n => n.Type == NotifyType.Tournament && n.TournamentType == 2)));
@@ -289,9 +290,9 @@ public class ChallengeTournamentTests
 	{
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
-		CloseBox(5);
+		CloseBox("Đăng ký thành công");
 		server.Locked(st => { st.TournamentTiers[0].EndHour = 0; st.TournamentTiers[0].EndMinute = 0; });
-		Assert.True(Play.Until(() => Text(Box + "MessageText") == "Giải đấu đã kết thúc", 5));
+		Assert.True(Play.Until(() => Text(Box + "MessageText") == "Giải đấu đã kết thúc", Clock));
 		Assert.True(Play.Shown(Tv + "ID_GUI_TOURNAMENT_REGISTER"));
 		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 500000 && st.TournamentTiers[0].Waiting.Count == 0));
 	}
@@ -317,7 +318,7 @@ public class ChallengeTournamentTests
 
 		public Dictionary<string, object> Wait(string cmd, int from = 0)
 		{
-			Assert.True(Loop.RunUntil(() => got.Skip(from).Any(g => g.Key == cmd), 10), cmd);
+			Assert.True(Loop.RunUntil(() => got.Skip(from).Any(g => g.Key == cmd), Clock), cmd);
 			return got.Skip(from).First(g => g.Key == cmd).Value;
 		}
 
@@ -326,7 +327,7 @@ public class ChallengeTournamentTests
 		{
 			int n = got.Count;
 			client.Send(cmd, kv);
-			Assert.True(Loop.RunUntil(() => got.Skip(n).Any(g => g.Key == cmd || cmd == "CHALLENGE_ENTER" && g.Key == "LOGIN_BATTLE"), 10), cmd);
+			Assert.True(Loop.RunUntil(() => got.Skip(n).Any(g => g.Key == cmd || cmd == "CHALLENGE_ENTER" && g.Key == "LOGIN_BATTLE"), Clock), cmd);
 			return got.Skip(n).First(g => g.Key == cmd || cmd == "CHALLENGE_ENTER" && g.Key == "LOGIN_BATTLE").Value;
 		}
 
