@@ -229,7 +229,7 @@ public class ChallengeTournamentTests
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
 		Assert.True(CloseBox("Đăng ký thành công"));
-		Assert.Equal("2/3 người chơi", Text(Tv + "PlayerCountText"));
+		Assert.True(Play.Until(() => Text(Tv + "PlayerCountText") == "2/3 người chơi", Clock));   // CHALLENGE_USER_COUNT
 		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 499000));
 
 		Play.Do("click " + Tv + "CloseButton");
