@@ -60,7 +60,6 @@ namespace GameServer
 	public partial class Player
 	{
 		[JsonIgnore] public int ExtType;          // 2 challenge, 6 tournament: the last GET_*_INFO asked for
-		[JsonIgnore] public int ExtJoinedType;    // lobby JOINED_EXTEND_SERVER type (0 after LEFT_EXTEND_SERVER)
 		[JsonIgnore] public ExtRun Run;
 	}
 
@@ -81,8 +80,6 @@ namespace GameServer
 		{
 			WebHandlers["GET_CHALLENGE_GAME_INFO"] = q => ExtInfo(q, 2);
 			WebHandlers["GET_TOURNAMENT_INFO"] = q => ExtInfo(q, 6);
-			Lobby.Handlers["JOINED_EXTEND_SERVER"] = (s, p) => s.Player.ExtJoinedType = p.ContainsKey("type") ? p.GetInt("type") : 1;
-			Lobby.Handlers["LEFT_EXTEND_SERVER"] = (s, p) => s.Player.ExtJoinedType = 0;
 			External.OnLogin = s =>
 			{
 				ExtTimes();
@@ -196,7 +193,7 @@ namespace GameServer
 			if (c == null) { s.Error("CHALLENGE_REGISTER", "ID_GUI_CHALLENGE_NOT_FOUND"); return; }
 			if (Status(c, NowMs()) != ChallengeStatus.New) { s.Error("CHALLENGE_REGISTER", "ID_GUI_CHALLENGE_REGISTER_CLOSED"); return; }
 			if (c.Registered.Contains(pl.Id)) { s.Error("CHALLENGE_REGISTER", "ID_GUI_REGISTRED"); return; }
-			if (pl.Gold < c.Fee) { s.Error("CHALLENGE_REGISTER", "ID_GUI_BATTLE_NOT_ENOUGH_MONEY"); return; }
+			if (pl.Gold < c.Fee) { s.Error("CHALLENGE_REGISTER", "ID_SERVICE_NOT_ENOUGH_GOLD"); return; }
 			pl.Gold -= c.Fee;
 			c.Registered.Add(pl.Id);
 			PushGold(pl);
@@ -229,7 +226,7 @@ namespace GameServer
 			if (!tier.IsOpen(DateTime.Now)) { s.Error("CHALLENGE_REGISTER", "ID_GUI_TOURNAMENT_CLOSED"); return; }
 			if (State.TournamentTiers.Any(t => t.Waiting.Contains(pl.Id)) || State.TournamentRooms.Any(r => !r.Ended && r.Players.Contains(pl.Id)))
 			{ s.Error("CHALLENGE_REGISTER", "ID_GUI_REGISTRED"); return; }
-			if (pl.Gold < tier.Fee) { s.Error("CHALLENGE_REGISTER", "ID_GUI_BATTLE_NOT_ENOUGH_MONEY"); return; }
+			if (pl.Gold < tier.Fee) { s.Error("CHALLENGE_REGISTER", "ID_SERVICE_NOT_ENOUGH_GOLD"); return; }
 			pl.Gold -= tier.Fee;
 			tier.Waiting.Add(pl.Id);
 			PushGold(pl);

@@ -82,7 +82,7 @@ public class ChallengeTournamentTests
 		Assert.Equal("50000", Text(Cells + "_Cell1/txtCondition"));
 		Assert.Equal(DateTime.Now.AddMinutes(60).Date == DateTime.Today ? "Hôm nay" : "Ngày mai", Text(Cells + "_Cell1/txtDay"));
 		Assert.Equal(GAME_STATE.CHALLENGE, BCConfig.Api.LobbyState);
-		Assert.True(On(server, st => server.External.Find("player1") != null && st.FindPlayer(1001).ExtJoinedType == 2));
+		Assert.True(On(server, st => server.External.Find("player1") != null && st.FindPlayer(1001).ExtendServer == 2));
 	}
 
 	[Fact]
@@ -145,7 +145,7 @@ public class ChallengeTournamentTests
 		var server = OpenChallenge();
 		Play.Do("click BCViewHelper/Popup/ChallengeView/CloseButton");
 		Assert.True(Play.Until(() => Play.Find("BCViewHelper/Popup/ChallengeView") == null || !Play.Shown("BCViewHelper/Popup/ChallengeView")));
-		Assert.True(On(server, st => server.External.Find("player1") == null && st.FindPlayer(1001).ExtJoinedType == 0));
+		Assert.True(On(server, st => server.External.Find("player1") == null && st.FindPlayer(1001).ExtendServer == 0));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
 	}
 
@@ -213,7 +213,7 @@ public class ChallengeTournamentTests
 		Assert.Equal("Phí tham gia: 1,000", Text(Tv + "FeeText"));
 		Assert.Equal("0/3 người chơi", Text(Tv + "PlayerCountText"));
 		Assert.Equal(GAME_STATE.TOURNAMENT, BCConfig.Api.LobbyState);
-		Assert.True(On(server, st => st.FindPlayer(1001).ExtJoinedType == 6));
+		Assert.True(On(server, st => st.FindPlayer(1001).ExtendServer == 6));
 
 		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell2/ID_TOURNAMENT_3");
 		Assert.Equal("Giải đấu hạng Vàng", Text(Tv + "TitleText"));

@@ -321,11 +321,11 @@ public class SocialTests
 		Assert.Equal(11, ((Dictionary<string, object>)((List<object>)info["list_charm_gift"])[0])["ItemID"]);
 
 		BCGameService.Api.SendOtherUserGift(r => gift = r, 1002, 11);
-		Assert.True(Play.Until(() => { other.ProcessEvents(); return gift != null && theirs.Count > 0; }, 5));
+		Assert.True(Play.Until(() => { other.ProcessEvents(); return gift != null && theirs.Any(m => m.StartsWith("SEND_GIFT_EFFECT")); }, 5));
 		Assert.Equal(5L, gift["charm_add"]);
 		Assert.Equal(5, gift["charm"]);
 		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.Items.First(i => i.Id == 11).Quantity));
-		Assert.Matches("SEND_GIFT_EFFECT.*shop_id.*11.*from.*0.*to.*1", theirs[0].Replace("\n", " "));
+		Assert.Matches("SEND_GIFT_EFFECT.*shop_id.*11.*from.*0.*to.*1", theirs.First(m => m.StartsWith("SEND_GIFT_EFFECT")).Replace("\n", " "));
 
 		var chat = new Sfs2X.Entities.Data.SFSObject();
 		chat.PutInt("id", 2);
