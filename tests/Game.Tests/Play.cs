@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,14 @@ public static class Play
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "bc-tests-" + Guid.NewGuid().ToString("N") + ".json");
 		PlayerPrefs.DeleteAll();
 		Debug.Errors.Clear();
+		// a new process: the game's singletons start empty
+		foreach (var type in typeof(Studio.BC.BCConfig).Assembly.GetTypes())
+		{
+			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (field.FieldType == type && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters) field.SetValue(null, null);
+			}
+		}
 		return Program.Start();
 	}
 

@@ -76,6 +76,9 @@ namespace Sfs2X
 		private readonly Dictionary<int, SFSRoom> rooms = new Dictionary<int, SFSRoom>();
 		private readonly List<Room> joinedRooms = new List<Room>();
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
+		private static long lastSentMs = -1, lastReceivedMs = -1;
+		// stand-in only: a request went out and nothing has come back yet (the engine's frame loop waits for it in real time)
+		public static bool Awaiting { get { return lastSentMs > lastReceivedMs && clock.ElapsedMilliseconds - lastSentMs < 500; } }
 		private Connection conn;
 		private int generation;
 		private volatile bool connected;
@@ -139,6 +142,7 @@ namespace Sfs2X
 				if (conn != null) { Logger.Warn("Connect: already connected or connecting to " + CurrentIp + ":" + CurrentPort); return; }
 				CurrentIp = host; CurrentPort = port;
 				conn = new Connection { Generation = ++generation };
+				lastSentMs = clock.ElapsedMilliseconds;
 				var c = conn;
 				new Thread(() => Run(c, host, port)) { IsBackground = true, Name = "SFS2X " + host + ":" + port }.Start();
 			}
@@ -199,7 +203,7 @@ namespace Sfs2X
 		}
 
 		private static JObject Event(Connection c, string type, JObject p) { return new JObject { ["t"] = type, ["params"] = p, ["_local"] = c.Generation }; }
-		private void Enqueue(JObject msg) { lock (inbox) inbox.Enqueue(msg); }
+		private void Enqueue(JObject msg) { lastReceivedMs = clock.ElapsedMilliseconds; lock (inbox) inbox.Enqueue(msg); }
 		#endregion
 
 		public void Send(IRequest request)
@@ -212,6 +216,7 @@ namespace Sfs2X
 			catch (InvalidOperationException e) { Logger.Error(e.Message); return; }
 			var text = msg.ToString(Formatting.None);
 			Logger.Debug(">> " + text);
+			if (!(request is PingRequest)) lastSentMs = clock.ElapsedMilliseconds;
 			try { lock (c.Writer) c.Writer.WriteLine(text); }
 			catch (Exception e) { Logger.Warn("Send failed: " + e.Message); }
 		}

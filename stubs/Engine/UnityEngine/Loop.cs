@@ -64,8 +64,8 @@ namespace UnityEngine
             return true;
         }
 
-        // Lets answers from the network arrive: a short sleep between frames, longer while a WWW request is pending.
-        static void Breathe() => Thread.Sleep(WWW.pending > 0 ? 10 : 1);
+        // Lets answers from the network arrive: a short sleep between frames, longer while a WWW or SmartFox request waits.
+        static void Breathe() => Thread.Sleep(WWW.pending > 0 || Sfs2X.SmartFox.Awaiting ? 10 : 1);
 
         public static void Reset()
         {
