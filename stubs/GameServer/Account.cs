@@ -1,5 +1,5 @@
 // Stand-in for the game's servers (not the real server): the account services. Web: GET_CAPTCHA_INFO (+ its image),
-// REGISTER, FORGOT_PASSWORD, CHANGE_PASSWORD, USER_USE_CODE; lobby: CHANGE_USER_NICK, CHANGE_AVATAR.
+// REGISTER, FORGOT_PASSWORD, CHANGE_PASSWORD, USER_USE_CODE; lobby: CHANGE_USER_NICK, CHANGE_AVATAR (also shown to the player's battle room).
 // The captcha's text is the seed's "captchaText" (the image the stand-in serves carries it); gift codes are the seed's "giftCodes".
 using System;
 using System.Collections.Generic;
@@ -105,6 +105,12 @@ namespace GameServer
 				if (s.Player == null || !(State.AvatarIds.Contains(id) || (!string.IsNullOrEmpty(s.Account.FbId) && id == s.Account.FbId))) { s.Error("CHANGE_AVATAR", "ID_SERVICE_AVATAR_INVALID"); return; }
 				s.Player.Avatar = id;
 				s.Send("CHANGE_AVATAR", Sfs.Obj("ec", 0, "id", id));
+				// seated in a battle room: the others get the seat anew (USER_JOIN re-inits a seat; the changer's own shows it already)
+				var seat = Battle.FindPlayer(s.Player.Id);
+				var room = seat == null ? null : RoomOf(seat);
+				if (room == null) return;
+				var desk = DeskInfo(s.Player, room.StationOf(seat), false);
+				foreach (var u in room.Users.Where(u => u != seat && u.Ready)) u.Send("USER_JOIN", desk);
 			};
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Facebook.Unity;
@@ -286,6 +287,44 @@ public class AccountTests
 		Click("ChangeAvatarView/CloseButton");
 		Assert.True(Play.Until(() => server.Locked(s => s.FindPlayer(1001).Avatar) == "2"));
 		Assert.Null(Play.Find(Box));
+	}
+
+	// In a battle room: my seat's avatar opens the user info, the picked avatar shows at my seat at once; another player's
+	// change (saved from their lobby) is pushed to the room and shows at their seat.
+	[Fact]
+	public void ChangeAvatarInBattleShowsAtTheSeatAndToTheRoom()
+	{
+		const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
+		var server = Play.Start();
+		LogIn("player1", "123456");
+		Assert.True(Play.Until(CentralShown));
+		CloseMessageBoxes();
+		Wait(1.2f);
+		Click("Central/BanCa/Feature");
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms.Any(r => r.Users.Any(u => u.Name == "player1" && u.Ready)))));
+		Func<int, string> avatar = seat => Play.Find(Seat + seat + "/AvatarImage").GetComponent<BCDynamicImage>().AssetName;
+		Assert.Equal("avatar_3", avatar(0));
+		Click(Seat + "0/AvatarImage");
+		Assert.True(Play.Until(() => Play.Shown(Info)));
+		Click(Info + "/btnChangeAvatar");
+		Assert.True(Play.Until(() => Play.Find("ChangeAvatarView/Scroller/_Container/_Line0/_Cell1/avatar_2") != null));
+		Click("ChangeAvatarView/Scroller/_Container/_Line0/_Cell1/avatar_2");
+		Assert.Equal("avatar_2", avatar(0));
+		Click("ChangeAvatarView/CloseButton");
+		Assert.True(Play.Until(() => server.Locked(s => s.FindPlayer(1001).Avatar) == "2"));
+
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var battle = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		battle.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		var lobby = new GameObject("player2 lobby").AddComponent<SmartfoxServerClient>();
+		lobby.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.LobbyZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null && server.Lobby.Find("player2") != null)));
+		battle.Send("QUICK_PLAY");
+		battle.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Play.Shown(Seat + "1") && avatar(1) == "avatar_2"));
+		lobby.Send("CHANGE_AVATAR", "id", "4");
+		Assert.True(Play.Until(() => avatar(1) == "avatar_4"));
+		Assert.Equal("avatar_2", avatar(0));
 	}
 
 	[Fact]
