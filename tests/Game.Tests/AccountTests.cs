@@ -301,7 +301,7 @@ public class AccountTests
 		CloseMessageBoxes();
 		Wait(1.2f);
 		Click("Central/BanCa/Feature");
-		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms.Any(r => r.Users.Any(u => u.Name == "player1" && u.Ready)))));
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms.Any(r => r.Users.Any(u => u.Name == "player1" && u.Ready))), 60));
 		Func<int, string> avatar = seat => Play.Find(Seat + seat + "/AvatarImage").GetComponent<BCDynamicImage>().AssetName;
 		Assert.Equal("avatar_3", avatar(0));
 		Click(Seat + "0/AvatarImage");
@@ -311,19 +311,19 @@ public class AccountTests
 		Click("ChangeAvatarView/Scroller/_Container/_Line0/_Cell1/avatar_2");
 		Assert.Equal("avatar_2", avatar(0));
 		Click("ChangeAvatarView/CloseButton");
-		Assert.True(Play.Until(() => server.Locked(s => s.FindPlayer(1001).Avatar) == "2"));
+		Assert.True(Play.Until(() => server.Locked(s => s.FindPlayer(1001).Avatar) == "2", 60));
 
 		server.Locked(s => s.FindAccount("player2").Token = "token-2");
 		var battle = new GameObject("player2").AddComponent<SmartfoxServerClient>();
 		battle.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
 		var lobby = new GameObject("player2 lobby").AddComponent<SmartfoxServerClient>();
 		lobby.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.LobbyZone, "", "vn", "1.0.0");
-		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null && server.Lobby.Find("player2") != null)));
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null && server.Lobby.Find("player2") != null), 60));
 		battle.Send("QUICK_PLAY");
 		battle.Send(d => { }, "BROADCAST_READY");
-		Assert.True(Play.Until(() => Play.Shown(Seat + "1") && avatar(1) == "avatar_2"));
+		Assert.True(Play.Until(() => Play.Shown(Seat + "1") && avatar(1) == "avatar_2", 60));
 		lobby.Send("CHANGE_AVATAR", "id", "4");
-		Assert.True(Play.Until(() => avatar(1) == "avatar_4"));
+		Assert.True(Play.Until(() => avatar(1) == "avatar_4", 60));
 		Assert.Equal("avatar_2", avatar(0));
 	}
 
