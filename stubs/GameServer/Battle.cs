@@ -98,6 +98,7 @@ namespace GameServer
 					"UserInfoInDesk", room.Users.Where(u => u != s).Select(u => DeskInfo(u.Player, room.StationOf(u), false)),
 					"quest_data", Sfs.Obj("ID", q.Id, "quest_target", q.Target, "current_quantity", room.QuestDone, "quest_quantity", q.Quantity, "BossID", q.BossId),
 					"nTSP", 0f, "NextBossKind", 0));
+				BattleQuestsOnSeat(s);   // Social.cs
 				long now = NowMs();
 				var alive = room.Fish.Values.Where(f => f.BornMs + State.Battle.FishLifeMs > now).ToList();
 				if (alive.Count > 0) s.Send("SPAWN_FISH", SpawnFish(alive));
@@ -205,8 +206,10 @@ namespace GameServer
 			long reward = (long)bet * multiple;
 			pl.Gold += reward;
 			pl.Exp += multiple;
+			int level = pl.Level;
 			while (pl.Exp >= State.LevelTotalExp(pl.Level)) { pl.Exp -= State.LevelTotalExp(pl.Level); pl.Level++; }
 			pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
+			BattleCaught(pl, fish.Kind, level);   // Social.cs: in-battle user quests, level-up reward
 			return reward;
 		}
 

@@ -15,6 +15,7 @@ namespace GameServer
 		public Dictionary<int, int> QuestProgress = new Dictionary<int, int>();           // life quest type (e.g. 1 fish caught) -> count
 		public Dictionary<int, int> AchievementProgress = new Dictionary<int, int>();     // achievement type (e.g. 6 friends made) -> count
 		public List<int> QuestsReceived = new List<int>(), AchievementsReceived = new List<int>();
+		public Dictionary<int, int> BattleQuestProgress = new Dictionary<int, int>();     // in-battle user quest id -> fish of its target caught
 	}
 
 	// A life quest or an achievement: a step of a chain (Group) that needs Quantity of Type; Gold is its reward.
@@ -22,17 +23,24 @@ namespace GameServer
 
 	public class CharmGift { public int Id, ItemId, Gem, Charm; }
 
+	// An in-battle user quest (BATTLE_USER_QUEST): catch Quantity fish of kind Target, then a lucky spin draws one of Drops
+	// (ids of the client's suite_drop_rate SuiteDropRate items, each paying Gold).
+	public class BattleUserQuest { public int Id, GroupId, Target, Quantity, SuiteDropRate; public List<BattleQuestDrop> Drops = new List<BattleQuestDrop>(); }
+	public class BattleQuestDrop { public int Id; public long Gold; }
+
 	public partial class GameState
 	{
 		public int MaxFriend = 50, MaxChatTab = 3, FriendGiftGold = 1000;
 		public List<Quest> LifeQuests = new List<Quest>(), Achievements = new List<Quest>();
 		public List<CharmGift> CharmGifts = new List<CharmGift>();
+		public List<BattleUserQuest> BattleQuests = new List<BattleUserQuest>();
+		public List<int> LevelUpRewards = new List<int>();   // suite_common id given at each new level (by level - 2, the last for higher levels)
 	}
 
 	public partial class Server
 	{
-		// The seat of a battle-zone session (its place in its battle room); the battle handlers may set their own.
-		public Func<Session, int> BattleStation = s => s.Rooms.Count == 0 ? 0 : s.Rooms[0].Users.IndexOf(s);
+		// The seat of a battle-zone session: its place in its battle room (Battle.cs).
+		public int BattleStation(Session s) { var room = RoomOf(s); return room == null ? 0 : room.StationOf(s); }
 
 		partial void InitSocial()
 		{
@@ -88,15 +96,30 @@ namespace GameServer
 				reply.PutLong("charm_add", gift.Charm);
 				s.Send("USER_SEND_GIFT", reply);
 				Session from = Battle.FindPlayer(me.Id), to = Battle.FindPlayer(o.Id);
-				if (from != null && to != null && from.Rooms.Count > 0 && from.Rooms[0].Users.Contains(to))
-					foreach (var u in from.Rooms[0].Users) u.Send("SEND_GIFT_EFFECT", Sfs.Obj("ec", 0, "shop_id", gift.ItemId, "from", BattleStation(from), "to", BattleStation(to)));
+				var room = from == null ? null : RoomOf(from);
+				if (room != null && to != null && room.Users.Contains(to))
+					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("SEND_GIFT_EFFECT", Sfs.Obj("ec", 0, "shop_id", gift.ItemId, "from", BattleStation(from), "to", BattleStation(to)));
 			};
 			Battle.Handlers["USER_CHAT"] = (s, p) =>
 			{
 				int id = p.GetInt("id");
 				var push = Sfs.Obj("ec", 0, "id", id, "UserID", s.Player.Id, "StationID", BattleStation(s));
-				if (s.Rooms.Count == 0) s.Send("USER_CHAT", push);
-				else foreach (var u in s.Rooms[0].Users) u.Send("USER_CHAT", push);
+				var room = RoomOf(s);
+				if (room == null) s.Send("USER_CHAT", push);
+				else foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CHAT", push);
+			};
+			// the lucky spin of a finished in-battle quest: one drop from the room's random, paid once; the quest starts over (shown at the next catch)
+			Battle.Handlers["LUCKY_MATCH_SPIN"] = (s, p) =>
+			{
+				var pl = s.Player;
+				var q = State.BattleQuests.FirstOrDefault(x => x.Id == p.GetInt("ID"));
+				var room = RoomOf(s);
+				if (q == null || room == null || q.Drops.Count == 0) { s.Error("LUCKY_MATCH_SPIN", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				if (pl.BattleQuestProgress.GetValueOrDefault(q.Id) < q.Quantity) { s.Error("LUCKY_MATCH_SPIN", "ID_GUI_QUEST_NOT_FINISHED"); return; }
+				var drop = q.Drops[room.Random.Next(q.Drops.Count)];
+				pl.BattleQuestProgress[q.Id] = 0;
+				pl.Gold += drop.Gold;
+				s.Send("LUCKY_MATCH_SPIN", Sfs.Obj("ec", 0, "ID", q.Id, "idSuiteDropRate", drop.Id, "Gold", pl.Gold));
 			};
 
 			Lobby.Handlers["GET_LIST_LIFE_QUEST"] = (s, p) =>
@@ -115,6 +138,30 @@ namespace GameServer
 			Lobby.Handlers["USER_INFO_FULL_VIEW_NOTIFY"] = (s, p) => s.Send("USER_INFO_FULL_VIEW_NOTIFY", Sfs.Obj("ec", 0,
 				"quest", Claimable(s.Player, State.LifeQuests, s.Player.QuestsReceived) ? 1 : 0,
 				"achievement", Claimable(s.Player, State.Achievements, s.Player.AchievementsReceived) ? 1 : 0));
+		}
+
+		SFSObject BattleQuestsOf(Player pl)
+		{
+			return Sfs.Obj("ec", 0, "items", State.BattleQuests.Select(q => Sfs.Obj("ID", q.Id, "group_id", q.GroupId, "quest_target", q.Target,
+				"current_quantity", Math.Min(q.Quantity, pl.BattleQuestProgress.GetValueOrDefault(q.Id)), "quest_quantity", q.Quantity, "suite_drop_rate", q.SuiteDropRate)));
+		}
+
+		// Battle.cs: a player took a seat (their in-battle quests) / caught a fish of `kind`, having been at `level` before.
+		void BattleQuestsOnSeat(Session s) { if (State.BattleQuests.Count > 0) s.Send("BATTLE_USER_QUEST", BattleQuestsOf(s.Player)); }
+
+		void BattleCaught(Player pl, int kind, int level)
+		{
+			var s = Battle.FindPlayer(pl.Id);
+			var done = false;
+			foreach (var q in State.BattleQuests.Where(x => x.Target == kind && pl.BattleQuestProgress.GetValueOrDefault(x.Id) < x.Quantity))
+				done |= (pl.BattleQuestProgress[q.Id] = pl.BattleQuestProgress.GetValueOrDefault(q.Id) + 1) == q.Quantity;
+			var room = s == null ? null : RoomOf(s);
+			if (room == null) return;
+			if (State.BattleQuests.Any(x => x.Target == kind)) s.Send("BATTLE_USER_QUEST", BattleQuestsOf(pl));
+			if (done) s.Send("NOTIFY_USER_FINISH_QUEST", Sfs.Obj("ec", 0, "StationID", room.StationOf(s)));
+			if (pl.Level > level && State.LevelUpRewards.Count > 0)
+				s.Send("LEVEL_UP_REWARD", Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "reward", Enumerable.Range(level + 1, pl.Level - level)
+					.Select(l => Sfs.Obj("Level", l, "suite_common_id", State.LevelUpRewards[Math.Min(l - 2, State.LevelUpRewards.Count - 1)]))));
 		}
 
 		public const int InviteFriends = 6;   // Constants.Achievement.InviteFriends

@@ -6,14 +6,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs K-01..K-05 and L-01..L-04: friends, private chat, the other player's info, the user info tabs, quests and achievements.
+// Jobs K-01..K-06 and L-01..L-06: friends, private chat, the other player's info and quick chat in battle, the user info tabs,
+// quests and achievements, the level-up popup and the in-battle quest.
 public class SocialTests
 {
 	const string Friend = "BCViewHelper/Popup/FriendView";
 
-	static GameServer.Server LogIn(string user = "player1")
+	static GameServer.Server LogIn(string user = "player1", Action<GameServer.GameState> setup = null)
 	{
 		var server = Play.Start();
+		if (setup != null) server.Locked(setup);
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
 		Play.Do("click Login/TapToStart");
 		Play.Do("type Login/LoginView/inputAccount " + user);
@@ -43,7 +45,8 @@ public class SocialTests
 		var result = Play.Do("click " + path);
 		Assert.True(result.StartsWith("clicked "), result);
 		Play.Until(() => false, wait);
-		var thrown = Debug.Errors.Skip(errors).Where(e => e.Contains("Exception")).ToList();
+		List<string> thrown;
+		lock (Debug.Errors) thrown = Debug.Errors.Skip(errors).Where(e => e.Contains("Exception")).ToList();
 		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
@@ -304,34 +307,111 @@ public class SocialTests
 		Eventually(() => Assert.Equal(new[] { "achi_2" }, Trophies()));
 	}
 
-	// K-05/K-06 without the battle view: the info and charm gift the other player's popup asks for, and the pushes to the battle room.
-	[Fact]
-	public void OtherPlayersInfoCharmGiftAndQuickChatReachTheBattleRoom()
+	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_", Other = "BCViewHelper/Popup/OtherUserInfo";
+
+	// From the start into a battle seat as player1 (kind 1 fish always caught); with `other`, player2 takes seat 1 over its own client.
+	static GameServer.Server Battle(List<string> other = null, Action<GameServer.GameState> setup = null)
 	{
-		var server = LogIn();
-		server.Locked(st => server.Battle.AddRoom("room1"));
-		List<string> mine = new List<string>(), theirs = new List<string>();
-		var me = User(server, "player1", GameServer.Server.BattleZone, "room1", mine);
-		var other = User(server, "player2", GameServer.Server.BattleZone, "room1", theirs);
-		Dictionary<string, object> info = null, gift = null;
-		BCGameService.Api.GetOtherUserInfo(r => info = r, 1002);
-		Assert.True(Play.Until(() => info != null, 5));
-		Assert.Equal("Player Two", info["nick"]);
-		Assert.Equal((int)EnumFriendStatus.Friend, info["friend_status"]);
-		Assert.Equal(11, ((Dictionary<string, object>)((List<object>)info["list_charm_gift"])[0])["ItemID"]);
+		var server = LogIn(setup: st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; if (setup != null) setup(st); });
+		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));   // (entering logs a missing gun prefab of the battle's own)
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0, 10), "no battle");
+		if (other == null) return server;
+		server.Locked(st => st.FindAccount("player2").Token = "token-2");
+		var client = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		client.RegisterDispatchEvent((cmd, data, reply) => other.Add(cmd + " " + string.Join(",", data.Select(kv => kv.Key + "=" + kv.Value))));
+		client.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(st => server.Battle.Find("player2") != null)));
+		client.Send("QUICK_PLAY");
+		client.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Text(Seat + "1/NameText") == "Player Two"));
+		return server;
+	}
 
-		BCGameService.Api.SendOtherUserGift(r => gift = r, 1002, 11);
-		Assert.True(Play.Until(() => { other.ProcessEvents(); return gift != null && theirs.Any(m => m.StartsWith("SEND_GIFT_EFFECT")); }, 5));
-		Assert.Equal(5L, gift["charm_add"]);
-		Assert.Equal(5, gift["charm"]);
-		Assert.Equal(2, server.Locked(st => st.FindAccount("player1").Player.Items.First(i => i.Id == 11).Quantity));
-		Assert.Matches("SEND_GIFT_EFFECT.*shop_id.*11.*from.*0.*to.*1", theirs.First(m => m.StartsWith("SEND_GIFT_EFFECT")).Replace("\n", " "));
+	static void CatchFish()
+	{
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		Play.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
+	}
 
-		var chat = new Sfs2X.Entities.Data.SFSObject();
-		chat.PutInt("id", 2);
-		other.Send(new Sfs2X.Requests.ExtensionRequest("USER_CHAT", chat));
-		Assert.True(Play.Until(() => { me.ProcessEvents(); return mine.Any(m => m.StartsWith("USER_CHAT")); }, 5));
-		Assert.Matches("id.*2.*UserID.*1002.*StationID.*1", mine.Last(m => m.StartsWith("USER_CHAT")).Replace("\n", " "));
-		me.Disconnect(); other.Disconnect();
+	// K-05: a seat's avatar opens that player's info; a charm gift raises their charm and flies to their seat; the friend buttons.
+	[Fact]
+	public void AnotherSeatsAvatarShowsTheirInfoWithCharmGiftAndFriendButtons()
+	{
+		List<string> theirs = new List<string>();
+		var server = Battle(theirs);
+		Click(Seat + "1/AvatarImage");
+		Eventually(() => Assert.Equal("Player Two", Text(Other + "/NameText")));
+		Assert.Equal("Mị lực: 0", Text(Other + "/CharmText"));
+		Assert.Equal("Cấp: " + server.Locked(st => st.FindPlayer(1002).Level), Text(Other + "/LevelText"));
+		Assert.True(Play.Shown(Other + "/btnUnFriend") && !Play.Shown(Other + "/btnAddFriend"));
+		Click(Other + "/Scroller/_Container/_Line0/_Cell0/ID_11");
+		Eventually(() => Assert.Equal("Mị lực: 5", Text(Other + "/CharmText")));
+		Assert.Equal(2, server.Locked(st => st.FindPlayer(1001).Items.First(i => i.Id == 11).Quantity));
+		Eventually(() => Assert.NotNull(Play.Find("BCViewHelper/Battle/Battle/TopPriorityContent/GiftItemUserVisible")));
+		Eventually(() => Assert.Contains("SEND_GIFT_EFFECT ec=0,shop_id=11,from=0,to=1", theirs));
+		Click(Other + "/btnUnFriend");
+		Eventually(() => Assert.DoesNotContain(1002, server.Locked(st => st.FindPlayer(1001).Friends.ToList())));
+		Assert.True(Play.Shown(Other + "/btnAddFriend"));
+		Click(Other + "/btnAddFriend");
+		Eventually(() => Assert.Contains(1001, server.Locked(st => st.FindPlayer(1002).FriendRequests.ToList())));
+		Click(Other + "/Closebtn");
+		Assert.False(Play.Shown(Other));
+	}
+
+	// K-06: a quick chat line shows as a bubble over the sender's seat, for everyone in the room.
+	[Fact]
+	public void QuickChatShowsABubbleOverTheSendersSeatForTheRoom()
+	{
+		List<string> theirs = new List<string>();
+		Battle(theirs);
+		Click(Seat + "0/ChatButton");
+		Click("BCViewHelper/Popup/ChatView/Scroller/_Container/_Line0/_Cell1");
+		Assert.Equal("Bắn hay quá!", Text(Seat + "0/ChatBox/ChatText"));
+		Assert.NotNull(Play.Find(Seat + "0/ChatBox/ChatEmotion/Emotion_2(Clone)"));
+		Assert.False(Play.Shown("BCViewHelper/Popup/ChatView"));
+		Eventually(() => Assert.Contains("USER_CHAT ec=0,id=2,UserID=1001,StationID=0", theirs));
+		Play.Until(() => false, 3.5f);
+		Assert.False(Play.Shown(Seat + "0/ChatBox"));
+		Play.Find("player2").GetComponent<SmartfoxServerClient>().Send("USER_CHAT", "id", 1);
+		Eventually(() => Assert.Equal("Xin chào!", Text(Seat + "1/ChatBox/ChatText")));
+	}
+
+	// L-05: the catch that brings the next level shows the level-up popup with the level's reward.
+	[Fact]
+	public void ACatchThatLevelsUpShowsTheLevelUpPopup()
+	{
+		var server = Battle(setup: st => st.FindPlayer(1001).Exp = st.LevelTotalExp(5) - 1);
+		CatchFish();
+		Eventually(() => Assert.Equal("6", Text("BCViewHelper/Popup/LevelUpView/LevelText")));
+		Assert.Equal(6, server.Locked(st => st.FindPlayer(1001).Level));
+		Eventually(() => Assert.Equal("vàng x2,000", Text("BCViewHelper/Popup/LevelUpView/RewardText")));
+		Click("BCViewHelper/Popup/LevelUpView/CloseButton");
+		Assert.False(Play.Shown("BCViewHelper/Popup/LevelUpView"));
+	}
+
+	// L-06: catches count for the in-battle quest; the finished quest notifies the seat and its lucky card pays once.
+	[Fact]
+	public void InBattleQuestCountsCatchesAndItsLuckySpinPaysOnce()
+	{
+		var server = Battle();
+		const string Quest = "BCViewHelper/Battle/Battle/UserQuest";
+		Click("BCViewHelper/Battle/Battle/UserQuestButton");
+		Assert.Equal("0/2", Text(Quest + "/ProgressText"));
+		Assert.Equal("Đồng", Text(Quest + "/Tabs_0/TabText"));
+		Click(Quest + "/Panel/CardButton");
+		Assert.Equal("", Text(Quest + "/RewardText"));
+		CatchFish();
+		Eventually(() => Assert.Equal("1/2", Text(Quest + "/ProgressText")));
+		Assert.False(Play.Shown(Seat + "0/NotifyIcon"));
+		CatchFish();
+		Eventually(() => Assert.Equal("2/2", Text(Quest + "/ProgressText")));
+		Assert.True(Play.Shown(Seat + "0/NotifyIcon"));
+		long gold = server.Locked(st => st.FindPlayer(1001).Gold);
+		Click(Quest + "/Panel/CardButton");
+		Eventually(() => Assert.Equal("vàng x500", Text(Quest + "/RewardText")));
+		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
+		Assert.Equal(0, server.Locked(st => st.FindPlayer(1001).BattleQuestProgress[1]));
 	}
 }

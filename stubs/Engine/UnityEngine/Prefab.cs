@@ -15,7 +15,8 @@
 //                                    array/list of them, the paths separated by ',' (an inspector list of objects placed anywhere);
 //                                    null leaves a GameObject/Component member empty (set after the automatic filling)
 //   <path> -> <Method>               Button.onClick wiring: the Button at <path> (added if missing) calls <Method>() on the first
-//                                    component of the root that has such a method; kept by Instantiate (like a persistent call)
+//                                    component of the root that has such a method, else of the nearest parent of <path> that
+//                                    has it; kept by Instantiate (like a persistent call)
 // Inspector references: after the components and the reference 'set's, every public or [SerializeField] field (not [HideInInspector])
 // of a game component whose type is GameObject or a concrete Component type (Graphic -> Image, Selectable -> Button,
 // Collider -> BoxCollider) and that is still null gets a child GameObject named after the field (an existing child of that
@@ -149,7 +150,10 @@ namespace UnityEngine
             var arrow = line.IndexOf("->");
             var go = Resolve(root, line.Substring(0, arrow));
             var method = line.Substring(arrow + 2).Trim();
-            foreach (var c in root.components)
+            // the root's components first, then those of the button's own parents (a seat's handler inside a view), nearest first
+            var owners = new List<Component>(root.components);
+            for (var t = go.transform.parent; t != null && t != root.transform; t = t.parent) owners.AddRange(t.gameObject.components);
+            foreach (var c in owners)
                 for (var t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 {
                     var m = t.GetMethod(method, All, null, Type.EmptyTypes, null);
@@ -157,7 +161,7 @@ namespace UnityEngine
                     (go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddPersistent(c, m);
                     return;
                 }
-            throw new FormatException("no component of the root has a method " + method + "()");
+            throw new FormatException("no component of the root or the button's parents has a method " + method + "()");
         }
 
         // set <path> <member> <value>; with refsOnly, applies only members of GameObject/Component type and says whether it did.
