@@ -46,7 +46,7 @@ public class SocialTests
 		Assert.True(result.StartsWith("clicked "), result);
 		Play.Until(() => false, wait);
 		List<string> thrown;
-		lock (Debug.Errors) thrown = Debug.Errors.Skip(errors).Where(e => e.Contains("Exception")).ToList();
+		lock (Debug.Errors) thrown = Debug.Errors.Skip(errors).Where(e => e != null && e.Contains("Exception")).ToList();
 		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
@@ -346,7 +346,7 @@ public class SocialTests
 		Assert.Equal("Mị lực: 0", Text(Other + "/CharmText"));
 		Assert.Equal("Cấp: " + server.Locked(st => st.FindPlayer(1002).Level), Text(Other + "/LevelText"));
 		Assert.True(Play.Shown(Other + "/btnUnFriend") && !Play.Shown(Other + "/btnAddFriend"));
-		Click(Other + "/Scroller/_Container/_Line0/_Cell0/ID_11");
+		Click(Other + "/Scroller/_Container/_Line0/_Cell0/ID_11", 0.2f);
 		Eventually(() => Assert.Equal("Mị lực: 5", Text(Other + "/CharmText")));
 		Assert.Equal(2, server.Locked(st => st.FindPlayer(1001).Items.First(i => i.Id == 11).Quantity));
 		Eventually(() => Assert.NotNull(Play.Find("BCViewHelper/Battle/Battle/TopPriorityContent/GiftItemUserVisible")));
@@ -384,6 +384,7 @@ public class SocialTests
 	{
 		var server = Battle(setup: st => st.FindPlayer(1001).Exp = st.LevelTotalExp(5) - 1);
 		CatchFish();
+		Play.Until(() => false, 2); lock (Debug.Errors) Assert.Empty(Debug.Errors.Where(e => e != null && e.Contains("Exception") && !e.Contains("SaveGun")));
 		Eventually(() => Assert.Equal("6", Text("BCViewHelper/Popup/LevelUpView/LevelText")));
 		Assert.Equal(6, server.Locked(st => st.FindPlayer(1001).Level));
 		Eventually(() => Assert.Equal("vàng x2,000", Text("BCViewHelper/Popup/LevelUpView/RewardText")));
