@@ -27,6 +27,7 @@ namespace GameServer
 	// (ids of the client's suite_drop_rate SuiteDropRate items, each paying Gold).
 	public class BattleUserQuest { public int Id, GroupId, Target, Quantity, SuiteDropRate; public List<BattleQuestDrop> Drops = new List<BattleQuestDrop>(); }
 	public class BattleQuestDrop { public int Id; public long Gold; }
+	public class LevelUpReward { public int SuiteCommon; public long Gold; }   // the client's suite_common row and the gold it holds
 
 	public partial class GameState
 	{
@@ -34,7 +35,7 @@ namespace GameServer
 		public List<Quest> LifeQuests = new List<Quest>(), Achievements = new List<Quest>();
 		public List<CharmGift> CharmGifts = new List<CharmGift>();
 		public List<BattleUserQuest> BattleQuests = new List<BattleUserQuest>();
-		public List<int> LevelUpRewards = new List<int>();   // suite_common id given at each new level (by level - 2, the last for higher levels)
+		public List<LevelUpReward> LevelUpRewards = new List<LevelUpReward>();   // given at each new level (by level - 2, the last for higher levels)
 	}
 
 	public partial class Server
@@ -159,9 +160,10 @@ namespace GameServer
 			if (room == null) return;
 			if (State.BattleQuests.Any(x => x.Target == kind)) s.Send("BATTLE_USER_QUEST", BattleQuestsOf(pl));
 			if (done) s.Send("NOTIFY_USER_FINISH_QUEST", Sfs.Obj("ec", 0, "StationID", room.StationOf(s)));
-			if (pl.Level > level && State.LevelUpRewards.Count > 0)
-				s.Send("LEVEL_UP_REWARD", Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "reward", Enumerable.Range(level + 1, pl.Level - level)
-					.Select(l => Sfs.Obj("Level", l, "suite_common_id", State.LevelUpRewards[Math.Min(l - 2, State.LevelUpRewards.Count - 1)]))));
+			if (pl.Level <= level || State.LevelUpRewards.Count == 0) return;
+			var rewards = Enumerable.Range(level + 1, pl.Level - level).Select(l => new { l, r = State.LevelUpRewards[Math.Min(l - 2, State.LevelUpRewards.Count - 1)] }).ToList();
+			pl.Gold += rewards.Sum(x => x.r.Gold);
+			s.Send("LEVEL_UP_REWARD", Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "reward", rewards.Select(x => Sfs.Obj("Level", x.l, "suite_common_id", x.r.SuiteCommon))));
 		}
 
 		public const int InviteFriends = 6;   // Constants.Achievement.InviteFriends

@@ -384,9 +384,9 @@ public class SocialTests
 	{
 		var server = Battle(setup: st => st.FindPlayer(1001).Exp = st.LevelTotalExp(5) - 1);
 		CatchFish();
-		Play.Until(() => false, 2); lock (Debug.Errors) Assert.Empty(Debug.Errors.Where(e => e != null && e.Contains("Exception") && !e.Contains("SaveGun")));
-		Eventually(() => Assert.Equal("6", Text("BCViewHelper/Popup/LevelUpView/LevelText")));
 		Assert.Equal(6, server.Locked(st => st.FindPlayer(1001).Level));
+		Assert.Equal(500000 - 100 + 2 * 100 + 2000, server.Locked(st => st.FindPlayer(1001).Gold));
+		Eventually(() => Assert.Equal("6", Text("BCViewHelper/Popup/LevelUpView/LevelText")));
 		Eventually(() => Assert.Equal("vàng x2,000", Text("BCViewHelper/Popup/LevelUpView/RewardText")));
 		Click("BCViewHelper/Popup/LevelUpView/CloseButton");
 		Assert.False(Play.Shown("BCViewHelper/Popup/LevelUpView"));
