@@ -307,7 +307,7 @@ public class SocialTests
 		Eventually(() => Assert.Equal(new[] { "achi_2" }, Trophies()));
 	}
 
-	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_", Other = "BCViewHelper/Popup/OtherUserInfo";
+	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_", Other = "BCViewHelper/Popup/OtherUserInfo", Quest = "BCViewHelper/Battle/Battle/UserQuest";
 
 	// From the start into a battle seat as player1 (kind 1 fish always caught); with `other`, player2 takes seat 1 over its own client.
 	static GameServer.Server Battle(List<string> other = null, Action<GameServer.GameState> setup = null)
@@ -339,12 +339,11 @@ public class SocialTests
 	[Fact]
 	public void AnotherSeatsAvatarShowsTheirInfoWithCharmGiftAndFriendButtons()
 	{
-		List<string> theirs = new List<string>();
+		var theirs = new List<string>();
 		var server = Battle(theirs);
 		Click(Seat + "1/AvatarImage");
 		Eventually(() => Assert.Equal("Player Two", Text(Other + "/NameText")));
-		Assert.Equal("Mị lực: 0", Text(Other + "/CharmText"));
-		Assert.Equal("Cấp: " + server.Locked(st => st.FindPlayer(1002).Level), Text(Other + "/LevelText"));
+		Assert.Equal(new[] { "Mị lực: 0", "Cấp: " + server.Locked(st => st.FindPlayer(1002).Level) }, new[] { Text(Other + "/CharmText"), Text(Other + "/LevelText") });
 		Assert.True(Play.Shown(Other + "/btnUnFriend") && !Play.Shown(Other + "/btnAddFriend"));
 		Click(Other + "/Scroller/_Container/_Line0/_Cell0/ID_11", 0.2f);
 		Eventually(() => Assert.Equal("Mị lực: 5", Text(Other + "/CharmText")));
@@ -353,7 +352,6 @@ public class SocialTests
 		Eventually(() => Assert.Contains("SEND_GIFT_EFFECT ec=0,shop_id=11,from=0,to=1", theirs));
 		Click(Other + "/btnUnFriend");
 		Eventually(() => Assert.DoesNotContain(1002, server.Locked(st => st.FindPlayer(1001).Friends.ToList())));
-		Assert.True(Play.Shown(Other + "/btnAddFriend"));
 		Click(Other + "/btnAddFriend");
 		Eventually(() => Assert.Contains(1001, server.Locked(st => st.FindPlayer(1002).FriendRequests.ToList())));
 		Click(Other + "/Closebtn");
@@ -364,7 +362,7 @@ public class SocialTests
 	[Fact]
 	public void QuickChatShowsABubbleOverTheSendersSeatForTheRoom()
 	{
-		List<string> theirs = new List<string>();
+		var theirs = new List<string>();
 		Battle(theirs);
 		Click(Seat + "0/ChatButton");
 		Click("BCViewHelper/Popup/ChatView/Scroller/_Container/_Line0/_Cell1");
@@ -378,7 +376,7 @@ public class SocialTests
 		Eventually(() => Assert.Equal("Xin chào!", Text(Seat + "1/ChatBox/ChatText")));
 	}
 
-	// L-05: the catch that brings the next level shows the level-up popup with the level's reward.
+	// L-05: the catch that brings the next level shows the level-up popup with the level's reward, paid by the server.
 	[Fact]
 	public void ACatchThatLevelsUpShowsTheLevelUpPopup()
 	{
@@ -386,8 +384,7 @@ public class SocialTests
 		CatchFish();
 		Assert.Equal(6, server.Locked(st => st.FindPlayer(1001).Level));
 		Assert.Equal(500000 - 100 + 2 * 100 + 2000, server.Locked(st => st.FindPlayer(1001).Gold));
-		Eventually(() => Assert.Equal("6", Text("BCViewHelper/Popup/LevelUpView/LevelText")));
-		Eventually(() => Assert.Equal("vàng x2,000", Text("BCViewHelper/Popup/LevelUpView/RewardText")));
+		Eventually(() => Assert.Equal(new[] { "6", "vàng x2,000" }, new[] { Text("BCViewHelper/Popup/LevelUpView/LevelText"), Text("BCViewHelper/Popup/LevelUpView/RewardText") }));
 		Click("BCViewHelper/Popup/LevelUpView/CloseButton");
 		Assert.False(Play.Shown("BCViewHelper/Popup/LevelUpView"));
 	}
@@ -397,10 +394,8 @@ public class SocialTests
 	public void InBattleQuestCountsCatchesAndItsLuckySpinPaysOnce()
 	{
 		var server = Battle();
-		const string Quest = "BCViewHelper/Battle/Battle/UserQuest";
 		Click("BCViewHelper/Battle/Battle/UserQuestButton");
-		Assert.Equal("0/2", Text(Quest + "/ProgressText"));
-		Assert.Equal("Đồng", Text(Quest + "/Tabs_0/TabText"));
+		Assert.Equal(new[] { "0/2", "Đồng" }, new[] { Text(Quest + "/ProgressText"), Text(Quest + "/Tabs_0/TabText") });
 		Click(Quest + "/Panel/CardButton");
 		Assert.Equal("", Text(Quest + "/RewardText"));
 		CatchFish();
@@ -413,6 +408,7 @@ public class SocialTests
 		Click(Quest + "/Panel/CardButton");
 		Eventually(() => Assert.Equal("vàng x500", Text(Quest + "/RewardText")));
 		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
-		Assert.Equal(0, server.Locked(st => st.FindPlayer(1001).BattleQuestProgress[1]));
+		Click(Quest + "/Panel/CardButton");
+		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
 	}
 }

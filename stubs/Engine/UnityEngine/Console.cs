@@ -27,7 +27,7 @@ namespace UnityEngine
                 var text = Execute(line);
                 if (text.Length > 0) output.WriteLine(text);
                 if (!Application.QuitRequested) Loop.Run(0.2f);
-                for (; seenErrors < Debug.Errors.Count; seenErrors++) output.WriteLine("! " + Debug.Errors[seenErrors]);
+                for (; seenErrors < Debug.Errors.Count; seenErrors++) output.WriteLine("! " + Debug.Errors[seenErrors].Split('\n')[0]);
                 output.Flush();
             }
         }
