@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (not the real server): friends (list, requests, recommend, search, gifts, remove), the
-// other player's info and charm gifts, life quests, achievements and the achievement title (lobby zone), and the in-battle
-// quick chat (battle zone). Private messages go player to player over the chat zone (Zones.cs relays them).
+// other player's info and charm gifts, life quests, achievements and the achievement title (lobby zone), and in the battle
+// zone (the seats of Battle.cs's rooms): the quick chat, the gift effect between seats, the in-battle user quests with their
+// lucky spin, the level-up reward. Private messages go player to player over the chat zone (Zones.cs relays them).
 using System;
 using System.Collections.Generic;
 using System.Linq;
