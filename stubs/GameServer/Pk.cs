@@ -2,7 +2,7 @@
 // the seed's PK event runs; web GET_PK_INFO hands out the PK zone; in that zone PK_JOIN_MATCH_MAKING takes the fee and queues
 // the player; MinUsers waiting players (server-played "bots" accounts fill in while they are offline) open a waiting room
 // (PK_ROOM_WAIT_INFO / USER_JOIN / USER_LEFT / CANCEL) that starts the battle (PK_BATTLE_START) after RoomSeconds; in the
-// battle PK_ENTER, PK_USER_FIRE (one bullet of the ammo), PK_USER_CATCH_FISH (points), PK_USER_QUIT_BATTLE; after
+// battle PK_ENTER, fish as in a battle-zone room, PK_USER_FIRE (one bullet of the ammo), PK_USER_CATCH_FISH (points), PK_USER_QUIT_BATTLE; after
 // BattleSeconds, or when no player is left, PK_BATTLE_END ranks the seats by points and pays the prize pool.
 using System;
 using System.Collections.Generic;
@@ -35,6 +35,7 @@ namespace GameServer
 		public bool Started;
 		public DateTime Deadline;
 		public Timer Timer;
+		public BattleRoom Sea;   // the fish of the battle, as in a battle-zone room (its seats: the PK sessions in the battle)
 		public PkSeat Seat(Session s) { return Seats.FirstOrDefault(x => x.Session == s); }
 	}
 
@@ -100,6 +101,10 @@ namespace GameServer
 				s.Send("LOGIN_BATTLE", me);
 				s.Send("PK_ROOM_INFO", Sfs.Obj("ec", 0, "UserInfoInDesk", room.Seats.Where(x => x != seat && !x.Quit).Select(PkDesk),
 					"total_player", room.Seats.Count, "rank", PkRank(room, seat), "timeLeft", PkSecondsLeft(room)));
+				room.Sea.Seats[seat.Station] = s; s.Ready = true;
+				var alive = room.Sea.Fish.Values.Where(f => f.BornMs + State.Battle.FishLifeMs > NowMs()).ToList();
+				if (alive.Count > 0) s.Send("SPAWN_FISH", SpawnFish(alive));
+				TopUpFish(room.Sea);
 			};
 
 			Pk.Handlers["PK_USER_FIRE"] = (s, p) =>
@@ -110,19 +115,20 @@ namespace GameServer
 				seat.Bullets--; seat.Fired++;
 				PkBroadcast(room, "PK_USER_FIRE", Sfs.Obj("ec", 0, "StationID", seat.Station, "GunID", p.GetInt("GunID"), "BulletMultiple", p.GetInt("BulletMultiple"),
 					"Angle", p.ContainsKey("Angle") ? Convert.ToSingle(p.GetData("Angle").Data) : 0f, "LockedFishID", p.GetInt("LockedFishID"), "bullet_left", seat.Bullets));
+				TopUpFish(room.Sea);
 			};
 
-			// One bullet catches at most one fish: a catch counts only for a bullet fired and not yet spent on a catch.
+			// One bullet catches at most one fish of the room's sea: a catch counts only for a bullet fired and not yet spent on a catch.
 			Pk.Handlers["PK_USER_CATCH_FISH"] = (s, p) =>
 			{
 				PkRoom room; var seat = PkSeatOf(s, "PK_USER_CATCH_FISH", out room);
 				if (seat == null) return;
 				long reward = 0;
-				if (seat.Caught < seat.Fired && p.GetInt("FishID") > 0) { seat.Caught++; reward = State.PkEvent.CatchPoints * Math.Max(1, p.GetInt("BulletMultiple")); }
+				if (seat.Caught < seat.Fired && room.Sea.Fish.Remove(p.GetInt("FishID"))) { seat.Caught++; reward = State.PkEvent.CatchPoints * Math.Max(1, p.GetInt("BulletMultiple")); }
 				seat.Points += reward;
 				PkBroadcast(room, "PK_USER_CATCH_FISH", Sfs.Obj("ec", 0, "StationID", seat.Station, "GunID", p.GetInt("GunID"), "FishID", reward > 0 ? p.GetInt("FishID") : 0,
 					"GoldReward", 0L, "pk_point_reward", reward, "TotalGold", seat.Bullets, "Level", seat.Player.Level, "Exp", (long)seat.Player.Exp, "energy", 0));
-				if (reward > 0) PkPoints(room, seat);
+				if (reward > 0) { PkPoints(room, seat); TopUpFish(room.Sea); }
 			};
 
 			Pk.Handlers["PK_USER_CATCH_SPECIAL_FISH"] = (s, p) =>
@@ -132,10 +138,10 @@ namespace GameServer
 				var d = p.GetData("ids");
 				var ids = d == null ? new int[0] : d.Data is ISFSArray a ? Enumerable.Range(0, a.Size()).Select(a.GetInt).ToArray() : p.GetIntArray("ids");
 				var caught = new List<SFSObject>();
-				if (seat.Caught < seat.Fired && p.GetInt("FishID") > 0)
+				if (seat.Caught < seat.Fired && room.Sea.Fish.Remove(p.GetInt("FishID")))
 				{
 					seat.Caught++;
-					foreach (var id in new[] { p.GetInt("FishID") }.Concat(ids).Distinct())
+					foreach (var id in new[] { p.GetInt("FishID") }.Concat(ids.Where(room.Sea.Fish.Remove)).Distinct())
 						caught.Add(Sfs.Obj("FishID", id, "GoldReward", 0L, "pk_point_reward", (long)State.PkEvent.CatchPoints));
 					seat.Points += State.PkEvent.CatchPoints * caught.Count;
 				}
@@ -154,6 +160,7 @@ namespace GameServer
 				PkRoom room; var seat = PkSeatOf(s, "PK_USER_QUIT_BATTLE", out room);
 				if (seat == null) return;
 				seat.Quit = true;
+				room.Sea.Seats[seat.Station] = null;
 				s.Send("PK_USER_QUIT_BATTLE", Sfs.Obj("ec", 0, "StationID", seat.Station));
 				if (!room.Seats.Any(x => x.Session != null && !x.Quit)) PkEnd(room);
 			};
@@ -214,6 +221,7 @@ namespace GameServer
 		void PkStart(PkRoom room)
 		{
 			room.Started = true;
+			room.Sea = new BattleRoom { Id = -room.Id, Seats = new Session[4], Random = new Random(State.Battle.Seed + room.Id) };
 			room.Deadline = DateTime.UtcNow.AddSeconds(State.PkEvent.BattleSeconds);
 			foreach (var x in room.Seats) if (x.Session != null) x.Session.Send("PK_BATTLE_START", Sfs.Obj("ec", 0, "id", room.Id));
 			room.Timer.Dispose();
@@ -229,7 +237,7 @@ namespace GameServer
 			var room = State.PkRooms.FirstOrDefault(r => r.Seat(s) != null);
 			if (room == null) return;
 			var seat = room.Seat(s);
-			if (room.Started) { seat.Session = null; if (!room.Seats.Any(x => x.Session != null && !x.Quit)) PkEnd(room); return; }
+			if (room.Started) { seat.Session = null; room.Sea.Seats[seat.Station] = null; if (!room.Seats.Any(x => x.Session != null && !x.Quit)) PkEnd(room); return; }
 			room.Seats.Remove(seat); room.Paid -= e.Fee; PayPk(s.Player, e.Fee);
 			if (room.Seats.Count(x => x.Session != null) > 0 && room.Seats.Count >= e.MinUsers)
 			{

@@ -62,7 +62,7 @@ public class PkTests
 		public Dictionary<string, object> Last(string cmd) { return Got.LastOrDefault(x => x.Key == cmd).Value; }
 		public Dictionary<string, object> Wait(string cmd, int from = 0)
 		{
-			Play.Until(() => Got.Skip(from).Any(x => x.Key == cmd), 120);
+			Real(() => Got.Skip(from).Any(x => x.Key == cmd), 120);
 			return Got.Skip(from).FirstOrDefault(x => x.Key == cmd).Value;
 		}
 		public Dictionary<string, object> Ask(string cmd, params object[] kv) { int n = Got.Count; Client.Send(cmd, kv); return Wait(cmd, n); }
@@ -73,6 +73,9 @@ public class PkTests
 	{
 		return Enumerable.Range(0, 4).Select(i => scroller + "/_Container/_Line0/_Cell" + i + "/" + text).Where(Play.Shown).Select(Text).ToArray();
 	}
+
+	// Frames of 1 ms: the game clock keeps to the server's real time (the fish are timed by it: one born over 5 s ago is gone).
+	static bool Real(Func<bool> condition, float seconds) { return Loop.RunUntil(condition, seconds, 0.001f); }
 
 	static int Int(Dictionary<string, object> d, string key) { return Convert.ToInt32(d[key]); }
 	static long Long(Dictionary<string, object> d, string key) { return Convert.ToInt64(d[key]); }
@@ -174,50 +177,80 @@ public class PkTests
 		Assert.Empty(server.Locked(s => s.PkRooms));
 	}
 
-	// player1 (the game) and player2 (a client) paired; the room starts the battle; player2 enters it.
-	static GameServer.Server Battle(out Other two, double battleSeconds = 60)
+	const string Battle = "BCViewHelper/Battle/Battle", Mine = Battle + "/UserInDeskList_1";   // player2 sat first: player1 at station 1
+
+	// player1 (the game) and player2 (a client) paired; the room starts the battle; both enter it; fish come.
+	static GameServer.Server PkBattle(out Other two, double battleSeconds = 60)
 	{
 		var server = LogIn("player1", s => { s.PkEvent.RoomSeconds = 0.5; s.PkEvent.BattleSeconds = battleSeconds; });
 		two = new Other(server, "player2");
 		two.Ask("PK_JOIN_MATCH_MAKING");
 		JoinPk();
 		int id = Int(two.Wait("PK_BATTLE_START"), "id");
-		Assert.True(Play.Until(() => !Play.Shown("BCViewHelper/Main/Central")));
 		Assert.Equal(id, Int(two.Ask("PK_ENTER", "id", id), "id"));
+		Assert.True(Real(() => !Play.Shown("BCViewHelper/Main/Central") && BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0, 30), "no fish");
 		return server;
 	}
 
+	static string At(BCFish fish)
+	{
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	static GameServer.PkSeat Seat(GameServer.Server server, int user) { return server.Locked(s => s.PkRooms.Single().Seats.Single(x => x.Player.Id == user)); }
+
 	[Fact]
-	public void PkBattleStartsAndScoresCatchesFromTheAmmo()
+	public void PkBattleShowsTheAmmoAndPkPointsAndScoresTheFishCaughtUntilOutOfBullets()
 	{
 		Other two;
-		var server = Battle(out two);
-		var me = two.Wait("LOGIN_BATTLE");
-		Assert.Equal(100, Long(me, "bullet_left"));
-		Assert.Equal(0, Long(me, "pk_point"));
-		var room = two.Wait("PK_ROOM_INFO");
-		Assert.Equal("Player One", ((Dictionary<string, object>)((List<object>)room["UserInfoInDesk"]).Single())["Nickname"]);
-		Assert.Equal(2, Int(room, "total_player"));
+		var server = PkBattle(out two);
+		Assert.Equal(GAME_STATE.PK, BCConfig.Api.GameState);
+		Assert.Equal("Player One", Text(Mine + "/NameText"));
+		Assert.Equal("100", Text(Mine + "/GoldText"));
+		Assert.True(Play.Until(() => Text(Battle + "/UserInDeskList_0/NameText") == "Player Two"));
+		Assert.Equal("2", Text(Battle + "/ChallengeTotalPlayerText"));
+		Assert.Equal("0", Text(Battle + "/ChallengeBattleGoldText"));
+		Assert.Equal(server.Locked(s => s.PkRooms.Single().Sea.Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
 
+		// the game fires at a fish: one bullet of the ammo; the catch scores PK points
+		for (int i = 0; i < 5 && !Play.Until(() => Seat(server, 1001).Points > 0, 3); i++) Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Seat(server, 1001).Points > 0, "no catch");
+		Assert.True(Play.Until(() => Text(Battle + "/ChallengeBattleGoldText") == Seat(server, 1001).Points.ToString()));
+		Assert.InRange(Seat(server, 1001).Bullets, 95, 99);
+		Assert.Equal(Seat(server, 1001).Bullets.ToString(), Text(Mine + "/GoldText"));
+		Assert.Equal(2, Int(two.Last("PK_BATTLE_INFO"), "rank"));   // player2: no points yet
+
+		// the other player: a fish of the sea it was sent, the bullet spent on it
+		var fish = (Dictionary<string, object>)((List<object>)two.Wait("SPAWN_FISH")["ListFish"]).First(f => server.Locked(s => s.PkRooms.Single().Sea.Fish.ContainsKey(Int((Dictionary<string, object>)f, "FishID"))));
 		Assert.Equal(99, Long(two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 2, "Angle", 0.5f, "LockedFishID", 0), "bullet_left"));
-		Assert.Equal(20, Long(two.Ask("PK_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 2, "GunID", 1), "pk_point_reward"));
-		Assert.Equal(0, Long(two.Ask("PK_USER_CATCH_FISH", "FishID", 8, "BulletMultiple", 2, "GunID", 1), "pk_point_reward"));   // no bullet left in flight
+		Assert.Equal(20, Long(two.Ask("PK_USER_CATCH_FISH", "FishID", Int(fish, "FishID"), "BulletMultiple", 2, "GunID", 1), "pk_point_reward"));
+		Assert.Equal(0, Long(two.Ask("PK_USER_CATCH_FISH", "FishID", Int(fish, "FishID"), "BulletMultiple", 2, "GunID", 1), "pk_point_reward"));   // caught already, no bullet in flight
 		Assert.Equal(20, Long(two.Last("PK_UPDATE_RESOURCE"), "pk_point"));
-		Assert.Equal(1, Int(two.Last("PK_BATTLE_INFO"), "rank"));
 
+		// out of bullets: the last one fired, the next tap is refused by the game
+		server.Locked(s => s.PkRooms.Single().Seats.First(x => x.Player.Id == 1001).Bullets = 1);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(Mine + "/GoldText") == "0"));
+		Play.Until(() => false, 0.5f);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Play.Find(Box) != null));
+		Assert.Equal("Bạn đã hết đạn", Text(Box + "/MessageText"));
+		Assert.Equal(0, Seat(server, 1001).Bullets);
 		server.Locked(s => s.PkRooms.Single().Seats.First(x => x.Player.Id == 1002).Bullets = 0);
-		var empty = two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 1, "Angle", 0f, "LockedFishID", 0);
-		Assert.Equal("ID_GUI_PK_OUT_OF_BULLET", empty["es"]);
+		Assert.Equal("ID_GUI_PK_OUT_OF_BULLET", two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 1, "Angle", 0f, "LockedFishID", 0)["es"]);
 	}
 
 	[Fact]
-	public void PkBattleEndRanksByPointsPaysThePoolAndShowsThePkEndView()
+	public void PkBattleEndRanksByPointsPaysThePoolAndShowsThePkEndViewOverTheBattle()
 	{
 		Other two;
-		var server = Battle(out two, 3);
+		var server = PkBattle(out two, 4);
+		var fish = (Dictionary<string, object>)((List<object>)two.Wait("SPAWN_FISH")["ListFish"]).First();
 		two.Ask("PK_USER_FIRE", "GunID", 1, "BulletMultiple", 1, "Angle", 0f, "LockedFishID", 0);
-		two.Ask("PK_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 1, "GunID", 1);
+		two.Ask("PK_USER_CATCH_FISH", "FishID", Int(fish, "FishID"), "BulletMultiple", 1, "GunID", 1);
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/PKEndView"), 600));
+		Assert.True(Play.Shown(Battle));
 		const string end = "BCViewHelper/PopupNotify/PKEndView/Scroller";
 		Assert.True(Play.Until(() => Cells(end, "Name").Length == 2), Play.Do("show PopupNotify"));
 		Assert.Equal(new[] { "Player Two", "Player One" }, Cells(end, "Name"));
@@ -230,18 +263,22 @@ public class PkTests
 		Assert.StartsWith("clicked", Play.Do("click PKEndView/AcceptButton"));
 		Assert.False(Play.Shown("BCViewHelper/PopupNotify/PKEndView"));
 		Assert.True(Play.Until(() => server.Pk.Find("player1") == null));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && !Play.Shown(Battle)), Play.Do("show BCViewHelper"));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
 	}
 
 	[Fact]
-	public void QuittingThePkBattleLeavesItAndTheLastQuitEndsIt()
+	public void ExitQuitsThePkBattleBackToTheLobbyAndTheLastQuitEndsIt()
 	{
 		Other two;
-		var server = Battle(out two);
-		BCPKController.Api.QuitBattlePK();   // what the battle view's Exit calls in PK
+		var server = PkBattle(out two);
+		Assert.StartsWith("clicked", Play.Do("click " + Battle + "/ExitButton"));
+		Assert.Equal("Bạn có muốn rời phòng?", Text("BCViewHelper/System/ConfirmBox/MessageText"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
 		Assert.True(Play.Until(() => server.Pk.Find("player1") == null));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && !Play.Shown(Battle)), Play.Do("show BCViewHelper"));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
-		Assert.True(server.Locked(s => s.PkRooms.Single().Seats.Single(x => x.Player.Id == 1001).Quit));
+		Assert.True(Seat(server, 1001).Quit);
 
 		Assert.NotNull(two.Ask("PK_USER_QUIT_BATTLE"));
 		Assert.Empty(server.Locked(s => s.PkRooms));

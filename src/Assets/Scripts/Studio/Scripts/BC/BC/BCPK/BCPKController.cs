@@ -260,6 +260,10 @@ namespace Studio.BC
         {
             _isInit = false;
             BCPKService.Api.Disconnect();
+            if (BCBattleController.Api != null)
+            {
+                BCViewHelper.Api.ShowBattle(false);
+            }
             BCGameService.Api.ExtendServerLeft(7);
 
             BCConfig.Api.GameState = GAME_STATE.LOBBY;
