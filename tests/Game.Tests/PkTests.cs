@@ -8,8 +8,19 @@ using Xunit;
 
 // Jobs J-01..J-07: PK (player against player) from the start of the player, through the PK zone of the GameServer stand-in.
 // The game plays player1 (player2 when alone); the other players are SmartFox clients of the test in the PK zone.
-public class PkTests
+public class PkTests : IDisposable
 {
+	static readonly List<SmartfoxServerClient> Clients = new List<SmartfoxServerClient>();
+
+	// The other players' connections end with the test, and the game leaves a PK battle still shown (a test ending inside
+	// it leaves the next test's battle-zone login hanging).
+	public void Dispose()
+	{
+		foreach (var c in Clients) c.Disconnect();
+		Clients.Clear();
+		if (BCBattleController.Api != null) { BCPKController.Api.Leave(); Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && !Play.Shown(Battle)); }
+	}
+
 	const string PkButton = "BCViewHelper/Main/Central/PK", Room = "BCViewHelper/Popup/PKWaitingRoomView", Box = "BCViewHelper/System/MessageBox";
 
 	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
@@ -54,6 +65,7 @@ public class PkTests
 		{
 			server.Locked(s => s.FindAccount(user).Token = "token-" + user);
 			Client = new GameObject(user).AddComponent<SmartfoxServerClient>();
+			Clients.Add(Client);
 			Client.RegisterDispatchEvent((cmd, d, cb) => Got.Add(new KeyValuePair<string, Dictionary<string, object>>(cmd, d)));
 			Client.Init("127.0.0.1", server.SfsPort, user, 1, "token-" + user, GameServer.Server.PkZone, "", "vn", "1.0.0");
 			Assert.NotNull(Wait("PK_EVENT_INFO"));
@@ -219,7 +231,7 @@ public class PkTests
 		Assert.True(Play.Until(() => Text(Battle + "/ChallengeBattleGoldText") == Seat(server, 1001).Points.ToString()));
 		Assert.InRange(Seat(server, 1001).Bullets, 95, 99);
 		Assert.Equal(Seat(server, 1001).Bullets.ToString(), Text(Mine + "/GoldText"));
-		Assert.Equal(2, Int(two.Last("PK_BATTLE_INFO"), "rank"));   // player2: no points yet
+		Assert.Equal(2, Int(two.Wait("PK_BATTLE_INFO"), "rank"));   // player2: no points yet
 
 		// the other player: a fish of the sea it was sent, the bullet spent on it
 		var fish = (Dictionary<string, object>)((List<object>)two.Wait("SPAWN_FISH")["ListFish"]).First(f => server.Locked(s => s.PkRooms.Single().Sea.Fish.ContainsKey(Int((Dictionary<string, object>)f, "FishID"))));
