@@ -15,6 +15,7 @@ public static class Program
 		using (Start())
 		{
 			var input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+			Loop.RealTime = true;
 			EngineConsole.Run(input, Console.Out, args.Length > 0);
 		}
 		return 0;

@@ -65,7 +65,25 @@ namespace UnityEngine
         }
 
         // Lets answers from the network arrive: a short sleep between frames, longer while a WWW or SmartFox request waits.
-        static void Breathe() => Thread.Sleep(WWW.pending > 0 || Sfs2X.SmartFox.Awaiting ? 10 : 1);
+        // With RealTime (the player's console), frames also keep pace with the wall clock, as a real game's do.
+        static void Breathe()
+        {
+            Thread.Sleep(WWW.pending > 0 || Sfs2X.SmartFox.Awaiting ? 10 : 1);
+            if (!RealTime) return;
+            var ahead = Time.unscaledTime - realAnchorGame - realAnchor.Elapsed.TotalSeconds;
+            if (ahead > 0) Thread.Sleep((int)(ahead * 1000));
+        }
+
+        static readonly System.Diagnostics.Stopwatch realAnchor = new System.Diagnostics.Stopwatch();
+        static float realAnchorGame;
+        static bool realTime;
+
+        // stand-in only: game time follows the wall clock (the console), instead of running as fast as it can (tests)
+        public static bool RealTime
+        {
+            get { return realTime; }
+            set { realTime = value; realAnchor.Restart(); realAnchorGame = Time.unscaledTime; }
+        }
 
         public static void Reset()
         {
