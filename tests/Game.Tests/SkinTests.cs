@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs M-01..M-10: the weapon room (Central's Weapon button -> BattleShopDemo: ChangeSkinView on a demo battle view) and the
+// Jobs M-01..M-11: the weapon room (Central's Weapon button -> BattleShopDemo: ChangeSkinView on a demo battle view) and the
 // skin popups, from the start of the player, through the skin commands of the GameServer stand-in (stubs/GameServer/Skins.cs).
 public class SkinTests
 {
@@ -65,6 +65,20 @@ public class SkinTests
 		Assert.Equal("500,000", Text(Room + "/ResourcesTexts_0"));
 		Assert.Equal("120", Text(Room + "/ResourcesTexts_1"));
 		Assert.Equal(2, Play.Find(Room).GetComponent<BCBattleView>().UserInDeskList[0].CurrentGunKindInfo.ID);
+	}
+
+	// M-01: the demo fish swim in on their own; a tap fires the demo tank's bullet at one, which catches it locally (no server gold).
+	[Fact]
+	public void TheDemoTankShootsAndCatchesTheDemoFishLocally()
+	{
+		var server = Open();
+		BCFish fish = null;
+		Assert.True(Play.Until(() => (fish = Play.Find(Room).GetComponentsInChildren<BCFish>().FirstOrDefault()) != null, 5), "no demo fish");
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		Play.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Assert.True(Play.Until(() => fish.CurrentState == FISH_STATE.DIE, 3), "the fish is not caught");
+		Assert.StartsWith("+", Text(Room + "/EffectContent/SmallFishFX/CoinText"));
+		Assert.Equal(500000, Me(server).Gold);
 	}
 
 	// M-02: the group arrows change the shown gun group and its guns; the tabs list the wings, borders and frames.
