@@ -9,11 +9,20 @@ using Xunit;
 // skin popups, from the start of the player, through the skin commands of the GameServer stand-in (stubs/GameServer/Skins.cs).
 public class SkinTests
 {
-	const string Room = "BCViewHelper/Battle/BattleShopDemo", Box = "BCViewHelper/System/MessageBox";
+	const string Room = "BCViewHelper/Battle/BattleShopDemo", Box = "BCViewHelper/System/MessageBox", Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
 
 	static string Text(string path) { var go = Play.Find(path); return go == null ? null : go.GetComponent<Text>().text; }
 
 	static GameServer.Server Open(string user = "player1", Action<GameServer.GameState> setup = null)
+	{
+		var server = Lobby(user, setup);
+		Assert.StartsWith("clicked", Play.Do("click Central/Weapon"));
+		Assert.True(Play.Until(() => Play.Shown(Room)));
+		Play.Until(() => false, 0.5f);
+		return server;
+	}
+
+	static GameServer.Server Lobby(string user, Action<GameServer.GameState> setup)
 	{
 		var server = Play.Start();
 		if (setup != null) server.Locked(setup);
@@ -23,10 +32,17 @@ public class SkinTests
 		Play.Do("type Login/LoginView/inputPass 123456");
 		Play.Do("click Login/LoginView/LoginButton");
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
-		Play.Until(() => false, 1);
+		Play.Until(() => false, 1.2f);   // a feature button takes clicks one second after it shows
 		CloseBoxes();
-		Assert.StartsWith("clicked", Play.Do("click Central/Weapon"));
-		Assert.True(Play.Until(() => Play.Shown(Room)));
+		return server;
+	}
+
+	// From the lobby into a normal battle room (Central/BanCa), seated with fish on the board.
+	static GameServer.Server Battle(string user, Action<GameServer.GameState> setup)
+	{
+		var server = Lobby(user, setup);
+		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
+		Assert.True(Play.Until(() => Play.Shown(Seat + "0") && BCBattleController.Api.FishManager.Count > 0), "not seated");
 		Play.Until(() => false, 0.5f);
 		return server;
 	}
@@ -254,5 +270,32 @@ public class SkinTests
 		Assert.StartsWith("clicked", Play.Do("click BattleShopDemo/BackButton"));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(Room) == null));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
+	}
+
+	// M-11: in battle the seat's wing button lists the owned wings; a pick is changed on the server and pushed to the room, whose
+	// seats show the wing (also another player's change).
+	[Fact]
+	public void AWingChangedInBattleIsPushedToTheRoom()
+	{
+		var server = Battle("player1", s => { s.FindAccount("player1").Player.Wings.Add(new GameServer.Equip { Id = 2 }); s.FindAccount("player2").Player.Wings.Add(new GameServer.Equip { Id = 2 }); });
+		Assert.StartsWith("clicked", Play.Do("click " + Seat + "0/ChangeWingButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Popup/ChangeWingView/Wing_2")));
+		Assert.Equal("Cánh Rồng", Text("ChangeWingView/Wing_2/Text"));
+		Assert.False(Play.Find("ChangeWingView/Wing_1").GetComponent<Button>().interactable);
+		Assert.StartsWith("clicked", Play.Do("click ChangeWingView/Wing_2"));
+		Assert.True(Play.Until(() => Me(server).ActiveWing == 2 && Play.Find(Seat + "0/Gun/WingContainer/wing_2") != null));
+		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Wing);
+		Assert.False(Play.Find("ChangeWingView/Wing_2").GetComponent<Button>().interactable);
+
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
+		other.Send("QUICK_PLAY");
+		other.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Play.Shown(Seat + "1")));
+		other.Send("CHANGE_WING", "id", 2);
+		Assert.True(Play.Until(() => Play.Find(Seat + "1/Gun/WingContainer/wing_2") != null));
+		Assert.Equal(2, Me(server, "player2").ActiveWing);
 	}
 }

@@ -15,7 +15,8 @@
 //                                    array/list of them, the paths separated by ',' (an inspector list of objects placed anywhere);
 //                                    null leaves a GameObject/Component member empty (set after the automatic filling)
 //   <path> -> <Method>               Button.onClick wiring: the Button at <path> (added if missing) calls <Method>() on the first
-//                                    component of the root that has such a method; kept by Instantiate (like a persistent call)
+//                                    component of the root that has such a method (else of the nearest parent of <path> that has
+//                                    one); kept by Instantiate (like a persistent call)
 // Inspector references: after the components and the reference 'set's, every public or [SerializeField] field (not [HideInInspector])
 // of a game component whose type is GameObject or a concrete Component type (Graphic -> Image, Selectable -> Button,
 // Collider -> BoxCollider) and that is still null gets a child GameObject named after the field (an existing child of that
@@ -149,7 +150,11 @@ namespace UnityEngine
             var arrow = line.IndexOf("->");
             var go = Resolve(root, line.Substring(0, arrow));
             var method = line.Substring(arrow + 2).Trim();
-            foreach (var c in root.components)
+            // the root's components first, then the nearest of the button's own parents (a seat's button calling its seat)
+            var owners = new List<GameObject> { root };
+            for (var up = go.tr.parent; up != null && up != root.tr; up = up.parent) owners.Add(up.gameObject);
+            foreach (var owner in owners)
+            foreach (var c in owner.components)
                 for (var t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 {
                     var m = t.GetMethod(method, All, null, Type.EmptyTypes, null);
