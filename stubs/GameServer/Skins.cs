@@ -2,7 +2,8 @@
 // take the price (and check the VIP level) from the gun config the client reads (Resources/Config/Global/gun_config.json);
 // CHANGE_GUN_GROUP/CHANGE_GUN/CHANGE_WING/CHANGE_FRAME/CHANGE_BORDER equip only what the player owns (a rented gun/wing until it runs out).
 // Replies: {ec 0, id} or {ec, es} (the client shows es through LanguageManager); a purchase pushes UPDATE_USER_RESOURCE.
-// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it). Battle zone: CHANGE_WING (M-11).
+// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it). Battle zone: CHANGE_WING (M-11);
+// a rented gun/wing in use running out in battle: ITEM_EXP_VALUE_NOTIFY (M-08).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,9 @@ namespace GameServer
 		public readonly Dictionary<string, Dictionary<int, (long price, int currency, int vip)>> SkinPrices = new Dictionary<string, Dictionary<int, (long, int, int)>>();
 
 		Dictionary<int, int> gunGroupOfGun = new Dictionary<int, int>();
+		int defaultGun;
+		System.Threading.Timer skinClock;
+		bool skinSeenRunning;
 
 		partial void InitSkins()
 		{
@@ -25,6 +29,8 @@ namespace GameServer
 			Action<string, string, string, string, string> table = (kind, key, id, price, currency) =>
 				SkinPrices[kind] = (items[key] ?? new JArray()).ToDictionary(x => (int)x[id], x => ((long?)x[price] ?? 0, (int?)x[currency] ?? 1, (int?)x["require_vip"] ?? 0));
 			gunGroupOfGun = (items["guns"] ?? new JArray()).ToDictionary(x => (int)x["id"], x => (int?)x["group_id"] ?? 0);
+			defaultGun = (int?)items["gun_groups"]?.FirstOrDefault()?["gun"]?.FirstOrDefault() ?? 0;
+			skinClock = new System.Threading.Timer(_ => SkinTick(), null, 200, 200);
 			table("GUNGROUP", "gun_groups", "group_id", "price", "currency");
 			table("GUN", "guns", "id", "gun_cost", "cost_currency");
 			table("WING", "wings", "id", "price", "currency_type");
@@ -99,6 +105,28 @@ namespace GameServer
 				default: p.AvatarBorder = id; break;
 			}
 			s.Send(cmd, Sfs.Obj("ec", 0, "id", id));
+		}
+
+		// M-08: a rented gun/wing in use that runs out in a battle room: ITEM_EXP_VALUE_NOTIFY {id, type 1 gun / 2 wing, can_buy}
+		// to its player, who falls back to the first group's first gun / no wing (the client's OnResetDefaultEquiment).
+		void SkinTick()
+		{
+			if (!running) { if (skinSeenRunning) skinClock.Dispose(); return; }
+			skinSeenRunning = true;
+			lock (Sync)
+			{
+				long now = NowMs();
+				foreach (var s in State.BattleRooms.SelectMany(r => r.Users).Where(u => u.Ready && u.Player != null))
+				{
+					var p = s.Player;
+					var gun = p.Guns.FirstOrDefault(e => e.Id == p.ActiveGun && e.ExpireAt > 0 && e.ExpireAt <= now);
+					if (gun != null) { p.Guns.Remove(gun); p.ActiveGun = defaultGun; p.ActiveGunGroup = GunGroupOf(defaultGun); }
+					var wing = p.Wings.FirstOrDefault(e => e.Id == p.ActiveWing && e.ExpireAt > 0 && e.ExpireAt <= now);
+					if (wing != null) { p.Wings.Remove(wing); p.ActiveWing = 0; }
+					foreach (var (e, kind, type) in new[] { (gun, "GUN", 1), (wing, "WING", 2) }.Where(x => x.Item1 != null))
+						s.Send("ITEM_EXP_VALUE_NOTIFY", Sfs.Obj("ec", 0, "id", e.Id, "type", type, "can_buy", SkinPrices[kind].TryGetValue(e.Id, out var c) && c.price > 0 ? 1 : 0));
+				}
+			}
 		}
 
 		int GunGroupOf(int gunId) { int g; return gunGroupOfGun.TryGetValue(gunId, out g) ? g : 0; }

@@ -298,4 +298,30 @@ public class SkinTests
 		Assert.True(Play.Until(() => Play.Find(Seat + "1/Gun/WingContainer/wing_2") != null));
 		Assert.Equal(2, Me(server, "player2").ActiveWing);
 	}
+
+	const string Expired = "BCViewHelper/PopupNotify/EquipmentExpNotify";
+
+	// M-08: a rented gun in use that runs out in battle is announced with its cost; closing goes back to the default gun.
+	// A run-out wing is bought again from the notice (BUY_WING) and stays in use.
+	[Fact]
+	public void EquipmentRunningOutInBattleIsRevertedOrBoughtAgain()
+	{
+		var server = Battle("player1", s => { var p = s.FindAccount("player1").Player; p.Wings.Add(new GameServer.Equip { Id = 2, ExpireAt = long.MaxValue }); p.ActiveWing = 2; });
+		server.Locked(s => Me(server).Guns.Single(g => g.Id == 2).ExpireAt = 1);
+		Assert.True(Play.Until(() => Play.Shown(Expired)));
+		Assert.Equal("Súng Đồng Lớn", Text(Expired + "/ItemNameText"));
+		Assert.Equal("1,000", Text(Expired + "/CostText"));
+		Assert.StartsWith("clicked", Play.Do("click " + Expired + "/CloseButton"));
+		Assert.True(Play.Until(() => BCBattleController.Api.BattleView.UserInDeskList[0].CurrentGunKindInfo.ID == 1 && !Play.Shown(Expired)));
+		Assert.Equal(1, BCModel.Api.Player.InfoBase.Active_Gun);
+		Assert.Equal(1, Me(server).ActiveGun);
+
+		server.Locked(s => Me(server).Wings.Single(w => w.Id == 2).ExpireAt = 1);
+		Assert.True(Play.Until(() => Play.Shown(Expired + "/BuyGroupGo/BuyButton")));
+		Assert.Equal("Cánh Rồng", Text(Expired + "/ItemNameText"));
+		Assert.StartsWith("clicked", Play.Do("click " + Expired + "/BuyGroupGo/BuyButton"));
+		Assert.True(Play.Until(() => Me(server).Wings.Any(w => w.Id == 2 && w.ExpireAt == 0) && !Play.Shown(Expired)));
+		Assert.Equal(70, Me(server).Gem);
+		Assert.Equal(2, Me(server).ActiveWing);
+	}
 }
