@@ -55,7 +55,7 @@ namespace GameServer
 	}
 
 	// One player's challenge or tournament battle.
-	public class ExtRun { public Challenge Challenge; public TournamentRoom Room; public long Gold, Points, EndMs; public int NumBuy; }
+	public class ExtRun { public Challenge Challenge; public TournamentRoom Room; public long Gold, Points, EndMs; public int NumBuy; public BattleRoom Fish; }
 
 	public partial class Player
 	{
@@ -123,6 +123,7 @@ namespace GameServer
 				var o = Sfs.Obj("ec", 0, "StationID", 0, "GunID", p.GetInt("GunID"), "BulletMultiple", p.GetInt("BulletMultiple"), "Angle", p.ContainsKey("Angle") ? p.GetFloat("Angle") : 0f, "LockedFishID", p.GetInt("LockedFishID"));
 				o.PutLong(run.Room != null ? "bullet_left" : "battle_gold", run.Gold);
 				s.Send("CHALLENGE_USER_FIRE", o);
+				if (run.Fish != null) TopUpFish(run.Fish);
 			};
 			External.Handlers["CHALLENGE_USER_CATCH_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_FISH", p, 1);
 			External.Handlers["CHALLENGE_USER_CATCH_SPECIAL_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_SPECIAL_FISH", p, 1 + Count(p.GetData("ids")));
@@ -216,6 +217,16 @@ namespace GameServer
 			var ranks = Ranking(c.Registered, c.Points);
 			s.Send("CHALLENGE_ROOM_INFO", Sfs.Obj("ec", 0, "UserInfoInDesk", new SFSObject[0], "total_player", c.Registered.Count,
 				"rank", ranks.First(r => r.Item1 == pl).Item2, "timeLeft", (pl.Run.EndMs - NowMs()) / 1000, "battle_id", c.BattleId));
+			FishRoom(s);
+		}
+
+		// The player's own one-seat room of the battle zone's fish (Battle.cs), filled at once and on each shot.
+		void FishRoom(Session s)
+		{
+			var room = new BattleRoom { Id = s.Player.Id, Seats = new[] { s }, Random = new Random(State.Battle.Seed + s.Player.Id) };
+			s.Ready = true;
+			s.Player.Run.Fish = room;
+			TopUpFish(room);
 		}
 
 		void TournamentRegister(Session s, int type)
@@ -276,6 +287,7 @@ namespace GameServer
 			var ranks = Ranking(room.Players, room.Points);
 			s.Send("CHALLENGE_ROOM_INFO", Sfs.Obj("ec", 0, "UserInfoInDesk", new SFSObject[0], "total_player", room.Players.Count,
 				"rank", ranks.First(r => r.Item1 == pl).Item2, "timeLeft", (room.EndMs - NowMs()) / 1000, "battle_id", room.Id));
+			FishRoom(s);
 		}
 
 		// LOGIN_BATTLE: the UserInfo / UserInDeskInfo keys, with the battle's own gold or ammo.
@@ -286,16 +298,30 @@ namespace GameServer
 				"active_wing", p.ActiveWing, "active_frame", p.ActiveFrame, "gun_group", p.GunGroups.ToArray(), "gun", p.Guns.Select(g => g.Id).ToArray(), "wing", p.Wings.Select(w => w.Id).ToArray());
 		}
 
-		// A catch is paid in points: BulletMultiple x the mode's fish multiple x the fish caught.
+		// A catch is paid in points: BulletMultiple x the mode's fish multiple x the fish caught. The fish named must be alive in
+		// the player's room and fall by the battle's rule (hit points, then its rate); otherwise nothing is caught (FishID 0).
 		void Catch(Session s, string cmd, ISFSObject p, int fish)
 		{
 			var run = s.Player.Run;
 			if (run == null) { s.Error(cmd, "ID_GUI_NOT_IN_BATTLE"); return; }
+			BattleFish f = null;
+			if (run.Fish != null && cmd == "CHALLENGE_USER_CATCH_FISH")
+			{
+				bool alive = run.Fish.Fish.TryGetValue(p.GetInt("FishID"), out f) && f.BornMs + State.Battle.FishLifeMs > NowMs();
+				if (!alive || --f.Hp > 0 || run.Fish.Random.Next(100) >= FishKind(f.Kind).Rate)
+				{
+					s.Send(cmd, Sfs.Obj("ec", 0, "StationID", 0, "FishID", 0, "GunID", p.GetInt("GunID"), "battle_point_reward", 0L, "battle_point", run.Points));
+					return;
+				}
+				run.Fish.Fish.Remove(f.Id);
+			}
 			long reward = Math.Max(1, p.GetInt("BulletMultiple")) * (run.Room != null ? run.Room.Tier.Multiple : run.Challenge.Multiple) * fish;
 			run.Points += reward;
 			if (run.Room != null) run.Room.Points[s.Player.Id] = run.Points;
 			else run.Challenge.Points[s.Player.Id] = Math.Max(run.Challenge.Points.GetValueOrDefault(s.Player.Id), run.Points);
 			s.Send(cmd, Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", run.Points));
+			s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points));
+			if (run.Fish != null) TopUpFish(run.Fish);
 		}
 
 		static int Count(SFSDataWrapper w) { return w == null ? 0 : w.Data is System.Collections.ICollection c ? c.Count : w.Data is ISFSArray a ? a.Size() : 0; }

@@ -9,8 +9,11 @@ using Xunit;
 
 // Jobs H-01..H-09 (challenge) and I-01..I-09 (tournament): the lobby side from the start through the console; the in-battle
 // commands (the battle view is issue 15's) against the GameServer stand-in's external zone, as the battle would send them.
-public class ChallengeTournamentTests
+public class ChallengeTournamentTests : IDisposable
 {
+	// The game's statics outlive a test (one process for all tests): a test left in a challenge battle closes it.
+	public void Dispose() { if (Play.Find(B) != null) { BCChallengeController.Api.QuitBattleChallenge(); Play.Until(() => Play.Find(B) == null, 5); } }
+
 	const string Cells = "BCViewHelper/Popup/ChallengeView/Scroller/_Container/_Line0/";
 	const string Tv = "BCViewHelper/Popup/TournamentView/";
 	const string Box = "BCViewHelper/System/MessageBox/";
@@ -72,6 +75,25 @@ public class ChallengeTournamentTests
 	static bool On(Server server, Func<GameState, bool> f) { return Play.Until(() => server.Locked(f), Clock); }
 	static Challenge C(GameState st, int id) { return st.Challenges.Single(c => c.Id == id); }
 
+	const string B = "BCViewHelper/Battle/Battle/", Q = "BCViewHelper/Popup/ChallengeQuickBuyView/";
+
+	// Into challenge 101's battle from its lobby cell, with fish that fall at the first hit.
+	static Server Fight()
+	{
+		var server = OpenChallenge();
+		server.Locked(st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; });
+		Assert.StartsWith("clicked", Play.Do("click " + Cells + "_Cell0/ID_GUI_ENTER_CHALLENGE"));
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0, Clock), "no fish");
+		Play.Until(() => false, 1);
+		return server;
+	}
+
+	static string At(BCFish fish)
+	{
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
 	[Fact]
 	public void H01_TheChallengeLobbyListsTheServersChallengesThroughTheExternalZone()
 	{
@@ -103,22 +125,22 @@ public class ChallengeTournamentTests
 	}
 
 	[Fact]
-	public void H03_EnteringARunningChallengeGivesItsBattleGoldAndOnlyToTheRegistered()
+	public void H03_EnteringARunningChallengeShowsItsBattleWithFishAndCatchesPayPointsOnlyToTheRegistered()
 	{
-		using (var ext = new Ext("player1"))
-		{
-			var login = ext.Ask("CHALLENGE_ENTER", "id", 101);
-			Assert.Equal(10000L, login["battle_gold"]);
-			var room = ext.Wait("CHALLENGE_ROOM_INFO");
-			Assert.Equal(2, room["total_player"]);
-			Assert.InRange((long)room["timeLeft"], 290L, 300L);                 // one battle: challenge_config battle_duration
-			Assert.Equal(9990L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10, "Angle", 0.5f, "LockedFishID", 0)["battle_gold"]);
-			var caught = ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 7, "BulletMultiple", 10, "GunID", 2);
-			Assert.Equal(20L, caught["battle_point_reward"]);
-			Assert.Equal(20L, ext.Server.Locked(st => C(st, 101).Points[1001]));
-		}
 		using (var ext = new Ext("fb_100004"))                              // registered for 102 only
 			Assert.Equal("ID_GUI_CHALLENGE_NOT_REGISTERED", ext.Ask("CHALLENGE_ENTER", "id", 101)["es"]);
+		var server = Fight();
+		Assert.Equal(GAME_STATE.CHALLENGE, BCConfig.Api.GameState);
+		Assert.Equal("2", Text(B + "ChallengeTotalPlayerText"));
+		Assert.Equal("10,000", Text(B + "UserInDeskList_0/GoldText"));             // the challenge's battle gold
+		Assert.Matches("^00:0[45]:", Text(B + "ChallengeTimeLeft/TimeLeftText"));
+		Assert.Equal(server.Locked(st => st.FindPlayer(1001).Run.Fish.Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		Play.Do("tap " + At(fish));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
+		Assert.True(Play.Until(() => Text(B + "ChallengeBattleGoldText") == "200"));   // bet 100 x the challenge's multiple 2
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "9,900"));
+		Assert.True(On(server, st => C(st, 101).Points[1001] == 200 && st.FindPlayer(1001).Run.Gold == 9900 && st.FindPlayer(1001).Gold == 500000));
 	}
 
 	[Fact]
@@ -150,7 +172,7 @@ public class ChallengeTournamentTests
 	}
 
 	[Fact]
-	public void H06_TheStartNoticeOpensAndMarksTheChallengeActive()
+	public void H06_TheStartNoticeMarksTheChallengeActiveAndItsEnterJumpsIntoTheBattle()
 	{
 		var server = OpenChallenge();
 		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
@@ -158,49 +180,66 @@ public class ChallengeTournamentTests
 		server.Locked(st => C(st, 102).StartMs = Server.NowMs());
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton"), Clock));
 		Assert.True(Play.Until(() => Play.Shown(Cells + "_Cell1/ID_GUI_ENTER_CHALLENGE"), Clock));
+		Play.Do("click BCViewHelper/PopupNotify/ChallengeNotifyView/EnterButton");
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0, Clock));
+		Assert.True(On(server, st => st.FindPlayer(1001).Run.Challenge.Id == 102));
+		Assert.Matches("^00:0[01]:", Text(B + "ChallengeTimeLeft/TimeLeftText"));    // 102's battle lasts 60 s
 	}
 
 	[Fact]
-	public void H07_OutOfBattleGoldQuickBuysOnceForGold()
+	public void H07_OutOfBattleGoldOffersTheQuickBuyOnceThenOnlyTheQuit()
 	{
-		using (var ext = new Ext("player1"))
-		{
-			ext.Ask("CHALLENGE_ENTER", "id", 101);
-			Assert.Equal(0L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10000)["battle_gold"]);
-			Assert.Equal("ID_GUI_BATTLE_NOT_ENOUGH_MONEY", ext.Ask("CHALLENGE_USER_FIRE", "GunID", 2, "BulletMultiple", 10)["es"]);
-			var buy = ext.Ask("CHALLENGE_QUICK_BUY", "id", 101);
-			Assert.Equal(1000L, buy["battle_gold"]);
-			Assert.Equal(1, buy["num_buy"]);
-			Assert.Equal(499500L, ext.Server.Locked(st => st.FindPlayer(1001).Gold));
-			Assert.Equal("ID_GUI_OUT_OF_QUICK_BUY", ext.Ask("CHALLENGE_QUICK_BUY", "id", 101)["es"]);
-		}
+		var server = Fight();
+		server.Locked(st => st.FindPlayer(1001).Run.Gold = 100);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "0"));
+		Play.Until(() => false, 1);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Play.Shown(Q + "PurchaseButton")));
+		Play.Do("click " + Q + "PurchaseButton");
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "1,000"));
+		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 499500 && st.FindPlayer(1001).Run.NumBuy == 1));
+		server.Locked(st => st.FindPlayer(1001).Run.Gold = 100);
+		Play.Until(() => false, 1);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "0"));
+		Play.Until(() => false, 1);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Play.Shown(Q + "QuitButton") && !Play.Shown(Q + "PurchaseButton")));
+		Play.Do("click " + Q + "QuitButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(B) == null));
+		Assert.True(On(server, st => st.FindPlayer(1001).Run == null && st.FindPlayer(1001).Gold == 499500));
 	}
 
 	[Fact]
-	public void H08_WhenTheTimeRunsOutTheEndShowsPointsAndRankAndPaysTheReward()
+	public void H08_WhenTheTimeRunsOutTheEndShowsOverTheBattlePointsAndRankAndPaysTheReward()
 	{
-		var server = OpenChallenge();
+		var server = Fight();
 		server.Locked(st =>
 		{
 			var c = C(st, 101);
-			st.FindPlayer(1001).Run = new ExtRun { Challenge = c, Gold = 100, Points = 300, EndMs = Server.NowMs() + 60000 };
+			st.FindPlayer(1001).Run.Points = 300;
 			c.Points[1001] = 300; c.Points[1002] = 100;
 			c.EndMs = Server.NowMs();
 		});
 		const string E = "BCViewHelper/PopupNotify/EndChallengeView/";
 		Assert.True(Play.Until(() => Play.Shown(E + "EndChallengeText") && Text(E + "EndChallengeText") == "Thách đấu kết thúc! Điểm: 300 - Hạng: 1", Clock));
+		Assert.True(Play.Shown(B));
 		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 501000 && st.FindPlayer(1001).Medal == 20 && st.FindPlayer(1001).Run == null));
 		Play.Do("click " + E + "AcceptButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(B) == null));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
 	}
 
 	[Fact]
-	public void H09_QuittingTheBattleEndsItOnTheServerAndShowsTheListAgain()
+	public void H09_TheBattlesExitEndsItOnTheServerAndShowsTheListAgain()
 	{
-		var server = OpenChallenge();
-		server.Locked(st => { st.FindPlayer(1001).Run = new ExtRun { Challenge = C(st, 101), Gold = 100, EndMs = Server.NowMs() + 60000 }; C(st, 102).Registered.Add(1003); });
-		BCChallengeController.Api.QuitBattleChallenge();                     // what the battle's exit calls (N-13)
+		var server = Fight();
+		server.Locked(st => C(st, 102).Registered.Add(1003));
+		Assert.StartsWith("clicked", Play.Do("click " + B + "ExitButton"));
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
 		Assert.True(On(server, st => st.FindPlayer(1001).Run == null));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(B) == null));
 		Assert.True(Play.Until(() => Text(Cells + "_Cell1/txtUserCount") == "2", Clock));   // the list asked for again
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
 	}
@@ -264,12 +303,15 @@ public class ChallengeTournamentTests
 	{
 		using (var ext = new Ext("player1"))
 		{
+			ext.Server.Locked(st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; });
 			ext.Ask("CHALLENGE_REGISTER", "type", 2);                          // fb_100004 waits already: the room is full
 			var info = ext.Wait("CHALLENGE_EVENT_INFO");
 			var login = ext.Ask("CHALLENGE_ENTER", "id", info["id"], "type", 2);
 			Assert.Equal(300L, login["bullet_left"]);
 			Assert.Equal(299L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 1, "BulletMultiple", 50)["bullet_left"]);
-			ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 3, "BulletMultiple", 5, "GunID", 1);
+			var fish = (Dictionary<string, object>)((List<object>)ext.Wait("SPAWN_FISH")["ListFish"])[0];   // the battle zone's fish
+			Assert.Equal(0L, ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 999, "BulletMultiple", 5, "GunID", 1)["battle_point_reward"]);
+			ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", fish["FishID"], "BulletMultiple", 5, "GunID", 1);
 			var board = ext.Ask("TOURNAMENT_GET_LEADERBOARD", "id", info["id"]);
 			var me = (Dictionary<string, object>)board["myRank"];
 			Assert.Equal(1, me["rank"]);

@@ -165,6 +165,7 @@ namespace Studio.BC
 							view.InitEndChallengeView(battlePoint, rank, () => 
 							{
 								_isChallengeEnd = false;
+								BCViewHelper.Api.ShowBattle();
 								BCConfig.Api.GameState = GAME_STATE.LOBBY;
 								BCConfig.Api.LobbyState = GAME_STATE.LOBBY;
 							});
@@ -262,6 +263,7 @@ namespace Studio.BC
 
 		public void QuitBattleChallenge(Action onComplete = null)
 		{
+			BCViewHelper.Api.ShowBattle();
 			BCExternalService.Api.SendRequest("CHALLENGE_USER_QUIT_BATTLE");
 			LeaveBattle();
 			BCConfig.Api.GameState = GAME_STATE.LOBBY;
