@@ -744,6 +744,7 @@ namespace Studio.BC
 			int stationViewSelf = GetStationView(MySelfInfo.StationId);
 			MySelfInfo.StationId = stationViewSelf;
 
+			SkillController.Api.SetUp(MySelfInfo.StationId, BattleView);
 			SkillController.Api.UpdateUserSkillEnergy(MySelfInfo.UserSkillPercent);
 			BattleView.SetActiveEnergySkill(MySelfInfo.StationId, false);
 			_isUserLeft = false;

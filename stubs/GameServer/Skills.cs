@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sfs2X.Entities.Data;
+
+// Skills in the normal battle (jobs O-01..O-10): a skill costs one skill card (Player.Items, group 2, shop id = skill id) or,
+// for the energy skill 1001, a full energy bar; the cast is pushed to the room, and the fish a skill reaches are caught.
+namespace GameServer
+{
+	public partial class Server
+	{
+		public const int EnergySkill = 1001;
+
+		partial void InitSkills()
+		{
+			Battle.Handlers["USER_FIRE_SKILL"] = (s, p) =>
+			{
+				var room = RoomOf(s);
+				if (room == null) { s.Error("USER_FIRE_SKILL", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				var pl = s.Player;
+				int skill = p.GetInt("SkillID");
+				if (skill == EnergySkill)
+				{
+					if (pl.Energy < State.Battle.Energy) { s.Error("USER_FIRE_SKILL", "ID_SERVICE_GET_INFO_ERROR"); return; }
+					pl.Energy = 0;
+				}
+				else
+				{
+					var card = pl.Items.FirstOrDefault(i => i.Group == 2 && i.ShopId == skill && i.Quantity > 0);
+					if (card == null) { s.Error("USER_FIRE_SKILL", "ID_MESSAGE_NOT_ENOUGH_ITEM"); return; }
+					card.Quantity--;
+					// the lobby client keeps the inventory: it adds the change (-1 card)
+					var lobby = Lobby.FindPlayer(pl.Id);
+					if (lobby != null) lobby.Send("UPDATE_INVENTORY", Sfs.Obj("consumable_data", new SFSArray(), "skill_data", Sfs.Arr(new[] { Sfs.Obj("id", card.Id, "shop_id", card.ShopId, "itemGroupType", 2, "quantity", -1) })));
+				}
+				pl.CastSkill = skill;
+				var cast = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "Angle", p.GetFloat("Angle"), "PosX", p.GetFloat("PosX"), "PosY", p.GetFloat("PosY"),
+					"GunID", p.GetInt("GunID"), "SkillID", skill);
+				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_FIRE_SKILL", cast);
+			};
+			// The fish the cast skill reached: each one still in the room is caught at the bet of the player's gun.
+			Battle.Handlers["USE_SKILL_CATCH_FISH"] = (s, p) =>
+			{
+				var room = RoomOf(s);
+				var pl = s.Player;
+				if (room == null || pl.CastSkill != p.GetInt("SkillID")) { s.Error("USE_SKILL_CATCH_FISH", "ID_SERVICE_GET_INFO_ERROR"); return; }
+				pl.CastSkill = 0;
+				var ids = p.GetSFSArray("ListFish");
+				var caught = new List<SFSObject>();
+				for (int i = 0; ids != null && i < ids.Size(); i++)
+				{
+					BattleFish fish;
+					if (!room.Fish.TryGetValue(ids.GetInt(i), out fish) || fish.Boss) continue;
+					caught.Add(Sfs.Obj("FishID", fish.Id, "effect_id", 0, "GoldReward", Catch(room, fish, pl, State.SkillBet)));
+				}
+				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "catched_fish", caught, "Level", pl.Level, "TotalGold", pl.Gold, "energy", pl.Energy);
+				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USE_SKILL_CATCH_FISH", answer);
+				TopUpFish(room);
+			};
+		}
+	}
+
+	public partial class GameState
+	{
+		public int SkillBet = 10;   // the bet a skill's catch pays at
+	}
+
+	public partial class Player
+	{
+		[Newtonsoft.Json.JsonIgnore] public int CastSkill;
+	}
+}

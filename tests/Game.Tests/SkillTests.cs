@@ -1,0 +1,79 @@
+using System.Linq;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs O-01..O-10: skills in the normal battle, through the GameServer stand-in's battle zone (Skills.cs).
+public class SkillTests
+{
+	const string Skills = "BCViewHelper/Battle/Battle/SkillGroupsView/";
+
+	static GameServer.Player Player(GameServer.Server server, string user = "player1") { return server.Locked(s => s.FindAccount(user).Player); }
+
+	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
+
+	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
+	static GameServer.Server Enter(int cards = 2)
+	{
+		var server = Play.Start();
+		server.Locked(s =>
+		{
+			var p = s.FindAccount("player1").Player;
+			p.Items.RemoveAll(i => i.Group == 2);
+			foreach (var id in new[] { 1, 101, 102, 103, 104 }) p.Items.Add(new GameServer.Item { Id = 500 + id, ShopId = id, Group = 2, Quantity = cards });
+		});
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount player1");
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 1.2f);
+		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Play.Shown(Skills + "SkillItem/Skill_101")), "no battle: " + string.Join("\n", Debug.Errors));
+		Play.Until(() => false, 1);
+		return server;
+	}
+
+	// O-01: the gun skill button arms the gun's skill (skill 1 of gun 1) while the player has a card.
+	[Fact]
+	public void TheGunSkillButtonArmsTheSkillOfTheActiveGun()
+	{
+		Enter();
+		Assert.StartsWith("clicked", Play.Do("click " + Skills + "SkillItem/Skill_Gun"));
+		Assert.Equal(1, SkillController.Api.SkillId);
+		Assert.False(Play.Shown("BCViewHelper/Popup/BuyItemView"));
+	}
+
+	// O-01 and the extra case: with no card left the skill stays unarmed and the card purchase popup shows.
+	[Fact]
+	public void ASkillWithNoCardsLeftOpensTheCardPurchase()
+	{
+		var server = Enter(0);
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		Assert.Equal(0, SkillController.Api.SkillId);
+		Assert.True(Play.Until(() => Play.Find("BuyItemView") != null), string.Join("\n", Debug.Errors));
+	}
+
+	// O-06: slow/stun (101) spends a card on the server and feeds the catch requests' skill_effect_list for its duration.
+	[Fact]
+	public void SlowSkillSpendsACardAndMarksTheCatches()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_101");
+		Assert.True(Play.Until(() => SkillController.Api.SkillEffectList().Contains(101)), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 101));
+		Assert.Equal("x1", Play.Find(Skills + "SkillItem/Skill_101/SkillQuantityText").GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void Probe()
+	{
+		Enter();
+		foreach (var c in new[] { 102, 103, 104 }) { System.Console.WriteLine(Play.Do("click " + Skills + "SkillItem/Skill_" + c)); Play.Until(() => false, 2); }
+		System.Console.WriteLine(Play.Do("show Battle"));
+		System.Console.WriteLine(string.Join("\n", Debug.Errors));
+	}
+}
