@@ -68,12 +68,35 @@ public class SkillTests
 		Assert.Equal("x1", Play.Find(Skills + "SkillItem/Skill_101/SkillQuantityText").GetComponent<Text>().text);
 	}
 
+	// O-07: freeze (102) puts the ice fader over the board and freezes the fish on screen.
 	[Fact]
-	public void Probe()
+	public void FreezeSkillFreezesTheFishOnScreen()
 	{
-		Enter();
-		foreach (var c in new[] { 102, 103, 104 }) { System.Console.WriteLine(Play.Do("click " + Skills + "SkillItem/Skill_" + c)); Play.Until(() => false, 2); }
-		System.Console.WriteLine(Play.Do("show Battle"));
-		System.Console.WriteLine(string.Join("\n", Debug.Errors));
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_102");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/Skill_Ice_fader")), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 102));
+		Assert.True(BCBattleController.Api.FishManager.Values.Any(f => f.IsPause));
+	}
+
+	// O-08: rapid fire (103) adds the skill's bullet speed for its duration.
+	[Fact]
+	public void RapidFireSkillSpeedsUpTheGun()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_103");
+		Assert.True(Play.Until(() => BCConfig.Api.ListSpeedEffect.ContainsKey(EnumGunSpeedSource.SKILL_SPEED)), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 103));
+	}
+
+	// O-09 and O-10: lock fish (104) starts the lock mode and shows the LOCK_FISH skill hint.
+	[Fact]
+	public void LockFishSkillStartsTheLockModeWithItsHint()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_104");
+		Assert.True(Play.Until(() => !Play.Find(Skills + "SkillItem/Skill_104").GetComponent<Button>().interactable), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 104));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/GunHint")), string.Join("\n", Debug.Errors));
 	}
 }
