@@ -32,7 +32,7 @@ public class SkillTests
 		Play.Until(() => false, 1.2f);
 		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
 		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
-		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Play.Shown(Skills + "SkillItem/Skill_101")), "no battle: " + string.Join("\n", Debug.Errors));
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Play.Shown(Skills + "SkillItem/Skill_101")), "no battle: " + BCConfig.Api.GameState + " " + Play.Do("show BCViewHelper") + string.Join("\n", Debug.Errors));
 		Play.Until(() => false, 1);
 		return server;
 	}
