@@ -38,13 +38,12 @@ namespace GameServer
 					"GunID", p.GetInt("GunID"), "SkillID", skill);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_FIRE_SKILL", cast);
 			};
-			// The fish the cast skill reached: each one still in the room is caught at the bet of the player's gun.
+			// The fish the cast skill reached (the client names them while the skill lasts): each one still in the room is caught at the bet of the player's gun.
 			Battle.Handlers["USE_SKILL_CATCH_FISH"] = (s, p) =>
 			{
 				var room = RoomOf(s);
 				var pl = s.Player;
 				if (room == null || pl.CastSkill != p.GetInt("SkillID")) { s.Error("USE_SKILL_CATCH_FISH", "ID_SERVICE_GET_INFO_ERROR"); return; }
-				pl.CastSkill = 0;
 				var ids = p.GetSFSArray("ListFish");
 				var caught = new List<SFSObject>();
 				for (int i = 0; ids != null && i < ids.Size(); i++)

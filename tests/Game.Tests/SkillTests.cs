@@ -99,4 +99,19 @@ public class SkillTests
 		Assert.Equal(1, Cards(server, 104));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/GunHint")), string.Join("\n", Debug.Errors));
 	}
+
+	// O-02: the armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid.
+	[Fact]
+	public void TheArmedGunSkillFiresAtTheTapAndCatchesTheFishItReaches()
+	{
+		var server = Enter();
+		long gold = Player(server).Gold;
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		Play.Do("tap " + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 1));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)));
+	}
 }
