@@ -14,14 +14,15 @@ public class SkillTests
 	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
 
 	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
-	static GameServer.Server Enter(int cards = 2)
+	static GameServer.Server Enter(int cards = 2, int gun = 1)
 	{
 		var server = Play.Start();
 		server.Locked(s =>
 		{
 			var p = s.FindAccount("player1").Player;
 			p.Items.RemoveAll(i => i.Group == 2);
-			foreach (var id in new[] { 1, 101, 102, 103, 104 }) p.Items.Add(new GameServer.Item { Id = 500 + id, ShopId = id, Group = 2, Quantity = cards });
+			if (gun == 3) { p.GunGroups.Add(2); p.Guns.Add(new GameServer.Equip { Id = 3 }); p.ActiveGunGroup = 2; p.ActiveGun = 3; }
+			foreach (var id in new[] { 1, 6, 101, 102, 103, 104 }) p.Items.Add(new GameServer.Item { Id = 500 + id, ShopId = id, Group = 2, Quantity = cards });
 		});
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
 		Play.Do("click Login/TapToStart");
@@ -65,7 +66,7 @@ public class SkillTests
 		Play.Do("click " + Skills + "SkillItem/Skill_101");
 		Assert.True(Play.Until(() => SkillController.Api.SkillEffectList().Contains(101)), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 101));
-		Assert.Equal("x1", Play.Find(Skills + "SkillItem/Skill_101/SkillQuantityText").GetComponent<Text>().text);
+		Assert.True(Play.Until(() => Play.Find(Skills + "SkillItem/Skill_101/SkillQuantityText").GetComponent<Text>().text == "x1"));
 	}
 
 	// O-07: freeze (102) puts the ice fader over the board and freezes the fish on screen.
@@ -113,5 +114,18 @@ public class SkillTests
 		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 1));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)));
+	}
+
+	// O-04: the explosion skill of gun 3 (skill 6) blasts the whole board after its cast; the server catches what the blast reached.
+	[Fact]
+	public void TheExplosionSkillCatchesTheFishAcrossTheBoard()
+	{
+		var server = Enter(2, 3);
+		long gold = Player(server).Gold;
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		Assert.Equal(6, SkillController.Api.SkillId);
+		Play.Do("tap 640 400");
+		Assert.True(Play.Until(() => Cards(server, 6) == 1), "cast");
+		Assert.True(Play.Until(() => Player(server).Gold > gold), Play.Do("show Battle/BulletContent") + string.Join("\n", Debug.Errors));
 	}
 }
