@@ -21,8 +21,10 @@ public class SkillTests
 		{
 			var p = s.FindAccount("player1").Player;
 			p.Items.RemoveAll(i => i.Group == 2);
-			if (gun == 3) { p.GunGroups.Add(2); p.Guns.Add(new GameServer.Equip { Id = 3 }); p.ActiveGunGroup = 2; p.ActiveGun = 3; }
-			foreach (var id in new[] { 1, 6, 101, 102, 103, 104 }) p.Items.Add(new GameServer.Item { Id = 500 + id, ShopId = id, Group = 2, Quantity = cards });
+			if (gun == 3) { p.GunGroups.Add(2); p.ActiveGunGroup = 2; }
+			if (!p.Guns.Any(g => g.Id == gun)) p.Guns.Add(new GameServer.Equip { Id = gun });
+			p.ActiveGun = gun;
+			foreach (var id in new[] { 1, 3, 6, 101, 102, 103, 104 }) p.Items.Add(new GameServer.Item { Id = 500 + id, ShopId = id, Group = 2, Quantity = cards });
 		});
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
 		Play.Do("click Login/TapToStart");
@@ -127,5 +129,18 @@ public class SkillTests
 		Play.Do("tap 640 400");
 		Assert.True(Play.Until(() => Cards(server, 6) == 1), "cast");
 		Assert.True(Play.Until(() => Player(server).Gold > gold), Play.Do("show Battle/BulletContent") + string.Join("\n", Debug.Errors));
+	}
+
+	// O-03: triple lightning (skill 3 of gun 2) strikes along the line to the tap; the server catches the fish it struck.
+	[Fact]
+	public void TripleLightningCatchesTheFishAlongItsLine()
+	{
+		var server = Enter(2, 2);
+		long gold = Player(server).Gold;
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		Assert.Equal(3, SkillController.Api.SkillId);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Cards(server, 3) == 1), "cast");
+		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
 	}
 }
