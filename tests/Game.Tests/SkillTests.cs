@@ -14,7 +14,7 @@ public class SkillTests
 	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
 
 	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
-	static GameServer.Server Enter(int cards = 2, int gun = 1)
+	static GameServer.Server Enter(int cards = 2, int gun = 2)
 	{
 		var server = Play.Start();
 		server.Locked(s =>
@@ -40,7 +40,7 @@ public class SkillTests
 		return server;
 	}
 
-	// O-01: the gun skill button arms the gun's skill (skill 1 of gun 1) while the player has a card.
+	// O-01: the gun skill button arms the gun's skill (skill 1 of gun 2) while the player has a card.
 	[Fact]
 	public void TheGunSkillButtonArmsTheSkillOfTheActiveGun()
 	{
@@ -131,11 +131,11 @@ public class SkillTests
 		Assert.True(Play.Until(() => Player(server).Gold > gold), Play.Do("show Battle/BulletContent") + string.Join("\n", Debug.Errors));
 	}
 
-	// O-03: triple lightning (skill 3 of gun 2) strikes along the line to the tap; the server catches the fish it struck.
+	// O-03: triple lightning (skill 3 of gun 1) strikes along the line to the tap; the server catches the fish it struck.
 	[Fact]
 	public void TripleLightningCatchesTheFishAlongItsLine()
 	{
-		var server = Enter(2, 2);
+		var server = Enter(2, 1);
 		long gold = Player(server).Gold;
 		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
 		Assert.Equal(3, SkillController.Api.SkillId);
