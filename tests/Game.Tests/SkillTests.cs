@@ -34,8 +34,9 @@ public class SkillTests
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
 		Play.Until(() => false, 1.2f);
 		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		if (Play.Shown("BCViewHelper/Popup/EventView")) Play.Do("click BCViewHelper/Popup/EventView/CloseButton");   // the login event, on some days
 		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
-		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Play.Shown(Skills + "SkillItem/Skill_101")), "no battle: " + BCConfig.Api.GameState + " " + Play.Do("show BCViewHelper") + string.Join("\n", Debug.Errors));
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Play.Shown(Skills + "SkillItem/Skill_101"), 120), "no battle: " + BCConfig.Api.GameState + " " + Play.Do("show BCViewHelper") + string.Join("\n", Debug.Errors));
 		Play.Until(() => false, 1);
 		return server;
 	}
