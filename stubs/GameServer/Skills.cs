@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Sfs2X.Entities.Data;
 
-// Skills in the normal battle (jobs O-01..O-10): a skill costs one skill card (Player.Items, group 2, shop id = skill id) or,
-// for the energy skill 1001, a full energy bar; the cast is pushed to the room, and the fish a skill reaches are caught.
+// Skills in the normal battle (jobs O-01..O-10): a skill costs one skill card (Player.Items, group 2, shop id = skill id); the cast is pushed to the room, and the fish a skill reaches are caught.
 namespace GameServer
 {
 	public partial class Server
 	{
-		public const int EnergySkill = 1001;
-
 		partial void InitSkills()
 		{
 			Battle.Handlers["USER_FIRE_SKILL"] = (s, p) =>
@@ -19,20 +16,12 @@ namespace GameServer
 				if (room == null) { s.Error("USER_FIRE_SKILL", "ID_SERVICE_GET_INFO_ERROR"); return; }
 				var pl = s.Player;
 				int skill = p.GetInt("SkillID");
-				if (skill == EnergySkill)
-				{
-					if (pl.Energy < State.Battle.Energy) { s.Error("USER_FIRE_SKILL", "ID_SERVICE_GET_INFO_ERROR"); return; }
-					pl.Energy = 0;
-				}
-				else
-				{
-					var card = pl.Items.FirstOrDefault(i => i.Group == 2 && i.ShopId == skill && i.Quantity > 0);
-					if (card == null) { s.Error("USER_FIRE_SKILL", "ID_MESSAGE_NOT_ENOUGH_ITEM"); return; }
-					card.Quantity--;
-					// the lobby client keeps the inventory: it adds the change (-1 card)
-					var lobby = Lobby.FindPlayer(pl.Id);
-					if (lobby != null) lobby.Send("UPDATE_INVENTORY", Sfs.Obj("consumable_data", new SFSArray(), "skill_data", Sfs.Arr(new[] { Sfs.Obj("id", card.Id, "shop_id", card.ShopId, "itemGroupType", 2, "quantity", -1) })));
-				}
+				var card = pl.Items.FirstOrDefault(i => i.Group == 2 && i.ShopId == skill && i.Quantity > 0);
+				if (card == null) { s.Error("USER_FIRE_SKILL", "ID_MESSAGE_NOT_ENOUGH_ITEM"); return; }
+				card.Quantity--;
+				// the lobby client keeps the inventory: it adds the change (-1 card)
+				var lobby = Lobby.FindPlayer(pl.Id);
+				if (lobby != null) lobby.Send("UPDATE_INVENTORY", Sfs.Obj("consumable_data", new SFSArray(), "skill_data", Sfs.Arr(new[] { Sfs.Obj("id", card.Id, "shop_id", card.ShopId, "itemGroupType", 2, "quantity", -1) })));
 				pl.CastSkill = skill;
 				var cast = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "Angle", p.GetFloat("Angle"), "PosX", p.GetFloat("PosX"), "PosY", p.GetFloat("PosY"),
 					"GunID", p.GetInt("GunID"), "SkillID", skill);
