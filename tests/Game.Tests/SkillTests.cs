@@ -1,0 +1,147 @@
+using System.Linq;
+using Studio.BC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs O-01..O-10: skills in the normal battle, through the GameServer stand-in's battle zone (Skills.cs).
+public class SkillTests
+{
+	const string Skills = "BCViewHelper/Battle/Battle/SkillGroupsView/";
+
+	static GameServer.Player Player(GameServer.Server server, string user = "player1") { return server.Locked(s => s.FindAccount(user).Player); }
+
+	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
+
+	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
+	static GameServer.Server Enter(int cards = 2, int gun = 2)
+	{
+		var server = Play.Start();
+		server.Locked(s =>
+		{
+			var p = s.FindAccount("player1").Player;
+			p.Items.RemoveAll(i => i.Group == 2);
+			if (gun == 3) { p.GunGroups.Add(2); p.ActiveGunGroup = 2; }
+			if (!p.Guns.Any(g => g.Id == gun)) p.Guns.Add(new GameServer.Equip { Id = gun });
+			p.ActiveGun = gun;
+			foreach (var id in new[] { 1, 3, 6, 101, 102, 103, 104 }) p.Items.Add(new GameServer.Item { Id = 500 + id, ShopId = id, Group = 2, Quantity = cards });
+		});
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
+		Play.Do("click Login/TapToStart");
+		Play.Do("type Login/LoginView/inputAccount player1");
+		Play.Do("type Login/LoginView/inputPass 123456");
+		Play.Do("click Login/LoginView/LoginButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		Play.Until(() => false, 1.2f);
+		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
+		if (Play.Shown("BCViewHelper/Popup/EventView")) Play.Do("click BCViewHelper/Popup/EventView/CloseButton");   // the login event, on some days
+		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Play.Shown(Skills + "SkillItem/Skill_101"), 120), "no battle: " + BCConfig.Api.GameState + " " + Play.Do("show BCViewHelper") + string.Join("\n", Debug.Errors));
+		Play.Until(() => false, 1);
+		return server;
+	}
+
+	// O-01: the gun skill button arms the gun's skill (skill 1 of gun 2) while the player has a card.
+	[Fact]
+	public void TheGunSkillButtonArmsTheSkillOfTheActiveGun()
+	{
+		Enter();
+		Assert.StartsWith("clicked", Play.Do("click " + Skills + "SkillItem/Skill_Gun"));
+		Assert.Equal(1, SkillController.Api.SkillId);
+		Assert.False(Play.Shown("BCViewHelper/Popup/BuyItemView"));
+	}
+
+	// O-01 and the extra case: with no card left the skill stays unarmed and the card purchase popup shows.
+	[Fact]
+	public void ASkillWithNoCardsLeftOpensTheCardPurchase()
+	{
+		var server = Enter(0);
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		Assert.Equal(0, SkillController.Api.SkillId);
+		Assert.True(Play.Until(() => Play.Find("BuyItemView") != null), string.Join("\n", Debug.Errors));
+	}
+
+	// O-06: slow/stun (101) spends a card on the server and feeds the catch requests' skill_effect_list for its duration.
+	[Fact]
+	public void SlowSkillSpendsACardAndMarksTheCatches()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_101");
+		Assert.True(Play.Until(() => SkillController.Api.SkillEffectList().Contains(101)), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 101));
+		Assert.True(Play.Until(() => Play.Find(Skills + "SkillItem/Skill_101/SkillQuantityText").GetComponent<Text>().text == "x1"));
+	}
+
+	// O-07: freeze (102) puts the ice fader over the board and freezes the fish on screen.
+	[Fact]
+	public void FreezeSkillFreezesTheFishOnScreen()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_102");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/Skill_Ice_fader")), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 102));
+		Assert.True(BCBattleController.Api.FishManager.Values.Any(f => f.IsPause));
+	}
+
+	// O-08: rapid fire (103) adds the skill's bullet speed for its duration.
+	[Fact]
+	public void RapidFireSkillSpeedsUpTheGun()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_103");
+		Assert.True(Play.Until(() => BCConfig.Api.ListSpeedEffect.ContainsKey(EnumGunSpeedSource.SKILL_SPEED)), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 103));
+	}
+
+	// O-09 and O-10: lock fish (104) starts the lock mode and shows the LOCK_FISH skill hint.
+	[Fact]
+	public void LockFishSkillStartsTheLockModeWithItsHint()
+	{
+		var server = Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_104");
+		Assert.True(Play.Until(() => !Play.Find(Skills + "SkillItem/Skill_104").GetComponent<Button>().interactable), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 104));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/GunHint")), string.Join("\n", Debug.Errors));
+	}
+
+	// O-02: the armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid.
+	[Fact]
+	public void TheArmedGunSkillFiresAtTheTapAndCatchesTheFishItReaches()
+	{
+		var server = Enter();
+		long gold = Player(server).Gold;
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		Play.Do("tap " + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
+		Assert.Equal(1, Cards(server, 1));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)));
+	}
+
+	// O-04: the explosion skill of gun 3 (skill 6) blasts the whole board after its cast; the server catches what the blast reached.
+	[Fact]
+	public void TheExplosionSkillCatchesTheFishAcrossTheBoard()
+	{
+		var server = Enter(2, 3);
+		long gold = Player(server).Gold;
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		Assert.Equal(6, SkillController.Api.SkillId);
+		Play.Do("tap 640 400");
+		Assert.True(Play.Until(() => Cards(server, 6) == 1), "cast");
+		Assert.True(Play.Until(() => Player(server).Gold > gold), Play.Do("show Battle/BulletContent") + string.Join("\n", Debug.Errors));
+	}
+
+	// O-03: triple lightning (skill 3 of gun 1) strikes along the line to the tap; the server catches the fish it struck.
+	[Fact]
+	public void TripleLightningCatchesTheFishAlongItsLine()
+	{
+		var server = Enter(2, 1);
+		long gold = Player(server).Gold;
+		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
+		Assert.Equal(3, SkillController.Api.SkillId);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Cards(server, 3) == 1), "cast");
+		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
+	}
+}
