@@ -16,6 +16,9 @@ namespace GameServer
 		public int Seed = 1, Seats = 4, WaveSize = 4, Energy = 100;
 		public int ParadeEvery, ParadePath, ParadeKind, ParadeSize;   // every ParadeEvery-th wave the room is cleared for a parade
 		public int BossPath;                                           // the path of the boss the room quest summons
+		public int WorldBoss, WorldBossSeconds;                        // a room summons WorldBoss every WorldBossSeconds (announced ahead)
+		public int JackpotKind = 105, JackpotSeconds = 60, JackpotShare = 10;   // the jackpot boss: its time, the % of each bet into its pot
+		public long JackpotStart = 100000;
 		public long FishLifeMs = 30000;
 		public List<int> Paths = new List<int> { 1, 2 };
 		public List<BattleFishKind> Fish = new List<BattleFishKind>();
@@ -33,6 +36,7 @@ namespace GameServer
 	public class BattleRoom
 	{
 		public int Id, NextFishId, QuestDone, Waves;
+		public long NextWorldBossMs, Jackpot;
 		public Session[] Seats;
 		public Random Random;
 		public readonly Dictionary<int, BattleFish> Fish = new Dictionary<int, BattleFish>();
@@ -77,6 +81,8 @@ namespace GameServer
 				{
 					room = new BattleRoom { Id = State.BattleRooms.Count + 1, Seats = new Session[setup.Seats] };
 					room.Random = new Random(setup.Seed + room.Id);
+					room.NextWorldBossMs = NowMs() + setup.WorldBossSeconds * 1000L;
+					if (battleClock == null) battleClock = new System.Threading.Timer(_ => BattleTick(), null, 100, 100);
 					State.BattleRooms.Add(room);
 				}
 				int station = Array.IndexOf(room.Seats, null);
@@ -97,9 +103,9 @@ namespace GameServer
 				s.Send("ROOM_INFO", Sfs.Obj("ec", 0,
 					"UserInfoInDesk", room.Users.Where(u => u != s).Select(u => DeskInfo(u.Player, room.StationOf(u), false)),
 					"quest_data", Sfs.Obj("ID", q.Id, "quest_target", q.Target, "current_quantity", room.QuestDone, "quest_quantity", q.Quantity, "BossID", q.BossId),
-					"nTSP", 0f, "NextBossKind", 0));
+					"nTSP", WorldBossIn(room), "NextBossKind", State.Battle.WorldBoss));
 				long now = NowMs();
-				var alive = room.Fish.Values.Where(f => f.BornMs + State.Battle.FishLifeMs > now).ToList();
+				var alive = room.Fish.Values.Where(f => f.BornMs + Life(f) > now).ToList();
 				if (alive.Count > 0) s.Send("SPAWN_FISH", SpawnFish(alive));
 				TopUpFish(room);
 			};
@@ -120,6 +126,12 @@ namespace GameServer
 				pl.Gold -= bet;
 				answer.PutInt("ec", 0); answer.PutLong("Gold", pl.Gold);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_FIRE", answer);
+				if (room.Fish.Values.Any(f => f.Kind == State.Battle.JackpotKind && f.Boss))
+				{
+					// a share of each shot goes into the jackpot boss's pot
+					room.Jackpot += bet * State.Battle.JackpotShare / 100;
+					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("JACKPOT_PRICE_UPDATE", Sfs.Obj("ec", 0, "JackpotPrice", room.Jackpot));
+				}
 				TopUpFish(room);
 			};
 			Battle.Handlers["USER_CATCH_FISH"] = (s, p) =>
@@ -130,7 +142,7 @@ namespace GameServer
 				int bet = p.GetInt("BulletMultiple"), id = p.GetInt("FishID");
 				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "GunID", p.GetInt("GunID"), "FishID", 0, "GoldReward", 0L);
 				BattleFish fish;
-				if (!room.Fish.TryGetValue(id, out fish) || fish.BornMs + State.Battle.FishLifeMs <= NowMs() || bet <= 0)
+				if (!room.Fish.TryGetValue(id, out fish) || fish.BornMs + Life(fish) <= NowMs() || bet <= 0)
 				{
 					// The fish is gone (caught by someone else or swum away): not caught.
 					answer.PutLong("TotalGold", pl.Gold);
@@ -147,6 +159,15 @@ namespace GameServer
 				}
 				long reward = Catch(room, fish, pl, bet);
 				if (kind.Special) room.Specials[id] = new KeyValuePair<Session, int>(s, bet);
+				if (fish.Boss && fish.Kind == State.Battle.JackpotKind)
+				{
+					// the jackpot boss pays its pot on top, for the whole room to see (JACKPOT_BOSS_REWARD)
+					pl.Gold += room.Jackpot;
+					var jackpot = Sfs.Obj("ec", 0, "GoldReward", reward + room.Jackpot, "UserID", pl.Id, "BossID", id, "StationID", room.StationOf(s), "TotalGold", pl.Gold);
+					room.Jackpot = 0;
+					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("JACKPOT_BOSS_REWARD", jackpot);
+					return;
+				}
 				if (fish.Boss)
 				{
 					// a boss dies for the whole room (C_BD); the catcher's seat gets the new gold
@@ -249,7 +270,7 @@ namespace GameServer
 		{
 			var setup = State.Battle;
 			long now = NowMs();
-			foreach (var gone in room.Fish.Values.Where(f => f.BornMs + setup.FishLifeMs <= now).Select(f => f.Id).ToList()) room.Fish.Remove(gone);
+			foreach (var gone in room.Fish.Values.Where(f => f.BornMs + Life(f) <= now).Select(f => f.Id).ToList()) room.Fish.Remove(gone);
 			if (setup.Fish.Count == 0 || setup.Paths.Count == 0 || room.Fish.Count >= setup.WaveSize) return;
 			if (setup.ParadeEvery > 0 && ++room.Waves % setup.ParadeEvery == 0) { Parade(room); return; }
 			var spawned = new List<BattleFish>();
@@ -284,10 +305,42 @@ namespace GameServer
 			long now = NowMs();
 			var boss = new BattleFish { Id = ++room.NextFishId, Kind = kind, Hp = FishKind(kind).Hp, Path = State.Battle.BossPath, BornMs = now, Boss = true };
 			room.Fish[boss.Id] = boss;
-			room.QuestDone = 0;
+			if (kind == State.Battle.Quest.BossId) room.QuestDone = 0;
+			bool jackpot = kind == State.Battle.JackpotKind;
+			if (jackpot) room.Jackpot = State.Battle.JackpotStart;
 			var push = Sfs.Obj("ec", 0, "BossID", boss.Id, "FishKind", kind, "BossPathKind", boss.Path, "BirthTime", 0, "ItemID", 0,
-				"nTSP", 0f, "NextBossKind", 0, "remaining_time", 0, "time_server", now);
+				"nTSP", WorldBossIn(room), "NextBossKind", State.Battle.WorldBoss, "remaining_time", jackpot ? State.Battle.JackpotSeconds : 0, "time_server", now);
 			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("SPAWN_BOSS", push);
+			if (jackpot) foreach (var u in room.Users.Where(u => u.Ready)) u.Send("JACKPOT_PRICE_UPDATE", Sfs.Obj("ec", 0, "JackpotPrice", room.Jackpot));
+		}
+
+		// The rooms' clock: each room summons its world boss when its time comes, and announces the next.
+		System.Threading.Timer battleClock;
+		bool battleSeenRunning;
+		void BattleTick()
+		{
+			if (!running) { if (battleSeenRunning) battleClock.Dispose(); return; }
+			battleSeenRunning = true;
+			lock (Sync)
+			{
+				var setup = State.Battle;
+				long now = NowMs();
+				if (setup.WorldBoss <= 0 || setup.WorldBossSeconds <= 0) return;
+				foreach (var room in State.BattleRooms.Where(r => now >= r.NextWorldBossMs && r.Users.Any(u => u.Ready)))
+				{
+					room.NextWorldBossMs = now + setup.WorldBossSeconds * 1000L;
+					if (!room.Fish.Values.Any(f => f.Boss && f.Kind == setup.WorldBoss && f.BornMs + Life(f) > now)) SpawnBoss(room, setup.WorldBoss);   // one at a time
+				}
+			}
+		}
+
+		// How long a fish swims: the jackpot boss its jackpot time.
+		long Life(BattleFish f) { return f.Boss && f.Kind == State.Battle.JackpotKind ? State.Battle.JackpotSeconds * 1000L : State.Battle.FishLifeMs; }
+
+		// Seconds until the room's next world boss (0: none).
+		float WorldBossIn(BattleRoom room)
+		{
+			return State.Battle.WorldBoss > 0 && State.Battle.WorldBossSeconds > 0 ? Math.Max(0, room.NextWorldBossMs - NowMs()) / 1000f : 0f;
 		}
 
 		SFSObject SpawnFish(List<BattleFish> fish)

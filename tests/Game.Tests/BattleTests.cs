@@ -191,6 +191,43 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void TheMenuButtonsOpenTheSettingsTheFishWikiAndTheShop()
+	{
+		Enter();
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/OptionButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Popup/SettingView")));
+		Play.Do("click BCViewHelper/Popup/SettingView/CloseButton");
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/HelpButton"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/PopupNotify/FishWikiView/Content/Fish_3") == "x5 Cá bom"));
+		Play.Do("click BCViewHelper/PopupNotify/FishWikiView/btnClose");
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/ShoppingButton"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/Popup/ShopView/Charge/Gold/txtValue") == "500,000"));
+	}
+
+	[Fact]
+	public void TheWorldBossCountdownBringsTheJackpotBossWhosePotTheShotsFillAndItsCatcherWins()
+	{
+		const string View = "BCViewHelper/Battle/Battle/";
+		var server = Enter("player1", s => { s.Battle.WorldBossSeconds = 2; s.Battle.JackpotShare = 50; s.Battle.Fish.RemoveAll(k => k.Kind != 1); });
+		Assert.Equal("x50 - x100", Text(View + "WorldBoss/MultipleText"));
+		Assert.False(string.IsNullOrEmpty(Text(View + "WorldBoss/TimeText")));
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss), 120), "no world boss");   // the server's real-time clock
+		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
+		Assert.Equal(105, boss.FishKind);
+		Assert.True(Play.Until(() => { Play.Do("tap 640 100"); return Play.Shown(View + "TopScene_Jackpot") && !Play.Shown(View + "TopScene"); }, 20), "no jackpot counter");
+		long pot = server.Locked(s => s.BattleRooms[0].Jackpot);
+		Assert.True(pot > 100000);
+		Assert.True(Play.Until(() => Text(View + "TopScene_Jackpot/JackpotGoldText") == pot.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) || server.Locked(s => s.BattleRooms[0].Jackpot) != pot));
+		long gold = Player(server, "player1").Gold;
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(boss));
+		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the jackpot boss is not caught");
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Jackpot) == 0 && Player(server, "player1").Gold - gold > pot - 1000), "no pot paid");   // less a few shots
+		Assert.True(Play.Until(() => !Play.Shown(View + "TopScene_Jackpot")));
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
 	public void IdlingTooLongQuitsTheRoomWithAMessage()
 	{
 		var server = Enter();
