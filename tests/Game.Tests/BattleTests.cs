@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs N-01..N-15 (not N-16/N-17) and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+// Jobs N-01..N-16 (N-06: the bomb fish; not N-17, nothing opens "BattleTest") and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
 public class BattleTests
 {
 	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
@@ -39,7 +39,7 @@ public class BattleTests
 	{
 		var server = Lobby(user, setup);
 		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
-		Assert.True(Play.Until(() => Seated(server, user) && !Play.Shown("BCViewHelper/Main/Central")), "not seated");
+		Assert.True(Play.Until(() => Seated(server, user) && !Play.Shown("BCViewHelper/Main/Central"), 120), "not seated");   // the preload takes real time
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Count > 0), "no fish");
 		Play.Until(() => false, 1);
 		return server;
@@ -226,6 +226,16 @@ public class BattleTests
 		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Jackpot) == 0 && Player(server, "player1").Gold - gold > pot - 1000), "no pot paid");   // less a few shots
 		Assert.True(Play.Until(() => !Play.Shown(View + "TopScene_Jackpot")));
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
+	public void TheSeaBehindTheFishScrollsAndItsDimmerFadesAway()
+	{
+		Enter();
+		var back = BCBattleController.Api.BattleView.BackGround;
+		float x = back.BackList[0].rectTransform.localPosition.x;
+		Assert.True(Play.Until(() => !back.Fader.gameObject.activeSelf), "the dimmer stays");
+		Assert.True(back.BackList[0].rectTransform.localPosition.x > x, "the sea stands still");
 	}
 
 	[Fact]
