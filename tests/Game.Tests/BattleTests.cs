@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs N-01..N-15 (not N-16/N-17) and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+// Jobs N-01..N-16 (N-06: the bomb fish; not N-17, nothing opens "BattleTest") and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
 public class BattleTests
 {
 	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
@@ -39,7 +39,7 @@ public class BattleTests
 	{
 		var server = Lobby(user, setup);
 		Assert.StartsWith("clicked", Play.Do("click Central/BanCa/Feature"));
-		Assert.True(Play.Until(() => Seated(server, user) && !Play.Shown("BCViewHelper/Main/Central")), "not seated");
+		Assert.True(Play.Until(() => Seated(server, user) && !Play.Shown("BCViewHelper/Main/Central"), 120), "not seated");   // the preload takes real time
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Count > 0), "no fish");
 		Play.Until(() => false, 1);
 		return server;
@@ -188,6 +188,54 @@ public class BattleTests
 		Assert.True(Play.Shown(Menu));
 		Play.Do("click BCViewHelper/Battle/Battle/SettingButton");
 		Assert.False(Play.Shown(Menu));
+	}
+
+	[Fact]
+	public void TheMenuButtonsOpenTheSettingsTheFishWikiAndTheShop()
+	{
+		Enter();
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/OptionButton"));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Popup/SettingView")));
+		Play.Do("click BCViewHelper/Popup/SettingView/CloseButton");
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/HelpButton"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/PopupNotify/FishWikiView/Content/Fish_3") == "x5 Cá bom"));
+		Play.Do("click BCViewHelper/PopupNotify/FishWikiView/btnClose");
+		Assert.StartsWith("clicked", Play.Do("click BCViewHelper/Battle/Battle/ShoppingButton"));
+		Assert.True(Play.Until(() => Text("BCViewHelper/Popup/ShopView/Charge/Gold/txtValue") == "500,000"));
+	}
+
+	[Fact]
+	public void TheWorldBossCountdownBringsTheJackpotBossWhosePotTheShotsFillAndItsCatcherWins()
+	{
+		const string View = "BCViewHelper/Battle/Battle/";
+		var server = Enter("player1", s => { s.Battle.WorldBossSeconds = 600; s.Battle.JackpotShare = 50; s.Battle.Fish.RemoveAll(k => k.Kind != 1); });
+		Assert.Equal("x50 - x100", Text(View + "WorldBoss/MultipleText"));
+		Assert.Matches("^(10|09):", Text(View + "WorldBoss/TimeText"));   // the next world boss in ten minutes
+		server.Locked(s => s.BattleRooms[0].NextWorldBossMs = GameServer.Server.NowMs());   // its time comes (the client's clock of the server runs ahead)
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no world boss");
+		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
+		Assert.Equal(105, boss.FishKind);
+		Assert.True(Play.Until(() => { Play.Do("tap 640 100"); return Play.Shown(View + "TopScene_Jackpot") && !Play.Shown(View + "TopScene"); }, 20), "no jackpot counter");
+		long pot = server.Locked(s => s.BattleRooms[0].Jackpot);
+		Assert.True(pot > 100000);
+		Assert.True(Play.Until(() => Text(View + "TopScene_Jackpot/JackpotGoldText") == pot.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) || server.Locked(s => s.BattleRooms[0].Jackpot) != pot));
+		long gold = Player(server, "player1").Gold;
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(boss));
+		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the jackpot boss is not caught");
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Jackpot) == 0 && Player(server, "player1").Gold - gold > pot - 1000), "no pot paid");   // less a few shots
+		Assert.True(Play.Until(() => !Play.Shown(View + "TopScene_Jackpot")));
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
+	public void TheSeaBehindTheFishScrollsAndItsDimmerFadesAway()
+	{
+		Enter();
+		var back = BCBattleController.Api.BattleView.BackGround;
+		float x = back.BackList[0].rectTransform.localPosition.x;
+		Assert.True(Play.Until(() => !back.Fader.gameObject.activeSelf), "the dimmer stays");
+		Assert.True(back.BackList[0].rectTransform.localPosition.x > x, "the sea stands still");
 	}
 
 	[Fact]
