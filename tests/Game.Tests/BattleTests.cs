@@ -216,8 +216,8 @@ public class BattleTests
 		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
 		Assert.Equal(105, boss.FishKind);
 		Assert.True(Play.Until(() => { Play.Do("tap 640 100"); return Play.Shown(View + "TopScene_Jackpot") && !Play.Shown(View + "TopScene"); }, 20), "no jackpot counter");
+		Assert.True(Play.Until(() => { Play.Do("tap 640 100"); return server.Locked(s => s.BattleRooms[0].Jackpot) > 100000; }, 20), "the shots fill no pot");
 		long pot = server.Locked(s => s.BattleRooms[0].Jackpot);
-		Assert.True(pot > 100000);
 		Assert.True(Play.Until(() => Text(View + "TopScene_Jackpot/JackpotGoldText") == pot.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) || server.Locked(s => s.BattleRooms[0].Jackpot) != pot));
 		long gold = Player(server, "player1").Gold;
 		BCBattleController.Api.CheckLockFish(true);
