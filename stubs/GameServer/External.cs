@@ -2,7 +2,7 @@
 // GET_TOURNAMENT_INFO hand out the external zone; on its login GET_USER_INFO (+ CHALLENGE_EVENT_INFO for the tournament);
 // the challenge list, registration (fee), the CHALLENGE_* battle (battle gold or ammo, points, quick-buy, quit), leaderboards,
 // tournament tiers with waiting lists that fill rooms; a clock that sends the start notices and the ends when the time runs out.
-// Lobby JOINED_EXTEND_SERVER / LEFT_EXTEND_SERVER keep the player's mode. Seed: "challenges", "tournamentTiers" (times relative to now).
+// (The lobby's JOINED_EXTEND_SERVER / LEFT_EXTEND_SERVER are kept in Battle.cs.) Seed: "challenges", "tournamentTiers" (times relative to now).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -22,14 +22,7 @@ public class BattleTests
 	// From the start to the lobby as `user`, with the lobby's own message boxes closed.
 	static GameServer.Server Lobby(string user = "player1", System.Action<GameServer.GameState> setup = null)
 	{
-		var server = Play.Start();
-		if (setup != null) server.Locked(setup);
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
-		Play.Do("click Login/TapToStart");
-		Play.Do("type Login/LoginView/inputAccount " + user);
-		Play.Do("type Login/LoginView/inputPass 123456");
-		Play.Do("click Login/LoginView/LoginButton");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		var server = Play.LogIn(user, setup);
 		Play.Until(() => false, 1.2f);   // a feature button takes clicks one second after it shows
 		for (int i = 0; i < 5 && Play.Find("BCViewHelper/System/MessageBox") != null; i++) Play.Do("click BCViewHelper/System/MessageBox/CloseButton");
 		return server;

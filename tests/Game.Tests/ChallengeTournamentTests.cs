@@ -22,13 +22,7 @@ public class ChallengeTournamentTests : IDisposable
 
 	static Server LogIn(string user)
 	{
-		var server = Play.Start();
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
-		Play.Do("click Login/TapToStart");
-		Play.Do("type Login/LoginView/inputAccount " + user);
-		Play.Do("type Login/LoginView/inputPass 123456");
-		Play.Do("click Login/LoginView/LoginButton");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		var server = Play.LogIn(user);
 		CloseBox();
 		return server;
 	}

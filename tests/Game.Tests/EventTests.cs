@@ -25,14 +25,7 @@ public class EventTests
 	// Logs in; the lobby opens the event center on its own, on the daily-login tab.
 	static GameServer.Server LogIn(string user, Action<GameServer.GameState> seed = null, bool events = true)
 	{
-		var server = Play.Start();
-		if (seed != null) server.Locked(seed);
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
-		Play.Do("click Login/TapToStart");
-		Play.Do("type Login/LoginView/inputAccount " + user);
-		Play.Do("type Login/LoginView/inputPass 123456");
-		Play.Do("click Login/LoginView/LoginButton");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")), "the lobby is not shown");
+		var server = Play.LogIn(user, seed);
 		if (events) Assert.True(Play.Until(() => Play.Shown(Days)), "the daily-login track is not shown");
 		return server;
 	}

@@ -27,14 +27,7 @@ public class PkTests : IDisposable
 
 	static GameServer.Server LogIn(string user, Action<GameServer.GameState> setup = null)
 	{
-		var server = Play.Start();
-		if (setup != null) server.Locked(setup);
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
-		Play.Do("click Login/TapToStart");
-		Play.Do("type Login/LoginView/inputAccount " + user);
-		Play.Do("type Login/LoginView/inputPass 123456");
-		Play.Do("click Login/LoginView/LoginButton");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		var server = Play.LogIn(user, setup);
 		Play.Until(() => false, 1);
 		CloseBoxes();
 		return server;

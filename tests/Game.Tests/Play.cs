@@ -28,6 +28,20 @@ public static class Play
 		return Program.Start();
 	}
 
+	// Starts the game (the server's state set up first, if asked) and logs in with the seeded password, up to the lobby.
+	public static GameServer.Server LogIn(string user, Action<GameServer.GameState> setup = null)
+	{
+		var server = Start();
+		if (setup != null) server.Locked(setup);
+		Assert.True(Until(() => Shown("BCViewHelper/Main/Login/TapToStart")));
+		Do("click Login/TapToStart");
+		Do("type Login/LoginView/inputAccount " + user);
+		Do("type Login/LoginView/inputPass 123456");
+		Do("click Login/LoginView/LoginButton");
+		Assert.True(Until(() => Shown("BCViewHelper/Main/Central")));
+		return server;
+	}
+
 	public static string Do(string line)
 	{
 		return EngineConsole.Execute(line);

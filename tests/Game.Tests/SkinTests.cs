@@ -24,14 +24,7 @@ public class SkinTests
 
 	static GameServer.Server Lobby(string user, Action<GameServer.GameState> setup)
 	{
-		var server = Play.Start();
-		if (setup != null) server.Locked(setup);
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
-		Play.Do("click Login/TapToStart");
-		Play.Do("type Login/LoginView/inputAccount " + user);
-		Play.Do("type Login/LoginView/inputPass 123456");
-		Play.Do("click Login/LoginView/LoginButton");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		var server = Play.LogIn(user, setup);
 		Play.Until(() => false, 1.2f);   // a feature button takes clicks one second after it shows
 		CloseBoxes();
 		return server;

@@ -14,14 +14,7 @@ public class SocialTests
 
 	static GameServer.Server LogIn(string user = "player1", Action<GameServer.GameState> setup = null)
 	{
-		var server = Play.Start();
-		if (setup != null) server.Locked(setup);
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Login/TapToStart")));
-		Play.Do("click Login/TapToStart");
-		Play.Do("type Login/LoginView/inputAccount " + user);
-		Play.Do("type Login/LoginView/inputPass 123456");
-		Play.Do("click Login/LoginView/LoginButton");
-		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central")));
+		var server = Play.LogIn(user, setup);
 		Play.Until(() => false, 2.5f);
 		while (Play.Find("BCViewHelper/System/MessageBox") != null) { Play.Do("click BCViewHelper/System/MessageBox/CloseButton"); Play.Until(() => false, 0.1f); }
 		return server;
