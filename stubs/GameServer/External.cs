@@ -285,7 +285,8 @@ namespace GameServer
 			login.PutLong("battle_point", room.Points.GetValueOrDefault(pl.Id)); login.PutInt("num_buy", 0);
 			s.Send("LOGIN_BATTLE", login);
 			var ranks = Ranking(room.Players, room.Points);
-			s.Send("CHALLENGE_ROOM_INFO", Sfs.Obj("ec", 0, "UserInfoInDesk", new SFSObject[0], "total_player", room.Players.Count,
+			// no "total_player": the battle view's tournament top shows the rank and points only
+			s.Send("CHALLENGE_ROOM_INFO", Sfs.Obj("ec", 0, "UserInfoInDesk", new SFSObject[0],
 				"rank", ranks.First(r => r.Item1 == pl).Item2, "timeLeft", (room.EndMs - NowMs()) / 1000, "battle_id", room.Id));
 			FishRoom(s);
 		}

@@ -91,9 +91,10 @@ public class BattleTests
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "499,900"));
 		Assert.Equal(499900, Player(server, "player1").Gold);
 		Play.Do("hold 640 700 30");
-		Assert.True(Play.Until(() => Player(server, "player1").Gold < 499900));
+		Assert.True(Play.Until(() => Player(server, "player1").Gold <= 499700));
+		Play.Do("wait 1");
 		long gold = Player(server, "player1").Gold;
-		Assert.True((500000 - gold) % 100 == 0 && 500000 - gold >= 300);
+		Assert.True((500000 - gold) % 100 == 0);
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
 	}
 

@@ -12,7 +12,7 @@ using Xunit;
 public class ChallengeTournamentTests : IDisposable
 {
 	// The game's statics outlive a test (one process for all tests): a test left in a challenge battle closes it.
-	public void Dispose() { if (Play.Find(B) != null) { BCChallengeController.Api.QuitBattleChallenge(); Play.Until(() => Play.Find(B) == null, 5); } }
+	public void Dispose() { Loop.RealTime = false; if (Play.Find(B) != null) { BCChallengeController.Api.QuitBattleChallenge(); Play.Until(() => Play.Find(B) == null, 5); } }
 
 	const string Cells = "BCViewHelper/Popup/ChallengeView/Scroller/_Container/_Line0/";
 	const string Tv = "BCViewHelper/Popup/TournamentView/";
@@ -293,32 +293,48 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void I05_I07_I08_TheTournamentBattlePlaysWithAmmoRanksLiveAndEndsWithPrizes()
+	public void I05_I07_I08_I09_TheTournamentBattlePlaysWithAmmoRanksLiveAndEndsWithPrizes()
 	{
-		using (var ext = new Ext("player1"))
-		{
-			ext.Server.Locked(st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; });
-			ext.Ask("CHALLENGE_REGISTER", "type", 2);                          // fb_100004 waits already: the room is full
-			var info = ext.Wait("CHALLENGE_EVENT_INFO");
-			var login = ext.Ask("CHALLENGE_ENTER", "id", info["id"], "type", 2);
-			Assert.Equal(300L, login["bullet_left"]);
-			Assert.Equal(299L, ext.Ask("CHALLENGE_USER_FIRE", "GunID", 1, "BulletMultiple", 50)["bullet_left"]);
-			var fish = (Dictionary<string, object>)((List<object>)ext.Wait("SPAWN_FISH")["ListFish"])[0];   // the battle zone's fish
-			Assert.Equal(0L, ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", 999, "BulletMultiple", 5, "GunID", 1)["battle_point_reward"]);
-			ext.Ask("CHALLENGE_USER_CATCH_FISH", "FishID", fish["FishID"], "BulletMultiple", 5, "GunID", 1);
-			var board = ext.Ask("TOURNAMENT_GET_LEADERBOARD", "id", info["id"]);
-			var me = (Dictionary<string, object>)board["myRank"];
-			Assert.Equal(1, me["rank"]);
-			Assert.Equal(10L, me["battle_point"]);
-			Assert.Equal(2, ((List<object>)board["items"]).Count);
-			Assert.Equal(399L, ext.Ask("CHALLENGE_QUICK_BUY", "id", info["id"])["bullet_left"]);
+		var server = OpenTournament();
+		Loop.RealTime = true;   // the fish age by the server's clock: the game keeps pace with it from here
+		server.Locked(st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; });
+		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell1/ID_TOURNAMENT_2");
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");                // fb_100004 waits already: the room is full
+		Assert.True(Play.Until(() => BCTournamentController.Api.IsJoined, Clock));
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_JOIN");
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0, Clock), "no fish");
+		Play.Until(() => false, 1);
+		Assert.Equal(GAME_STATE.TOURNAMENT, BCConfig.Api.GameState);
+		Assert.Equal("300", Text(B + "UserInDeskList_0/GoldText"));               // ammo, not gold
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		Play.Do("tap " + At(fish));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
+		Assert.True(Play.Until(() => Text(B + "TournamentBattleGoldText") == "200"));   // bet 100 x the tier's multiple 2
+		Assert.Equal("1", Text(B + "TournamentRankText"));
+		Assert.Equal("299", Text(B + "UserInDeskList_0/GoldText"));
 
-			ext.Server.Locked(st => st.TournamentRooms[0].EndMs = Server.NowMs());
-			var end = ext.Wait("CHALLENGE_BATTLE_END");
-			var first = (Dictionary<string, object>)((List<object>)end["items"])[0];
-			Assert.Equal(1001, first["UserID"]);
-			Assert.Equal(500000L - 2000 - 500 + 6000, ext.Server.Locked(st => st.FindPlayer(1001).Gold));
-		}
+		Play.Do("click " + B + "RightScene_LeaderBoard/ShowLeaderBoardButton");
+		const string L = B + "RightScene_LeaderBoard/ListPlayerContainer/PlayerSlotPrefab(Clone)/";
+		Assert.True(Play.Until(() => Text(L + "Name") == "Player One", Clock));
+		Assert.Equal("200", Text(L + "Score"));
+
+		server.Locked(st => st.FindPlayer(1001).Run.Gold = 1);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "0"));
+		Play.Until(() => false, 1);
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Play.Shown(Q + "PurchaseButton")));
+		Play.Do("click " + Q + "PurchaseButton");
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "100"));
+
+		server.Locked(st => st.TournamentRooms[0].EndMs = Server.NowMs());
+		const string E = "BCViewHelper/PopupNotify/TournamentSumaryView/";
+		Assert.True(Play.Until(() => Play.Shown(E + "MyselfRank") && Text(E + "MyselfRank") == "1", Clock));
+		Assert.True(On(server, st => st.FindPlayer(1001).Gold == 500000 - 2000 - 500 + 6000));
+		Play.Until(() => false, 0.5f);                                          // its Start wires the back button
+		Play.Do("click " + E + "BackButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(B) == null));
+		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
 	}
 
 	[Fact]

@@ -443,7 +443,7 @@ namespace Studio.BC
         {
             _tournamentID = id;
             _tournamentType = type;
-            CurrentJoinRoom = type;
+            CurrentJoinRoom = id;
             CurrentJoinRank = type;
             IsJoined = true;
         }
