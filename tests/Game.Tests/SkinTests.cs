@@ -90,6 +90,25 @@ public class SkinTests
 		Assert.Equal(500000, Me(server).Gold);
 	}
 
+	// M-09: the skill button arms the demo gun's skill (skill 1 of gun 2); a tap fires its projectile instead of a bullet, the
+	// blast catches the fish locally, and the skill ends.
+	[Fact]
+	public void TheDemoGunSkillFiresItsProjectileAtTheTapAndCatchesTheFish()
+	{
+		var server = Open();
+		Assert.StartsWith("clicked", Play.Do("click " + Room + "/SkillGunActiveButton"));
+		Assert.Equal(1, SkillController.Api.SkillId);
+		BCFish fish = null;
+		Assert.True(Play.Until(() => (fish = Play.Find(Room).GetComponentsInChildren<BCFish>().FirstOrDefault()) != null, 5), "no demo fish");
+		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
+		Play.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Assert.True(SkillController.Api.IsCastSkill);
+		Assert.Contains(Play.Find(Room).GetComponentsInChildren<Transform>(), t => t.name == "Skill_2_projectile");
+		Assert.True(Play.Until(() => fish.CurrentState == FISH_STATE.DIE, 3), "the fish is not caught");
+		Assert.True(Play.Until(() => SkillController.Api.SkillId == 0, 10), "the skill does not end");
+		Assert.Equal(500000, Me(server).Gold);
+	}
+
 	// M-02: the group arrows change the shown gun group and its guns; the tabs list the wings, borders and frames.
 	[Fact]
 	public void GroupArrowsAndTabsBrowseTheGunGroupsWingsBordersAndFrames()
