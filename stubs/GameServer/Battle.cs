@@ -26,7 +26,8 @@ namespace GameServer
 	}
 
 	// Special: a catch takes with it the fish the client names (USER_CATCH_SPECIAL_FISH: bomb, king, ...).
-	public class BattleFishKind { public int Kind, Rate = 100, Hp = 1, MultipleMin = 1, MultipleMax = 1; public bool Special; }
+	// Seconds: the catch of a black hole takes the fish the client names at each of its checks, for that long.
+	public class BattleFishKind { public int Kind, Rate = 100, Hp = 1, MultipleMin = 1, MultipleMax = 1; public bool Special; public int Seconds; }
 
 	// The room quest: catch Quantity fish of kind Target to summon BossId.
 	public class BattleQuest { public int Id = 1, Target = 1, Quantity = 10, BossId; }
@@ -41,6 +42,8 @@ namespace GameServer
 		public Random Random;
 		public readonly Dictionary<int, BattleFish> Fish = new Dictionary<int, BattleFish>();
 		public readonly Dictionary<int, KeyValuePair<Session, int>> Specials = new Dictionary<int, KeyValuePair<Session, int>>();   // caught special fish -> catcher, bet
+		public readonly Dictionary<int, long> SpecialEnds = new Dictionary<int, long>();   // caught black hole -> until when its checks take fish (ms)
+		public readonly Dictionary<int, Dictionary<Session, int>> BossHits = new Dictionary<int, Dictionary<Session, int>>();   // boss -> who hit it, last bet
 		public IEnumerable<Session> Users { get { return Seats.Where(s => s != null); } }
 		public int StationOf(Session s) { return Array.IndexOf(Seats, s); }
 	}
@@ -152,6 +155,7 @@ namespace GameServer
 				}
 				var kind = FishKind(fish.Kind);
 				fish.Hp--;
+				if (fish.Boss) { if (!room.BossHits.ContainsKey(id)) room.BossHits[id] = new Dictionary<Session, int>(); room.BossHits[id][s] = bet; }
 				if (fish.Hp > 0 || room.Random.Next(100) >= kind.Rate)
 				{
 					answer.PutLong("TotalGold", pl.Gold);
@@ -160,6 +164,7 @@ namespace GameServer
 				}
 				long reward = Catch(room, fish, pl, bet);
 				if (kind.Special) room.Specials[id] = new KeyValuePair<Session, int>(s, bet);
+				if (kind.Special && kind.Seconds > 0) room.SpecialEnds[id] = NowMs() + kind.Seconds * 1000L;
 				if (fish.Boss && fish.Kind == State.Battle.JackpotKind)
 				{
 					// the jackpot boss pays its pot on top, for the whole room to see (JACKPOT_BOSS_REWARD)
@@ -171,6 +176,20 @@ namespace GameServer
 				}
 				if (fish.Boss)
 				{
+					// the stand-in's rule for BOSS_REWARD: each other player still seated whose bullets hit the boss gets their last bet on it
+					// times the boss's smallest multiple, pushed to the room before the boss dies (C_BD)
+					Dictionary<Session, int> hits;
+					if (room.BossHits.TryGetValue(id, out hits))
+					{
+						room.BossHits.Remove(id);
+						foreach (var hit in hits.Where(h => h.Key != s && room.Seats.Contains(h.Key)))
+						{
+							long share = (long)hit.Value * kind.MultipleMin;
+							hit.Key.Player.Gold += share;
+							var bossReward = Sfs.Obj("ec", 0, "GoldReward", share, "UserID", hit.Key.Player.Id, "BossID", id, "StationID", room.StationOf(hit.Key), "TotalGold", hit.Key.Player.Gold);
+							foreach (var u in room.Users.Where(u => u.Ready)) u.Send("BOSS_REWARD", bossReward);
+						}
+					}
 					// a boss dies for the whole room (C_BD); the catcher's seat gets the new gold
 					var die = Sfs.Obj("ec", 0, "BossID", id, "UserID", pl.Id, "GoldReward", (int)reward);
 					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("C_BD", die);
@@ -195,9 +214,11 @@ namespace GameServer
 			{
 				var room = RoomOf(s);
 				KeyValuePair<Session, int> special;
-				if (room == null || !room.Specials.TryGetValue(p.GetInt("FishID"), out special) || special.Key != s)
+				long end = 0;
+				if (room == null || !room.Specials.TryGetValue(p.GetInt("FishID"), out special) || special.Key != s
+					|| room.SpecialEnds.TryGetValue(p.GetInt("FishID"), out end) && NowMs() > end)
 				{ s.Error("USER_CATCH_SPECIAL_FISH", "ID_SERVICE_GET_INFO_ERROR"); return; }
-				room.Specials.Remove(p.GetInt("FishID"));
+				if (end == 0) room.Specials.Remove(p.GetInt("FishID"));   // a black hole's catch stays open for its checks
 				var pl = s.Player;
 				var ids = p.GetSFSArray("ids");
 				var caught = new List<SFSObject>();

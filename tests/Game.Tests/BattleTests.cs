@@ -144,6 +144,44 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AKingFishWearsACrownAndTakesTheFishOfItsChildKindWithIt()
+	{
+		var server = Enter("player1", s => { s.Battle.WaveSize = 6; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 2, Rate = 0 }, new GameServer.BattleFishKind { Kind = 6, MultipleMin = 10, MultipleMax = 10, Special = true } }; });
+		var king = BCBattleController.Api.FishManager.Values.First(f => f.FishKind == 6);
+		int kingId = king.FishId;
+		Assert.NotNull(king.transform.Find("Crown(Clone)"));
+		var children = BCBattleController.Api.FishManager.Values.Where(f => f.FishKind == 1).Select(f => f.FishId).ToList();
+		var others = BCBattleController.Api.FishManager.Keys.Except(children).Where(id => id != kingId).ToList();
+		Assert.True(children.Count > 0 && others.Count > 0);
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(king));
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(children.Contains))), "the king's children stay");
+		Assert.True(server.Locked(s => others.All(s.BattleRooms[0].Fish.ContainsKey)));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.Keys.Any(children.Contains)));
+	}
+
+	[Fact]
+	public void ABlackHoleSucksInTheFishWithinItsRangeAtEachCheck()
+	{
+		var server = Enter("player1", s => { s.Battle.Seed = 4; s.Battle.WaveSize = 6; s.Battle.ParadeEvery = 0; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 7, MultipleMin = 10, MultipleMax = 10, Special = true, Seconds = 5 } }; });
+		var fish = BCBattleController.Api.FishManager;
+		var hole = fish.Values.Single(f => f.FishKind == 7);
+		var at = hole.transform.position;
+		System.Func<int, bool> near = id => fish.ContainsKey(id) && fish[id] != null && (fish[id].transform.position - at).magnitude <= 3;   // BlackHoleFX's effect_value
+		var board = fish.Keys.Where(id => id != hole.FishId).ToLookup(near);
+		int last = fish.Keys.Max();
+		Assert.True(board[true].Any() && board[false].Any());
+		Play.Do("tap " + At(hole));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/NetContent/BlackHoleFX")), "no black hole");
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board[true].Contains))), "the fish near the hole stay");
+		Assert.True(server.Locked(s => board[false].All(s.BattleRooms[0].Fish.ContainsKey)));
+		// the next checks take the fish that come near after the first
+		List<int> late = null;
+		Assert.True(Play.Until(() => (late = server.Locked(s => s.BattleRooms[0].Fish.Keys.Where(id => id > last).ToList()).Where(near).ToList()).Count > 0), "no fish came near");
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(late.Contains))), "the later checks take nothing");
+	}
+
+	[Fact]
 	public void TheRoomQuestSummonsABossThatDiesForTheWholeRoom()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
