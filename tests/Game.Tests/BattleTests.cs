@@ -197,6 +197,31 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void WhenTheBossDiesTheOtherPlayersWhoHitItGetTheirShareFirst()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
+		other.Send("QUICK_PLAY");
+		other.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,000"));
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
+		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
+		server.Locked(s => s.BattleRooms[0].Fish[boss.FishId].Hp = 2);
+		other.Send("USER_CATCH_FISH", "FishID", boss.FishId, "BulletMultiple", 10, "GunID", 1);   // player2's bullet hits it
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Fish[boss.FishId].Hp == 1)));
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(boss));
+		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/EffectContent/GoldFishFX/CoinText") == "+10"), "no share shown on the boss");   // bet 10 x the boss's multiple 1
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,010"));
+		Assert.Equal(20010, Player(server, "player2").Gold);
+		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the boss is not caught");
+	}
+
+	[Fact]
 	public void ALockedFishDrawsTheGunsFireOnItself()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
