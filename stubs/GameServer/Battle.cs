@@ -176,8 +176,7 @@ namespace GameServer
 				}
 				if (fish.Boss)
 				{
-					// the stand-in's rule for BOSS_REWARD: each other player still seated whose bullets hit the boss gets their last bet on it
-					// times the boss's smallest multiple, pushed to the room before the boss dies (C_BD)
+					// BOSS_REWARD, the stand-in's rule: each other seated player whose bullets hit the boss gets their last bet times its smallest multiple, before C_BD
 					Dictionary<Session, int> hits;
 					if (room.BossHits.TryGetValue(id, out hits))
 					{
