@@ -163,7 +163,7 @@ public class BattleTests
 	[Fact]
 	public void ABlackHoleSucksInTheFishWithinItsRangeAtEachCheck()
 	{
-		var server = Enter("player1", s => { s.Battle.Seed = 4; s.Battle.WaveSize = 6; s.Battle.ParadeEvery = 0; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 7, MultipleMin = 10, MultipleMax = 10, Special = true, Seconds = 5 } }; });
+		var server = Enter("player1", s => { s.Battle.Seed = 4; s.Battle.WaveSize = 6; s.Battle.ParadeEvery = 0; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 7, MultipleMin = 10, MultipleMax = 10, Special = true, Seconds = 20 } }; });
 		var fish = BCBattleController.Api.FishManager;
 		var hole = fish.Values.Single(f => f.FishKind == 7);
 		var at = hole.transform.position;
