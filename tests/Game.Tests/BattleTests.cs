@@ -144,6 +144,44 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AKingFishWearsACrownAndTakesTheFishOfItsChildKindWithIt()
+	{
+		var server = Enter("player1", s => { s.Battle.WaveSize = 6; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 2, Rate = 0 }, new GameServer.BattleFishKind { Kind = 6, MultipleMin = 10, MultipleMax = 10, Special = true } }; });
+		var king = BCBattleController.Api.FishManager.Values.First(f => f.FishKind == 6);
+		int kingId = king.FishId;
+		Assert.NotNull(king.transform.Find("Crown(Clone)"));
+		var children = BCBattleController.Api.FishManager.Values.Where(f => f.FishKind == 1).Select(f => f.FishId).ToList();
+		var others = BCBattleController.Api.FishManager.Keys.Except(children).Where(id => id != kingId).ToList();
+		Assert.True(children.Count > 0 && others.Count > 0);
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(king));
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(children.Contains))), "the king's children stay");
+		Assert.True(server.Locked(s => others.All(s.BattleRooms[0].Fish.ContainsKey)));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.Keys.Any(children.Contains)));
+	}
+
+	[Fact]
+	public void ABlackHoleSucksInTheFishWithinItsRangeAtEachCheck()
+	{
+		var server = Enter("player1", s => { s.Battle.Seed = 4; s.Battle.WaveSize = 6; s.Battle.ParadeEvery = 0; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 7, MultipleMin = 10, MultipleMax = 10, Special = true, Seconds = 20 } }; });
+		var fish = BCBattleController.Api.FishManager;
+		var hole = fish.Values.Single(f => f.FishKind == 7);
+		var at = hole.transform.position;
+		System.Func<int, bool> near = id => fish.ContainsKey(id) && fish[id] != null && (fish[id].transform.position - at).magnitude <= 3;   // BlackHoleFX's effect_value
+		var board = fish.Keys.Where(id => id != hole.FishId).ToLookup(near);
+		int last = fish.Keys.Max();
+		Assert.True(board[true].Any() && board[false].Any());
+		Play.Do("tap " + At(hole));
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/NetContent/BlackHoleFX")), "no black hole");
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board[true].Contains))), "the fish near the hole stay");
+		Assert.True(server.Locked(s => board[false].All(s.BattleRooms[0].Fish.ContainsKey)));
+		// the next checks take the fish that come near after the first
+		List<int> late = null;
+		Assert.True(Play.Until(() => (late = server.Locked(s => s.BattleRooms[0].Fish.Keys.Where(id => id > last).ToList()).Where(near).ToList()).Count > 0), "no fish came near");
+		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(late.Contains))), "the later checks take nothing");
+	}
+
+	[Fact]
 	public void TheRoomQuestSummonsABossThatDiesForTheWholeRoom()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
@@ -156,6 +194,31 @@ public class BattleTests
 		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the boss is not caught");
 		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(boss.FishId)));
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
+	public void WhenTheBossDiesTheOtherPlayersWhoHitItGetTheirShareFirst()
+	{
+		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
+		other.Send("QUICK_PLAY");
+		other.Send(d => { }, "BROADCAST_READY");
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,000"));
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
+		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
+		server.Locked(s => s.BattleRooms[0].Fish[boss.FishId].Hp = 2);
+		other.Send("USER_CATCH_FISH", "FishID", boss.FishId, "BulletMultiple", 10, "GunID", 1);   // player2's bullet hits it
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Fish[boss.FishId].Hp == 1)));
+		BCBattleController.Api.CheckLockFish(true);
+		Play.Do("tap " + At(boss));
+		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/EffectContent/GoldFishFX/CoinText") == "+10"), "no share shown on the boss");   // bet 10 x the boss's multiple 1
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,010"));
+		Assert.Equal(20010, Player(server, "player2").Gold);
+		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the boss is not caught");
 	}
 
 	[Fact]
