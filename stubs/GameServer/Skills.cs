@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Sfs2X.Entities.Data;
 
-// Skills in the normal battle (jobs O-01..O-10): a skill costs one skill card (Player.Items, group 2, shop id = skill id); the cast is pushed to the room, and the fish a skill reaches are caught.
+// Skills in the normal battle (jobs O-01..O-10): a skill costs one skill card (Player.Items, group 2, shop id = skill id), the energy laser a full energy bar; the cast is pushed to the room, and the fish a skill reaches are caught.
 namespace GameServer
 {
 	public partial class Server
@@ -16,12 +16,21 @@ namespace GameServer
 				if (room == null) { s.Error("USER_FIRE_SKILL", "ID_SERVICE_GET_INFO_ERROR"); return; }
 				var pl = s.Player;
 				int skill = p.GetInt("SkillID");
-				var card = pl.Items.FirstOrDefault(i => i.Group == 2 && i.ShopId == skill && i.Quantity > 0);
-				if (card == null) { s.Error("USER_FIRE_SKILL", "ID_MESSAGE_NOT_ENOUGH_ITEM"); return; }
-				card.Quantity--;
-				// the lobby client keeps the inventory: it adds the change (-1 card)
-				var lobby = Lobby.FindPlayer(pl.Id);
-				if (lobby != null) lobby.Send("UPDATE_INVENTORY", Sfs.Obj("consumable_data", new SFSArray(), "skill_data", Sfs.Arr(new[] { Sfs.Obj("id", card.Id, "shop_id", card.ShopId, "itemGroupType", 2, "quantity", -1) })));
+				if (skill == State.EnergySkill)
+				{
+					// the energy laser costs the full energy bar, no card
+					if (pl.Energy < State.Battle.Energy) { s.Error("USER_FIRE_SKILL", "ID_SERVICE_GET_INFO_ERROR"); return; }
+					pl.Energy = 0;
+				}
+				else
+				{
+					var card = pl.Items.FirstOrDefault(i => i.Group == 2 && i.ShopId == skill && i.Quantity > 0);
+					if (card == null) { s.Error("USER_FIRE_SKILL", "ID_MESSAGE_NOT_ENOUGH_ITEM"); return; }
+					card.Quantity--;
+					// the lobby client keeps the inventory: it adds the change (-1 card)
+					var lobby = Lobby.FindPlayer(pl.Id);
+					if (lobby != null) lobby.Send("UPDATE_INVENTORY", Sfs.Obj("consumable_data", new SFSArray(), "skill_data", Sfs.Arr(new[] { Sfs.Obj("id", card.Id, "shop_id", card.ShopId, "itemGroupType", 2, "quantity", -1) })));
+				}
 				pl.CastSkill = skill;
 				var cast = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "Angle", p.GetFloat("Angle"), "PosX", p.GetFloat("PosX"), "PosY", p.GetFloat("PosY"),
 					"GunID", p.GetInt("GunID"), "SkillID", skill);
@@ -45,12 +54,23 @@ namespace GameServer
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USE_SKILL_CATCH_FISH", answer);
 				TopUpFish(room);
 			};
+			// A catch that leaves the energy bar full (Battle.cs counts it) makes the seat's energy laser usable: ACTIVE_ENERGY_SKILL to the catcher.
+			foreach (var cmd in new[] { "USER_CATCH_FISH", "USER_CATCH_SPECIAL_FISH", "USE_SKILL_CATCH_FISH" })
+			{
+				var caught = Battle.Handlers[cmd];
+				Battle.Handlers[cmd] = (s, p) =>
+				{
+					caught(s, p);
+					if (s.Player != null && RoomOf(s) != null && s.Player.Energy >= State.Battle.Energy) s.Send("ACTIVE_ENERGY_SKILL", Sfs.Obj("ec", 0));
+				};
+			}
 		}
 	}
 
 	public partial class GameState
 	{
 		public int SkillBet = 10;   // the bet a skill's catch pays at
+		public int EnergySkill = 1001;   // the energy laser's skill id: fired with a full energy bar instead of a card
 	}
 
 	public partial class Player

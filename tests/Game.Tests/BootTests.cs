@@ -97,7 +97,7 @@ public class BootTests
 		Assert.Equal(2, config.Skins.GunGroups.Count);
 		Assert.Equal(4, config.CenterButtonViewDatas.Count);
 		Assert.Equal(4, config.StationData.Count);
-		Assert.True(config.PKData.ContainsKey(1) && config.Challenges.Count == 2 && config.TournamentDatas.Count == 3 && config.SkillInfos.Count == 8);
+		Assert.True(config.PKData.ContainsKey(1) && config.Challenges.Count == 2 && config.TournamentDatas.Count == 3 && config.SkillInfos.Count == 9);
 		Assert.True(config.RawDataConfig.ContainsKey("event_30_1"));
 		Assert.Equal(4, BCConfig.Api.M_UserGiftPosition.UserPositions.Count);
 		Assert.Equal(new[] { 1, 2 }, BCConfig.Api.M_SkinDemoData.FishKinds);

@@ -13,6 +13,12 @@ public class SkillTests
 
 	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
 
+	static string At(Vector3 world)
+	{
+		var p = Camera.main.WorldToScreenPoint(world);
+		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
 	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
 	static GameServer.Server Enter(int cards = 2, int gun = 2)
 	{
@@ -102,6 +108,30 @@ public class SkillTests
 		Assert.True(Play.Until(() => !Play.Find(Skills + "SkillItem/Skill_104").GetComponent<Button>().interactable), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 104));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/GunHint")), string.Join("\n", Debug.Errors));
+	}
+
+	// O-05: a catch that fills the energy bar shows the seat's energy button; it arms the laser (1001), which the tap fires for the full bar, and the fish along its beam are caught.
+	[Fact]
+	public void AFullEnergyBarArmsTheLaserThatCatchesTheFishInItsBeam()
+	{
+		var server = Enter();
+		server.Locked(s => { s.Battle.Fish.ForEach(k => { k.Rate = 100; k.Hp = 1; }); s.FindAccount("player1").Player.Energy = s.Battle.Energy - 1; });
+		const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_0/";
+		Assert.False(Play.Shown(Seat + "EnergySkillButton"));
+		// shots at the fish until one is caught
+		Assert.True(Play.Until(() => { Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First().transform.position)); return Play.Shown(Seat + "EnergySkillButton"); }, 20), string.Join("\n", Debug.Errors));
+		Assert.Equal(1f, Play.Find(Seat + "EnergyBar").GetComponent<Image>().fillAmount);
+		Assert.StartsWith("clicked", Play.Do("click " + Seat + "EnergySkillButton"));
+		Assert.Equal(1001, SkillController.Api.SkillId);
+		// the beam rises from the gun: fired once the shots are gone (and their delay is over) and a fish swims above it
+		var gun = BCBattleController.Api.BattleView.GetGunPositon(0);
+		Play.Until(() => false, 0.5f);
+		Assert.True(Play.Until(() => BCBattleController.Api.BattleView.BulletContent.childCount == 0 && BCBattleController.Api.FishManager.Values.Any(f => Mathf.Abs(f.transform.position.x - gun.x) < 1f), 30), "no fish above the gun");
+		long gold = Player(server).Gold;
+		Play.Do("tap " + At(gun + Vector3.up * 5));
+		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
+		Assert.True(Player(server).Energy < server.Locked(s => s.Battle.Energy));
+		Assert.True(Play.Until(() => !Play.Shown(Seat + "EnergySkillButton") && Play.Find(Seat + "EnergyBar").GetComponent<Image>().fillAmount < 1f));
 	}
 
 	// O-02: the armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid.
