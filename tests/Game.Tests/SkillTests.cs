@@ -108,6 +108,17 @@ public class SkillTests
 		Assert.True(Play.Until(() => !Play.Find(Skills + "SkillItem/Skill_104").GetComponent<Button>().interactable), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 104));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/GunHint")), string.Join("\n", Debug.Errors));
+		Assert.Equal("Chạm vào một con cá để khóa mục tiêu", Play.Find("BCViewHelper/Battle/Battle/EffectContent/GunHint/TextContainer/PoppingText").GetComponent<Text>().text);
+	}
+
+	// O-10: a spent skill card floats "-1" by its button.
+	[Fact]
+	public void ASpentCardFloatsTheCountChangeByTheSkillButton()
+	{
+		Enter();
+		Play.Do("click " + Skills + "SkillItem/Skill_103");
+		Assert.True(Play.Until(() => Play.Shown(Skills + "SkillItem/Skill_103/SkillFloatingText/SkillText")), string.Join("\n", Debug.Errors));
+		Assert.Equal("-1", Play.Find(Skills + "SkillItem/Skill_103/SkillFloatingText/SkillText").GetComponent<Text>().text);
 	}
 
 	// O-05: a catch that fills the energy bar shows the seat's energy button; it arms the laser (1001), which the tap fires for the full bar, and the fish along its beam are caught.
