@@ -8,6 +8,7 @@ using Xunit;
 public class SkillTests
 {
 	const string Skills = "BCViewHelper/Battle/Battle/SkillGroupsView/";
+	const string More = Skills + "SkillItem/Skill_Container/ExtraSkillController/Container/";   // the extra skills (103, 104) the container button opens
 
 	static GameServer.Player Player(GameServer.Server server, string user = "player1") { return server.Locked(s => s.FindAccount(user).Player); }
 
@@ -94,7 +95,8 @@ public class SkillTests
 	public void RapidFireSkillSpeedsUpTheGun()
 	{
 		var server = Enter();
-		Play.Do("click " + Skills + "SkillItem/Skill_103");
+		Play.Do("click " + Skills + "SkillItem/Skill_Container");
+		Play.Do("click " + More + "SkillItem/Skill_103");
 		Assert.True(Play.Until(() => BCConfig.Api.ListSpeedEffect.ContainsKey(EnumGunSpeedSource.SKILL_SPEED)), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 103));
 	}
@@ -104,11 +106,24 @@ public class SkillTests
 	public void LockFishSkillStartsTheLockModeWithItsHint()
 	{
 		var server = Enter();
-		Play.Do("click " + Skills + "SkillItem/Skill_104");
-		Assert.True(Play.Until(() => !Play.Find(Skills + "SkillItem/Skill_104").GetComponent<Button>().interactable), string.Join("\n", Debug.Errors));
+		Play.Do("click " + Skills + "SkillItem/Skill_Container");
+		Play.Do("click " + More + "SkillItem/Skill_104");
+		Assert.True(Play.Until(() => !Play.Find(More + "SkillItem/Skill_104").GetComponent<Button>().interactable), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 104));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/EffectContent/GunHint")), string.Join("\n", Debug.Errors));
 		Assert.Equal("Chạm vào một con cá để khóa mục tiêu", Play.Find("BCViewHelper/Battle/Battle/EffectContent/GunHint/TextContainer/PoppingText").GetComponent<Text>().text);
+	}
+
+	// BCExtraSkillController: the container button opens the panel of the extra skills; a shot closes it.
+	[Fact]
+	public void TheContainerButtonOpensTheExtraSkillsAndAShotClosesThem()
+	{
+		Enter();
+		Assert.False(Play.Shown(More + "SkillItem/Skill_103"));
+		Assert.StartsWith("clicked", Play.Do("click " + Skills + "SkillItem/Skill_Container"));
+		Assert.True(Play.Shown(More + "SkillItem/Skill_103") && Play.Shown(More + "SkillItem/Skill_104"));
+		Play.Do("tap 640 400");
+		Assert.True(Play.Until(() => !Play.Shown(More + "SkillItem/Skill_103")));
 	}
 
 	// O-10: a spent skill card floats "-1" by its button.
@@ -116,9 +131,9 @@ public class SkillTests
 	public void ASpentCardFloatsTheCountChangeByTheSkillButton()
 	{
 		Enter();
-		Play.Do("click " + Skills + "SkillItem/Skill_103");
-		Assert.True(Play.Until(() => Play.Shown(Skills + "SkillItem/Skill_103/SkillFloatingText/SkillText")), string.Join("\n", Debug.Errors));
-		Assert.Equal("-1", Play.Find(Skills + "SkillItem/Skill_103/SkillFloatingText/SkillText").GetComponent<Text>().text);
+		Play.Do("click " + Skills + "SkillItem/Skill_102");
+		Assert.True(Play.Until(() => Play.Shown(Skills + "SkillItem/Skill_102/SkillFloatingText/SkillText")), string.Join("\n", Debug.Errors));
+		Assert.Equal("-1", Play.Find(Skills + "SkillItem/Skill_102/SkillFloatingText/SkillText").GetComponent<Text>().text);
 	}
 
 	// O-05: a catch that fills the energy bar shows the seat's energy button; it arms the laser (1001), which the tap fires for the full bar, and the fish along its beam are caught.
