@@ -23,6 +23,8 @@ namespace GameServer
 		public List<int> Paths = new List<int> { 1, 2 };
 		public List<BattleFishKind> Fish = new List<BattleFishKind>();
 		public BattleQuest Quest = new BattleQuest();
+		// Wheel fish: kind -> the items of its suite_drop_rate row (the client's fish effect_value), each paying Gold; a catch draws one.
+		public Dictionary<int, List<BattleQuestDrop>> Wheels = new Dictionary<int, List<BattleQuestDrop>>();
 	}
 
 	// Special: a catch takes with it the fish the client names (USER_CATCH_SPECIAL_FISH: bomb, king, ...).
@@ -176,6 +178,14 @@ namespace GameServer
 					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("C_BD", die);
 					s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", pl.Gold, "gem", (long)pl.Gem));
 					return;
+				}
+				List<BattleQuestDrop> wheel;
+				if (State.Battle.Wheels.TryGetValue(fish.Kind, out wheel) && wheel.Count > 0)
+				{
+					// a wheel fish spins for one item of its suite (the room's random), paid with the catch
+					var drop = wheel[room.Random.Next(wheel.Count)];
+					pl.Gold += drop.Gold;
+					answer.PutSFSObject("special_fish_info", Sfs.Obj("idSuiteDropRate", drop.Id));
 				}
 				answer.PutInt("FishID", id); answer.PutLong("GoldReward", reward); answer.PutLong("TotalGold", pl.Gold);
 				answer.PutInt("Level", pl.Level); answer.PutLong("Exp", pl.Exp); answer.PutInt("energy", pl.Energy);

@@ -119,6 +119,38 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ALightingFishStrikesTwoFishOfAnotherKindThatPayWithIt()
+	{
+		// the seeded room's first wave: three fish of kind 1 (never caught by a bullet) and the lighting fish (kind 8, a chain of two)
+		var server = Enter("player1", s => s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 8, MultipleMin = 5, MultipleMax = 5, Special = true }, new GameServer.BattleFishKind { Kind = 1, Rate = 0, MultipleMin = 2, MultipleMax = 2 } });
+		var board = BCBattleController.Api.FishManager.Values.ToList();
+		var light = board.Single(f => f.FishKind == 8);
+		var others = board.Where(f => f.FishKind == 1).Select(f => f.FishId).ToList();
+		Assert.Equal(3, others.Count);
+		int taps = 0;
+		while (!Play.Until(() => light == null || light.CurrentState == FISH_STATE.DIE, 1) && taps < 10) { Play.Do("tap " + At(light)); taps++; }
+		Assert.True(Play.Until(() => Player(server, "player1").Gold == 500000 - 100 * taps + 500 + 2 * 200), "gold " + Player(server, "player1").Gold + " after " + taps);
+		Assert.Single(server.Locked(s => s.BattleRooms[0].Fish.Keys.Where(others.Contains).ToList()));
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Keys.Count(others.Contains) == 1));
+		Assert.True(Play.Until(() => BCObjectPool.Api.EffectPool.ContainsKey("LightingFX") && BCObjectPool.Api.EffectPool["LightingFX"].Count == 2), "no lightning drawn");
+	}
+
+	[Fact]
+	public void AWheelFishSpinsForAnItemOfItsSuiteThatFliesToTheSeat()
+	{
+		var drops = new List<GameServer.BattleQuestDrop> { new GameServer.BattleQuestDrop { Id = 1, Gold = 1000 }, new GameServer.BattleQuestDrop { Id = 2, Gold = 2000 }, new GameServer.BattleQuestDrop { Id = 3, Gold = 5000 } };
+		var server = Enter("player1", s => { s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 9, MultipleMin = 3, MultipleMax = 3 } }; s.Battle.Wheels[9] = drops; });
+		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => Player(server, "player1").Gold > 500000), "no catch");
+		var drop = drops.Single(d => Player(server, "player1").Gold == 500000 - 100 + 300 + d.Gold);
+		Assert.True(Play.Until(() => Play.Find(Seat + "0/WheelFX") != null), "no wheel");
+		Assert.Equal(drop.Id, Play.Find(Seat + "0/WheelFX").GetComponent<BCSpinFishFxView>().dropItem.BaseID);
+		Assert.True(Play.Until(() => Play.Find(Seat + "0/FishItemDelivery") != null, 10), "no delivery");
+		Assert.Equal("x" + drop.Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Text(Seat + "0/FishItemDelivery/itemView/QuantityText"));
+		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	[Fact]
 	public void EveryFewWavesTheRoomIsClearedForAParade()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.ParadeEvery = 2; });
