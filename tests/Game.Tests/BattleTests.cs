@@ -147,6 +147,7 @@ public class BattleTests
 		Assert.Equal(drop.Id, Play.Find(Seat + "0/WheelFX").GetComponent<BCSpinFishFxView>().dropItem.BaseID);
 		Assert.True(Play.Until(() => Play.Find(Seat + "0/FishItemDelivery") != null, 10), "no delivery");
 		Assert.Equal("x" + drop.Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Text(Seat + "0/FishItemDelivery/itemView/QuantityText"));
+		Assert.True(Play.Until(() => Play.Find(Seat + "0/WheelFX") == null), "the wheel stays");   // flown to the gun, shown, back to the pool
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
 	}
 
