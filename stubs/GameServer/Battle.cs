@@ -179,14 +179,8 @@ namespace GameServer
 					s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", pl.Gold, "gem", (long)pl.Gem));
 					return;
 				}
-				List<BattleQuestDrop> wheel;
-				if (State.Battle.Wheels.TryGetValue(fish.Kind, out wheel) && wheel.Count > 0)
-				{
-					// a wheel fish spins for one item of its suite (the room's random), paid with the catch
-					var drop = wheel[room.Random.Next(wheel.Count)];
-					pl.Gold += drop.Gold;
-					answer.PutSFSObject("special_fish_info", Sfs.Obj("idSuiteDropRate", drop.Id));
-				}
+				var wheel = WheelDrop(room, fish.Kind, pl);
+				if (wheel != null) answer.PutSFSObject("special_fish_info", wheel);
 				answer.PutInt("FishID", id); answer.PutLong("GoldReward", reward); answer.PutLong("TotalGold", pl.Gold);
 				answer.PutInt("Level", pl.Level); answer.PutLong("Exp", pl.Exp); answer.PutInt("energy", pl.Energy);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_FISH", answer);
@@ -198,7 +192,7 @@ namespace GameServer
 					foreach (var u in room.Users.Where(u => u.Ready)) u.Send("ROOM_QUEST", quest);
 					if (room.QuestDone == q.Quantity && q.BossId > 0) SpawnBoss(room, q.BossId);
 				}
-				TopUpFish(room);
+				if (!kind.Special) TopUpFish(room);   // a special fish's wave waits for the fish it takes (USER_CATCH_SPECIAL_FISH): a parade would clear them first
 			};
 			// The fish a special fish took with it: each pays the bet of the special catch times its multiple.
 			Battle.Handlers["USER_CATCH_SPECIAL_FISH"] = (s, p) =>
@@ -216,6 +210,8 @@ namespace GameServer
 					BattleFish fish;
 					if (!room.Fish.TryGetValue(ids.GetInt(i), out fish) || fish.Boss) continue;
 					caught.Add(Sfs.Obj("FishID", fish.Id, "GoldReward", Catch(room, fish, pl, special.Value)));
+					var wheel = WheelDrop(room, fish.Kind, pl);
+					if (wheel != null) caught[caught.Count - 1].PutSFSObject("special_fish_info", wheel);
 				}
 				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "energy", pl.Energy, "catched_fish", caught, "TotalGold", pl.Gold, "Level", pl.Level);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_SPECIAL_FISH", answer);
@@ -242,6 +238,16 @@ namespace GameServer
 			pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
 			BattleCaught(pl, fish.Kind, level);   // Social.cs: in-battle user quests, level-up reward
 			return reward;
+		}
+
+		// A caught wheel fish spins for one item of its suite (the room's random), paid with the catch: special_fish_info, else null.
+		SFSObject WheelDrop(BattleRoom room, int kind, Player pl)
+		{
+			List<BattleQuestDrop> wheel;
+			if (!State.Battle.Wheels.TryGetValue(kind, out wheel) || wheel.Count == 0) return null;
+			var drop = wheel[room.Random.Next(wheel.Count)];
+			pl.Gold += drop.Gold;
+			return Sfs.Obj("idSuiteDropRate", drop.Id);
 		}
 
 		BattleRoom RoomOf(Session s) { return State.BattleRooms.FirstOrDefault(r => r.Seats.Contains(s)); }
