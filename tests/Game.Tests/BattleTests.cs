@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs N-01..N-16 (N-06: the bomb fish; not N-17, nothing opens "BattleTest") and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+// Jobs N-01..N-16 (N-06: bomb, king, black-hole, lighting and wheel fish; not N-17, nothing opens "BattleTest") and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
 public class BattleTests
 {
 	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
@@ -86,7 +86,7 @@ public class BattleTests
 	[Fact]
 	public void TapAndHoldFireBulletsThatCostTheBet()
 	{
-		var server = Enter();
+		var server = Enter("player1", s => s.Battle.Fish.ForEach(k => k.Rate = 0));   // nothing caught: the bets only
 		Play.Do("tap 640 700");
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == "499,900"));
 		Assert.Equal(499900, Player(server, "player1").Gold);
@@ -196,7 +196,7 @@ public class BattleTests
 	[Fact]
 	public void ABlackHoleSucksInTheFishWithinItsRangeAtEachCheck()
 	{
-		var server = Enter("player1", s => { s.Battle.Seed = 4; s.Battle.WaveSize = 6; s.Battle.ParadeEvery = 0; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 7, MultipleMin = 10, MultipleMax = 10, Special = true, Seconds = 20 } }; });
+		var server = Enter("player1", s => { s.Battle.Seed = 1; s.Battle.WaveSize = 6; s.Battle.ParadeEvery = 0; s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 1, Rate = 0 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 1 }, new GameServer.BattleFishKind { Kind = 7, MultipleMin = 10, MultipleMax = 10, Special = true, Seconds = 20 } }; });
 		var fish = BCBattleController.Api.FishManager;
 		var hole = fish.Values.Single(f => f.FishKind == 7);
 		var at = hole.transform.position;
@@ -204,6 +204,7 @@ public class BattleTests
 		var board = fish.Keys.Where(id => id != hole.FishId).ToLookup(near);
 		int last = fish.Keys.Max();
 		Assert.True(board[true].Any() && board[false].Any());
+		Loop.RealTime = true;   // the later fish age by the server's clock: the game keeps pace with it from here
 		Play.Do("tap " + At(hole));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/NetContent/BlackHoleFX")), "no black hole");
 		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board[true].Contains))), "the fish near the hole stay");

@@ -13,6 +13,7 @@ public static class Play
 	public static GameServer.Server Start()
 	{
 		Loop.Reset();
+		Loop.RealTime = false;
 		if (Program.Server != null) Program.Server.Dispose();
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "bc-tests-" + Guid.NewGuid().ToString("N") + ".json");
 		PlayerPrefs.DeleteAll();
