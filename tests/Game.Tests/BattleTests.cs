@@ -234,12 +234,7 @@ public class BattleTests
 	public void WhenTheBossDiesTheOtherPlayersWhoHitItGetTheirShareFirst()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
-		server.Locked(s => s.FindAccount("player2").Token = "token-2");
-		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
-		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
-		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
-		other.Send("QUICK_PLAY");
-		other.Send(d => { }, "BROADCAST_READY");
+		var other = Play.SeatPlayer2(server);
 		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,000"));
 		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
@@ -401,12 +396,7 @@ public class BattleTests
 	public void OtherPlayersJoinFireAndLeaveTheRoom()
 	{
 		var server = Enter();
-		server.Locked(s => s.FindAccount("player2").Token = "token-2");
-		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
-		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
-		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
-		other.Send("QUICK_PLAY");
-		other.Send(d => { }, "BROADCAST_READY");
+		var other = Play.SeatPlayer2(server);
 		Assert.True(Play.Until(() => Play.Shown(Seat + "1") && Text(Seat + "1/NameText") == "Player Two"));
 		Assert.Equal("20,000", Text(Seat + "1/GoldText"));
 

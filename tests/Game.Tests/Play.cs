@@ -43,6 +43,18 @@ public static class Play
 		return server;
 	}
 
+	// player2 seated in the console player's battle room, through a battle client of its own.
+	public static SmartfoxServerClient SeatPlayer2(GameServer.Server server)
+	{
+		server.Locked(s => s.FindAccount("player2").Token = "token-2");
+		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
+		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
+		Assert.True(Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
+		other.Send("QUICK_PLAY");
+		other.Send(d => { }, "BROADCAST_READY");
+		return other;
+	}
+
 	public static string Do(string line)
 	{
 		return EngineConsole.Execute(line);

@@ -299,12 +299,7 @@ public class SkinTests
 		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Wing);
 		Assert.False(Play.Find("ChangeWingView/Wing_2").GetComponent<Button>().interactable);
 
-		server.Locked(s => s.FindAccount("player2").Token = "token-2");
-		var other = new GameObject("player2").AddComponent<SmartfoxServerClient>();
-		other.Init("127.0.0.1", server.SfsPort, "player2", 1, "token-2", GameServer.Server.BattleZone, "", "vn", "1.0.0");
-		Assert.True(Play.Until(() => server.Locked(s => server.Battle.Find("player2") != null)));
-		other.Send("QUICK_PLAY");
-		other.Send(d => { }, "BROADCAST_READY");
+		var other = Play.SeatPlayer2(server);
 		Assert.True(Play.Until(() => Play.Shown(Seat + "1")));
 		other.Send("CHANGE_WING", "id", 2);
 		Assert.True(Play.Until(() => Play.Find(Seat + "1/Gun/WingContainer/wing_2") != null));
