@@ -38,13 +38,6 @@ public class BattleTests
 		return server;
 	}
 
-	// The screen point of a fish (the battle camera is the main camera).
-	static string At(BCFish fish)
-	{
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
-	}
-
 	[Fact]
 	public void BanCaEntersTheRoomAfterThePreloadAndTakesASeatWithGoldGemAndRoomQuest()
 	{
@@ -104,7 +97,7 @@ public class BattleTests
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; });
 		var fish = BCBattleController.Api.FishManager.Values.First();
 		int id = fish.FishId;
-		Play.Do("tap " + At(fish));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(id)), "the fish is not caught");
 		Assert.Equal(500000 - 100 + 100 * 2, Player(server, "player1").Gold);
 		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/EffectContent/SmallFishFX/CoinText") == "+200"));
@@ -128,7 +121,7 @@ public class BattleTests
 		var others = board.Where(f => f.FishKind == 1).Select(f => f.FishId).ToList();
 		Assert.Equal(3, others.Count);
 		int taps = 0;
-		while (!Play.Until(() => light == null || light.CurrentState == FISH_STATE.DIE, 1) && taps < 10) { Play.Do("tap " + At(light)); taps++; }
+		while (!Play.Until(() => light == null || light.CurrentState == FISH_STATE.DIE, 1) && taps < 10) { Play.Do("tap " + Play.At(light)); taps++; }
 		Assert.True(Play.Until(() => Player(server, "player1").Gold == 500000 - 100 * taps + 500 + 2 * 200), "gold " + Player(server, "player1").Gold + " after " + taps);
 		Assert.Single(server.Locked(s => s.BattleRooms[0].Fish.Keys.Where(others.Contains).ToList()));
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Keys.Count(others.Contains) == 1));
@@ -140,7 +133,7 @@ public class BattleTests
 	{
 		var drops = new List<GameServer.BattleQuestDrop> { new GameServer.BattleQuestDrop { Id = 1, Gold = 1000 }, new GameServer.BattleQuestDrop { Id = 2, Gold = 2000 }, new GameServer.BattleQuestDrop { Id = 3, Gold = 5000 } };
 		var server = Enter("player1", s => { s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 9, MultipleMin = 3, MultipleMax = 3 } }; s.Battle.Wheels[9] = drops; });
-		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
 		Assert.True(Play.Until(() => Player(server, "player1").Gold > 500000), "no catch");
 		var drop = drops.Single(d => Player(server, "player1").Gold == 500000 - 100 + 300 + d.Gold);
 		Assert.True(Play.Until(() => Play.Find(Seat + "0/WheelFX") != null), "no wheel");
@@ -157,7 +150,7 @@ public class BattleTests
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.ParadeEvery = 2; });
 		var first = BCBattleController.Api.FishManager.Keys.ToList();
 		Assert.Equal(4, first.Count);
-		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
 		var parade = Enumerable.Range(first.Max() + 1, 5).ToList();
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Keys.OrderBy(k => k).SequenceEqual(parade)), "no parade");
 		Assert.Equal(parade, server.Locked(s => s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList()));
@@ -170,7 +163,7 @@ public class BattleTests
 		var server = Enter("player1", s => s.Battle.Fish = new List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 3, MultipleMin = 5, MultipleMax = 5, Special = true } });
 		var board = BCBattleController.Api.FishManager.Keys.ToList();
 		Assert.Equal(4, board.Count);
-		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
 		Assert.True(Play.Until(() => Player(server, "player1").Gold == 500000 - 100 + 4 * 500), "the bomb took " + (Player(server, "player1").Gold - 499900) / 500 + " fish");
 		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board.Contains)));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.Keys.Any(board.Contains)));
@@ -187,7 +180,7 @@ public class BattleTests
 		var others = BCBattleController.Api.FishManager.Keys.Except(children).Where(id => id != kingId).ToList();
 		Assert.True(children.Count > 0 && others.Count > 0);
 		BCBattleController.Api.CheckLockFish(true);
-		Play.Do("tap " + At(king));
+		Play.Do("tap " + Play.At(king));
 		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(children.Contains))), "the king's children stay");
 		Assert.True(server.Locked(s => others.All(s.BattleRooms[0].Fish.ContainsKey)));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.Keys.Any(children.Contains)));
@@ -205,7 +198,7 @@ public class BattleTests
 		int last = fish.Keys.Max();
 		Assert.True(board[true].Any() && board[false].Any());
 		Loop.RealTime = true;   // the later fish age by the server's clock: the game keeps pace with it from here
-		Play.Do("tap " + At(hole));
+		Play.Do("tap " + Play.At(hole));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Battle/Battle/NetContent/BlackHoleFX")), "no black hole");
 		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.Keys.Any(board[true].Contains))), "the fish near the hole stay");
 		Assert.True(server.Locked(s => board[false].All(s.BattleRooms[0].Fish.ContainsKey)));
@@ -219,12 +212,12 @@ public class BattleTests
 	public void TheRoomQuestSummonsABossThatDiesForTheWholeRoom()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
-		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
 		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
 		Assert.Equal(2, boss.FishKind);
 		BCBattleController.Api.CheckLockFish(true);
-		Play.Do("tap " + At(boss));
+		Play.Do("tap " + Play.At(boss));
 		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the boss is not caught");
 		Assert.False(server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(boss.FishId)));
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
@@ -236,14 +229,14 @@ public class BattleTests
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });
 		var other = Play.SeatPlayer2(server);
 		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,000"));
-		Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no boss");
 		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
 		server.Locked(s => s.BattleRooms[0].Fish[boss.FishId].Hp = 2);
 		other.Send("USER_CATCH_FISH", "FishID", boss.FishId, "BulletMultiple", 10, "GunID", 1);   // player2's bullet hits it
 		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Fish[boss.FishId].Hp == 1)));
 		BCBattleController.Api.CheckLockFish(true);
-		Play.Do("tap " + At(boss));
+		Play.Do("tap " + Play.At(boss));
 		Assert.True(Play.Until(() => Text("BCViewHelper/Battle/Battle/EffectContent/GoldFishFX/CoinText") == "+10"), "no share shown on the boss");   // bet 10 x the boss's multiple 1
 		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,010"));
 		Assert.Equal(20010, Player(server, "player2").Gold);
@@ -257,7 +250,7 @@ public class BattleTests
 		var fish = BCBattleController.Api.FishManager.Values.Last();
 		int id = fish.FishId;
 		BCBattleController.Api.CheckLockFish(true);
-		Play.Do("tap " + At(fish));
+		Play.Do("tap " + Play.At(fish));
 		Assert.Equal(id, BCBattleController.Api.LockFishId);
 		Assert.True(BCBattleController.Api.IsAutoFire);
 		Assert.True(Play.Until(() => !server.Locked(s => s.BattleRooms[0].Fish.ContainsKey(id))), "the locked fish is not caught");
@@ -307,7 +300,7 @@ public class BattleTests
 		Assert.True(Play.Until(() => Text(View + "TopScene_Jackpot/JackpotGoldText") == pot.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) || server.Locked(s => s.BattleRooms[0].Jackpot) != pot));
 		long gold = Player(server, "player1").Gold;
 		BCBattleController.Api.CheckLockFish(true);
-		Play.Do("tap " + At(boss));
+		Play.Do("tap " + Play.At(boss));
 		Assert.True(Play.Until(() => boss == null || boss.CurrentState == FISH_STATE.DIE), "the jackpot boss is not caught");
 		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms[0].Jackpot) == 0 && Player(server, "player1").Gold - gold > pot - 1000), "no pot paid");   // less a few shots
 		Assert.True(Play.Until(() => !Play.Shown(View + "TopScene_Jackpot")));

@@ -12,7 +12,7 @@ using Xunit;
 public class ChallengeTournamentTests : IDisposable
 {
 	// The game's statics outlive a test (one process for all tests): a test left in a challenge battle closes it.
-	public void Dispose() { Loop.RealTime = false; if (Play.Find(B) != null) { BCChallengeController.Api.QuitBattleChallenge(); Play.Until(() => Play.Find(B) == null, 5); } }
+	public void Dispose() { if (Play.Find(B) != null) { BCChallengeController.Api.QuitBattleChallenge(); Play.Until(() => Play.Find(B) == null, 5); } }
 
 	const string Cells = "BCViewHelper/Popup/ChallengeView/Scroller/_Container/_Line0/";
 	const string Tv = "BCViewHelper/Popup/TournamentView/";
@@ -82,12 +82,6 @@ public class ChallengeTournamentTests : IDisposable
 		return server;
 	}
 
-	static string At(BCFish fish)
-	{
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
-	}
-
 	[Fact]
 	public void H01_TheChallengeLobbyListsTheServersChallengesThroughTheExternalZone()
 	{
@@ -130,7 +124,7 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.Matches("^00:0[45]:", Text(B + "ChallengeTimeLeft/TimeLeftText"));
 		Assert.Equal(server.Locked(st => st.FindPlayer(1001).Run.Fish.Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
 		var fish = BCBattleController.Api.FishManager.Values.First();
-		Play.Do("tap " + At(fish));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
 		Assert.True(Play.Until(() => Text(B + "ChallengeBattleGoldText") == "200"));   // bet 100 x the challenge's multiple 2
 		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "9,900"));
@@ -307,7 +301,7 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.Equal(GAME_STATE.TOURNAMENT, BCConfig.Api.GameState);
 		Assert.Equal("300", Text(B + "UserInDeskList_0/GoldText"));               // ammo, not gold
 		var fish = BCBattleController.Api.FishManager.Values.First();
-		Play.Do("tap " + At(fish));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
 		Assert.True(Play.Until(() => Text(B + "TournamentBattleGoldText") == "200"));   // bet 100 x the tier's multiple 2
 		Assert.Equal("1", Text(B + "TournamentRankText"));

@@ -197,12 +197,6 @@ public class PkTests : IDisposable
 		return server;
 	}
 
-	static string At(BCFish fish)
-	{
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
-	}
-
 	static GameServer.PkSeat Seat(GameServer.Server server, int user) { return server.Locked(s => s.PkRooms.Single().Seats.Single(x => x.Player.Id == user)); }
 
 	[Fact]
@@ -219,7 +213,7 @@ public class PkTests : IDisposable
 		Assert.Equal(server.Locked(s => s.PkRooms.Single().Sea.Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
 
 		// the game fires at a fish: one bullet of the ammo; the catch scores PK points
-		for (int i = 0; i < 5 && !Play.Until(() => Seat(server, 1001).Points > 0, 3); i++) Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First()));
+		for (int i = 0; i < 5 && !Play.Until(() => Seat(server, 1001).Points > 0, 3); i++) Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
 		Assert.True(Seat(server, 1001).Points > 0, "no catch");
 		Assert.True(Play.Until(() => Text(Battle + "/ChallengeBattleGoldText") == Seat(server, 1001).Points.ToString()));
 		Assert.InRange(Seat(server, 1001).Bullets, 95, 99);

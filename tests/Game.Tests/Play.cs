@@ -13,7 +13,6 @@ public static class Play
 	public static GameServer.Server Start()
 	{
 		Loop.Reset();
-		Loop.RealTime = false;
 		if (Program.Server != null) Program.Server.Dispose();
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "bc-tests-" + Guid.NewGuid().ToString("N") + ".json");
 		PlayerPrefs.DeleteAll();
@@ -54,6 +53,15 @@ public static class Play
 		other.Send(d => { }, "BROADCAST_READY");
 		return other;
 	}
+
+	// The screen point "x y" of a world position (the battle camera is the main camera), for the console's tap and hold.
+	public static string At(Vector3 world)
+	{
+		var p = Camera.main.WorldToScreenPoint(world);
+		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	public static string At(Studio.BC.BCFish fish) { return At(fish.transform.position); }
 
 	public static string Do(string line)
 	{

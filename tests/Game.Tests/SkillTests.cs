@@ -14,12 +14,6 @@ public class SkillTests
 
 	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
 
-	static string At(Vector3 world)
-	{
-		var p = Camera.main.WorldToScreenPoint(world);
-		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
-	}
-
 	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
 	static GameServer.Server Enter(int cards = 2, int gun = 2)
 	{
@@ -145,7 +139,7 @@ public class SkillTests
 		const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_0/";
 		Assert.False(Play.Shown(Seat + "EnergySkillButton"));
 		// shots at the fish until one is caught
-		Assert.True(Play.Until(() => { Play.Do("tap " + At(BCBattleController.Api.FishManager.Values.First().transform.position)); return Play.Shown(Seat + "EnergySkillButton"); }, 20), string.Join("\n", Debug.Errors));
+		Assert.True(Play.Until(() => { Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First().transform.position)); return Play.Shown(Seat + "EnergySkillButton"); }, 20), string.Join("\n", Debug.Errors));
 		Assert.Equal(1f, Play.Find(Seat + "EnergyBar").GetComponent<Image>().fillAmount);
 		Assert.StartsWith("clicked", Play.Do("click " + Seat + "EnergySkillButton"));
 		Assert.Equal(1001, SkillController.Api.SkillId);
@@ -154,7 +148,7 @@ public class SkillTests
 		Play.Until(() => false, 0.5f);
 		Assert.True(Play.Until(() => BCBattleController.Api.BattleView.BulletContent.childCount == 0 && BCBattleController.Api.FishManager.Values.Any(f => Mathf.Abs(f.transform.position.x - gun.x) < 1f), 30), "no fish above the gun");
 		long gold = Player(server).Gold;
-		Play.Do("tap " + At(gun + Vector3.up * 5));
+		Play.Do("tap " + Play.At(gun + Vector3.up * 5));
 		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
 		Assert.True(Player(server).Energy < server.Locked(s => s.Battle.Energy));
 		Assert.True(Play.Until(() => !Play.Shown(Seat + "EnergySkillButton") && Play.Find(Seat + "EnergyBar").GetComponent<Image>().fillAmount < 1f));
@@ -168,8 +162,7 @@ public class SkillTests
 		long gold = Player(server).Gold;
 		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
 		var fish = BCBattleController.Api.FishManager.Values.First();
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		Play.Do("tap " + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 1));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)));

@@ -83,8 +83,7 @@ public class SkinTests
 		var server = Open();
 		BCFish fish = null;
 		Assert.True(Play.Until(() => (fish = Play.Find(Room).GetComponentsInChildren<BCFish>().FirstOrDefault()) != null, 5), "no demo fish");
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		Play.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => fish.CurrentState == FISH_STATE.DIE, 3), "the fish is not caught");
 		Assert.StartsWith("+", Text(Room + "/EffectContent/SmallFishFX/CoinText"));
 		Assert.Equal(500000, Me(server).Gold);
@@ -100,8 +99,7 @@ public class SkinTests
 		Assert.Equal(1, SkillController.Api.SkillId);
 		BCFish fish = null;
 		Assert.True(Play.Until(() => (fish = Play.Find(Room).GetComponentsInChildren<BCFish>().FirstOrDefault()) != null, 5), "no demo fish");
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		Play.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(SkillController.Api.IsCastSkill);
 		Assert.Contains(Play.Find(Room).GetComponentsInChildren<Transform>(), t => t.name == "Skill_2_projectile");
 		Assert.True(Play.Until(() => fish.CurrentState == FISH_STATE.DIE, 3), "the fish is not caught");

@@ -323,8 +323,7 @@ public class SocialTests
 	static void CatchFish()
 	{
 		var fish = BCBattleController.Api.FishManager.Values.First();
-		var p = Camera.main.WorldToScreenPoint(fish.transform.position);
-		Play.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
 	}
 

@@ -95,6 +95,7 @@ namespace UnityEngine
             Application.ResetState(); Advertisements.Advertisement.ResetState(); Camera.cached = null; EventSystems.EventSystem.current = null;
             Debug.Errors.Clear();
             Random.InitState(0);
+            RealTime = false;
         }
 
         internal static void Report(Exception e)
