@@ -19,8 +19,9 @@ namespace GameServer
 		public Dictionary<int, int> BattleQuestProgress = new Dictionary<int, int>();     // in-battle user quest id -> fish of its target caught
 	}
 
-	// A life quest or an achievement: a step of a chain (Group) that needs Quantity of Type; Gold is its reward.
-	public class Quest { public int Id, QuestId, GroupId, Type, Quantity, NextQuestId; public long Gold; }
+	// A life quest or an achievement: a step of a chain (Group) that needs Quantity of Type; its reward is the suite SuiteCommon
+	// (the client's suite_common row, which its quest_life / achivement config names), paid from the seed's eventSuites.
+	public class Quest { public int Id, QuestId, GroupId, Type, Quantity, NextQuestId, SuiteCommon; }
 
 	public class CharmGift { public int Id, ItemId, Gem, Charm; }
 
@@ -286,7 +287,8 @@ namespace GameServer
 			return ActiveQuests(p, all, received).Any(q => Progress(p, q) >= q.Quantity);
 		}
 
-		// Gives a finished quest's reward once and answers the next step of its chain (quest_id 0 when the chain is done).
+		// Gives a finished quest's reward once (pushed as UPDATE_USER_RESOURCE and UPDATE_INVENTORY) and answers the next step of
+		// its chain (quest_id 0 when the chain is done).
 		void Claim(Session s, string cmd, List<Quest> all, List<int> received, int id)
 		{
 			var p = s.Player;
@@ -294,7 +296,12 @@ namespace GameServer
 			if (q == null) { s.Error(cmd, "ID_GUI_QUEST_ALREADY_RECEIVED"); return; }
 			if (Progress(p, q) < q.Quantity) { s.Error(cmd, "ID_GUI_QUEST_NOT_FINISHED"); return; }
 			received.Add(q.Id);
-			p.Gold += q.Gold;
+			List<SuiteItem> suite;
+			var res = new SFSObject();
+			var changed = new List<Item>();
+			if (State.EventSuites.TryGetValue(q.SuiteCommon, out suite))
+				foreach (var i in suite) GiveMailShopItem(p, i.Group, i.ShopId, i.Quantity, res, changed);
+			PushMailShopChanges(s, res, changed);
 			var next = all.FirstOrDefault(x => x.GroupId == q.GroupId && x.QuestId == q.NextQuestId && q.NextQuestId != 0);
 			var reply = next != null ? QuestObj(p, next, received) : Sfs.Obj("quest_id", 0, "group_id", q.GroupId, "is_hide", 1);
 			reply.PutInt("ec", 0);

@@ -222,7 +222,7 @@ public class SocialTests
 	[Fact]
 	public void LifeQuestsListProgressAndGiveTheirRewardOnceThenTheNextQuest()
 	{
-		var server = LogIn();
+		LogIn();
 		Click("Central/Quest");
 		Eventually(() => Assert.Equal(new[] { "10/10 True", "0/5 False" }, Quests()));
 		const string Claim = Info + "/Quest/Scroller/_Container/_Line0/_Cell0/btnReceive_ID_GUI_QUEST_DESC_1_1_";
@@ -230,7 +230,8 @@ public class SocialTests
 		Eventually(() => Assert.Equal(new[] { "50/50 True", "0/5 False" }, Quests()));
 		Click(Claim + "2");
 		Eventually(() => Assert.Equal(new[] { "0/5 False" }, Quests()));
-		Eventually(() => Assert.Equal(506000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+		Eventually(() => Assert.Equal(new[] { "501,000", "130" }, new[] { Text("Central/ChargeGold/txtValue"), Text("Central/ChargeDiamond/txtValue") }));   // their suites: gold and a skill card, gems and a gold bag
+		Eventually(() => Assert.Equal(4, BCModel.Api.Player.Inventory.ListConsumable.Single(i => i.ShopId == 101).Quantity));
 		Eventually(() => Assert.False(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
 	}
 
@@ -266,7 +267,7 @@ public class SocialTests
 		Eventually(() => Assert.Equal(new[] { "100/100 True", "1/2 False" }, Achievements()));
 		Click(Info + "/Achievement/goListQuest/Scroller/_Container/_Line0/_Cell0/btnReceive");
 		Eventually(() => Assert.Equal(new[] { "1/2 False" }, Achievements()));
-		Eventually(() => Assert.Equal(503000, me().Gold));
+		Eventually(() => Assert.Equal("501,000", Text("Central/ChargeGold/txtValue")));
 		Eventually(() => Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived));
 		Eventually(() => Assert.Equal(1, me().AchievementTitle));
 	}
