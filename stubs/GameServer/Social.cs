@@ -123,6 +123,7 @@ namespace GameServer
 				pl.BattleQuestProgress[q.Id] = 0;
 				pl.Gold += drop.Gold;
 				s.Send("LUCKY_MATCH_SPIN", Sfs.Obj("ec", 0, "ID", q.Id, "idSuiteDropRate", drop.Id, "Gold", pl.Gold));
+				PushBattleResources(pl);
 			};
 
 			Lobby.Handlers["GET_LIST_LIFE_QUEST"] = (s, p) =>
@@ -227,6 +228,7 @@ namespace GameServer
 		{
 			if (!me.GiftsToReceive.Remove(o.Id)) return "ID_GUI_FRIEND_NO_GIFT";
 			me.Gold += State.FriendGiftGold;
+			PushResources(me);
 			return null;
 		}
 

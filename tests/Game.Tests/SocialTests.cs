@@ -72,7 +72,7 @@ public class SocialTests
 		Func<string, GameServer.Player> player = name => server.Locked(st => st.FindAccount(name).Player);
 		OpenFriends();
 		Click(Cell + "ReceiveGift/btn");
-		Eventually(() => Assert.Equal(501000, player("player1").Gold));
+		Eventually(() => Assert.Equal("501,000", Text("Central/ChargeGold/txtValue")));
 		Eventually(() => Assert.False(Play.Find(Cell + "ReceiveGift/btn").GetComponent<Button>().interactable));
 		Click(Cell + "SendGift/btn");
 		Eventually(() => Assert.Contains(1001, player("player2").GiftsToReceive));
@@ -401,6 +401,7 @@ public class SocialTests
 		Click(Quest + "/Panel/CardButton");
 		Eventually(() => Assert.Equal("vàng x500", Text(Quest + "/RewardText")));
 		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
+		Eventually(() => Assert.Equal((gold + 500).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Text(Seat + "0/GoldText")));
 		Click(Quest + "/Panel/CardButton");
 		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
 	}
