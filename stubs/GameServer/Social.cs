@@ -90,11 +90,14 @@ namespace GameServer
 				var o = State.FindPlayer(p.GetInt("UserID"));
 				var gift = State.CharmGifts.FirstOrDefault(g => g.ItemId == p.GetInt("ItemID"));
 				if (o == null || o == me || gift == null) { s.Error("USER_SEND_GIFT", "ID_SERVICE_GET_INFO_ERROR"); return; }
-				var item = me.Items.FirstOrDefault(i => i.Group == 1 && i.Id == gift.ItemId && i.Quantity > 0);
+				var item = me.Items.FirstOrDefault(i => i.Group == 1 && i.ShopId == gift.ItemId && i.Quantity > 0);
 				if (item != null) item.Quantity--;
 				else if (me.Gem >= gift.Gem) me.Gem -= gift.Gem;
 				else { s.Error("USER_SEND_GIFT", "ID_GUI_GEM_NOT_ENOUGH"); return; }
 				o.Charm += gift.Charm;
+				if (item != null) s.Send("UPDATE_INVENTORY", Sfs.Obj("ec", 0, "consumable_data", new[] { Sfs.Obj("id", item.Id, "shop_id", item.ShopId, "itemGroupType", 1, "quantity", -1) }));
+				PushResources(me);
+				PushBattleResources(me);   // the gift is sent from a battle seat, which shows its own gems
 				var reply = OtherInfo(me, o);
 				reply.PutLong("charm_add", gift.Charm);
 				s.Send("USER_SEND_GIFT", reply);

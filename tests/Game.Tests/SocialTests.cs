@@ -333,14 +333,19 @@ public class SocialTests
 	public void AnotherSeatsAvatarShowsTheirInfoWithCharmGiftAndFriendButtons()
 	{
 		var theirs = new List<string>();
-		var server = Battle(theirs);
+		var server = Battle(theirs, st => st.FindPlayer(1001).Items.Add(new GameServer.Item { Id = 14, ShopId = 11, Quantity = 1 }));   // a rose
 		Click(Seat + "1/AvatarImage");
 		Eventually(() => Assert.Equal("Player Two", Text(Other + "/NameText")));
 		Assert.Equal(new[] { "Mị lực: 0", "Cấp: " + server.Locked(st => st.FindPlayer(1002).Level) }, new[] { Text(Other + "/CharmText"), Text(Other + "/LevelText") });
 		Assert.True(Play.Shown(Other + "/btnUnFriend") && !Play.Shown(Other + "/btnAddFriend"));
-		Click(Other + "/Scroller/_Container/_Line0/_Cell0/ID_11", 0.2f);
+		const string Rose = Other + "/Scroller/_Container/_Line0/_Cell0/";
+		Assert.Equal("x1", Text(Rose + "QuantityText"));
+		Click(Rose + "ID_11", 0.2f);
 		Eventually(() => Assert.Equal("Mị lực: 5", Text(Other + "/CharmText")));
-		Assert.Equal(2, server.Locked(st => st.FindPlayer(1001).Items.First(i => i.Id == 11).Quantity));
+		Eventually(() => Assert.Equal("10", Text(Rose + "QuantityText")));   // the rose is spent; the next costs gems
+		Assert.Equal(3, server.Locked(st => st.FindPlayer(1001).Items.First(i => i.ShopId == 101).Quantity));
+		Click(Rose + "ID_11", 0.2f);
+		Eventually(() => Assert.Equal("110", Text(Seat + "0/GemText")));
 		Eventually(() => Assert.NotNull(Play.Find("BCViewHelper/Battle/Battle/TopPriorityContent/GiftItemUserVisible")));
 		Eventually(() => Assert.Contains("SEND_GIFT_EFFECT ec=0,shop_id=11,from=0,to=1", theirs));
 		Click(Other + "/btnUnFriend");
