@@ -70,6 +70,7 @@ namespace GameServer
 				int n = s.Player.Mails.Count;
 				s.Player.Mails.Clear();
 				s.Send("MAIL_DELETE_ALL", Sfs.Obj("ec", 0, "count", n));
+				s.Send("UPDATE_NEW_MAIL", Sfs.Obj("ec", 0, "mails", s.Player.Mails.Select(MailObj)));   // the open mailbox (OnUpdateNewMail) shows it emptied
 			};
 			Lobby.Handlers["BUY_SHOP_ITEM"] = (s, p) =>
 			{

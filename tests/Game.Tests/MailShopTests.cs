@@ -114,6 +114,7 @@ public class MailShopTests
 
 		Assert.StartsWith("clicked", Play.Do("click " + Mail + "/btnDeleteAll"));
 		Assert.True(Play.Until(() => server.Locked(s => p.Mails.Count == 0)));
+		Assert.True(Play.Until(() => Cells(Mail + "/Scroller") == 0));   // the open mailbox lists them no more
 		Play.Do("click " + Mail + "/CloseButton");
 		Assert.True(Play.Until(() => !Play.Shown(Mail)));
 		Wait(1);
