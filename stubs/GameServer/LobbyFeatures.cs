@@ -2,7 +2,8 @@
 // OPEN_VIP_INFO, USE_CONSUMABLE_ITEM, the seed's announcements after BROADCAST_READY (the item's effect from the seed's consumableEffects), the web VIEW_ADS gift with its daily
 // limit, the UPDATE_USER_RESOURCE and BROADCAST_MSG pushes, and the feature locks and ad settings of the service config.
 // The top-up packs: GET_LIST_PAYMENT_IAP_INFO lists the seed's iapPacks {gem:[...], gold:[...]}; PAYMENT_IAP {id, receipt} credits
-// the pack's quantity to gems or gold once per receipt.
+// the pack's quantity to gems or gold once per receipt, marks the first charge (event 15) and adds the money paid to the charge
+// event's progress (event 10), counted like VIP exp (money / exchange_rate).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,6 +103,9 @@ namespace GameServer
 				var gold = State.IapGoldPacks.FirstOrDefault(x => x.Id == id);
 				if (pl == null || (gem == null && gold == null) || string.IsNullOrEmpty(receipt) || !State.IapReceipts.Add(receipt)) { s.Error("PAYMENT_IAP", "ID_MESSAGE_PURCHASE_FAILED"); return; }
 				if (gem != null) pl.Gem += gem.Quantity; else pl.Gold += gold.Quantity;
+				var pack = gem ?? gold;
+				pl.FirstCharged = true;
+				pl.EventProgress[10] = pl.EventProgress.GetValueOrDefault(10) + (long)((pack.IsDiscount == 1 ? pack.CostDiscount : pack.CostOriginal) / State.VipExchangeRate);
 				s.Send("PAYMENT_IAP", Sfs.Obj("ec", 0, "id", id, "quantity", (gem ?? gold).Quantity));
 				PushResources(pl);
 			};

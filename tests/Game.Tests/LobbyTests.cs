@@ -94,10 +94,12 @@ public class LobbyTests
 		Assert.True(Play.Until(() => Text(MessageText) == "Giao dịch không thành công"));
 		Assert.Equal(500000, Player("player1").Gold);
 		CloseMessageBox();
+		server.Locked(s => Player("player1").FirstCharged = false);
 		IapManager.Api.SetTestPurchase("gold_2", "receipt-1");
 		Play.Do(Buy);
 		Assert.True(Play.Until(() => Text(MessageText) == "Nạp thành công"));
 		Assert.Equal(1100000, Player("player1").Gold);
+		Assert.Equal((true, 600 + 80L), server.Locked(s => (Player("player1").FirstCharged, Player("player1").EventProgress[10])));   // the first charge; 80,000 VND for the charge event
 		Assert.True(Play.Until(() => Text("Central/ChargeGold/txtValue") == "1,100,000"));
 		CloseMessageBox();
 		IapManager.Api.SetTestPurchase("gold_2", "receipt-1");
