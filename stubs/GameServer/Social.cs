@@ -19,8 +19,9 @@ namespace GameServer
 		public Dictionary<int, int> BattleQuestProgress = new Dictionary<int, int>();     // in-battle user quest id -> fish of its target caught
 	}
 
-	// A life quest or an achievement: a step of a chain (Group) that needs Quantity of Type; Gold is its reward.
-	public class Quest { public int Id, QuestId, GroupId, Type, Quantity, NextQuestId; public long Gold; }
+	// A life quest or an achievement: a step of a chain (Group) that needs Quantity of Type; its reward is the suite SuiteCommon
+	// (the client's suite_common row, which its quest_life / achivement config names), paid from the seed's eventSuites.
+	public class Quest { public int Id, QuestId, GroupId, Type, Quantity, NextQuestId, SuiteCommon; }
 
 	public class CharmGift { public int Id, ItemId, Gem, Charm; }
 
@@ -89,11 +90,14 @@ namespace GameServer
 				var o = State.FindPlayer(p.GetInt("UserID"));
 				var gift = State.CharmGifts.FirstOrDefault(g => g.ItemId == p.GetInt("ItemID"));
 				if (o == null || o == me || gift == null) { s.Error("USER_SEND_GIFT", "ID_SERVICE_GET_INFO_ERROR"); return; }
-				var item = me.Items.FirstOrDefault(i => i.Group == 1 && i.Id == gift.ItemId && i.Quantity > 0);
+				var item = me.Items.FirstOrDefault(i => i.Group == 1 && i.ShopId == gift.ItemId && i.Quantity > 0);
 				if (item != null) item.Quantity--;
 				else if (me.Gem >= gift.Gem) me.Gem -= gift.Gem;
 				else { s.Error("USER_SEND_GIFT", "ID_GUI_GEM_NOT_ENOUGH"); return; }
 				o.Charm += gift.Charm;
+				if (item != null) s.Send("UPDATE_INVENTORY", Sfs.Obj("ec", 0, "consumable_data", new[] { Sfs.Obj("id", item.Id, "shop_id", item.ShopId, "itemGroupType", 1, "quantity", -1) }));
+				PushResources(me);
+				PushBattleResources(me);   // the gift is sent from a battle seat, which shows its own gems
 				var reply = OtherInfo(me, o);
 				reply.PutLong("charm_add", gift.Charm);
 				s.Send("USER_SEND_GIFT", reply);
@@ -122,6 +126,7 @@ namespace GameServer
 				pl.BattleQuestProgress[q.Id] = 0;
 				pl.Gold += drop.Gold;
 				s.Send("LUCKY_MATCH_SPIN", Sfs.Obj("ec", 0, "ID", q.Id, "idSuiteDropRate", drop.Id, "Gold", pl.Gold));
+				PushBattleResources(pl);
 			};
 
 			Lobby.Handlers["GET_LIST_LIFE_QUEST"] = (s, p) =>
@@ -226,6 +231,7 @@ namespace GameServer
 		{
 			if (!me.GiftsToReceive.Remove(o.Id)) return "ID_GUI_FRIEND_NO_GIFT";
 			me.Gold += State.FriendGiftGold;
+			PushResources(me);
 			return null;
 		}
 
@@ -286,7 +292,8 @@ namespace GameServer
 			return ActiveQuests(p, all, received).Any(q => Progress(p, q) >= q.Quantity);
 		}
 
-		// Gives a finished quest's reward once and answers the next step of its chain (quest_id 0 when the chain is done).
+		// Gives a finished quest's reward once (pushed as UPDATE_USER_RESOURCE and UPDATE_INVENTORY) and answers the next step of
+		// its chain (quest_id 0 when the chain is done).
 		void Claim(Session s, string cmd, List<Quest> all, List<int> received, int id)
 		{
 			var p = s.Player;
@@ -294,7 +301,12 @@ namespace GameServer
 			if (q == null) { s.Error(cmd, "ID_GUI_QUEST_ALREADY_RECEIVED"); return; }
 			if (Progress(p, q) < q.Quantity) { s.Error(cmd, "ID_GUI_QUEST_NOT_FINISHED"); return; }
 			received.Add(q.Id);
-			p.Gold += q.Gold;
+			List<SuiteItem> suite;
+			var res = new SFSObject();
+			var changed = new List<Item>();
+			if (State.EventSuites.TryGetValue(q.SuiteCommon, out suite))
+				foreach (var i in suite) GiveMailShopItem(p, i.Group, i.ShopId, i.Quantity, res, changed);
+			PushMailShopChanges(s, res, changed);
 			var next = all.FirstOrDefault(x => x.GroupId == q.GroupId && x.QuestId == q.NextQuestId && q.NextQuestId != 0);
 			var reply = next != null ? QuestObj(p, next, received) : Sfs.Obj("quest_id", 0, "group_id", q.GroupId, "is_hide", 1);
 			reply.PutInt("ec", 0);

@@ -72,7 +72,7 @@ public class SocialTests
 		Func<string, GameServer.Player> player = name => server.Locked(st => st.FindAccount(name).Player);
 		OpenFriends();
 		Click(Cell + "ReceiveGift/btn");
-		Eventually(() => Assert.Equal(501000, player("player1").Gold));
+		Eventually(() => Assert.Equal("501,000", Text("Central/ChargeGold/txtValue")));
 		Eventually(() => Assert.False(Play.Find(Cell + "ReceiveGift/btn").GetComponent<Button>().interactable));
 		Click(Cell + "SendGift/btn");
 		Eventually(() => Assert.Contains(1001, player("player2").GiftsToReceive));
@@ -222,7 +222,7 @@ public class SocialTests
 	[Fact]
 	public void LifeQuestsListProgressAndGiveTheirRewardOnceThenTheNextQuest()
 	{
-		var server = LogIn();
+		LogIn();
 		Click("Central/Quest");
 		Eventually(() => Assert.Equal(new[] { "10/10 True", "0/5 False" }, Quests()));
 		const string Claim = Info + "/Quest/Scroller/_Container/_Line0/_Cell0/btnReceive_ID_GUI_QUEST_DESC_1_1_";
@@ -230,7 +230,8 @@ public class SocialTests
 		Eventually(() => Assert.Equal(new[] { "50/50 True", "0/5 False" }, Quests()));
 		Click(Claim + "2");
 		Eventually(() => Assert.Equal(new[] { "0/5 False" }, Quests()));
-		Eventually(() => Assert.Equal(506000, server.Locked(st => st.FindAccount("player1").Player.Gold)));
+		Eventually(() => Assert.Equal(new[] { "501,000", "130" }, new[] { Text("Central/ChargeGold/txtValue"), Text("Central/ChargeDiamond/txtValue") }));   // their suites: gold and a skill card, gems and a gold bag
+		Eventually(() => Assert.Equal(4, BCModel.Api.Player.Inventory.ListConsumable.Single(i => i.ShopId == 101).Quantity));
 		Eventually(() => Assert.False(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
 	}
 
@@ -266,7 +267,7 @@ public class SocialTests
 		Eventually(() => Assert.Equal(new[] { "100/100 True", "1/2 False" }, Achievements()));
 		Click(Info + "/Achievement/goListQuest/Scroller/_Container/_Line0/_Cell0/btnReceive");
 		Eventually(() => Assert.Equal(new[] { "1/2 False" }, Achievements()));
-		Eventually(() => Assert.Equal(503000, me().Gold));
+		Eventually(() => Assert.Equal("501,000", Text("Central/ChargeGold/txtValue")));
 		Eventually(() => Assert.Equal(new[] { 2, 1 }, me().AchievementsReceived));
 		Eventually(() => Assert.Equal(1, me().AchievementTitle));
 	}
@@ -332,14 +333,19 @@ public class SocialTests
 	public void AnotherSeatsAvatarShowsTheirInfoWithCharmGiftAndFriendButtons()
 	{
 		var theirs = new List<string>();
-		var server = Battle(theirs);
+		var server = Battle(theirs, st => st.FindPlayer(1001).Items.Add(new GameServer.Item { Id = 14, ShopId = 11, Quantity = 1 }));   // a rose
 		Click(Seat + "1/AvatarImage");
 		Eventually(() => Assert.Equal("Player Two", Text(Other + "/NameText")));
 		Assert.Equal(new[] { "Mị lực: 0", "Cấp: " + server.Locked(st => st.FindPlayer(1002).Level) }, new[] { Text(Other + "/CharmText"), Text(Other + "/LevelText") });
 		Assert.True(Play.Shown(Other + "/btnUnFriend") && !Play.Shown(Other + "/btnAddFriend"));
-		Click(Other + "/Scroller/_Container/_Line0/_Cell0/ID_11", 0.2f);
+		const string Rose = Other + "/Scroller/_Container/_Line0/_Cell0/";
+		Assert.Equal("x1", Text(Rose + "QuantityText"));
+		Click(Rose + "ID_11", 0.2f);
 		Eventually(() => Assert.Equal("Mị lực: 5", Text(Other + "/CharmText")));
-		Assert.Equal(2, server.Locked(st => st.FindPlayer(1001).Items.First(i => i.Id == 11).Quantity));
+		Eventually(() => Assert.Equal("10", Text(Rose + "QuantityText")));   // the rose is spent; the next costs gems
+		Assert.Equal(3, server.Locked(st => st.FindPlayer(1001).Items.First(i => i.ShopId == 101).Quantity));
+		Click(Rose + "ID_11", 0.2f);
+		Eventually(() => Assert.Equal("110", Text(Seat + "0/GemText")));
 		Eventually(() => Assert.NotNull(Play.Find("BCViewHelper/Battle/Battle/TopPriorityContent/GiftItemUserVisible")));
 		Eventually(() => Assert.Contains("SEND_GIFT_EFFECT ec=0,shop_id=11,from=0,to=1", theirs));
 		Click(Other + "/btnUnFriend");
@@ -400,6 +406,7 @@ public class SocialTests
 		Click(Quest + "/Panel/CardButton");
 		Eventually(() => Assert.Equal("vàng x500", Text(Quest + "/RewardText")));
 		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
+		Eventually(() => Assert.Equal((gold + 500).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Text(Seat + "0/GoldText")));
 		Click(Quest + "/Panel/CardButton");
 		Assert.Equal(gold + 500, server.Locked(st => st.FindPlayer(1001).Gold));
 	}
