@@ -228,10 +228,7 @@ namespace GameServer
 				for (int i = 0; ids != null && i < ids.Size(); i++)
 				{
 					BattleFish fish;
-					if (!room.Fish.TryGetValue(ids.GetInt(i), out fish) || fish.Boss) continue;
-					caught.Add(Sfs.Obj("FishID", fish.Id, "GoldReward", Catch(room, fish, pl, special.Value)));
-					var wheel = WheelDrop(room, fish.Kind, pl);
-					if (wheel != null) caught[caught.Count - 1].PutSFSObject("special_fish_info", wheel);
+					if (room.Fish.TryGetValue(ids.GetInt(i), out fish) && !fish.Boss) caught.Add(CaughtWith(room, fish, pl, special.Value));
 				}
 				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "energy", pl.Energy, "catched_fish", caught, "TotalGold", pl.Gold, "Level", pl.Level);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_SPECIAL_FISH", answer);
@@ -258,6 +255,15 @@ namespace GameServer
 			pl.Energy = Math.Min(State.Battle.Energy, pl.Energy + multiple);
 			BattleCaught(pl, fish.Kind, level);   // Social.cs: in-battle user quests, level-up reward
 			return reward;
+		}
+
+		// A fish taken with another catch (a special fish's, a skill's): an entry of catched_fish, paid at the bet, with its wheel's item.
+		SFSObject CaughtWith(BattleRoom room, BattleFish fish, Player pl, int bet)
+		{
+			var o = Sfs.Obj("FishID", fish.Id, "effect_id", 0, "GoldReward", Catch(room, fish, pl, bet));
+			var wheel = WheelDrop(room, fish.Kind, pl);
+			if (wheel != null) o.PutSFSObject("special_fish_info", wheel);
+			return o;
 		}
 
 		// A caught wheel fish spins for one item of its suite (the room's random), paid with the catch: special_fish_info, else null.

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers (not the real server): challenge and tournament. Web GET_CHALLENGE_GAME_INFO /
 // GET_TOURNAMENT_INFO hand out the external zone; on its login GET_USER_INFO (+ CHALLENGE_EVENT_INFO for the tournament);
-// the challenge list, registration (fee), the CHALLENGE_* battle (battle gold or ammo, points, quick-buy, quit), leaderboards,
+// the challenge list, registration (fee), the CHALLENGE_* battle (battle gold or ammo, points, skills, wing, quick-buy, quit), leaderboards,
 // tournament tiers with waiting lists that fill rooms; a clock that sends the start notices and the ends when the time runs out.
 // (The lobby's JOINED_EXTEND_SERVER / LEFT_EXTEND_SERVER are kept in Battle.cs.) Seed: "challenges", "tournamentTiers" (times relative to now).
 using System;
@@ -50,6 +50,7 @@ namespace GameServer
 		public TournamentTier Tier;
 		public List<int> Players = new List<int>();
 		public Dictionary<int, long> Points = new Dictionary<int, long>();
+		public Dictionary<int, ExtRun> Runs = new Dictionary<int, ExtRun>();   // each player's battle (ammo, quick-buys), taken up again at a re-entry
 		public long EndMs;
 		public bool Ended;
 	}
@@ -127,6 +128,19 @@ namespace GameServer
 			};
 			External.Handlers["CHALLENGE_USER_CATCH_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_FISH", p, 1);
 			External.Handlers["CHALLENGE_USER_CATCH_SPECIAL_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_SPECIAL_FISH", p, 1 + Count(p.GetData("ids")));
+			// The battle zone's skills and wing change (Skills.cs, Skins.cs) in the player's own fish room; a skill's catch pays points at the skill's bet.
+			External.Handlers["CHALLENGE_USER_FIRE_SKILL"] = (s, p) => FireSkill(s, s.Player.Run?.Fish, "CHALLENGE_USER_FIRE_SKILL", p);
+			External.Handlers["CHALLENGE_USE_SKILL_CATCH_FISH"] = (s, p) =>
+			{
+				var run = s.Player.Run;
+				var fish = SkillFish(s, run?.Fish, "CHALLENGE_USE_SKILL_CATCH_FISH", p);
+				if (fish == null) return;
+				var caught = fish.Select(f => { run.Fish.Fish.Remove(f.Id); return Sfs.Obj("FishID", f.Id, "effect_id", 0, "battle_point_reward", Score(s, run, State.SkillBet, 1)); }).ToList();
+				s.Send("CHALLENGE_USE_SKILL_CATCH_FISH", Sfs.Obj("ec", 0, "StationID", 0, "catched_fish", caught, "battle_point", run.Points));
+				s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points));
+				TopUpFish(run.Fish);
+			};
+			External.Handlers["CHANGE_WING"] = (s, p) => ChangeWing(s, s.Player.Run?.Fish, p.GetInt("id"));
 			External.Handlers["CHALLENGE_QUICK_BUY"] = (s, p) =>
 			{
 				var pl = s.Player; var run = pl.Run;
@@ -280,9 +294,11 @@ namespace GameServer
 			var pl = s.Player;
 			var room = State.TournamentRooms.FirstOrDefault(r => r.Id == id && !r.Ended);
 			if (room == null || !room.Players.Contains(pl.Id)) { s.Error("CHALLENGE_ENTER", "ID_GUI_TOURNAMENT_NOT_REGISTERED"); return; }
-			pl.Run = new ExtRun { Room = room, Gold = room.Tier.Ammo, Points = room.Points.GetValueOrDefault(pl.Id), EndMs = room.EndMs };
-			var login = BattleUser(pl, "bullet_left", pl.Run.Gold);
-			login.PutLong("battle_point", room.Points.GetValueOrDefault(pl.Id)); login.PutInt("num_buy", 0);
+			ExtRun run;
+			if (!room.Runs.TryGetValue(pl.Id, out run)) room.Runs[pl.Id] = run = new ExtRun { Room = room, Gold = room.Tier.Ammo, Points = room.Points.GetValueOrDefault(pl.Id), EndMs = room.EndMs };
+			pl.Run = run;
+			var login = BattleUser(pl, "bullet_left", run.Gold);
+			login.PutLong("battle_point", room.Points.GetValueOrDefault(pl.Id)); login.PutInt("num_buy", run.NumBuy);
 			s.Send("LOGIN_BATTLE", login);
 			var ranks = Ranking(room.Players, room.Points);
 			// no "total_player": the battle view's tournament top shows the rank and points only
@@ -316,13 +332,20 @@ namespace GameServer
 				}
 				run.Fish.Fish.Remove(f.Id);
 			}
-			long reward = Math.Max(1, p.GetInt("BulletMultiple")) * (run.Room != null ? run.Room.Tier.Multiple : run.Challenge.Multiple) * fish;
-			run.Points += reward;
-			if (run.Room != null) run.Room.Points[s.Player.Id] = run.Points;
-			else run.Challenge.Points[s.Player.Id] = Math.Max(run.Challenge.Points.GetValueOrDefault(s.Player.Id), run.Points);
+			long reward = Score(s, run, p.GetInt("BulletMultiple"), fish);
 			s.Send(cmd, Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", run.Points));
 			s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points));
 			if (run.Fish != null) TopUpFish(run.Fish);
+		}
+
+		// Points for `fish` fish caught at `bet` (times the mode's multiple), added to the run and to the room's or the challenge's ranking.
+		long Score(Session s, ExtRun run, int bet, int fish)
+		{
+			long reward = Math.Max(1, bet) * (run.Room != null ? run.Room.Tier.Multiple : run.Challenge.Multiple) * fish;
+			run.Points += reward;
+			if (run.Room != null) run.Room.Points[s.Player.Id] = run.Points;
+			else run.Challenge.Points[s.Player.Id] = Math.Max(run.Challenge.Points.GetValueOrDefault(s.Player.Id), run.Points);
+			return reward;
 		}
 
 		static int Count(SFSDataWrapper w) { return w == null ? 0 : w.Data is System.Collections.ICollection c ? c.Count : w.Data is ISFSArray a ? a.Size() : 0; }

@@ -2,7 +2,7 @@
 // take the price (and check the VIP level) from the gun config the client reads (Resources/Config/Global/gun_config.json);
 // CHANGE_GUN_GROUP/CHANGE_GUN/CHANGE_WING/CHANGE_FRAME/CHANGE_BORDER equip only what the player owns (a rented gun/wing until it runs out).
 // Replies: {ec 0, id} or {ec, es} (the client shows es through LanguageManager); a purchase pushes UPDATE_USER_RESOURCE.
-// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it). Battle zone: CHANGE_WING (M-11);
+// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it). Battle zone and challenge: CHANGE_WING (M-11);
 // a rented gun/wing in use running out in battle: ITEM_EXP_VALUE_NOTIFY (M-08).
 using System;
 using System.Collections.Generic;
@@ -42,17 +42,17 @@ namespace GameServer
 				Lobby.Handlers["BUY_" + k] = (s, p) => BuySkin(s, k, p.GetInt("id"));
 				Lobby.Handlers["CHANGE_" + (k == "GUNGROUP" ? "GUN_GROUP" : k)] = (s, p) => ChangeSkin(s, k, p.GetInt("id"));
 			}
-			// In a battle room: CHANGE_WING pushed to the whole room {UserID, id}; a wing not owned is refused with the wing in use.
-			Battle.Handlers["CHANGE_WING"] = (s, p) =>
-			{
-				var room = RoomOf(s);
-				int id = p.GetInt("id");
-				if (room == null) { s.Error("CHANGE_WING", "ID_SERVICE_GET_INFO_ERROR"); return; }
-				if (!OwnsSkin(s.Player, "WING", id)) { s.Send("CHANGE_WING", Sfs.Obj("ec", 1, "es", "ID_GUI_NO_WING", "UserID", s.Player.Id, "id", s.Player.ActiveWing)); return; }
-				s.Player.ActiveWing = id;
-				var push = Sfs.Obj("ec", 0, "UserID", s.Player.Id, "id", id);
-				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("CHANGE_WING", push);
-			};
+			Battle.Handlers["CHANGE_WING"] = (s, p) => ChangeWing(s, RoomOf(s), p.GetInt("id"));
+		}
+
+		// In a fish room (the battle zone's, a challenge's): CHANGE_WING pushed to the whole room {UserID, id}; a wing not owned is refused with the wing in use.
+		void ChangeWing(Session s, BattleRoom room, int id)
+		{
+			if (room == null) { s.Error("CHANGE_WING", "ID_SERVICE_GET_INFO_ERROR"); return; }
+			if (!OwnsSkin(s.Player, "WING", id)) { s.Send("CHANGE_WING", Sfs.Obj("ec", 1, "es", "ID_GUI_NO_WING", "UserID", s.Player.Id, "id", s.Player.ActiveWing)); return; }
+			s.Player.ActiveWing = id;
+			var push = Sfs.Obj("ec", 0, "UserID", s.Player.Id, "id", id);
+			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("CHANGE_WING", push);
 		}
 
 		bool OwnsSkin(Player p, string kind, int id)

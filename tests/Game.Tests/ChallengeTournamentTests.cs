@@ -129,6 +129,15 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.True(Play.Until(() => Text(B + "ChallengeBattleGoldText") == "200"));   // bet 100 x the challenge's multiple 2
 		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "9,900"));
 		Assert.True(On(server, st => C(st, 101).Points[1001] == 200 && st.FindPlayer(1001).Run.Gold == 9900 && st.FindPlayer(1001).Gold == 500000));
+
+		// the gun skill, as in the battle zone (a card): the fish its blast reaches pay points at the skill's bet 10 x 2, no gold
+		Func<GameState, int> cards = st => st.FindPlayer(1001).Items.Where(i => i.Group == 2 && i.ShopId == 1).Sum(i => i.Quantity);
+		int before = server.Locked(cards);
+		Assert.StartsWith("clicked", Play.Do("click SkillGroupsView/SkillItem/Skill_Gun"));
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(On(server, st => C(st, 101).Points[1001] > 200 && cards(st) == before - 1), "no skill catch");
+		Assert.True(Play.Until(() => Text(B + "ChallengeBattleGoldText") == server.Locked(st => C(st, 101).Points[1001]).ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.True(server.Locked(st => (C(st, 101).Points[1001] - 200) % 20 == 0 && st.FindPlayer(1001).Run.Gold == 9900 && st.FindPlayer(1001).Gold == 500000));
 	}
 
 	[Fact]
@@ -320,6 +329,17 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.True(Play.Until(() => Play.Shown(Q + "PurchaseButton")));
 		Play.Do("click " + Q + "PurchaseButton");
 		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "100"));
+
+		// a re-entry takes the battle up where it was left: the ammo and the quick-buy spent, as the points
+		Play.Do("click " + B + "ExitButton");
+		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");
+		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Main/Central") && Play.Find(B) == null));
+		OpenMenu("_Cell1/TournamentView");
+		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_JOIN"), Clock));
+		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_JOIN");
+		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0 && Text(B + "UserInDeskList_0/GoldText") == "100", Clock), "not taken up");
+		Assert.Equal(server.Locked(st => st.TournamentRooms[0].Points[1001]).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Text(B + "TournamentBattleGoldText"));
+		Assert.Equal(1, BCConfig.Api.M_ChallengeQuickBuyNumber);
 
 		server.Locked(st => st.TournamentRooms[0].EndMs = Server.NowMs());
 		const string E = "BCViewHelper/PopupNotify/TournamentSumaryView/";

@@ -14,12 +14,13 @@ public class SkillTests
 
 	static int Cards(GameServer.Server server, int skill) { return server.Locked(s => s.FindAccount("player1").Player.Items.Where(i => i.Group == 2 && i.ShopId == skill).Sum(i => i.Quantity)); }
 
-	// From the start into a normal battle as player1, with `cards` skill cards of each skill.
-	static GameServer.Server Enter(int cards = 2, int gun = 2)
+	// From the start into a normal battle as player1, with `cards` skill cards of each skill (the server's state set up first, if asked).
+	static GameServer.Server Enter(int cards = 2, int gun = 2, System.Action<GameServer.GameState> setup = null)
 	{
 		var server = Play.Start();
 		server.Locked(s =>
 		{
+			if (setup != null) setup(s);
 			var p = s.FindAccount("player1").Player;
 			p.Items.RemoveAll(i => i.Group == 2);
 			if (gun == 3) { p.GunGroups.Add(2); p.ActiveGunGroup = 2; }
@@ -154,11 +155,12 @@ public class SkillTests
 		Assert.True(Play.Until(() => !Play.Shown(Seat + "EnergySkillButton") && Play.Find(Seat + "EnergyBar").GetComponent<Image>().fillAmount < 1f));
 	}
 
-	// O-02: the armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid.
+	// O-02: the armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid;
+	// a wheel fish among them spins for the item the server drew (N-06).
 	[Fact]
 	public void TheArmedGunSkillFiresAtTheTapAndCatchesTheFishItReaches()
 	{
-		var server = Enter();
+		var server = Enter(setup: s => s.Battle.Fish = new System.Collections.Generic.List<GameServer.BattleFishKind> { new GameServer.BattleFishKind { Kind = 9, MultipleMin = 3, MultipleMax = 3 } });
 		long gold = Player(server).Gold;
 		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
 		var fish = BCBattleController.Api.FishManager.Values.First();
@@ -166,6 +168,8 @@ public class SkillTests
 		Assert.True(Play.Until(() => Player(server).Gold > gold), string.Join("\n", Debug.Errors));
 		Assert.Equal(1, Cards(server, 1));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)));
+		Assert.True(Play.Until(() => Play.Find("BCViewHelper/Battle/Battle/UserInDeskList_0/WheelFX") != null), "no wheel");
+		Assert.NotNull(Play.Find("BCViewHelper/Battle/Battle/UserInDeskList_0/WheelFX").GetComponent<BCSpinFishFxView>().dropItem);
 	}
 
 	// O-04: the explosion skill of gun 3 (skill 6) blasts the whole board after its cast; the server catches what the blast reached.
