@@ -316,12 +316,13 @@ namespace GameServer
 			var setup = State.Battle;
 			long now = NowMs();
 			foreach (var gone in room.Fish.Values.Where(f => f.BornMs + Life(f) <= now).Select(f => f.Id).ToList()) room.Fish.Remove(gone);
-			if (setup.Fish.Count == 0 || setup.Paths.Count == 0 || room.Fish.Count >= setup.WaveSize) return;
+			var kinds = setup.Fish.Where(k => k.Kind != setup.WorldBoss).ToList();   // the world boss comes by the clock only
+			if (kinds.Count == 0 || setup.Paths.Count == 0 || room.Fish.Count >= setup.WaveSize) return;
 			if (setup.ParadeEvery > 0 && ++room.Waves % setup.ParadeEvery == 0) { Parade(room); return; }
 			var spawned = new List<BattleFish>();
 			while (room.Fish.Count < setup.WaveSize)
 			{
-				var kind = setup.Fish[room.Random.Next(setup.Fish.Count)];
+				var kind = kinds[room.Random.Next(kinds.Count)];
 				var f = new BattleFish { Id = ++room.NextFishId, Kind = kind.Kind, Hp = kind.Hp, Path = setup.Paths[room.Random.Next(setup.Paths.Count)], BornMs = now };
 				f.X = 240 + room.Random.Next(800); f.Y = 250 + room.Random.Next(300);
 				room.Fish[f.Id] = f;
@@ -331,12 +332,12 @@ namespace GameServer
 			foreach (var u in room.Users.Where(u => u.Ready)) u.Send("SPAWN_FISH", push);
 		}
 
-		// CLEAR_FISH, then a parade of ParadeSize fish along the parade path (one fish a bone), pushed to the room.
+		// CLEAR_FISH (the bosses stay, as the client keeps them), then a parade of ParadeSize fish along the parade path (one fish a bone), pushed to the room.
 		void Parade(BattleRoom room)
 		{
 			var setup = State.Battle;
 			long now = NowMs();
-			room.Fish.Clear();
+			foreach (var id in room.Fish.Values.Where(f => !f.Boss).Select(f => f.Id).ToList()) room.Fish.Remove(id);
 			var fish = Enumerable.Range(0, setup.ParadeSize).Select(i => new BattleFish { Id = ++room.NextFishId, Kind = setup.ParadeKind, Hp = FishKind(setup.ParadeKind).Hp, Path = setup.ParadePath, BornMs = now }).ToList();
 			foreach (var f in fish) room.Fish[f.Id] = f;
 			var push = Sfs.Obj("ec", 0, "PathKind", setup.ParadePath, "BirthTime", 0, "time_server", now,

@@ -287,13 +287,14 @@ public class BattleTests
 	public void TheWorldBossCountdownBringsTheJackpotBossWhosePotTheShotsFillAndItsCatcherWins()
 	{
 		const string View = "BCViewHelper/Battle/Battle/";
-		var server = Enter("player1", s => { s.Battle.WorldBossSeconds = 600; s.Battle.JackpotShare = 50; s.Battle.Fish.RemoveAll(k => k.Kind != 1); });
+		var server = Enter("player1", s => { s.Battle.WorldBossSeconds = 600; s.Battle.JackpotShare = 50; s.Battle.Fish.RemoveAll(k => k.Kind != 1 && k.Kind != 105); });   // the boss's seeded row: hit points, x50 - x100
 		Assert.Equal("x50 - x100", Text(View + "WorldBoss/MultipleText"));
 		Assert.Matches("^(10|09):", Text(View + "WorldBoss/TimeText"));   // the next world boss in ten minutes
 		server.Locked(s => s.BattleRooms[0].NextWorldBossMs = GameServer.Server.NowMs());   // its time comes (the client's clock of the server runs ahead)
 		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Values.Any(f => f.IsBoss)), "no world boss");
 		var boss = BCBattleController.Api.FishManager.Values.Single(f => f.IsBoss);
 		Assert.Equal(105, boss.FishKind);
+		Assert.DoesNotContain(BCBattleController.Api.FishManager.Values, f => f.FishKind == 105 && !f.IsBoss);   // it comes by the clock only, never in a wave
 		Assert.True(Play.Until(() => { Play.Do("tap 640 100"); return Play.Shown(View + "TopScene_Jackpot") && !Play.Shown(View + "TopScene"); }, 20), "no jackpot counter");
 		Assert.True(Play.Until(() => { Play.Do("tap 640 100"); return server.Locked(s => s.BattleRooms[0].Jackpot) > 100000; }, 20), "the shots fill no pot");
 		long pot = server.Locked(s => s.BattleRooms[0].Jackpot);
