@@ -49,8 +49,8 @@ namespace GameServer
 		[JsonIgnore] public long LastLoginGameMs;
 	}
 
-	// ExpireAt: unix ms when a rented gun/wing runs out, 0 = owned for good.
-	public class Equip { public int Id; public long ExpireAt; }
+	// ExpireAt: unix ms when a rented gun/wing runs out, 0 = owned for good; ExpireSeconds (seed): rented until that long after the next login.
+	public class Equip { public int Id, ExpireSeconds; public long ExpireAt; }
 
 	// Group = EnumItemType (1 consumable, 2 skill item).
 	public class Item { public int Id, ShopId, Group = 1, Quantity, SubType; public string LocId; }

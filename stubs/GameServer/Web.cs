@@ -30,6 +30,7 @@ namespace GameServer
 				var a = State.FindAccount(Int(q, "uid"));
 				if (a == null || a.Player == null || a.Token == null || Int(q, "gameServerId") != State.ServerId) return WebError("ID_SERVICE_GET_INFO_ERROR");
 				a.Player.LastLoginGameMs = NowMs();
+				foreach (var e in a.Player.Guns.Concat(a.Player.Wings).Where(e => e.ExpireSeconds > 0)) { e.ExpireAt = NowMs() + e.ExpireSeconds * 1000L; e.ExpireSeconds = 0; }
 				return new JObject { ["uid"] = a.Player.Id };
 			};
 			WebHandlers["UPDATE_FIRST_OPEN"] = q =>
