@@ -310,7 +310,7 @@ public class BCEventView : BaseView
             gemiapview thanhchuyen = go.GetComponent<gemiapview>();
             if (thanhchuyen != null)
             {
-                thanhchuyen.Init(go, 1, null); // show tab buygemt
+                thanhchuyen.Init(go, (int)EnumChargeUnit.Diamond, null); // show tab buygemt
             }
         });
     }
