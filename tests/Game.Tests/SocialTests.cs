@@ -172,6 +172,9 @@ public class SocialTests
 		Eventually(() => Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable));
 		Assert.DoesNotContain("clicked", Play.Do("click " + Cell + "Chat/btn"));
 		Assert.Null(Play.Find(Chat));
+		Click(Friend + "/btnClose");
+		OpenFriends();
+		Assert.False(Play.Shown(Cell + "Chat/Notify/BigNotification"));
 	}
 
 	[Fact]
