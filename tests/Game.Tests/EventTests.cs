@@ -97,6 +97,7 @@ public class EventTests
 		Tab(10);
 		Click(View + "/btnCharge");
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/GemView")));
+		Assert.Equal("NẠP KIM CƯƠNG", Text("BCViewHelper/PopupNotify/GemView/txtTitle"));
 		Assert.False(Play.Shown(View));
 	}
 
