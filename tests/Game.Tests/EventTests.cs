@@ -84,6 +84,7 @@ public class EventTests
 		Assert.True(Play.Until(() => !Play.Shown("EventRewardView")));
 		Assert.Equal("Đã nhận", Text(View + "/EventLogin/DrawView/Container/MileStone1002/txtStatus"));
 		Assert.True(Play.Shown(View + "/EventLogin/DrawView/Container/MileStone1002/ReceivedGo"));
+		Assert.True(Play.Until(() => Play.Shown(View + "/EventLogin/DrawView/Container/MileStone1002/gift_open")));
 		Assert.Equal(501000, Player(server, "player1").Gold);
 		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 501000));
 		Assert.Equal(6, Player(server, "player1").Items.Single(i => i.ShopId == 1 && i.Group == 2).Quantity);
@@ -166,6 +167,7 @@ public class EventTests
 		var days = Play.Find(View + "/EventLogin/DailyLogin/ItemContent").GetComponentsInChildren<BCDailyLoginItem>();
 		Assert.Equal(new[] { "Ngày 1", "Ngày 2", "Ngày 3", "Ngày 7" }, days.Select(d => d.ItemText.GetComponent<Text>().text).ToArray());
 		Assert.Equal(new[] { true, true, true, false }, days.Select(d => d.Item.transform.Find("SelectedFX") != null).ToArray());
+		Assert.True(Play.Until(() => days.Count(d => d.Item.transform.Find("gift_new") != null) == 3));
 		Assert.True(Play.Shown(View + "/Container/Tab30/NotifyGo"));
 	}
 
