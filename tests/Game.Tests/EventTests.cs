@@ -120,6 +120,7 @@ public class EventTests
 	{
 		var server = LogIn("player1");
 		Tab(15);
+		Assert.True(Play.Until(() => Play.Find(View + "/FirstCharge").GetComponentsInChildren<BCDynamicImage>().All(i => i.GetComponent<Image>().enabled)), "an icon without its asset");
 		Click(View + "/FirstCharge/ReceiveButton");
 		Assert.True(Play.Until(() => !Play.Find(View + "/FirstCharge/ReceiveButton").GetComponent<Button>().interactable));
 		Assert.Equal(130, Player(server, "player1").Gem);
