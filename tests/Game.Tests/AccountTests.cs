@@ -244,7 +244,8 @@ public class AccountTests
 		Type(View + "/NewPassword/InputField", "abcdef");
 		Type(View + "/ConfirmBCFieldView/InputField", "abcdeX");
 		Click(View + "/UpdateButton");
-		Assert.True(Play.Shown("BCViewHelper/PopupNotify/ChangePasswordView/txtWarning"));
+		Assert.Equal("Mật khẩu nhập lại không khớp", Text("BCViewHelper/PopupNotify/ChangePasswordView/txtWarning"));
+		Assert.Equal("Đổi mật khẩu", Text("BCViewHelper/PopupNotify/ChangePasswordView/Title"));
 		Type(View + "/OldPassword/InputField", "wrong1");
 		Type(View + "/ConfirmBCFieldView/InputField", "abcdef");
 		Click(View + "/UpdateButton");

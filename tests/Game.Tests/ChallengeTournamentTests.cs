@@ -92,6 +92,8 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.Equal("50000", Text(Cells + "_Cell1/txtCondition"));
 		Assert.Equal(DateTime.Now.AddMinutes(60).Date == DateTime.Today ? "Hôm nay" : "Ngày mai", Text(Cells + "_Cell1/txtDay"));
 		Assert.Equal(GAME_STATE.CHALLENGE, BCConfig.Api.LobbyState);
+		Play.Do("click Central/BanCa/Feature");
+		Assert.True(CloseBox("Bạn đang tham gia thách đấu"));
 		Assert.True(On(server, st => server.External.Find("player1") != null && st.FindPlayer(1001).ExtendServer == 2));
 	}
 
@@ -264,6 +266,8 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.True(Play.Until(() => Play.Shown(F + "PlayerCountText")));
 		Assert.Equal("2/3", Text(F + "PlayerCountText"));
 		Assert.False(Play.Shown("BCViewHelper/Popup/TournamentView"));
+		Play.Do("click Central/BanCa/Feature");
+		Assert.True(CloseBox("Bạn đang tham gia giải đấu"));
 		Play.Do("click " + F + "OpenButton");
 		Assert.True(Play.Until(() => Play.Shown(Tv + "ID_GUI_TOURNAMENT_CANCEL_REGISTER")));
 

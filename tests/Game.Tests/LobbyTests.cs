@@ -169,6 +169,11 @@ public class LobbyTests
 		Assert.True(Play.Until(() => Text(Popup + "InventoryView/Content/Item_11/txtQuantity") == "2"));
 		Assert.True(Play.Until(() => Text("Central/ChargeGold/txtValue") == "501,000"));
 		Assert.Equal(2, server.Locked(s => s.FindAccount("player1").Player.Items.First(i => i.Id == 11).Quantity));
+		Play.Do("click " + Popup + "InventoryView/Content/Item_11/btnUse");
+		Assert.True(Play.Until(() => Text(Popup + "InventoryView/Content/Item_11/txtQuantity") == "1"));
+		Play.Do("click " + Popup + "InventoryView/Content/Item_11/btnUse");
+		Assert.True(Play.Until(() => Play.Shown(Popup + "InventoryView/txtEmpty")));
+		Assert.Equal("Túi đồ trống", Text(Popup + "InventoryView/txtEmpty"));
 	}
 
 	[Fact]
