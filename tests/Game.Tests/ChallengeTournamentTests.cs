@@ -149,6 +149,9 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.Equal("Player Two", Text(D + "Leaderboard/Scroller/_Container/_Line0/_Cell0/txtName"));
 		Assert.Equal("500", Text(D + "Leaderboard/Scroller/_Container/_Line0/_Cell0/txtAchievement"));
 		Assert.Equal("2", Text(D + "Leaderboard/Scroller/_Container/_Line0/_Cell1/txtRank"));
+		Play.Do("click " + D + "Tabs_0");
+		Play.Do("click " + D + "Tabs_2");
+		Assert.True(Play.Shown(D + "Leaderboard/Scroller/_Container/_Line0/_Cell1"));
 	}
 
 	[Fact]

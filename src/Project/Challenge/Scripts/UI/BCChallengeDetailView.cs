@@ -57,6 +57,7 @@ public class BCChallengeDetailView : BaseView
                         }
                     });
                 }
+                else Leaderboard.Reload();
                 break;
         }
     }
