@@ -50,6 +50,7 @@ public class EventTests
 		Assert.Equal("Điểm cá", Text(View + "/Container/Tab32/txtName"));
 		Assert.True(Play.Shown(View + "/Container/Tab30/SelectedGo"));
 		Assert.False(Play.Shown(MessageBox));
+		Assert.Equal("500,000", Text(View + "/Charge/Gold/txtValue"));
 
 		LogIn("player1", s => s.Events.Clear(), false);
 		Assert.True(Play.Until(() => Play.Shown(MessageBox)));

@@ -212,6 +212,7 @@ public class SocialTests
 		Eventually(() => Assert.True(Play.Shown(Info + "/UserInfo")));
 		Eventually(() => Assert.Equal("Player One", Text(Info + "/UserInfo/txtName")));
 		Eventually(() => Assert.Equal("500,000", Text(Info + "/UserInfo/txtGold")));
+		Assert.Equal("120", Text(Info + "/ChargeView/Diamond/txtValue"));
 		Eventually(() => Assert.True(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
 		Click(Info + "/Tabs/Border");
 		Eventually(() => Assert.True(Play.Shown(Info + "/Border")));
