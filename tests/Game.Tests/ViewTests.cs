@@ -28,7 +28,7 @@ public class ViewTests
 		var view = shown.GetComponent<BCChangePasswordView>();
 		Assert.NotNull(view.OldPassword.InputField);
 		Assert.False(view.txtWarning.gameObject.activeSelf);
-		Assert.Equal("ID_GUI_CHANGE_PASSWORD", shown.transform.Find("Title").GetComponent<Text>().text);
+		Assert.Equal(LanguageManager.api.GetKey("ID_GUI_CHANGE_PASSWORD"), shown.transform.Find("Title").GetComponent<Text>().text);
 
 		view.OldPassword.InputField.text = "old";
 		helper.PopupNotify.Hide("ChangePasswordView");
