@@ -50,6 +50,7 @@ public class EventTests
 		Assert.Equal("Điểm cá", Text(View + "/Container/Tab32/txtName"));
 		Assert.True(Play.Shown(View + "/Container/Tab30/SelectedGo"));
 		Assert.False(Play.Shown(MessageBox));
+		Assert.Equal("500,000", Text(View + "/Charge/Gold/txtValue"));
 
 		LogIn("player1", s => s.Events.Clear(), false);
 		Assert.True(Play.Until(() => Play.Shown(MessageBox)));
@@ -84,6 +85,7 @@ public class EventTests
 		Assert.True(Play.Until(() => !Play.Shown("EventRewardView")));
 		Assert.Equal("Đã nhận", Text(View + "/EventLogin/DrawView/Container/MileStone1002/txtStatus"));
 		Assert.True(Play.Shown(View + "/EventLogin/DrawView/Container/MileStone1002/ReceivedGo"));
+		Assert.True(Play.Until(() => Play.Shown(View + "/EventLogin/DrawView/Container/MileStone1002/gift_open")));
 		Assert.Equal(501000, Player(server, "player1").Gold);
 		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 501000));
 		Assert.Equal(6, Player(server, "player1").Items.Single(i => i.ShopId == 1 && i.Group == 2).Quantity);
@@ -97,6 +99,7 @@ public class EventTests
 		Tab(10);
 		Click(View + "/btnCharge");
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/PopupNotify/GemView")));
+		Assert.Equal("NẠP KIM CƯƠNG", Text("BCViewHelper/PopupNotify/GemView/txtTitle"));
 		Assert.False(Play.Shown(View));
 	}
 
@@ -118,6 +121,7 @@ public class EventTests
 	{
 		var server = LogIn("player1");
 		Tab(15);
+		Assert.True(Play.Until(() => Play.Find(View + "/FirstCharge").GetComponentsInChildren<BCDynamicImage>().All(i => i.GetComponent<Image>().enabled)), "an icon without its asset");
 		Click(View + "/FirstCharge/ReceiveButton");
 		Assert.True(Play.Until(() => !Play.Find(View + "/FirstCharge/ReceiveButton").GetComponent<Button>().interactable));
 		Assert.Equal(130, Player(server, "player1").Gem);
@@ -165,6 +169,7 @@ public class EventTests
 		var days = Play.Find(View + "/EventLogin/DailyLogin/ItemContent").GetComponentsInChildren<BCDailyLoginItem>();
 		Assert.Equal(new[] { "Ngày 1", "Ngày 2", "Ngày 3", "Ngày 7" }, days.Select(d => d.ItemText.GetComponent<Text>().text).ToArray());
 		Assert.Equal(new[] { true, true, true, false }, days.Select(d => d.Item.transform.Find("SelectedFX") != null).ToArray());
+		Assert.True(Play.Until(() => days.Count(d => d.Item.transform.Find("gift_new") != null) == 3));
 		Assert.True(Play.Shown(View + "/Container/Tab30/NotifyGo"));
 	}
 

@@ -172,6 +172,9 @@ public class SocialTests
 		Eventually(() => Assert.False(Play.Find(Cell + "Chat/btn").GetComponent<Button>().interactable));
 		Assert.DoesNotContain("clicked", Play.Do("click " + Cell + "Chat/btn"));
 		Assert.Null(Play.Find(Chat));
+		Click(Friend + "/btnClose");
+		OpenFriends();
+		Assert.False(Play.Shown(Cell + "Chat/Notify/BigNotification"));
 	}
 
 	[Fact]
@@ -209,6 +212,7 @@ public class SocialTests
 		Eventually(() => Assert.True(Play.Shown(Info + "/UserInfo")));
 		Eventually(() => Assert.Equal("Player One", Text(Info + "/UserInfo/txtName")));
 		Eventually(() => Assert.Equal("500,000", Text(Info + "/UserInfo/txtGold")));
+		Assert.Equal("120", Text(Info + "/ChargeView/Diamond/txtValue"));
 		Eventually(() => Assert.True(Play.Shown(Info + "/Tabs/Quest/QuestNotify")));
 		Click(Info + "/Tabs/Border");
 		Eventually(() => Assert.True(Play.Shown(Info + "/Border")));
