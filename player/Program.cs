@@ -25,12 +25,17 @@ public static class Program
 	{
 		Server = new GameServer.Server();
 		Server.Start();
+		// settings of the start (README "Settings"): the server's maintenance / force-update switches, a Facebook sign-in token
+		Server.Maintenance = Env("BC_MAINTENANCE") == "1";
+		Server.ForceUpdate = Env("BC_FORCE_UPDATE") == "1";
+		Server.ForceUpdateVersion = Env("BC_FORCE_UPDATE_VERSION");
+		if (Env("BC_FACEBOOK_TOKEN") != null) Facebook.Unity.FB.SetTestToken(null, Env("BC_FACEBOOK_TOKEN"));
 		SceneManager.Register("BCLoading", () =>
 		{
 			var activator = UnityEngine.Object.Instantiate(Resources.Load<GameActivator>("GameActivator"));
 			activator.name = "GameActivator";
 			activator.ServiceConfigLink = Server.ServiceConfigUrl;
-			activator.Resource = EnumResourceType.Local;
+			if (Env("BC_RESOURCE") != "Internal") activator.Resource = EnumResourceType.Local;   // else the scene's own Internal
 			activator.IsPreloadPrefabs = true;
 		});
 		SceneManager.Register("BC2D", () =>
@@ -41,4 +46,6 @@ public static class Program
 		Loop.Frame();
 		return Server;
 	}
+
+	static string Env(string name) { return Environment.GetEnvironmentVariable(name); }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a plain sign-in stand-in with no network.
-// Login answers "cancelled" unless a test has called the stand-in-only FB.SetTestToken(userId, token): then it succeeds
-// with that token. ShareLink and API answer an error while logged out and a made-up post id / {"id":...} while logged in.
+// Login answers "cancelled" unless the stand-in-only FB.SetTestToken(userId, token) was called (by a test, or by the start
+// for BC_FACEBOOK_TOKEN): then it succeeds with that token. ShareLink and API answer an error while logged out and a made-up post id / {"id":...} while logged in.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
