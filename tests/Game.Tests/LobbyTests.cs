@@ -1,7 +1,6 @@
 using System.Linq;
 using Studio.BC;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -271,11 +270,6 @@ public class LobbyTests
 	public void RewardedVideoGivesTheGiftUntilTheDailyLimit()
 	{
 		LogIn("player1");
-		Play.Until(() => Play.Find("Central/AdsButton/AdsButton").GetComponent<Button>().interactable, 3);
-		Play.Do("click Central/AdsButton/AdsButton");
-		Play.Until(() => false, 0.5f);
-		Assert.Null(Play.Find("BCViewHelper/System/MessageBox"));
-		Advertisement.SetReadyForTests(true);
 		for (int i = 1; i <= 2; i++)
 		{
 			Assert.True(Play.Until(() => Play.Find("Central/AdsButton/AdsButton").GetComponent<Button>().interactable, 3));

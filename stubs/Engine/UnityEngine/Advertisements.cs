@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine API: UnityEngine.Advertisements (Unity Ads); never ready unless a test says so (stand-in-only SetReadyForTests).
+// Stand-in for Unity's engine API: UnityEngine.Advertisements (Unity Ads): ready after an Initialize in test mode (test videos), never
+// otherwise; a video shown while ready is watched to the end (Finished).
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,11 +19,10 @@ namespace UnityEngine.Advertisements
         public static bool isSupported => true;
         public static bool isShowing => false;
 
-        public static void SetReadyForTests(bool isReady) => ready = isReady;
         internal static void ResetState() { ready = false; isInitialized = false; }
 
         public static void Initialize(string gameId) => isInitialized = true;
-        public static void Initialize(string gameId, bool testMode) => isInitialized = true;
+        public static void Initialize(string gameId, bool testMode) { isInitialized = true; ready = testMode; }
         public static bool IsReady() => ready;
         public static bool IsReady(string placementId) => ready;
         public static void Show() => Show(null, null);
