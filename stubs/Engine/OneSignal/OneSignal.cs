@@ -1,5 +1,6 @@
-// Stand-in for the OneSignal Unity SDK 2.x (global namespace): the init builder and IdsAvailable. Inert: it records what the
-// game set and never calls back on its own; tests call the stand-in-only OneSignal.TestSetIds / TestReceive / TestOpen.
+// Stand-in for the OneSignal Unity SDK 2.x (global namespace): the init builder and IdsAvailable. EndInit hands IdsAvailable the
+// device's ids as the SDK's registration does (a new player id and no push token, unless the stand-in-only TestSetIds set them);
+// the notification handlers the game set are only called by the stand-in-only TestReceive / TestOpen.
 using System.Collections.Generic;
 
 public class OSNotificationPayload
@@ -48,7 +49,7 @@ public class OneSignal
 		public UnityBuilder HandleNotificationReceived(NotificationReceived inNotificationReceivedDelegate) { notificationReceivedDelegate = inNotificationReceivedDelegate; return this; }
 		public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate) { notificationOpenedDelegate = inNotificationOpenedDelegate; return this; }
 		public UnityBuilder InFocusDisplaying(OSInFocusDisplayOption display) { displayOption = display; return this; }
-		public void EndInit() { Current = this; if (playerId != null) TestSetIds(playerId, pushToken); }
+		public void EndInit() { Current = this; TestSetIds(playerId ?? System.Guid.NewGuid().ToString(), pushToken); }
 	}
 
 	private static readonly List<IdsAvailableCallback> pendingIds = new List<IdsAvailableCallback>();
@@ -59,7 +60,7 @@ public class OneSignal
 
 	public static UnityBuilder StartInit(string appID, string googleProjectNumber = null) { return new UnityBuilder { appID = appID, googleProjectNumber = googleProjectNumber }; }
 
-	// Calls back once the device ids are known (only after a test has set them with TestSetIds).
+	// Calls back once the device ids are known (after EndInit).
 	public static void IdsAvailable(IdsAvailableCallback inIdsAvailableDelegate)
 	{
 		if (inIdsAvailableDelegate == null) return;
