@@ -1,6 +1,6 @@
 // Stand-in for the game's servers (not the real server): PK (player against player). The lobby pushes PK_EVENT_START while
 // the seed's PK event runs; web GET_PK_INFO hands out the PK zone; in that zone PK_JOIN_MATCH_MAKING takes the fee and queues
-// the player; MinUsers waiting players (server-played "bots" accounts fill in while they are offline) open a waiting room
+// the player; MinUsers waiting players (server-played "bots" accounts fill in BotSeconds after a join while they are offline) open a waiting room
 // (PK_ROOM_WAIT_INFO / USER_JOIN / USER_LEFT / CANCEL) that starts the battle (PK_BATTLE_START) after RoomSeconds; in the
 // battle PK_ENTER, fish as in a battle-zone room, PK_USER_FIRE (one bullet of the ammo), PK_USER_CATCH_FISH (points), PK_USER_QUIT_BATTLE; after
 // BattleSeconds, or when no player is left, PK_BATTLE_END ranks the seats by points and pays the prize pool.
@@ -19,7 +19,7 @@ namespace GameServer
 	{
 		public int Id, FeeType = 1, UserPerMatch = 3, MinUsers = 2, MatchSeconds = 30, Bullets = 100, CatchPoints = 10;
 		public long Fee;
-		public double RoomSeconds = 5, BattleSeconds = 30;
+		public double RoomSeconds = 5, BattleSeconds = 30, BotSeconds = 5;
 		public List<int> Rewards = new List<int>();
 		public List<string> Bots = new List<string>();
 	}
@@ -88,6 +88,7 @@ namespace GameServer
 				State.PkQueue.Add(s);
 				s.Send("PK_JOIN_MATCH_MAKING", Sfs.Obj("ec", 0, "timeLeft", e.MatchSeconds));
 				PkMatch();
+				System.Threading.Tasks.Task.Delay((int)(e.BotSeconds * 1000)).ContinueWith(_ => { lock (Sync) PkMatch(true); });
 			};
 
 			Pk.Handlers["PK_ENTER"] = (s, p) =>
@@ -178,15 +179,15 @@ namespace GameServer
 			return true;
 		}
 
-		// Fills an open waiting room from the queue, else opens one when MinUsers are waiting (offline bot accounts fill in).
-		void PkMatch()
+		// Fills an open waiting room from the queue, else opens one when MinUsers are waiting (offline bot accounts fill in when asked).
+		void PkMatch(bool withBots = false)
 		{
 			var e = State.PkEvent;
 			while (State.PkQueue.Count > 0)
 			{
 				var open = State.PkRooms.FirstOrDefault(r => !r.Started && r.Seats.Count < e.UserPerMatch);
 				if (open != null) { PkSit(open, State.PkQueue[0]); State.PkQueue.RemoveAt(0); continue; }
-				var bots = e.Bots.Select(n => State.FindAccount(n)).Where(a => a != null && a.Player != null && Lobby.FindPlayer(a.Uid) == null && Pk.FindPlayer(a.Uid) == null
+				var bots = (withBots ? e.Bots : new List<string>()).Select(n => State.FindAccount(n)).Where(a => a != null && a.Player != null && Lobby.FindPlayer(a.Uid) == null && Pk.FindPlayer(a.Uid) == null
 					&& !State.PkRooms.Any(r => r.Seats.Any(x => x.Player == a.Player)) && (e.FeeType == 2 ? a.Player.Gem : a.Player.Gold) >= e.Fee).ToList();
 				if (State.PkQueue.Count + bots.Count < e.MinUsers) return;
 				var room = new PkRoom { Deadline = DateTime.UtcNow.AddSeconds(e.RoomSeconds) };

@@ -102,7 +102,7 @@ public class PkTests : IDisposable
 	[Fact]
 	public void ConfirmingTheFeeStartsMatchMakingWithACountdownThatTheButtonCancels()
 	{
-		var server = LogIn("player2");   // player2 alone: no one else waits
+		var server = LogIn("player1", s => s.PkEvent.BotSeconds = 60);   // the offline player2 would fill in only after BotSeconds
 		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/Popup/PKConfirm")));
 		Assert.Equal("1,000", Text("PKConfirm/Money"));
@@ -111,12 +111,12 @@ public class PkTests : IDisposable
 		Assert.True(Play.Until(() => Play.Shown(PkButton + "/PKFindingMatch")));
 		Assert.Matches("^Đang tìm trận 00:[23][0-9]$", Text(PkButton + "/PKFindingMatch/CountingText"));
 		Assert.Equal(GAME_STATE.PK, BCConfig.Api.LobbyState);
-		Assert.Equal(19000, Gold(server, "player2"));
-		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 19000));
+		Assert.Equal(499000, Gold(server, "player1"));
+		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 499000));
 
 		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));   // J-03: cancel
 		Assert.False(Play.Shown(PkButton + "/PKFindingMatch"));
-		Assert.True(Play.Until(() => server.Pk.Find("player2") == null && Gold(server, "player2") == 20000));
+		Assert.True(Play.Until(() => server.Pk.Find("player1") == null && Gold(server, "player1") == 500000));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);
 	}
 
