@@ -148,7 +148,7 @@ public class MailShopTests
 	{
 		LogIn("player1");
 		OpenShop();
-		Assert.Equal(1, Cells(Shop + "/Scroller"));
+		Assert.Equal(7, Cells(Shop + "/Scroller"));   // the cards of skills 1, 3, 6, 101..104
 		Assert.True(Play.Shown(Shop + "/Scroller/_Container/_Cell0/BuyItem_LocId: SKILL_1"));
 		Assert.Equal("2,000", Text(Shop + "/Scroller/_Container/_Cell0/txtCost"));
 		foreach (var tab in new[] { "DiamondTab:SKILL_2", "TicketTab:101", "MedalTab:102" })

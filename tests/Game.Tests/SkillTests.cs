@@ -52,11 +52,11 @@ public class SkillTests
 		Assert.False(Play.Shown("BCViewHelper/Popup/BuyItemView"));
 	}
 
-	// O-01 and the extra case: with no card left the skill stays unarmed and the card purchase popup shows.
+	// O-01 and the extra case (E-05): with no card left the skill stays unarmed and the card purchase popup shows.
 	[Fact]
 	public void ASkillWithNoCardsLeftOpensTheCardPurchase()
 	{
-		var server = Enter(0);
+		var server = Enter(0, 1);
 		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
 		Assert.Equal(0, SkillController.Api.SkillId);
 		Assert.True(Play.Until(() => Play.Find("BuyItemView") != null), string.Join("\n", Debug.Errors));
