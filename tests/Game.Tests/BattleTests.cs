@@ -89,6 +89,9 @@ public class BattleTests
 		long gold = Player(server, "player1").Gold;
 		Assert.True((500000 - gold) % 100 == 0);
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.StartsWith("clicked", Play.Do("click " + Seat + "0/MultipleButtons/IncreaseButton"));   // N-03: the bet steps to gun 2's next multiple
+		Play.Do("tap 640 700");
+		Assert.True(Play.Until(() => Player(server, "player1").Gold == gold - 500));
 	}
 
 	[Fact]

@@ -300,6 +300,7 @@ public class ChallengeTournamentTests : IDisposable
 		Play.Until(() => false, 1);
 		Assert.Equal(GAME_STATE.TOURNAMENT, BCConfig.Api.GameState);
 		Assert.Equal("300", Text(B + "UserInDeskList_0/GoldText"));               // ammo, not gold
+		Assert.False(Play.Shown(B + "RightScene_Skill"));                         // no skills in the tournament
 		var fish = BCBattleController.Api.FishManager.Values.First();
 		Play.Do("tap " + Play.At(fish));
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");

@@ -207,6 +207,7 @@ public class PkTests : IDisposable
 		Assert.Equal(GAME_STATE.PK, BCConfig.Api.GameState);
 		Assert.Equal("Player One", Text(Mine + "/NameText"));
 		Assert.Equal("100", Text(Mine + "/GoldText"));
+		Assert.False(Play.Shown(Battle + "/RightScene_Skill"));   // no skills in PK
 		Assert.True(Play.Until(() => Text(Battle + "/UserInDeskList_0/NameText") == "Player Two"));
 		Assert.Equal("2", Text(Battle + "/ChallengeTotalPlayerText"));
 		Assert.Equal("0", Text(Battle + "/ChallengeBattleGoldText"));

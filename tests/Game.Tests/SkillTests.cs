@@ -7,7 +7,7 @@ using Xunit;
 // Jobs O-01..O-10: skills in the normal battle, through the GameServer stand-in's battle zone (Skills.cs).
 public class SkillTests
 {
-	const string Skills = "BCViewHelper/Battle/Battle/SkillGroupsView/";
+	const string Skills = "BCViewHelper/Battle/Battle/RightScene_Skill/SkillGroupsView/";
 	const string More = Skills + "SkillItem/Skill_Container/ExtraSkillController/Container/";   // the extra skills (103, 104) the container button opens
 
 	static GameServer.Player Player(GameServer.Server server, string user = "player1") { return server.Locked(s => s.FindAccount(user).Player); }
@@ -185,7 +185,13 @@ public class SkillTests
 	[Fact]
 	public void TripleLightningCatchesTheFishAlongItsLine()
 	{
-		var server = Enter(2, 1);
+		var server = Enter();
+		// M-05: the seat's gun button opens the gun list; gun 1 is put in use
+		Assert.StartsWith("clicked", Play.Do("click Battle/UserInDeskList_0/ChangeGunButton"));
+		Assert.True(Play.Until(() => Play.Shown("ChangeSkinItemView/Scroller/_Container/_Line0/_Cell0/ItemSelectButton")));
+		Play.Do("click ChangeSkinItemView/Scroller/_Container/_Line0/_Cell0/ItemSelectButton");
+		Assert.StartsWith("clicked", Play.Do("click ChangeSkinItemView/PurchaseButton"));
+		Assert.True(Play.Until(() => Player(server).ActiveGun == 1 && Play.Find("Battle/UserInDeskList_0/Gun/gun_1_up") != null));
 		long gold = Player(server).Gold;
 		Play.Do("click " + Skills + "SkillItem/Skill_Gun");
 		Assert.Equal(3, SkillController.Api.SkillId);
