@@ -89,9 +89,9 @@ public class BootTests
 		Play.Start();
 		Assert.True(Play.Until(LoginShown));
 		var config = BCCache.Api.DataConfig;
-		Assert.Equal(5, config.Shop.Count);
+		Assert.Equal(11, config.Shop.Count);
 		Assert.Equal(new[] { EnumChargeUnit.Gold, EnumChargeUnit.Diamond, EnumChargeUnit.Ticket, EnumChargeUnit.Medal }, config.Shop.Select(s => s.ChargeUnit).Distinct());
-		Assert.True(config.Shop.Single(s => s.ShopId == 103).IsHidden);
+		Assert.True(config.Shop.Single(s => s.ShopId == 103 && s.Key == "consumable").IsHidden);
 		Assert.Equal(new[] { 0, 1, 2, 3 }, config.VipInfo.Keys.OrderBy(k => k));
 		Assert.Equal(2, config.VipInfo[1].Gun.ID);
 		Assert.Equal(2, config.Skins.GunGroups.Count);

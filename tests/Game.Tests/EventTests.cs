@@ -121,7 +121,7 @@ public class EventTests
 		Click(View + "/FirstCharge/ReceiveButton");
 		Assert.True(Play.Until(() => !Play.Find(View + "/FirstCharge/ReceiveButton").GetComponent<Button>().interactable));
 		Assert.Equal(130, Player(server, "player1").Gem);
-		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101).Quantity);
+		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101 && i.Group == 1).Quantity);
 
 		LogIn("player2");
 		Tab(15);
@@ -174,7 +174,7 @@ public class EventTests
 		var server = LogIn("player1");
 		Click(Days + "/locID: 101");
 		Assert.True(Play.Until(() => Play.Shown(Days + "/isReceiptGameObject")));
-		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101).Quantity);
+		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101 && i.Group == 1).Quantity);
 
 		Click(Days + "/locID: SKILL_1");
 		Assert.True(Play.Until(() => Play.Shown("EventRewardView/btnReceive")));
@@ -192,7 +192,7 @@ public class EventTests
 	{
 		var server = LogIn("player1");
 		Refused(Days + "/locID: 102", "Chưa đủ điều kiện nhận phần thưởng");
-		Assert.Equal(0, Player(server, "player1").Items.Count(i => i.ShopId == 102));
+		Assert.Equal(0, Player(server, "player1").Items.Count(i => i.ShopId == 102 && i.Group == 1));
 		Assert.False(Player(server, "player1").EventReceived.ContainsKey(30));
 	}
 
@@ -203,7 +203,7 @@ public class EventTests
 		Click(Days + "/locID: 101");
 		Assert.True(Play.Until(() => Play.Shown(Days + "/isReceiptGameObject")));
 		Refused(Days + "/locID: 101", "Bạn đã nhận phần thưởng này rồi");
-		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101).Quantity);
+		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101 && i.Group == 1).Quantity);
 	}
 
 	[Fact]
