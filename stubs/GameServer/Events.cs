@@ -150,28 +150,12 @@ namespace GameServer
 			if (!p.EventReceived.ContainsKey(e.Type)) p.EventReceived[e.Type] = new List<int>();
 			p.EventReceived[e.Type].Add(d.Event_detail_id);
 			List<SuiteItem> suite;
+			var res = new SFSObject();
+			var changed = new List<Item>();
 			if (State.EventSuites.TryGetValue(d.Suite_common_id, out suite))
-				foreach (var i in suite) GiveItem(p, i);
+				foreach (var i in suite) GiveMailShopItem(p, i.Group, i.ShopId, i.Quantity, res, changed);
 			s.Send(cmd, Sfs.Obj("ec", 0, "type", e.Type, "eventDetailId", d.Event_detail_id));
-			s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", p.Gold, "gem", p.Gem, "medal", p.Medal, "ticket", p.Ticket, "charm", p.Charm));
-			s.Send("UPDATE_INVENTORY", Inventory(p));
-		}
-
-		static void GiveItem(Player p, SuiteItem i)
-		{
-			switch (i.Group)
-			{
-				case 3: p.Gold += i.Quantity; break;
-				case 4: p.Gem += i.Quantity; break;
-				case 5: p.Ticket += i.Quantity; break;
-				case 6: p.Medal += i.Quantity; break;
-				case 7: p.Charm += i.Quantity; break;
-				default:
-					var have = p.Items.FirstOrDefault(x => x.Group == i.Group && x.ShopId == i.ShopId);
-					if (have != null) have.Quantity += i.Quantity;
-					else p.Items.Add(new Item { Id = p.Items.Count == 0 ? 1 : p.Items.Max(x => x.Id) + 1, ShopId = i.ShopId, Group = i.Group, Quantity = i.Quantity, LocId = i.Group == 1 ? i.ShopId.ToString() : null });
-					break;
-			}
+			PushMailShopChanges(s, res, changed);   // the client adds UPDATE_INVENTORY's quantities as changes
 		}
 	}
 }

@@ -126,6 +126,7 @@ public class EventTests
 		Assert.True(Play.Until(() => !Play.Find(View + "/FirstCharge/ReceiveButton").GetComponent<Button>().interactable));
 		Assert.Equal(130, Player(server, "player1").Gem);
 		Assert.Equal(4, Player(server, "player1").Items.Single(i => i.ShopId == 101 && i.Group == 1).Quantity);
+		Assert.True(Play.Until(() => BCModel.Api.Player.Inventory.ListConsumable.Single(i => i.ShopId == 101).Quantity == 4), "the client's inventory");
 
 		LogIn("player2");
 		Tab(15);
