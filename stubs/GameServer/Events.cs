@@ -149,13 +149,8 @@ namespace GameServer
 			if (status == 1) { s.Error(cmd, "ID_SERVICE_EVENT_REWARD_NOT_REACHED"); return; }
 			if (!p.EventReceived.ContainsKey(e.Type)) p.EventReceived[e.Type] = new List<int>();
 			p.EventReceived[e.Type].Add(d.Event_detail_id);
-			List<SuiteItem> suite;
-			var res = new SFSObject();
-			var changed = new List<Item>();
-			if (State.EventSuites.TryGetValue(d.Suite_common_id, out suite))
-				foreach (var i in suite) GiveMailShopItem(p, i.Group, i.ShopId, i.Quantity, res, changed);
 			s.Send(cmd, Sfs.Obj("ec", 0, "type", e.Type, "eventDetailId", d.Event_detail_id));
-			PushMailShopChanges(s, res, changed);   // the client adds UPDATE_INVENTORY's quantities as changes
+			PaySuite(s, d.Suite_common_id);
 		}
 	}
 }

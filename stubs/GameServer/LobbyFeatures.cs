@@ -106,7 +106,7 @@ namespace GameServer
 				var pack = gem ?? gold;
 				pl.FirstCharged = true;
 				pl.EventProgress[10] = pl.EventProgress.GetValueOrDefault(10) + (long)((pack.IsDiscount == 1 ? pack.CostDiscount : pack.CostOriginal) / State.VipExchangeRate);
-				s.Send("PAYMENT_IAP", Sfs.Obj("ec", 0, "id", id, "quantity", (gem ?? gold).Quantity));
+				s.Send("PAYMENT_IAP", Sfs.Obj("ec", 0, "id", id, "quantity", pack.Quantity));
 				PushResources(pl);
 			};
 			WebHandlers["VIEW_ADS"] = q =>

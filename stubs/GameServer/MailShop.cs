@@ -141,6 +141,17 @@ namespace GameServer
 			}
 		}
 
+		// Gives a suite of the seed's eventSuites (the client's suite_common row) and pushes what it changed.
+		void PaySuite(Session s, int suiteId)
+		{
+			List<SuiteItem> suite;
+			var res = new SFSObject();
+			var changed = new List<Item>();
+			if (State.EventSuites.TryGetValue(suiteId, out suite))
+				foreach (var i in suite) GiveMailShopItem(s.Player, i.Group, i.ShopId, i.Quantity, res, changed);
+			PushMailShopChanges(s, res, changed);   // the client adds UPDATE_INVENTORY's quantities as changes
+		}
+
 		static void PushMailShopChanges(Session s, SFSObject res, List<Item> changed)
 		{
 			if (res.Size() > 0) s.Send("UPDATE_USER_RESOURCE", res);

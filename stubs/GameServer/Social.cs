@@ -91,12 +91,13 @@ namespace GameServer
 				var gift = State.CharmGifts.FirstOrDefault(g => g.ItemId == p.GetInt("ItemID"));
 				if (o == null || o == me || gift == null) { s.Error("USER_SEND_GIFT", "ID_SERVICE_GET_INFO_ERROR"); return; }
 				var item = me.Items.FirstOrDefault(i => i.Group == 1 && i.ShopId == gift.ItemId && i.Quantity > 0);
-				if (item != null) item.Quantity--;
-				else if (me.Gem >= gift.Gem) me.Gem -= gift.Gem;
+				var res = new SFSObject();
+				var changed = new List<Item>();
+				if (item != null) GiveMailShopItem(me, 1, item.ShopId, -1, res, changed);
+				else if (me.Gem >= gift.Gem) GiveMailShopItem(me, 4, 0, -gift.Gem, res, changed);
 				else { s.Error("USER_SEND_GIFT", "ID_GUI_GEM_NOT_ENOUGH"); return; }
 				o.Charm += gift.Charm;
-				if (item != null) s.Send("UPDATE_INVENTORY", Sfs.Obj("ec", 0, "consumable_data", new[] { Sfs.Obj("id", item.Id, "shop_id", item.ShopId, "itemGroupType", 1, "quantity", -1) }));
-				PushResources(me);
+				PushMailShopChanges(s, res, changed);
 				PushBattleResources(me);   // the gift is sent from a battle seat, which shows its own gems
 				var reply = OtherInfo(me, o);
 				reply.PutLong("charm_add", gift.Charm);
@@ -301,12 +302,7 @@ namespace GameServer
 			if (q == null) { s.Error(cmd, "ID_GUI_QUEST_ALREADY_RECEIVED"); return; }
 			if (Progress(p, q) < q.Quantity) { s.Error(cmd, "ID_GUI_QUEST_NOT_FINISHED"); return; }
 			received.Add(q.Id);
-			List<SuiteItem> suite;
-			var res = new SFSObject();
-			var changed = new List<Item>();
-			if (State.EventSuites.TryGetValue(q.SuiteCommon, out suite))
-				foreach (var i in suite) GiveMailShopItem(p, i.Group, i.ShopId, i.Quantity, res, changed);
-			PushMailShopChanges(s, res, changed);
+			PaySuite(s, q.SuiteCommon);
 			var next = all.FirstOrDefault(x => x.GroupId == q.GroupId && x.QuestId == q.NextQuestId && q.NextQuestId != 0);
 			var reply = next != null ? QuestObj(p, next, received) : Sfs.Obj("quest_id", 0, "group_id", q.GroupId, "is_hide", 1);
 			reply.PutInt("ec", 0);
