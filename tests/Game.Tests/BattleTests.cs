@@ -62,7 +62,25 @@ public class BattleTests
 		Assert.True(BCViewHelper.Api.isLoadedIngameResource);
 		Assert.False(loading.BackgroundImage.enabled);
 		Assert.NotEmpty(BCCache.Api.DataConfig.SkillHint);
+		Assert.Equal(new[] { "bul_1", "bul_2", "web_1", "web_2" }, BCCache.Api.Bullets.Concat(BCCache.Api.Nets).Select(go => go.name));
 		Assert.True(Play.Shown("BCViewHelper/Main/Central"));
+	}
+
+	// Gun 3 (group 2) shoots bullet 2 into net 2, which catch as gun 1's do.
+	[Fact]
+	public void GunThreesBulletsFlyAndCatch()
+	{
+		var server = Enter("player1", s =>
+		{
+			var p = s.FindAccount("player1").Player;
+			p.GunGroups.Add(2); p.Guns.Add(new GameServer.Equip { Id = 3 }); p.ActiveGunGroup = 2; p.ActiveGun = 3;
+			s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100;
+		});
+		var fish = BCBattleController.Api.FishManager.Values.First();
+		Play.Do("tap " + Play.At(fish));
+		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "the fish is not caught");
+		Assert.True(Player(server, "player1").Gold > 500000);
+		Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
 	}
 
 	[Fact]
