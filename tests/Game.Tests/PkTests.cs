@@ -210,6 +210,7 @@ public class PkTests : IDisposable
 		Assert.False(Play.Shown(Battle + "/RightScene_Skill"));   // no skills in PK
 		Assert.True(Play.Until(() => Text(Battle + "/UserInDeskList_0/NameText") == "Player Two"));
 		Assert.Equal("2", Text(Battle + "/ChallengeTotalPlayerText"));
+		Assert.False(Play.Shown(Battle + "/UserInDeskList_2") || Play.Shown(Battle + "/UserInDeskList_3"));   // only the seats taken
 		Assert.Equal("0", Text(Battle + "/ChallengeBattleGoldText"));
 		Assert.Equal(server.Locked(s => s.PkRooms.Single().Sea.Fish.Keys.OrderBy(k => k).ToList()), BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
 
