@@ -197,7 +197,7 @@ namespace GameServer
 					s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", pl.Gold, "gem", (long)pl.Gem));
 					return;
 				}
-				var wheel = WheelDrop(room, fish.Kind, pl);
+				var wheel = WheelDrop(room, fish.Kind, g => pl.Gold += g);
 				if (wheel != null) answer.PutSFSObject("special_fish_info", wheel);
 				answer.PutInt("FishID", id); answer.PutLong("GoldReward", reward); answer.PutLong("TotalGold", pl.Gold);
 				answer.PutInt("Level", pl.Level); answer.PutLong("Exp", pl.Exp); answer.PutInt("energy", pl.Energy);
@@ -261,18 +261,18 @@ namespace GameServer
 		SFSObject CaughtWith(BattleRoom room, BattleFish fish, Player pl, int bet)
 		{
 			var o = Sfs.Obj("FishID", fish.Id, "effect_id", 0, "GoldReward", Catch(room, fish, pl, bet));
-			var wheel = WheelDrop(room, fish.Kind, pl);
+			var wheel = WheelDrop(room, fish.Kind, g => pl.Gold += g);
 			if (wheel != null) o.PutSFSObject("special_fish_info", wheel);
 			return o;
 		}
 
-		// A caught wheel fish spins for one item of its suite (the room's random), paid with the catch: special_fish_info, else null.
-		SFSObject WheelDrop(BattleRoom room, int kind, Player pl)
+		// A caught wheel fish spins for one item of its suite (the room's random), its gold paid with the catch: special_fish_info, else null.
+		SFSObject WheelDrop(BattleRoom room, int kind, Action<long> pay)
 		{
 			List<BattleQuestDrop> wheel;
 			if (!State.Battle.Wheels.TryGetValue(kind, out wheel) || wheel.Count == 0) return null;
 			var drop = wheel[room.Random.Next(wheel.Count)];
-			pl.Gold += drop.Gold;
+			pay(drop.Gold);
 			return Sfs.Obj("idSuiteDropRate", drop.Id);
 		}
 

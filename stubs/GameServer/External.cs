@@ -127,7 +127,7 @@ namespace GameServer
 				if (run.Fish != null) TopUpFish(run.Fish);
 			};
 			External.Handlers["CHALLENGE_USER_CATCH_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_FISH", p, 1);
-			External.Handlers["CHALLENGE_USER_CATCH_SPECIAL_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_SPECIAL_FISH", p, 1 + Count(p.GetData("ids")));
+			External.Handlers["CHALLENGE_USER_CATCH_SPECIAL_FISH"] = (s, p) => Catch(s, "CHALLENGE_USER_CATCH_SPECIAL_FISH", p, 1);
 			// The battle zone's skills and wing change (Skills.cs, Skins.cs) in the player's own fish room; a skill's catch pays points at the skill's bet.
 			External.Handlers["CHALLENGE_USER_FIRE_SKILL"] = (s, p) => FireSkill(s, s.Player.Run?.Fish, "CHALLENGE_USER_FIRE_SKILL", p);
 			External.Handlers["CHALLENGE_USE_SKILL_CATCH_FISH"] = (s, p) =>
@@ -135,9 +135,9 @@ namespace GameServer
 				var run = s.Player.Run;
 				var fish = SkillFish(s, run?.Fish, "CHALLENGE_USE_SKILL_CATCH_FISH", p);
 				if (fish == null) return;
-				var caught = fish.Select(f => { run.Fish.Fish.Remove(f.Id); return Sfs.Obj("FishID", f.Id, "effect_id", 0, "battle_point_reward", Score(s, run, State.SkillBet, 1)); }).ToList();
+				var caught = fish.Select(f => Caught(s, run, f, State.SkillBet)).ToList();
 				s.Send("CHALLENGE_USE_SKILL_CATCH_FISH", Sfs.Obj("ec", 0, "StationID", 0, "catched_fish", caught, "battle_point", run.Points));
-				s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points));
+				s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points, "Gold", run.Gold));
 				TopUpFish(run.Fish);
 			};
 			External.Handlers["CHANGE_WING"] = (s, p) => ChangeWing(s, s.Player.Run?.Fish, p.GetInt("id"));
@@ -333,9 +333,33 @@ namespace GameServer
 				run.Fish.Fish.Remove(f.Id);
 			}
 			long reward = Score(s, run, p.GetInt("BulletMultiple"), fish);
-			s.Send(cmd, Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", run.Points));
-			s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points));
+			var answer = Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", run.Points);
+			var wheel = f == null ? null : Wheel(s, run, f.Kind);
+			if (wheel != null) answer.PutSFSObject("special_fish_info", wheel);
+			var ids = p.GetSFSArray("ids");
+			if (run.Fish != null && ids != null)
+				answer.Put("catched_fish", Sfs.Wrap(Enumerable.Range(0, ids.Size()).Select(i => run.Fish.Fish.GetValueOrDefault(ids.GetInt(i))).Where(x => x != null && !x.Boss)
+					.Select(x => Caught(s, run, x, p.GetInt("BulletMultiple"))).ToList()));
+			s.Send(cmd, answer);
+			s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points, "Gold", run.Gold));
 			if (run.Fish != null) TopUpFish(run.Fish);
+		}
+
+		// A fish taken with a special fish's or a skill's catch: an entry of catched_fish, a point at `bet`, with its wheel's item.
+		SFSObject Caught(Session s, ExtRun run, BattleFish f, int bet)
+		{
+			run.Fish.Fish.Remove(f.Id);
+			var o = Sfs.Obj("FishID", f.Id, "effect_id", 0, "battle_point_reward", Score(s, run, bet, 1));
+			var wheel = Wheel(s, run, f.Kind);
+			if (wheel != null) o.PutSFSObject("special_fish_info", wheel);
+			return o;
+		}
+
+		// A wheel fish's draw, as in the room (WheelDrop). The stand-in's rule: its gold goes to a challenge's battle gold (the seat's
+		// gold), not to the account; a tournament's seat holds ammo, so there it goes to the account, as in the room.
+		SFSObject Wheel(Session s, ExtRun run, int kind)
+		{
+			return WheelDrop(run.Fish, kind, g => { if (run.Room == null) run.Gold += g; else s.Player.Gold += g; });
 		}
 
 		// Points for `fish` fish caught at `bet` (times the mode's multiple), added to the run and to the room's or the challenge's ranking.
@@ -347,8 +371,6 @@ namespace GameServer
 			else run.Challenge.Points[s.Player.Id] = Math.Max(run.Challenge.Points.GetValueOrDefault(s.Player.Id), run.Points);
 			return reward;
 		}
-
-		static int Count(SFSDataWrapper w) { return w == null ? 0 : w.Data is System.Collections.ICollection c ? c.Count : w.Data is ISFSArray a ? a.Size() : 0; }
 
 		// (player, rank, points) by points, best first; players without points follow.
 		List<Tuple<Player, int, long>> Ranking(IEnumerable<int> ids, Dictionary<int, long> points)

@@ -71,11 +71,11 @@ public class ChallengeTournamentTests : IDisposable
 
 	const string B = "BCViewHelper/Battle/Battle/", Q = "BCViewHelper/Popup/ChallengeQuickBuyView/";
 
-	// Into challenge 101's battle from its lobby cell, with fish that fall at the first hit.
-	static Server Fight()
+	// Into challenge 101's battle from its lobby cell, with fish that fall at the first hit (or the sea given).
+	static Server Fight(Action<GameState> sea = null)
 	{
 		var server = OpenChallenge();
-		server.Locked(st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; });
+		server.Locked(sea ?? (st => { st.Battle.Fish.RemoveAll(k => k.Kind != 1); st.Battle.Fish[0].Rate = 100; }));
 		Assert.StartsWith("clicked", Play.Do("click " + Cells + "_Cell0/ID_GUI_ENTER_CHALLENGE"));
 		Assert.True(Play.Until(() => BCBattleController.Api != null && BCBattleController.Api.FishManager.Count > 0, Clock), "no fish");
 		Play.Until(() => false, 1);
@@ -140,6 +140,18 @@ public class ChallengeTournamentTests : IDisposable
 		Assert.True(On(server, st => C(st, 101).Points[1001] > 200 && cards(st) == before - 1), "no skill catch");
 		Assert.True(Play.Until(() => Text(B + "ChallengeBattleGoldText") == server.Locked(st => C(st, 101).Points[1001]).ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
 		Assert.True(server.Locked(st => (C(st, 101).Points[1001] - 200) % 20 == 0 && st.FindPlayer(1001).Run.Gold == 9900 && st.FindPlayer(1001).Gold == 500000));
+	}
+
+	// A wheel fish spins as in the room; its drawn gold goes to the challenge's battle gold (the stand-in's rule), not the account.
+	[Fact]
+	public void H03_AWheelFishCaughtInAChallengeSpinsForAnItemPaidToTheBattleGold()
+	{
+		var server = Fight(st => { st.Battle.Fish = new List<BattleFishKind> { new BattleFishKind { Kind = 9 } }; st.Battle.Wheels[9] = new List<BattleQuestDrop> { new BattleQuestDrop { Id = 2, Gold = 2000 } }; });
+		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
+		Assert.True(Play.Until(() => Play.Find(B + "UserInDeskList_0/WheelFX") != null), "no wheel");
+		Assert.Equal(2, Play.Find(B + "UserInDeskList_0/WheelFX").GetComponent<BCSpinFishFxView>().dropItem.BaseID);
+		Assert.True(Play.Until(() => Text(B + "UserInDeskList_0/GoldText") == "11,900"));   // 10,000 - the bet 100 + 2,000
+		Assert.True(On(server, st => st.FindPlayer(1001).Run.Gold == 11900 && st.FindPlayer(1001).Gold == 500000));
 	}
 
 	[Fact]
