@@ -197,8 +197,7 @@ namespace GameServer
 					s.Send("UPDATE_USER_RESOURCE", Sfs.Obj("ec", 0, "Gold", pl.Gold, "gem", (long)pl.Gem));
 					return;
 				}
-				var wheel = WheelDrop(room, fish.Kind, g => pl.Gold += g);
-				if (wheel != null) answer.PutSFSObject("special_fish_info", wheel);
+				WheelDrop(room, fish.Kind, g => pl.Gold += g, answer);
 				answer.PutInt("FishID", id); answer.PutLong("GoldReward", reward); answer.PutLong("TotalGold", pl.Gold);
 				answer.PutInt("Level", pl.Level); answer.PutLong("Exp", pl.Exp); answer.PutInt("energy", pl.Energy);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_FISH", answer);
@@ -223,13 +222,7 @@ namespace GameServer
 				{ s.Error("USER_CATCH_SPECIAL_FISH", "ID_SERVICE_GET_INFO_ERROR"); return; }
 				if (end == 0) room.Specials.Remove(p.GetInt("FishID"));   // a black hole's catch stays open for its checks
 				var pl = s.Player;
-				var ids = p.GetSFSArray("ids");
-				var caught = new List<SFSObject>();
-				for (int i = 0; ids != null && i < ids.Size(); i++)
-				{
-					BattleFish fish;
-					if (room.Fish.TryGetValue(ids.GetInt(i), out fish) && !fish.Boss) caught.Add(CaughtWith(room, fish, pl, special.Value));
-				}
+				var caught = Taken(room, p.GetSFSArray("ids")).Select(f => CaughtWith(room, f, pl, special.Value)).ToList();
 				var answer = Sfs.Obj("ec", 0, "StationID", room.StationOf(s), "energy", pl.Energy, "catched_fish", caught, "TotalGold", pl.Gold, "Level", pl.Level);
 				foreach (var u in room.Users.Where(u => u.Ready)) u.Send("USER_CATCH_SPECIAL_FISH", answer);
 				TopUpFish(room);
@@ -261,19 +254,31 @@ namespace GameServer
 		SFSObject CaughtWith(BattleRoom room, BattleFish fish, Player pl, int bet)
 		{
 			var o = Sfs.Obj("FishID", fish.Id, "effect_id", 0, "GoldReward", Catch(room, fish, pl, bet));
-			var wheel = WheelDrop(room, fish.Kind, g => pl.Gold += g);
-			if (wheel != null) o.PutSFSObject("special_fish_info", wheel);
+			WheelDrop(room, fish.Kind, g => pl.Gold += g, o);
 			return o;
 		}
 
-		// A caught wheel fish spins for one item of its suite (the room's random), its gold paid with the catch: special_fish_info, else null.
-		SFSObject WheelDrop(BattleRoom room, int kind, Action<long> pay)
+		// The fish of `ids` (a special fish's or a skill's catch) still in the room, bosses aside, once each.
+		List<BattleFish> Taken(BattleRoom room, ISFSArray ids)
+		{
+			var fish = new List<BattleFish>();
+			for (int i = 0; ids != null && i < ids.Size(); i++)
+			{
+				BattleFish f;
+				if (room.Fish.TryGetValue(ids.GetInt(i), out f) && !f.Boss && !fish.Contains(f)) fish.Add(f);
+			}
+			return fish;
+		}
+
+		// A caught wheel fish spins for one item of its suite (the room's random), its gold paid with the catch: the catch's answer
+		// `into` gets the item as special_fish_info.
+		void WheelDrop(BattleRoom room, int kind, Action<long> pay, SFSObject into)
 		{
 			List<BattleQuestDrop> wheel;
-			if (!State.Battle.Wheels.TryGetValue(kind, out wheel) || wheel.Count == 0) return null;
+			if (!State.Battle.Wheels.TryGetValue(kind, out wheel) || wheel.Count == 0) return;
 			var drop = wheel[room.Random.Next(wheel.Count)];
 			pay(drop.Gold);
-			return Sfs.Obj("idSuiteDropRate", drop.Id);
+			into.PutSFSObject("special_fish_info", Sfs.Obj("idSuiteDropRate", drop.Id));
 		}
 
 		BattleRoom RoomOf(Session s) { return State.BattleRooms.FirstOrDefault(r => r.Seats.Contains(s)); }

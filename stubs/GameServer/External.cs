@@ -334,12 +334,9 @@ namespace GameServer
 			}
 			long reward = Score(s, run, p.GetInt("BulletMultiple"), fish);
 			var answer = Sfs.Obj("ec", 0, "StationID", 0, "FishID", p.GetInt("FishID"), "GunID", p.GetInt("GunID"), "battle_point_reward", reward, "battle_point", run.Points);
-			var wheel = f == null ? null : Wheel(s, run, f.Kind);
-			if (wheel != null) answer.PutSFSObject("special_fish_info", wheel);
+			if (f != null) Wheel(s, run, f.Kind, answer);
 			var ids = p.GetSFSArray("ids");
-			if (run.Fish != null && ids != null)
-				answer.Put("catched_fish", Sfs.Wrap(Enumerable.Range(0, ids.Size()).Select(i => run.Fish.Fish.GetValueOrDefault(ids.GetInt(i))).Where(x => x != null && !x.Boss)
-					.Select(x => Caught(s, run, x, p.GetInt("BulletMultiple"))).ToList()));
+			if (run.Fish != null && ids != null) answer.Put("catched_fish", Sfs.Wrap(Taken(run.Fish, ids).Select(x => Caught(s, run, x, p.GetInt("BulletMultiple"))).ToList()));
 			s.Send(cmd, answer);
 			s.Send("CHALLENGE_UPDATE_RESOURCE", Sfs.Obj("ec", 0, "battle_point", run.Points, "Gold", run.Gold));
 			if (run.Fish != null) TopUpFish(run.Fish);
@@ -350,16 +347,15 @@ namespace GameServer
 		{
 			run.Fish.Fish.Remove(f.Id);
 			var o = Sfs.Obj("FishID", f.Id, "effect_id", 0, "battle_point_reward", Score(s, run, bet, 1));
-			var wheel = Wheel(s, run, f.Kind);
-			if (wheel != null) o.PutSFSObject("special_fish_info", wheel);
+			Wheel(s, run, f.Kind, o);
 			return o;
 		}
 
 		// A wheel fish's draw, as in the room (WheelDrop). The stand-in's rule: its gold goes to a challenge's battle gold (the seat's
 		// gold), not to the account; a tournament's seat holds ammo, so there it goes to the account, as in the room.
-		SFSObject Wheel(Session s, ExtRun run, int kind)
+		void Wheel(Session s, ExtRun run, int kind, SFSObject into)
 		{
-			return WheelDrop(run.Fish, kind, g => { if (run.Room == null) run.Gold += g; else s.Player.Gold += g; });
+			WheelDrop(run.Fish, kind, g => { if (run.Room == null) run.Gold += g; else s.Player.Gold += g; }, into);
 		}
 
 		// Points for `fish` fish caught at `bet` (times the mode's multiple), added to the run and to the room's or the challenge's ranking.

@@ -67,14 +67,7 @@ namespace GameServer
 		List<BattleFish> SkillFish(Session s, BattleRoom room, string cmd, ISFSObject p)
 		{
 			if (room == null || s.Player.CastSkill != p.GetInt("SkillID")) { s.Error(cmd, "ID_SERVICE_GET_INFO_ERROR"); return null; }
-			var ids = p.GetSFSArray("ListFish");
-			var fish = new List<BattleFish>();
-			for (int i = 0; ids != null && i < ids.Size(); i++)
-			{
-				BattleFish f;
-				if (room.Fish.TryGetValue(ids.GetInt(i), out f) && !f.Boss && !fish.Contains(f)) fish.Add(f);
-			}
-			return fish;
+			return Taken(room, p.GetSFSArray("ListFish"));
 		}
 	}
 
