@@ -70,6 +70,12 @@ public class SfsObjectUtils {
                 var pair = (KeyValuePair<string, object>)obj;
                 sfsObject.Put(pair.Key, GetWrapper(pair.Value));
             }
+            else if (objType.IsGenericType && objType.GetGenericTypeDefinition() == typeof(KeyValuePair<,>))
+            {
+                var key = objType.GetProperty("Key").GetValue(obj, null);
+                var val = objType.GetProperty("Value").GetValue(obj, null);
+                sfsObject.Put((string)key, GetWrapper(val));
+            }
             else if (objType == typeof(DictionaryEntry))
             {
                 var pair = (DictionaryEntry)obj;
@@ -226,7 +232,7 @@ public class SfsObjectUtils {
     }
      public static bool isArrayType (Type typeT) {
         if (typeT == typeof(ArrayList)) return true;
-        if (typeT == typeof(Array)) return true;
+        if (typeT == typeof(Array) || typeT.IsArray) return true;
         return typeT.IsGenericType && typeT.GetGenericTypeDefinition() == typeof(List<>);
     }
 
