@@ -498,7 +498,7 @@ public class DataConfigManager
 							Shop.Add(itemData);
 						}
 					}
-					Shop.ToList().Sort((ShopItemData a, ShopItemData b) => { return a.Order.CompareTo(b.Order); });
+					Shop.Sort((ShopItemData a, ShopItemData b) => { return a.Order.CompareTo(b.Order); });
 					break;
 				}
 			case "fish_wiki":
