@@ -121,7 +121,7 @@ public class EventData
         List<int> drawData = new List<int>();
         if (raw != null)
         {
-            foreach (int item in raw)
+            foreach (object item in raw)
             {
                 drawData.Add(Utils.ToInt(item));
             }
