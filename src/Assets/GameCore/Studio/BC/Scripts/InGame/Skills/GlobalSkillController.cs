@@ -42,6 +42,11 @@ namespace Studio.BC
             {
                 _onSkillHitAction(_catchFishList);
             }
+            _collider.enabled = false;
+            if(_onSkillCompleteAction!=null)
+            {
+                _onSkillCompleteAction();
+            }
         }
     }
 }
