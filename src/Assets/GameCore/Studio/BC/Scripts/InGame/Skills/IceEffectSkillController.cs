@@ -46,7 +46,10 @@ namespace Studio.BC
             foreach (var fish in _listFish)
             {
                 BCFish bcFish = fish.Value;
-                bcFish.RemoveFishEffect(SKILL_EFFECT_TYPE.ICE);
+                if (bcFish != null)
+                {
+                    bcFish.RemoveFishEffect(SKILL_EFFECT_TYPE.ICE);
+                }
             }
             _listEffectObject.Clear();
             _listFish.Clear();
