@@ -240,6 +240,10 @@ namespace Studio.BC
         {
             DebugX.LogError("Init assetbundle resource..........");
             yield return StartCoroutine(InitAssetBundle(false));
+            if (!_isInitResourceCompleted)
+            {
+                yield break;
+            }
             DebugX.LogError("enter game..........");
 
             //After Init resource completed enter game
@@ -322,6 +326,7 @@ namespace Studio.BC
                 BCResource.Api.AtlasUI = AtlasPrefferrence.objectReference;
             }
             DownloadStatus.SetDownloadProgress(1f);
+            _isInitResourceCompleted = true;
         }
         #endregion
         #region delegate
