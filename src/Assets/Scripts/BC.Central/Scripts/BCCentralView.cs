@@ -167,6 +167,11 @@ namespace Studio.BC
             {
                 dllLoader = resultTextAsset;
             });
+            if (dllLoader == null)
+            {
+                BCViewHelper.Api.HideLoading();
+                yield break;
+            }
             CLRSharp_Environment env = new CLRSharp_Environment(new CLRLogger());
             System.IO.MemoryStream msDll = new System.IO.MemoryStream(dllLoader.bytes);
             env.LoadModule(msDll);
@@ -208,6 +213,11 @@ namespace Studio.BC
             {
                 dllLoader = resultTextAsset;
             });
+            if (dllLoader == null)
+            {
+                BCViewHelper.Api.HideLoading();
+                yield break;
+            }
             CLRSharp_Environment env = new CLRSharp_Environment(new CLRLogger());
             System.IO.MemoryStream msDll = new System.IO.MemoryStream(dllLoader.bytes);
             env.LoadModule(msDll);
