@@ -237,6 +237,7 @@ namespace Studio.BC
         public void ResetGunBulletDelay()
         {
             ListSpeedEffect.Clear();
+            M_BulletDelay_Multiple = 1f;
             M_BulletDelay = M_BulletDelay_Origin;
         }
 
