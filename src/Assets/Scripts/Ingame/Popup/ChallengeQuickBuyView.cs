@@ -21,6 +21,7 @@ namespace Studio.BC
 		public void InitQuickBuy(List<BuyMoreData> buyMoreListData, bool isUseAmmo, Action onCloseAction = null)
 		{
 			BuyMoreData data = null;
+			_onCloseAction = onCloseAction;
 
 			if (buyMoreListData.Count > BCConfig.Api.M_ChallengeQuickBuyNumber && BCConfig.Api.M_ChallengeQuickBuyNumber >= 0)
 			{
