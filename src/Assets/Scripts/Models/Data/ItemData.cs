@@ -109,6 +109,7 @@ public class ItemData : ItemBaseData
         MinPriceTrade = data.MinPriceTrade;
         MaxPriceTrade = data.MaxPriceTrade;
         PairType = data.PairType;
+        IsUsable = data.IsUsable;
         ExpValue = data.ExpValue;
     }
 
