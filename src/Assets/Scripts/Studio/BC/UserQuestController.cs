@@ -51,7 +51,10 @@ namespace Studio.BC
                 }
             }
             var selected = _selected == null ? null : _quests.Find(x => x.GroupID == _selected.GroupID);
-            Select(selected ?? _quests[0]);
+            if (_quests.Count > 0)
+            {
+                Select(selected ?? _quests[0]);
+            }
         }
 
         public void UserQuestButtonClick()
