@@ -509,6 +509,14 @@ public class SmartfoxServerClient : MonoBehaviour
             {
                 _dataResponseQueue.Enqueue(new ResponseData(cmd, result));
             }
+            else
+            {
+                Action onError = _listenerError.ContainsKey(cmd) ? _listenerError[cmd] : null;
+                _listener.Remove(cmd);
+                _listenerError.Remove(cmd);
+                if (onError != null)
+                    onError();
+            }
         }
     }
     #endregion
