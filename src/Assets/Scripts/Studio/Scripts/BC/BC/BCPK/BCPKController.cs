@@ -84,6 +84,9 @@ namespace Studio.BC
                     BCConfig.Api.GameState = GAME_STATE.PK;
                     BCConfig.Api.LobbyState = GAME_STATE.PK;
                     BCViewHelper.Api.HideLoading();
+                    var enterComplete = _onEnterCompleteAction;
+                    _onEnterCompleteAction = null;
+                    if (enterComplete != null) enterComplete();
 
                     break;
 
