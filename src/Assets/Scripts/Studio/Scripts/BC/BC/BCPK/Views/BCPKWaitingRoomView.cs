@@ -88,7 +88,7 @@ namespace Studio.BC
             }
         }
 
-        private void OntDisable()
+        private void OnDisable()
         {
             BCPKController.Api.WaitingRoomView = null;
         }
