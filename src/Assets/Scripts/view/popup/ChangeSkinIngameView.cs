@@ -463,6 +463,7 @@ namespace Studio.BC
                     }
                     break;
                 case EnumSkinType.Wing:
+                    BCModel.Api.Player.InfoBase.Active_Wing = _inUsedItemID;
                     BCModel.Api.Player.InfoBase.WingActiveList = _dictActiveWing;
                     if (_skinView != null)
                     {
