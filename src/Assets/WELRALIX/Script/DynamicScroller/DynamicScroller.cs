@@ -133,7 +133,11 @@ namespace WELRALIX.DynamicScroller
                         containerTransform = new GameObject("_Container").transform;
                     }
                     containerTransform.SetParent(scroller.transform, false);
-                    _container = containerTransform.gameObject.AddComponent<RectTransform>();
+                    _container = containerTransform as RectTransform;
+                    if (_container == null)
+                    {
+                        _container = containerTransform.gameObject.AddComponent<RectTransform>();
+                    }
                 }
                 return _container;
             }
@@ -632,7 +636,7 @@ namespace WELRALIX.DynamicScroller
                 firstPadder.preferredWidth = firstPadderSize;
                 firstPadder.preferredHeight = 0;
 
-                secondPadder.preferredWidth = container.rect.size.y - activeCellSize - firstPadderSize;
+                secondPadder.preferredWidth = container.rect.size.x - activeCellSize - firstPadderSize;
                 secondPadder.preferredHeight = 0;
             }
 
@@ -723,7 +727,7 @@ namespace WELRALIX.DynamicScroller
                 firstPadder.preferredWidth = firstPadderSize;
                 firstPadder.preferredHeight = 0;
 
-                secondPadder.preferredWidth = container.rect.size.y - activeCellSize - firstPadderSize;
+                secondPadder.preferredWidth = container.rect.size.x - activeCellSize - firstPadderSize;
                 secondPadder.preferredHeight = 0;
             }
             firstPadder.transform.SetAsFirstSibling();
@@ -862,7 +866,7 @@ namespace WELRALIX.DynamicScroller
                 ReloadData(true);
             }
 
-            if (_container.rect.size.y < viewPort) 
+            if ((ScrollerType == DynamicScrollerType.Horizontal ? _container.rect.size.x : _container.rect.size.y) < viewPort) 
             {
                 if (onCompleteAction != null)
                 {
