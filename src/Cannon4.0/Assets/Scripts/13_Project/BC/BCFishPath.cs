@@ -195,6 +195,7 @@ namespace Studio.BC {
             this._fishList.Clear();
             this._lastTime = null;
             this._isDisapear = false;
+            this._isPause = false;
             this._speed = 1;
             this._animation[ANIMATION_NAME].speed = this._speed;
             this._animation[ANIMATION_NAME].time = 0;
