@@ -74,6 +74,18 @@ namespace Studio.BC
 
                 DebugX.LogError("WebService retry:: < " + _currentRetry + "> cmd:: " + _data.Cmd);
             }
+            else if (_isRequesting && _timeCount * SecondPerFrame > TimeoutConnection)
+            {
+                StopCoroutine("SendRequest");
+                _isRequesting = false;
+                Dictionary<string, object> errData = new Dictionary<string, object>()
+                {
+                    {BCWebService.KeyErrorMessage, LanguageManager.api.GetKey("ID_GUI_LOW_CONNECTION_INTERNET")},
+                };
+                if (_onErrorAction != null)
+                    _onErrorAction(_data.Cmd, errData);
+                Destroy(this.gameObject);
+            }
         }
 
         void RequestAction()
@@ -175,6 +187,9 @@ namespace Studio.BC
             }
             catch (Exception ex)
             {
+                www.Dispose();
+                _isRequesting = false;
+                Destroy(this.gameObject);
                 throw new Exception("For loading issue", ex);
             }
         }
