@@ -291,6 +291,7 @@ namespace Studio.BC
                 go = Instantiate(fishPrefab);
             }
             go.transform.localEulerAngles = Vector3.zero;
+            go.transform.localScale = BCCache.Api.GetFish(fishName).transform.localScale;
             go.transform.SetParent(parentGo.transform);
             go.transform.localScale *= scaleValue;
             go.transform.localPosition = Vector3.zero;
