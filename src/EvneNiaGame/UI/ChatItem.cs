@@ -19,10 +19,20 @@ namespace Studio.BC
 		{
 			ChatID = chatData.ID;
 			ChatText.text = LanguageManager.api.GetKey(chatData.LocID);
+            for (int i = EmotionGo.transform.childCount - 1; i >= 0; i--)
+            {
+                Transform child = EmotionGo.transform.GetChild(i);
+                child.SetParent(null, false);
+                Destroy(child.gameObject);
+            }
             if (EmotionGo.transform.childCount == 0)
             {
                 BCCache.Api.GetEmotionPrefabAsync(chatData.Asset2D, delegate (GameObject prefab)
                 {
+                    if (ChatID != chatData.ID)
+                    {
+                        return;
+                    }
                     GameObject Go = Instantiate(prefab);
                     Go.transform.SetParent(EmotionGo.transform, true);
                     Go.transform.localPosition = Vector3.zero;
