@@ -85,13 +85,13 @@ namespace Studio.BC
 
         public void SetCoolDownAllSkill(List<float> cooldownTimes)
         {
-            for (int i = 1; i < ItemSkillGroups.Count; i++)
+            foreach (var skillGroup in ItemSkillGroups)
             {
-                for (int j = 0; j < ItemSkillGroups[(EnumIngameSkillType) i].Count; j++)
+                foreach (var skillController in skillGroup.Value.Values)
                 {
-                    if (ItemSkillGroups[(EnumIngameSkillType) i][j] != null)
+                    if (skillController != null)
                     {
-                        ItemSkillGroups[(EnumIngameSkillType) i][j].Cooldown(cooldownTimes[i], null);
+                        skillController.Cooldown(cooldownTimes[(int) skillGroup.Key], null);
                     }
                 }
             }
