@@ -144,12 +144,15 @@ namespace Studio.BC
                 }
             }
             List<object> ids = data.Get<List<object>>("ids", true);
-            foreach (object id in ids)
+            if (ids != null)
             {
-                AchievementItemData quest = Quest.Find(x => x.Id == id.ToInt());
-                if (quest != null)
+                foreach (object id in ids)
                 {
-                    quest.IsReceived = true;
+                    AchievementItemData quest = Quest.Find(x => x.Id == id.ToInt());
+                    if (quest != null)
+                    {
+                        quest.IsReceived = true;
+                    }
                 }
             }
             OnClickTab(Tabs[0]);
