@@ -164,7 +164,7 @@ namespace Studio.BC
 
         public bool IsHaveReward()
         {
-            return Quest.Any(x => x.Current >= x.Quantity);
+            return Quest.Any(x => !x.IsReceived && x.Current >= x.Quantity);
         }
     }
 }
