@@ -245,6 +245,17 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AnotherPlayersCatchShowsOnTheirSeatAndLeavesMyGold()
+	{
+		var server = Enter("player1", s => s.Battle.Fish.RemoveAll(k => k.Kind != 1));
+		var other = Play.SeatPlayer2(server);
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") == "20,000"));
+		other.Send("USER_CATCH_FISH", "FishID", BCBattleController.Api.FishManager.Keys.First(), "BulletMultiple", 10, "GunID", 1);
+		Assert.True(Play.Until(() => Text(Seat + "1/GoldText") != "20,000"), "player2's catch not shown");
+		Assert.Equal(500000, BCBattleController.Api.MySelfInfo.Gold);
+	}
+
+	[Fact]
 	public void WhenTheBossDiesTheOtherPlayersWhoHitItGetTheirShareFirst()
 	{
 		var server = Enter("player1", s => { s.Battle.Fish.RemoveAll(k => k.Kind != 1); s.Battle.Fish[0].Rate = 100; s.Battle.Quest.Quantity = 1; });

@@ -1428,10 +1428,9 @@ namespace Studio.BC
 				{
 					long gold2 = 0;
 					gold2 = Utils.Get<long>(dataResponse, "TotalGold");
-					MySelfInfo.Gold = gold2;
-
 					if (isMine)
 					{
+						MySelfInfo.Gold = gold2;
 						BattleView.UserUpdateGoldCatchFish(stationView, gold, gold2);
 					}
 					else
@@ -1472,7 +1471,7 @@ namespace Studio.BC
 		public void CatchSpecialFishResponse(Dictionary<string, object> dataResponse)
 		{
 			var stationID = Utils.Get<int>(dataResponse, "StationID");
-			bool isMine = stationID == MySelfInfo.StationId;
+			bool isMine = GetStationView(stationID) == MySelfInfo.StationId;
 
 			if (dataResponse.ContainsKey("energy"))
 			{
@@ -2402,7 +2401,7 @@ namespace Studio.BC
 			}
 
 			var statinSkill = Utils.Get<int>(dataResponse, "StationID");
-			var isMineSkill = MySelfInfo.StationId == statinSkill;
+			var isMineSkill = MySelfInfo.StationId == GetStationView(statinSkill);
 
 			if (dataResponse.ContainsKey("energy") && isMineSkill)
 			{
