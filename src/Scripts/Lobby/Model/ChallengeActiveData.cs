@@ -36,9 +36,12 @@ public class ChallengeActiveData
         var list = Studio.Utils.Get<List<object>>(data, "items");
         var ids = Studio.Utils.Get<List<object>>(data, "ids");
         List<int> registeds = new List<int>();
-        foreach (var it in ids)
+        if (ids != null)
         {
-            registeds.Add(Studio.Utils.ToInt(it));
+            foreach (var it in ids)
+            {
+                registeds.Add(Studio.Utils.ToInt(it));
+            }
         }
         if (list != null)
         {
