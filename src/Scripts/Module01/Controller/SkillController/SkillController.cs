@@ -155,7 +155,9 @@ namespace Studio.BC {
             var isMine = stationId == MyStationID;
             switch (skillId) {
                 case 101:
-                    OnSkillCompleteAction(stationId);
+                    if (isMine) {
+                        OnSkillCompleteAction(stationId);
+                    }
                     EffectSkill_Stun_Start(skillId, stationId, isMine);
                     break;
                 case 102:
