@@ -77,9 +77,8 @@ namespace Studio.BC
 			var time = BCUtils.ToDigitStr(CurrentTournamentData.StartTime_hour)+":"+BCUtils.ToDigitStr(CurrentTournamentData.StartTime_minute)+" - "+BCUtils.ToDigitStr(CurrentTournamentData.EndTime_hour)+":"+BCUtils.ToDigitStr(CurrentTournamentData.EndTime_minute);
 			Timer.text = time;
 			TournamentPrizes.SetData(CurrentTournamentData.PrizesDataList);
-			if(CurrentTournamentData.StartTime_hour<BCTournamentController.Api.TimeServerParsed.Hour&&CurrentTournamentData.EndTime_hour>BCTournamentController.Api.TimeServerParsed.Hour||
-				(CurrentTournamentData.StartTime_hour==BCTournamentController.Api.TimeServerParsed.Hour&&CurrentTournamentData.StartTime_minute < BCTournamentController.Api.TimeServerParsed.Minute)||
-				(CurrentTournamentData.EndTime_hour==BCTournamentController.Api.TimeServerParsed.Hour&&CurrentTournamentData.EndTime_minute > BCTournamentController.Api.TimeServerParsed.Minute)){
+			if(CurrentTournamentData.StartTime_hour*60+CurrentTournamentData.StartTime_minute<=BCTournamentController.Api.TimeServerParsed.Hour*60+BCTournamentController.Api.TimeServerParsed.Minute&&
+				BCTournamentController.Api.TimeServerParsed.Hour*60+BCTournamentController.Api.TimeServerParsed.Minute<CurrentTournamentData.EndTime_hour*60+CurrentTournamentData.EndTime_minute){
 				JoinButton.interactable = true;
 				if(BCTournamentController.Api.IsJoined&&BCTournamentController.Api.CurrentJoinRank==rankID){
 					ChangeJoinButtonState(EnumTournamentJoinType.Joined);
