@@ -890,9 +890,9 @@ namespace Studio.BC
             Vector3 returnResult = Vector3.zero;
             if (temp.Length > 2)
             {
-                 returnResult = new Vector3(float.Parse(temp[0]),
-                                                       float.Parse(temp[1]),
-                                                       float.Parse(temp[2]));                       
+                 returnResult = new Vector3(float.Parse(temp[0], System.Globalization.CultureInfo.InvariantCulture),
+                                                       float.Parse(temp[1], System.Globalization.CultureInfo.InvariantCulture),
+                                                       float.Parse(temp[2], System.Globalization.CultureInfo.InvariantCulture));                       
             }
             return returnResult;
         }

@@ -154,7 +154,7 @@ namespace Studio.BC
 			var eff = Vector3.zero;
 			if (splited.Length > 2)
 			{
-				eff = new Vector3(float.Parse(splited[0]), float.Parse(splited[1]), float.Parse(splited[2]));
+				eff = new Vector3(float.Parse(splited[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splited[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splited[2], System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			return eff;
