@@ -28,7 +28,7 @@ namespace Studio.BC
                 });
             }
             var SkillContainerTrans = gameObject.GetComponent<RectTransform>();
-            SkillContainerTrans.sizeDelta = new Vector2(SkillContainerTrans.sizeDelta.x, (PrefabItem.GetComponent<RectTransform>().sizeDelta.y + 15) * (listSkill.Count + 1));
+            SkillContainerTrans.sizeDelta = new Vector2(SkillContainerTrans.sizeDelta.x, (PrefabItem.GetComponent<RectTransform>().sizeDelta.y + 15) * (listItem.Count + 1));
             return listSkill;
         }
     }
