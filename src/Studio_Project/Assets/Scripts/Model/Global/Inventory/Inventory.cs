@@ -253,7 +253,7 @@ namespace Studio
                     case EnumItemType.Consumable:
                         if (BCCache.Api.DataConfig.ListConsumable.ContainsKey(shopID))
                         {
-                            ConsumableItemData value = BCCache.Api.DataConfig.ListConsumable[shopID];
+                            ConsumableItemData value = ListConsumable.Find((ConsumableItemData x) => x.ShopId == shopID) ?? BCCache.Api.DataConfig.ListConsumable[shopID];
 
                             if (value != null)
                             {
