@@ -33,6 +33,8 @@ namespace Studio.BC
                     Name.gameObject.SetActive(true);
                     Status.gameObject.SetActive(true);
                     Waiting.gameObject.SetActive(false);
+                    Name.text = _data.Name;
+                    Status.text = string.Empty;
                     break;
             }
         }
