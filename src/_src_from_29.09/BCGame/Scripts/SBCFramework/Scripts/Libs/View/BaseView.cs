@@ -22,7 +22,11 @@ namespace Studio
 			{
 				if (_canvGroup == null)
 				{
-					_canvGroup = GetComponent<CanvasGroup>() ?? gameObject.AddComponent<CanvasGroup>();
+					_canvGroup = GetComponent<CanvasGroup>();
+					if (_canvGroup == null)
+					{
+						_canvGroup = gameObject.AddComponent<CanvasGroup>();
+					}
 				}
 				return _canvGroup;
 			}

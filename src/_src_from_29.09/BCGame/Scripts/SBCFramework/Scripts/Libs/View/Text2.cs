@@ -21,7 +21,11 @@ namespace Studio
 			{
 				if (_label == null)
 				{
-					_label = GetComponent<Text>() ?? gameObject.AddComponent<Text>();
+					_label = GetComponent<Text>();
+					if (_label == null)
+					{
+						_label = gameObject.AddComponent<Text>();
+					}
 				}
 				return _label;
 			}
