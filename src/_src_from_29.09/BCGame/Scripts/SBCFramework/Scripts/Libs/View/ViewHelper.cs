@@ -88,7 +88,8 @@ namespace Studio
 				root = new GameObject(stateName).transform;
 				root.SetParent(transform, false);
 			}
-			return root.GetComponent<StateView>() ?? root.gameObject.AddComponent<StateView>();
+			var view = root.GetComponent<StateView>();
+			return view != null ? view : root.gameObject.AddComponent<StateView>();
 		}
 	}
 }
