@@ -16,7 +16,11 @@ namespace WELRALIX.DynamicScroller
             {
                 if (_layoutElement == null)
                 {
-                    _layoutElement = gameObject.GetComponent<LayoutElement>() ?? gameObject.AddComponent<LayoutElement>();
+                    _layoutElement = gameObject.GetComponent<LayoutElement>();
+                    if (_layoutElement == null)
+                    {
+                        _layoutElement = gameObject.AddComponent<LayoutElement>();
+                    }
                 }
                 return _layoutElement;
             }
