@@ -86,12 +86,13 @@ public class LeantweenController
 
     public void ForceDestroy(int id)
     {
-        if (LeanTween.descr(id) != null)
+        if (lts.ContainsKey(id) && LeanTween.descr(lts[id].id) != null)
         {
-            LeanTween.cancel(id);
+            LeanTween.cancel(lts[id].id);
         }
         
         lts.Remove(id);
+        ltseqs.Remove(id);
         if (callBacks.ContainsKey(id))
         {
             callBacks[id].Invoke();
