@@ -160,6 +160,8 @@ public class SocialTests
 
 		Click(Chat + "/CloseButton");
 		Click(Cell + "Chat/btn");
+		Eventually(() => Assert.True(Play.Shown(Chat + "/chatTabContainer/ChatTab(Clone)")));
+		Click(Cell + "Chat/btn");
 		Eventually(() => Assert.Equal(BCLocalize("ID_MESSAGE_MAX_CHAT_TAB"), Text("BCViewHelper/System/MessageBox/MessageText")));
 		friend.Disconnect();
 	}

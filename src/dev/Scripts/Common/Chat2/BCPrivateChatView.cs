@@ -55,9 +55,9 @@ public class BCPrivateChatView : BaseView, IDynamicScrollerDelegate
     private void OnEnable()
     {
         BCChatClient.Api.OnReceiveChatMessage += OnReceiveChatMessage;
-        foreach (BCChatTabView tab in chatUsers.Values)
+        foreach (string nick in new List<string>(chatUsers.Keys))
         {
-            tab.gameObject.SetActive(false);
+            RemoveUser(nick);
         }
     }
 
@@ -199,6 +199,8 @@ public class BCPrivateChatView : BaseView, IDynamicScrollerDelegate
 
         if (chats.Count == 0)
             OnClickClose();
+        else if (curUser == tab && chatUsers.Count > 0)
+            OnClickUserTab(new List<BCChatTabView>(chatUsers.Values)[0]);
     }
 
     public void OnClickClose()
