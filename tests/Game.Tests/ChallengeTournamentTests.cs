@@ -83,7 +83,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H01_TheChallengeLobbyListsTheServersChallengesThroughTheExternalZone()
+	public void TheChallengeLobbyListsTheServersChallengesThroughTheExternalZone()
 	{
 		var server = OpenChallenge();
 		Assert.True(Play.Shown(Cells + "_Cell0/ID_GUI_ENTER_CHALLENGE"));   // 101: running, registered
@@ -98,7 +98,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H02_RegisteringPaysTheFeeAndWithoutTheFeeIsRefused()
+	public void RegisteringPaysTheFeeAndWithoutTheFeeIsRefused()
 	{
 		var server = OpenChallenge();
 		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
@@ -115,7 +115,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H03_EnteringARunningChallengeShowsItsBattleWithFishAndCatchesPayPointsOnlyToTheRegistered()
+	public void EnteringARunningChallengeShowsItsBattleWithFishAndCatchesPayPointsOnlyToTheRegistered()
 	{
 		using (var ext = new Ext("fb_100004"))                              // registered for 102 only
 			Assert.Equal("ID_GUI_CHALLENGE_NOT_REGISTERED", ext.Ask("CHALLENGE_ENTER", "id", 101)["es"]);
@@ -144,7 +144,7 @@ public class ChallengeTournamentTests : IDisposable
 
 	// A wheel fish spins as in the room; its drawn gold goes to the challenge's battle gold (the stand-in's rule), not the account.
 	[Fact]
-	public void H03_AWheelFishCaughtInAChallengeSpinsForAnItemPaidToTheBattleGold()
+	public void AWheelFishCaughtInAChallengeSpinsForAnItemPaidToTheBattleGold()
 	{
 		var server = Fight(st => { st.Battle.Fish = new List<BattleFishKind> { new BattleFishKind { Kind = 9 } }; st.Battle.Wheels[9] = new List<BattleQuestDrop> { new BattleQuestDrop { Id = 2, Gold = 2000 } }; });
 		Play.Do("tap " + Play.At(BCBattleController.Api.FishManager.Values.First()));
@@ -155,7 +155,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H04_DetailsShowRewardsRulesAndTheLeaderboard()
+	public void DetailsShowRewardsRulesAndTheLeaderboard()
 	{
 		var server = OpenChallenge();
 		server.Locked(st => C(st, 101).Points[1002] = 500);
@@ -176,7 +176,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H05_ClosingTheLobbyLeavesTheExternalZone()
+	public void ClosingTheLobbyLeavesTheExternalZone()
 	{
 		var server = OpenChallenge();
 		Play.Do("click BCViewHelper/Popup/ChallengeView/CloseButton");
@@ -186,7 +186,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H06_TheStartNoticeMarksTheChallengeActiveAndItsEnterJumpsIntoTheBattle()
+	public void TheStartNoticeMarksTheChallengeActiveAndItsEnterJumpsIntoTheBattle()
 	{
 		var server = OpenChallenge();
 		Play.Do("click " + Cells + "_Cell1/ID_GUI_JOIN");
@@ -201,7 +201,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H07_OutOfBattleGoldOffersTheQuickBuyOnceThenOnlyTheQuit()
+	public void OutOfBattleGoldOffersTheQuickBuyOnceThenOnlyTheQuit()
 	{
 		var server = Fight();
 		server.Locked(st => st.FindPlayer(1001).Run.Gold = 100);
@@ -226,7 +226,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H08_WhenTheTimeRunsOutTheEndShowsOverTheBattlePointsAndRankAndPaysTheReward()
+	public void WhenTheTimeRunsOutTheEndShowsOverTheBattlePointsAndRankAndPaysTheReward()
 	{
 		var server = Fight();
 		server.Locked(st =>
@@ -246,7 +246,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void H09_TheBattlesExitEndsItOnTheServerAndShowsTheListAgain()
+	public void TheBattlesExitEndsItOnTheServerAndShowsTheListAgain()
 	{
 		var server = Fight();
 		server.Locked(st => C(st, 102).Registered.Add(1003));
@@ -259,7 +259,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void I01_I02_TheTournamentLobbyShowsTheTiersAndOpensJoinOnlyInsideTheirWindow()
+	public void TheTournamentLobbyShowsTheTiersAndOpensJoinOnlyInsideTheirWindow()
 	{
 		var server = OpenTournament();
 		Assert.Equal("Giải đấu hạng Đồng", Text(Tv + "TitleText"));
@@ -277,7 +277,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void I03_I04_RegisterCountsAndPaysMinimiseToTheFloatThenCancelRefunds()
+	public void RegisterCountsAndPaysMinimiseToTheFloatThenCancelRefunds()
 	{
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");
@@ -302,7 +302,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void I06_AFullRoomSendsTheStartNoticeAndTurnsTheButtonToJoin()
+	public void AFullRoomSendsTheStartNoticeAndTurnsTheButtonToJoin()
 	{
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "Scroller/_Container/_Line0/_Cell1/ID_TOURNAMENT_2");
@@ -315,7 +315,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void I05_I07_I08_I09_TheTournamentBattlePlaysWithAmmoRanksLiveAndEndsWithPrizes()
+	public void TheTournamentBattlePlaysWithAmmoRanksLiveAndEndsWithPrizes()
 	{
 		var server = OpenTournament();
 		Loop.RealTime = true;   // the fish age by the server's clock: the game keeps pace with it from here
@@ -372,7 +372,7 @@ public class ChallengeTournamentTests : IDisposable
 	}
 
 	[Fact]
-	public void I09_TheTiersEventEndSendsTheWaitingHomeWithTheirFee()
+	public void TheTiersEventEndSendsTheWaitingHomeWithTheirFee()
 	{
 		var server = OpenTournament();
 		Play.Do("click " + Tv + "ID_GUI_TOURNAMENT_REGISTER");

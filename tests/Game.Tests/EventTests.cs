@@ -42,7 +42,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F01_TheLobbyOpensTheEventCenterWithATabPerRunningEventOrSaysNoneIsHappening()
+	public void TheLobbyOpensTheEventCenterWithATabPerRunningEventOrSaysNoneIsHappening()
 	{
 		LogIn("player1");
 		Assert.Equal(new[] { "Tab30", "Tab10", "Tab31", "Tab15", "Tab32" },
@@ -59,7 +59,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F02_SwitchingTabsShowsThatEventsPanel()
+	public void SwitchingTabsShowsThatEventsPanel()
 	{
 		LogIn("player1");
 		Tab(10);
@@ -74,7 +74,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F03_ClaimingAChargeMilestoneGivesItsRewardsOnce()
+	public void ClaimingAChargeMilestoneGivesItsRewardsOnce()
 	{
 		var server = LogIn("player1");
 		Tab(10);
@@ -92,7 +92,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F04_TheChargeEventsButtonClosesTheEventsAndOpensTheTopUp()
+	public void TheChargeEventsButtonClosesTheEventsAndOpensTheTopUp()
 	{
 		LogIn("player1");
 		Assert.False(Play.Shown(View + "/btnCharge"));
@@ -104,7 +104,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F05_AWeeklyQuestDoneIsClaimedOnceAndOneNotDoneCannotBe()
+	public void AWeeklyQuestDoneIsClaimedOnceAndOneNotDoneCannotBe()
 	{
 		var server = LogIn("player1");
 		Tab(31);
@@ -117,7 +117,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F06_TheFirstChargeRewardIsClaimedAfterACharge()
+	public void TheFirstChargeRewardIsClaimedAfterACharge()
 	{
 		var server = LogIn("player1");
 		Tab(15);
@@ -136,7 +136,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void F07_TheFishPointEventShowsPointsRanksRewardsAndClaimsAMilestone()
+	public void TheFishPointEventShowsPointsRanksRewardsAndClaimsAMilestone()
 	{
 		var server = LogIn("player1");
 		Tab(32);
@@ -163,7 +163,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void G01_TheDailyLoginTrackShowsTheDaysAndWhichCanBeClaimed()
+	public void TheDailyLoginTrackShowsTheDaysAndWhichCanBeClaimed()
 	{
 		var server = LogIn("player1");
 		Assert.Equal(3, Player(server, "player1").LoginDays.Count);
@@ -175,7 +175,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void G02_ClaimingADayGivesItsRewardsAndMarksItReceived()
+	public void ClaimingADayGivesItsRewardsAndMarksItReceived()
 	{
 		var server = LogIn("player1");
 		Click(Days + "/locID: 101");
@@ -194,7 +194,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void G02_ADayNotYetReachedCannotBeClaimed()
+	public void ADayNotYetReachedCannotBeClaimed()
 	{
 		var server = LogIn("player1");
 		Refused(Days + "/locID: 102", "Chưa đủ điều kiện nhận phần thưởng");
@@ -203,7 +203,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void G02_ADayIsClaimedOnlyOnce()
+	public void ADayIsClaimedOnlyOnce()
 	{
 		var server = LogIn("player1");
 		Click(Days + "/locID: 101");
@@ -213,7 +213,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void G03_TheDailyLoginHelpExplainsTheEvent()
+	public void TheDailyLoginHelpExplainsTheEvent()
 	{
 		LogIn("player1");
 		Click(View + "/EventLogin/DailyLogin/HelpButton");
