@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs B-01, B-04..B-08, B-10..B-14: the account jobs, from the start of the player, through the console and the GameServer stand-in.
+// The account features, from the start of the player, through the console and the GameServer stand-in.
 public class AccountTests
 {
 	const string LoginView = "BCViewHelper/Main/Login/LoginView", Register = "Login/RegisterView", Box = "BCViewHelper/System/MessageBox";

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs N-01..N-16 (N-06: bomb, king, black-hole, lighting and wheel fish; not N-17, nothing opens "BattleTest") and A-07: the normal "Bắn cá" room from the lobby, through the GameServer stand-in's battle zone.
+// The normal "Bắn cá" room from the lobby (with the bomb, king, black-hole, lighting and wheel fish, and the lobby's preload of its resources; not the fish-testing view, nothing opens "BattleTest"), through the GameServer stand-in's battle zone.
 public class BattleTests
 {
 	const string Seat = "BCViewHelper/Battle/Battle/UserInDeskList_";
@@ -107,7 +107,7 @@ public class BattleTests
 		long gold = Player(server, "player1").Gold;
 		Assert.True((500000 - gold) % 100 == 0);
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
-		Assert.StartsWith("clicked", Play.Do("click " + Seat + "0/MultipleButtons/IncreaseButton"));   // N-03: the bet steps to gun 2's next multiple
+		Assert.StartsWith("clicked", Play.Do("click " + Seat + "0/MultipleButtons/IncreaseButton"));   // the bet steps to gun 2's next multiple
 		Play.Do("tap 640 700");
 		Assert.True(Play.Until(() => Player(server, "player1").Gold == gold - 500));
 	}

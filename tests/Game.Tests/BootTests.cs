@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs A-01..A-06, A-08, B-02, B-03, B-09, B-16: from the start of the player to the lobby, through the console.
+// From the start of the player to the lobby, through the console.
 public class BootTests
 {
 	const string LoginView = "BCViewHelper/Main/Login/LoginView";

@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs H-01..H-09 (challenge) and I-01..I-09 (tournament): the lobby side from the start through the console; the in-battle
-// commands (the battle view is issue 15's) against the GameServer stand-in's external zone, as the battle would send them.
+// The challenge and the tournament: the lobby side from the start through the console; the in-battle
+// commands against the GameServer stand-in's external zone, as the battle would send them.
 public class ChallengeTournamentTests : IDisposable
 {
 	// The game's statics outlive a test (one process for all tests): a test left in a challenge battle closes it.

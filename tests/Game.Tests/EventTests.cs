@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs F-01..F-07 (event center) and G-01..G-03 (daily login): from the start of the player, through the console and the
+// The event center and the daily login: from the start of the player, through the console and the
 // GameServer stand-in (events seeded in seed.json "events"; player1 has logged in on 3 days, charged 600, 1500 fish points).
 public class EventTests
 {

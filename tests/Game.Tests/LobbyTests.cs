@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs C-01..C-12, P-01..P-03, Q-01: the Central lobby's features, from the start of the player, through the console.
+// The Central lobby's features, from the start of the player, through the console.
 public class LobbyTests
 {
 	const string Popup = "BCViewHelper/Popup/", Notify = "BCViewHelper/PopupNotify/", MessageText = "BCViewHelper/System/MessageBox/MessageText";

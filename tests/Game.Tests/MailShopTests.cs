@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs D-01..D-06 (mail) and E-01..E-05 (shop, quick-buy, top-up), from the start of the player through the console and the GameServer stand-in.
+// The mail, the shop, the quick-buy and the top-up, from the start of the player through the console and the GameServer stand-in.
 public class MailShopTests
 {
 	const string Mail = "BCViewHelper/Popup/MailView", Shop = "BCViewHelper/Popup/ShopView", Buy = "BCViewHelper/PopupNotify/BuyItemView";
@@ -207,7 +207,7 @@ public class MailShopTests
 		Play.Do("click " + MessageBox + "/CloseButton");
 		Assert.True(Play.Until(() => !Play.Shown(MessageBox)));
 
-		// the quick-buy (E-03) goes straight to the quantity picker, whose OK offers the gem view
+		// the quick-buy goes straight to the quantity picker, whose OK offers the gem view
 		BCGameController.Api.ShowShopQuickBuy(1, "SKILL_1");
 		Assert.True(Play.Until(() => Play.Shown("BCViewHelper/System/ConfirmBox")));
 		Play.Do("click BCViewHelper/System/ConfirmBox/ConfirmButton");

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs J-01..J-07: PK (player against player) from the start of the player, through the PK zone of the GameServer stand-in.
+// PK (player against player) from the start of the player, through the PK zone of the GameServer stand-in.
 // The game plays player1 (player2 when alone); the other players are SmartFox clients of the test in the PK zone.
 public class PkTests : IDisposable
 {
@@ -114,7 +114,7 @@ public class PkTests : IDisposable
 		Assert.Equal(499000, Gold(server, "player1"));
 		Assert.True(Play.Until(() => BCModel.Api.Player.InfoBase.Gold == 499000));
 
-		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));   // J-03: cancel
+		Assert.StartsWith("clicked", Play.Do("click " + PkButton + "/PkButton"));   // cancel
 		Assert.False(Play.Shown(PkButton + "/PKFindingMatch"));
 		Assert.True(Play.Until(() => server.Pk.Find("player1") == null && Gold(server, "player1") == 500000));
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.LobbyState);

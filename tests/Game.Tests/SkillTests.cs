@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs O-01..O-10: skills in the normal battle, through the GameServer stand-in's battle zone (Skills.cs).
+// Skills in the normal battle, through the GameServer stand-in's battle zone (Skills.cs).
 public class SkillTests
 {
 	const string Skills = "BCViewHelper/Battle/Battle/RightScene_Skill/SkillGroupsView/";
@@ -43,7 +43,7 @@ public class SkillTests
 		return server;
 	}
 
-	// O-01: the gun skill button arms the gun's skill (skill 1 of gun 2) while the player has a card.
+	// The gun skill button arms the gun's skill (skill 1 of gun 2) while the player has a card.
 	[Fact]
 	public void TheGunSkillButtonArmsTheSkillOfTheActiveGun()
 	{
@@ -53,7 +53,7 @@ public class SkillTests
 		Assert.False(Play.Shown("BCViewHelper/Popup/BuyItemView"));
 	}
 
-	// O-01 and the extra case (E-05): with no card left the skill stays unarmed and the card purchase popup shows.
+	// With no card left the skill stays unarmed and the card purchase popup shows.
 	[Fact]
 	public void ASkillWithNoCardsLeftOpensTheCardPurchase()
 	{
@@ -63,7 +63,7 @@ public class SkillTests
 		Assert.True(Play.Until(() => Play.Find("BuyItemView") != null), string.Join("\n", Debug.Errors));
 	}
 
-	// O-06: slow/stun (101) spends a card on the server and feeds the catch requests' skill_effect_list for its duration.
+	// Slow/stun (101) spends a card on the server and feeds the catch requests' skill_effect_list for its duration.
 	[Fact]
 	public void SlowSkillSpendsACardAndMarksTheCatches()
 	{
@@ -74,7 +74,7 @@ public class SkillTests
 		Assert.True(Play.Until(() => Play.Find(Skills + "SkillItem/Skill_101/SkillQuantityText").GetComponent<Text>().text == "x1"));
 	}
 
-	// O-07: freeze (102) puts the ice fader over the board and freezes the fish on screen.
+	// Freeze (102) puts the ice fader over the board and freezes the fish on screen.
 	[Fact]
 	public void FreezeSkillFreezesTheFishOnScreen()
 	{
@@ -85,7 +85,7 @@ public class SkillTests
 		Assert.True(BCBattleController.Api.FishManager.Values.Any(f => f.IsPause));
 	}
 
-	// O-08: rapid fire (103) adds the skill's bullet speed for its duration.
+	// Rapid fire (103) adds the skill's bullet speed for its duration.
 	[Fact]
 	public void RapidFireSkillSpeedsUpTheGun()
 	{
@@ -96,7 +96,7 @@ public class SkillTests
 		Assert.Equal(1, Cards(server, 103));
 	}
 
-	// O-09 and O-10: lock fish (104) starts the lock mode and shows the LOCK_FISH skill hint.
+	// Lock fish (104) starts the lock mode and shows the LOCK_FISH skill hint.
 	[Fact]
 	public void LockFishSkillStartsTheLockModeWithItsHint()
 	{
@@ -121,7 +121,7 @@ public class SkillTests
 		Assert.True(Play.Until(() => !Play.Shown(More + "SkillItem/Skill_103")));
 	}
 
-	// O-10: a spent skill card floats "-1" by its button.
+	// A spent skill card floats "-1" by its button.
 	[Fact]
 	public void ASpentCardFloatsTheCountChangeByTheSkillButton()
 	{
@@ -131,7 +131,7 @@ public class SkillTests
 		Assert.Equal("-1", Play.Find(Skills + "SkillItem/Skill_102/SkillFloatingText/SkillText").GetComponent<Text>().text);
 	}
 
-	// O-05: a catch that fills the energy bar shows the seat's energy button; it arms the laser (1001), which the tap fires for the full bar, and the fish along its beam are caught.
+	// A catch that fills the energy bar shows the seat's energy button; it arms the laser (1001), which the tap fires for the full bar, and the fish along its beam are caught.
 	[Fact]
 	public void AFullEnergyBarArmsTheLaserThatCatchesTheFishInItsBeam()
 	{
@@ -155,8 +155,8 @@ public class SkillTests
 		Assert.True(Play.Until(() => !Play.Shown(Seat + "EnergySkillButton") && Play.Find(Seat + "EnergyBar").GetComponent<Image>().fillAmount < 1f));
 	}
 
-	// O-02: the armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid;
-	// a wheel fish among them spins for the item the server drew (N-06).
+	// The armed gun skill fires where the player taps: the server spends a card, and the fish the projectile's blast reaches are caught and paid;
+	// a wheel fish among them spins for the item the server drew.
 	[Fact]
 	public void TheArmedGunSkillFiresAtTheTapAndCatchesTheFishItReaches()
 	{
@@ -172,7 +172,7 @@ public class SkillTests
 		Assert.NotNull(Play.Find("BCViewHelper/Battle/Battle/UserInDeskList_0/WheelFX").GetComponent<BCSpinFishFxView>().dropItem);
 	}
 
-	// O-04: the explosion skill of gun 3 (skill 6) blasts the whole board after its cast; the server catches what the blast reached.
+	// The explosion skill of gun 3 (skill 6) blasts the whole board after its cast; the server catches what the blast reached.
 	[Fact]
 	public void TheExplosionSkillCatchesTheFishAcrossTheBoard()
 	{
@@ -185,12 +185,12 @@ public class SkillTests
 		Assert.True(Play.Until(() => Player(server).Gold > gold), Play.Do("show Battle/BulletContent") + string.Join("\n", Debug.Errors));
 	}
 
-	// O-03: triple lightning (skill 3 of gun 1) strikes along the line to the tap; the server catches the fish it struck.
+	// Triple lightning (skill 3 of gun 1) strikes along the line to the tap; the server catches the fish it struck.
 	[Fact]
 	public void TripleLightningCatchesTheFishAlongItsLine()
 	{
 		var server = Enter();
-		// M-05: the seat's gun button opens the gun list; gun 1 is put in use
+		// the seat's gun button opens the gun list; gun 1 is put in use
 		Assert.StartsWith("clicked", Play.Do("click Battle/UserInDeskList_0/ChangeGunButton"));
 		Assert.True(Play.Until(() => Play.Shown("ChangeSkinItemView/Scroller/_Container/_Line0/_Cell0/ItemSelectButton")));
 		Play.Do("click ChangeSkinItemView/Scroller/_Container/_Line0/_Cell0/ItemSelectButton");

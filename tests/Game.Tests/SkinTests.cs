@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs M-01..M-11: the weapon room (Central's Weapon button -> BattleShopDemo: ChangeSkinView on a demo battle view) and the
+// The weapon room (Central's Weapon button -> BattleShopDemo: ChangeSkinView on a demo battle view) and the
 // skin popups, from the start of the player, through the skin commands of the GameServer stand-in (stubs/GameServer/Skins.cs).
 public class SkinTests
 {
@@ -62,7 +62,7 @@ public class SkinTests
 
 	static bool Ticked(string item) { var path = Under(item); return path != null && Play.Shown(path.Substring(0, path.LastIndexOf('/')) + "/TickIcon"); }
 
-	// M-01 (the room itself): the Weapon button opens the demo room over the lobby; the demo seat and the resource bars show the player.
+	// The room itself: the Weapon button opens the demo room over the lobby; the demo seat and the resource bars show the player.
 	[Fact]
 	public void TheWeaponButtonOpensTheDemoRoomWithThePlayersSeat()
 	{
@@ -76,7 +76,7 @@ public class SkinTests
 		Assert.Equal(2, Play.Find(Room).GetComponent<BCBattleView>().UserInDeskList[0].CurrentGunKindInfo.ID);
 	}
 
-	// M-01: the demo fish swim in on their own; a tap fires the demo tank's bullet at one, which catches it locally (no server gold).
+	// The demo fish swim in on their own; a tap fires the demo tank's bullet at one, which catches it locally (no server gold).
 	[Fact]
 	public void TheDemoTankShootsAndCatchesTheDemoFishLocally()
 	{
@@ -89,7 +89,7 @@ public class SkinTests
 		Assert.Equal(500000, Me(server).Gold);
 	}
 
-	// M-09: the skill button arms the demo gun's skill (skill 1 of gun 2); a tap fires its projectile instead of a bullet, the
+	// The skill button arms the demo gun's skill (skill 1 of gun 2); a tap fires its projectile instead of a bullet, the
 	// blast catches the fish locally, and the skill ends.
 	[Fact]
 	public void TheDemoGunSkillFiresItsProjectileAtTheTapAndCatchesTheFish()
@@ -107,7 +107,7 @@ public class SkinTests
 		Assert.Equal(500000, Me(server).Gold);
 	}
 
-	// M-02: the group arrows change the shown gun group and its guns; the tabs list the wings, borders and frames.
+	// The group arrows change the shown gun group and its guns; the tabs list the wings, borders and frames.
 	[Fact]
 	public void GroupArrowsAndTabsBrowseTheGunGroupsWingsBordersAndFrames()
 	{
@@ -130,7 +130,7 @@ public class SkinTests
 		Assert.True(Ticked("ClickItem_border_1"));
 	}
 
-	// M-03: buying a wing takes its price from the player on the server, and the wing becomes the one in use.
+	// Buying a wing takes its price from the player on the server, and the wing becomes the one in use.
 	[Fact]
 	public void BuyingAWingPaysItsPriceAndPutsItInUse()
 	{
@@ -145,7 +145,7 @@ public class SkinTests
 		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Wing);
 	}
 
-	// M-03: a frame (BUY_FRAME, gold) and a border (BUY_BORDER, gems) are bought at the config's prices and put in use.
+	// A frame (BUY_FRAME, gold) and a border (BUY_BORDER, gems) are bought at the config's prices and put in use.
 	[Fact]
 	public void BuyingAFrameAndABorderPaysAndPutsThemInUse()
 	{
@@ -165,7 +165,7 @@ public class SkinTests
 		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Border);
 	}
 
-	// M-07: a bought wing is celebrated ("NewWing": its name); its use button closes the celebration.
+	// A bought wing is celebrated ("NewWing": its name); its use button closes the celebration.
 	[Fact]
 	public void ABoughtWingIsCelebratedUntilUsed()
 	{
@@ -183,7 +183,7 @@ public class SkinTests
 
 	const string List = "BCViewHelper/Popup/ChangeSkinItemView", ListCells = List + "/Scroller/_Container/_Line0/";
 
-	// M-05: the gun list; a gun not owned is bought through the confirmation (BUY_GUN), and the room shows its group in use.
+	// The gun list; a gun not owned is bought through the confirmation (BUY_GUN), and the room shows its group in use.
 	[Fact]
 	public void TheGunListBuysAGunThroughTheConfirmation()
 	{
@@ -207,7 +207,7 @@ public class SkinTests
 		Assert.Equal(3, BCModel.Api.Player.InfoBase.Active_Gun);
 	}
 
-	// M-06: a gun list cell's info button describes the gun: group, name; closing hides it.
+	// A gun list cell's info button describes the gun: group, name; closing hides it.
 	[Fact]
 	public void TheInfoButtonDescribesAGun()
 	{
@@ -222,7 +222,7 @@ public class SkinTests
 		Assert.True(Play.Until(() => !Play.Shown("BCViewHelper/PopupNotify/ChangeSkinItemInfoView")));
 	}
 
-	// M-03: below the gun's VIP level the buy button is closed and says so; a client that still thinks its VIP level is enough
+	// Below the gun's VIP level the buy button is closed and says so; a client that still thinks its VIP level is enough
 	// sends BUY_GUN, and the server (VIP level from its own state, the requirement from gun_config) refuses it.
 	[Fact]
 	public void AVipGatedGunCannotBeBoughtBelowItsVipLevel()
@@ -245,7 +245,7 @@ public class SkinTests
 		Assert.Equal(120, Me(server).Gem);
 	}
 
-	// M-04: using an owned gun equips it (and its group) on the server and moves the tick.
+	// Using an owned gun equips it (and its group) on the server and moves the tick.
 	[Fact]
 	public void UsingAnOwnedGunEquipsItOnTheServer()
 	{
@@ -258,7 +258,7 @@ public class SkinTests
 		Assert.False(Ticked("ClickItem_gun_2"));
 	}
 
-	// M-04: an item the server no longer counts as owned is not equipped: the server's message shows, the old one stays.
+	// An item the server no longer counts as owned is not equipped: the server's message shows, the old one stays.
 	[Fact]
 	public void EquippingAnItemNotOwnedIsRefused()
 	{
@@ -272,7 +272,7 @@ public class SkinTests
 		Assert.Equal(2, BCModel.Api.Player.InfoBase.Active_Gun);
 	}
 
-	// M-10: the back button leaves the weapon room for the lobby.
+	// The back button leaves the weapon room for the lobby.
 	[Fact]
 	public void BackLeavesTheWeaponRoomForTheLobby()
 	{
@@ -282,7 +282,7 @@ public class SkinTests
 		Assert.Equal(GAME_STATE.LOBBY, BCConfig.Api.GameState);
 	}
 
-	// M-11: in battle the seat's wing button lists the owned wings; a pick is changed on the server and pushed to the room, whose
+	// In battle the seat's wing button lists the owned wings; a pick is changed on the server and pushed to the room, whose
 	// seats show the wing (also another player's change).
 	[Fact]
 	public void AWingChangedInBattleIsPushedToTheRoom()
@@ -306,7 +306,7 @@ public class SkinTests
 
 	const string Expired = "BCViewHelper/PopupNotify/EquipmentExpNotify";
 
-	// M-08: a rented gun in use that runs out in battle is announced with its cost; closing goes back to the default gun.
+	// A rented gun in use that runs out in battle is announced with its cost; closing goes back to the default gun.
 	// A run-out wing is bought again from the notice (BUY_WING) and stays in use.
 	[Fact]
 	public void EquipmentRunningOutInBattleIsRevertedOrBoughtAgain()

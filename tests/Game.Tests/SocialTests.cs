@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs K-01..K-06 and L-01..L-06: friends, private chat, the other player's info and quick chat in battle, the user info tabs,
+// Friends, private chat, the other player's info and quick chat in battle, the user info tabs,
 // quests and achievements, the level-up popup and the in-battle quest.
 public class SocialTests
 {
@@ -334,7 +334,7 @@ public class SocialTests
 		Assert.True(Play.Until(() => !BCBattleController.Api.FishManager.ContainsKey(fish.FishId)), "not caught");
 	}
 
-	// K-05: a seat's avatar opens that player's info; a charm gift raises their charm and flies to their seat; the friend buttons.
+	// A seat's avatar opens that player's info; a charm gift raises their charm and flies to their seat; the friend buttons.
 	[Fact]
 	public void AnotherSeatsAvatarShowsTheirInfoWithCharmGiftAndFriendButtons()
 	{
@@ -362,7 +362,7 @@ public class SocialTests
 		Assert.False(Play.Shown(Other));
 	}
 
-	// K-06: a quick chat line shows as a bubble over the sender's seat, for everyone in the room.
+	// A quick chat line shows as a bubble over the sender's seat, for everyone in the room.
 	[Fact]
 	public void QuickChatShowsABubbleOverTheSendersSeatForTheRoom()
 	{
@@ -380,7 +380,7 @@ public class SocialTests
 		Eventually(() => Assert.Equal("Xin chào!", Text(Seat + "1/ChatBox/ChatText")));
 	}
 
-	// L-05: the catch that brings the next level shows the level-up popup with the level's reward, paid by the server.
+	// The catch that brings the next level shows the level-up popup with the level's reward, paid by the server.
 	[Fact]
 	public void ACatchThatLevelsUpShowsTheLevelUpPopup()
 	{
@@ -393,7 +393,7 @@ public class SocialTests
 		Assert.False(Play.Shown("BCViewHelper/Popup/LevelUpView"));
 	}
 
-	// L-06: catches count for the in-battle quest; the finished quest notifies the seat and its lucky card pays once.
+	// Catches count for the in-battle quest; the finished quest notifies the seat and its lucky card pays once.
 	[Fact]
 	public void InBattleQuestCountsCatchesAndItsLuckySpinPaysOnce()
 	{
