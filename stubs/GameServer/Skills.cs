@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Sfs2X.Entities.Data;
 
-// Skills in the normal battle (jobs O-01..O-10) and the challenge (External.cs): a skill costs one skill card (Player.Items, group 2, shop id = skill id), the energy laser a full energy bar; the cast is pushed to the room, and the fish a skill reaches are caught.
+// Skills in the normal battle and the challenge (External.cs): a skill costs one skill card (Player.Items, group 2, shop id = skill id), the energy laser a full energy bar; the cast is pushed to the room, and the fish a skill reaches are caught.
 namespace GameServer
 {
 	public partial class Server

@@ -2,8 +2,8 @@
 // take the price (and check the VIP level) from the gun config the client reads (Resources/Config/Global/gun_config.json);
 // CHANGE_GUN_GROUP/CHANGE_GUN/CHANGE_WING/CHANGE_FRAME/CHANGE_BORDER equip only what the player owns (a rented gun/wing until it runs out).
 // Replies: {ec 0, id} or {ec, es} (the client shows es through LanguageManager); a purchase pushes UPDATE_USER_RESOURCE.
-// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it). Battle zone and challenge: CHANGE_WING (M-11);
-// a rented gun/wing in use running out in battle: ITEM_EXP_VALUE_NOTIFY (M-08).
+// Buying a gun group also gives its first gun (as the client's BuyGunGroupSuccess has it). Battle zone and challenge: CHANGE_WING;
+// a rented gun/wing in use running out in battle: ITEM_EXP_VALUE_NOTIFY.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,7 +107,7 @@ namespace GameServer
 			s.Send(cmd, Sfs.Obj("ec", 0, "id", id));
 		}
 
-		// M-08: a rented gun/wing in use that runs out in a battle room: ITEM_EXP_VALUE_NOTIFY {id, type 1 gun / 2 wing, can_buy}
+		// A rented gun/wing in use that runs out in a battle room: ITEM_EXP_VALUE_NOTIFY {id, type 1 gun / 2 wing, can_buy}
 		// to its player, who falls back to the first group's first gun / no wing (the client's OnResetDefaultEquiment).
 		void SkinTick()
 		{
