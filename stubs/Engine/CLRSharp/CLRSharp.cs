@@ -109,7 +109,7 @@ namespace CLRSharp
 				var args = new Type[types == null ? 0 : types.Count];
 				for (int i = 0; i < args.Length; i++) args[i] = types[i].TypeForSystem;
 				const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-				MethodBase m = funcname == ".ctor" ? (MethodBase)TypeForSystem.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, args, null)
+				MethodBase m = funcname == ".ctor" ? TypeForSystem.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, args, null)
 					: TypeForSystem.GetMethod(funcname, all, null, args, null);
 				if (m == null && env.logger != null) env.logger.Log_Error("CLRSharp: no method " + FullName + "." + funcname + "(" + string.Join<Type>(", ", args) + ")");
 				return m == null ? null : new SystemMethod(this, m);

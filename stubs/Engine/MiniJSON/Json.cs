@@ -32,7 +32,7 @@ namespace MiniJSON
 					return l;
 				case JTokenType.Integer:
 					var v = ((JValue)t).Value;
-					return v is long ? v : (object)(double)t;
+					return v is long ? v : (double)t;
 				case JTokenType.Float: return (double)t;
 				case JTokenType.Boolean: return (bool)t;
 				case JTokenType.String: return (string)t;

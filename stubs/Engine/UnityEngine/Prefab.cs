@@ -207,7 +207,7 @@ namespace UnityEngine
             if (t == typeof(Vector2) || t == typeof(Vector3))
             {
                 var v = Array.ConvertAll(s.Split(','), x => float.Parse(x, inv));
-                return t == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
+                return t == typeof(Vector2) ? new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
             }
             if (t == typeof(Color)) return ColorUtility.TryParseHtmlString(s, out var col) ? col : throw new FormatException("bad color " + s);
             if (s.StartsWith("@")) return Resources.Load(s.Substring(1), t) ?? throw new FormatException("no resource " + s);
