@@ -25,7 +25,7 @@ public class NetworkTests
 				"ids", new List<object> { 1, 2 }, "gun", new Dictionary<string, object> { { "id", 3 } });
 			Assert.True(Loop.RunUntil(() => reply != null, 10));
 
-			Assert.Equal((int)SFSDataType.LONG, (int)received.GetData("gold").Type);
+			Assert.Equal(SFSDataType.LONG, (SFSDataType)received.GetData("gold").Type);
 			Assert.Equal(1234567890123L, reply["gold"]);
 			Assert.Equal("Cá", reply["nick"]);
 			Assert.Equal(1.5, reply["rate"]);
