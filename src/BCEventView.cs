@@ -307,10 +307,10 @@ public class BCEventView : BaseView
         // Show "Gem View"
         BCViewHelper.Api.PopupNotify.Show("GemView", delegate (GameObject go)
         {
-            gemiapview thanhchuyen = go.GetComponent<gemiapview>();
-            if (thanhchuyen != null)
+            gemiapview gemView = go.GetComponent<gemiapview>();
+            if (gemView != null)
             {
-                thanhchuyen.Init(go, (int)EnumChargeUnit.Diamond, null); // show tab buygemt
+                gemView.Init(go, (int)EnumChargeUnit.Diamond, null); // show tab buygemt
             }
         });
     }

@@ -69,8 +69,8 @@ namespace Studio.BC
 			cellView.SetData(ListItem[dataIndex]);
 			
 			cellView.OnClickAction = OnClickItem;
-			BCNotifyData dlytnew = BCNotifyController.Api.GetNotifyData((EnumNotifyType)ListItem[dataIndex].NotifyType);
-			if (dlytnew != null)
+			BCNotifyData notifyData = BCNotifyController.Api.GetNotifyData((EnumNotifyType)ListItem[dataIndex].NotifyType);
+			if (notifyData != null)
 			{
 				
 				cellView.EnableNotify(true);

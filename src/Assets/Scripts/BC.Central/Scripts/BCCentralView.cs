@@ -198,9 +198,9 @@ namespace Studio.BC
 
             object typeObj = methodctor.Invoke(context, null, null);
 
-            MethodParamList list2 = MethodParamList.Make(new ICLRType[] { env.GetType(typeof(GameObject)), env.GetType(typeof(string)) });
-            IMethod method032 = wantType.GetMethod("Init", list2);
-            method032.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
+            MethodParamList initParams = MethodParamList.Make(new ICLRType[] { env.GetType(typeof(GameObject)), env.GetType(typeof(string)) });
+            IMethod initMethod = wantType.GetMethod("Init", initParams);
+            initMethod.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
 
             BCViewHelper.Api.HideLoading();
         }
@@ -244,8 +244,8 @@ namespace Studio.BC
 
 
             MethodParamList listParam = MethodParamList.Make(new ICLRType[] { env.GetType(typeof(GameObject)), env.GetType(typeof(string)) });
-            IMethod method032 = wantType.GetMethod("YourInitMethod", listParam);
-            method032.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
+            IMethod initMethod = wantType.GetMethod("YourInitMethod", listParam);
+            initMethod.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
         }
 
         #region ButtonFeatureClick
