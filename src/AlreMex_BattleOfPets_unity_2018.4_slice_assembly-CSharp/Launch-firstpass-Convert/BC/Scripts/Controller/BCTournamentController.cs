@@ -88,80 +88,86 @@ namespace Studio.BC
             switch (cmd)
             {
                 case "CHALLENGE_REGISTER":
-                    var code2 = Utils.Get<int>(data, "ec");
-                    if (code2 > 0)
                     {
-                        var messageCode = Utils.Get<string>(data, "es");
-                        BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(messageCode));
-                    }
-                    else
-                    {
-                        BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_MESSAGE_REGISTER_CHALLENGE_SUCCESS"));
-                        if (!IsJoined)
+                        var errorCode = Utils.Get<int>(data, "ec");
+                        if (errorCode > 0)
                         {
-                            IsRegistered = true;
-                            if (TournamentViewController != null)
+                            var messageCode = Utils.Get<string>(data, "es");
+                            BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(messageCode));
+                        }
+                        else
+                        {
+                            BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_MESSAGE_REGISTER_CHALLENGE_SUCCESS"));
+                            if (!IsJoined)
                             {
-                                TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.Registed);
+                                IsRegistered = true;
+                                if (TournamentViewController != null)
+                                {
+                                    TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.Registed);
+                                }
                             }
                         }
                     }
                     break;
                 case "CHALLENGE_QUIT_WAITING":
-                    var code21 = Utils.Get<int>(data, "ec");
-                    if (code21 > 0)
                     {
-                        var messageCode = Utils.Get<string>(data, "es");
-                        BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(messageCode));
-                    }
-                    else
-                    {
-                        BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_GUI_TOURNAMENT_CANCEL_REGISTER"));
-                        IsRegistered = false;
-                        if (TournamentViewController != null)
+                        var errorCode = Utils.Get<int>(data, "ec");
+                        if (errorCode > 0)
                         {
-                            TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.None);
-                            TournamentViewController.SetPlayerCountText(0, TotalPlayer);
+                            var messageCode = Utils.Get<string>(data, "es");
+                            BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(messageCode));
+                        }
+                        else
+                        {
+                            BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_GUI_TOURNAMENT_CANCEL_REGISTER"));
+                            IsRegistered = false;
+                            if (TournamentViewController != null)
+                            {
+                                TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.None);
+                                TournamentViewController.SetPlayerCountText(0, TotalPlayer);
+                            }
                         }
                     }
                     break;
                 case "CHALLENGE_EVENT_INFO":
-                    var code22 = Utils.Get<int>(data, "ec");
-                    if (code22 > 0)
                     {
-                        var messageCode = Utils.Get<string>(data, "es");
-                        BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(messageCode));
-                    }
-                    else
-                    {
-                        if (!data.ContainsKey("type") && !data.ContainsKey("id"))
+                        var errorCode = Utils.Get<int>(data, "ec");
+                        if (errorCode > 0)
                         {
-                            IsJoined = false;
-                            IsRegistered = false;
-                            BCNotifyController.Api.DoneNotify(EnumNotifyType.Tournament);
-                            if (TournamentViewController != null)
-                            {
-                                TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.None);
-                            }
+                            var messageCode = Utils.Get<string>(data, "es");
+                            BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey(messageCode));
                         }
-                        else if (data.ContainsKey("type") && data.ContainsKey("id"))
+                        else
                         {
-                            var id = Utils.Get<int>(data, "id");
-                            var type = Utils.Get<int>(data, "type");
-
-                            IsJoined = true;
-                            if (TournamentViewController != null)
+                            if (!data.ContainsKey("type") && !data.ContainsKey("id"))
                             {
-                                TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.Joined);
+                                IsJoined = false;
+                                IsRegistered = false;
+                                BCNotifyController.Api.DoneNotify(EnumNotifyType.Tournament);
+                                if (TournamentViewController != null)
+                                {
+                                    TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.None);
+                                }
+                            }
+                            else if (data.ContainsKey("type") && data.ContainsKey("id"))
+                            {
+                                var id = Utils.Get<int>(data, "id");
+                                var type = Utils.Get<int>(data, "type");
+
+                                IsJoined = true;
+                                if (TournamentViewController != null)
+                                {
+                                    TournamentViewController.ChangeJoinButtonState(EnumTournamentJoinType.Joined);
+                                }
+
+                                SetJoinTournament(id, type);
                             }
 
-                            SetJoinTournament(id, type);
+                            BCViewHelper.Api.Popup.Show("TournamentView", (go) =>
+                            {
+                                Api.TournamentViewController = go.GetComponent<TournamentView>();
+                            });
                         }
-
-                        BCViewHelper.Api.Popup.Show("TournamentView", (go) =>
-                        {
-                            Api.TournamentViewController = go.GetComponent<TournamentView>();
-                        });
                     }
                     break;
                 case "GET_USER_INFO":
