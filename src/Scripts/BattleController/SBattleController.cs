@@ -1426,16 +1426,16 @@ namespace Studio.BC
 				//Update Gold
 				if (dataResponse.ContainsKey("TotalGold"))
 				{
-					long gold2 = 0;
-					gold2 = Utils.Get<long>(dataResponse, "TotalGold");
+					long totalGold = 0;
+					totalGold = Utils.Get<long>(dataResponse, "TotalGold");
 					if (isMine)
 					{
-						MySelfInfo.Gold = gold2;
-						BattleView.UserUpdateGoldCatchFish(stationView, gold, gold2);
+						MySelfInfo.Gold = totalGold;
+						BattleView.UserUpdateGoldCatchFish(stationView, gold, totalGold);
 					}
 					else
 					{
-						BattleView.UserUpdateGold(stationView, gold2);
+						BattleView.UserUpdateGold(stationView, totalGold);
 					}
 				}
 
@@ -1702,24 +1702,24 @@ namespace Studio.BC
 							blackHoleFxView.OnUpdateBlackHoldFx = (fxData) =>
 							{
 								List<int> fishList = new List<int>();
-								foreach (BCFish bcFish2 in FishManager.Values)
+								foreach (BCFish otherFish in FishManager.Values)
 								{
-									if (bcFish2 != null)
+									if (otherFish != null)
 									{
 										//out of view
-										if (!CheckOverlapFish(bcFish2.GetRect()))
+										if (!CheckOverlapFish(otherFish.GetRect()))
 										{
 											continue;
 										}
 
-										Vector3 normal2 = bcFish2.transform.position;
-										normal2.z = 0;
-										float distance = (normal2 - fxData.transform.position).magnitude;
+										Vector3 fishPos = otherFish.transform.position;
+										fishPos.z = 0;
+										float distance = (fishPos - fxData.transform.position).magnitude;
 
 										if (distance <= fxData.Data.EffectValue)
 										{
-											fishList.Add(bcFish2.FishId);
-											bcFish2.PlayBulletHit();
+											fishList.Add(otherFish.FishId);
+											otherFish.PlayBulletHit();
 										}
 									}
 								}
@@ -1854,7 +1854,7 @@ namespace Studio.BC
 					}
 				case EnumFishGroupType.Wheel:
 					{
-						var potision = fish.transform.position;
+						var fishPosition = fish.transform.position;
 						InstanceFishFx(stationView, goldReward, fish, FISH_SIZE.NONE, FISH_SIZE.NONE);
 						fish.PlayDie();
 						if(!MySelfInfo.StationId.Equals(stationView))
@@ -1874,7 +1874,7 @@ namespace Studio.BC
 							goFx.name = effectData.EffectName;
 							var wheelFx = goFx.GetComponent<BCSpinFishFxView>();
 							goFx.SetActive(true);
-							Vector3 spinEffectPosition = potision;
+							Vector3 spinEffectPosition = fishPosition;
 							spinEffectPosition.z = 0;
 
 							BCUserInDesk targetDesk = BattleView.UserInDeskList[stationIdTemp];
@@ -2400,8 +2400,8 @@ namespace Studio.BC
 				CatchFishResponse(dataTemp);
 			}
 
-			var statinSkill = Utils.Get<int>(dataResponse, "StationID");
-			var isMineSkill = MySelfInfo.StationId == GetStationView(statinSkill);
+			var skillStationId = Utils.Get<int>(dataResponse, "StationID");
+			var isMineSkill = MySelfInfo.StationId == GetStationView(skillStationId);
 
 			if (dataResponse.ContainsKey("energy") && isMineSkill)
 			{
@@ -2452,11 +2452,11 @@ namespace Studio.BC
 									_medalEffectTime = 0;
 									var goldEffectReward = goldReward;
 									goldReward = 0;
-									BCObjectPool.Api.GetEffectAsync("medal_2", (GameObject medal2) =>
+									BCObjectPool.Api.GetEffectAsync("medal_2", (GameObject medalGo) =>
 									{
-										medal2.transform.SetParent(BattleView.EffectContent, false);
-										medal2.SetActive(true);
-										medal2.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
+										medalGo.transform.SetParent(BattleView.EffectContent, false);
+										medalGo.SetActive(true);
+										medalGo.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
 									});
 								}
 							}
@@ -2470,11 +2470,11 @@ namespace Studio.BC
 									_medalEffectTime = 0;
 									var goldEffectReward = goldReward;
 									goldReward = 0;
-									BCObjectPool.Api.GetEffectAsync("medal_3", (GameObject medal3) =>
+									BCObjectPool.Api.GetEffectAsync("medal_3", (GameObject medalGo) =>
 									{
-										medal3.transform.SetParent(BattleView.EffectContent, false);
-										medal3.SetActive(true);
-										medal3.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
+										medalGo.transform.SetParent(BattleView.EffectContent, false);
+										medalGo.SetActive(true);
+										medalGo.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
 									});
 								}
 							}
