@@ -1588,7 +1588,6 @@ namespace Studio.BC
 				case EnumFishGroupType.King:
 					{
 						// All fish must die together
-						var chilrend = fish.GetChildKingFish();
 						{
 							var fishChildKind = BCCache.Api.DataConfig.FishKingData[fishConfig.FishKind];
 
