@@ -21,18 +21,18 @@ public class BCLightFishFxView : MonoBehaviour {
         var rectTrans = this.GetComponent<RectTransform>();
 
         rectTrans.position = new Vector3(begin.transform.position.x, begin.transform.position.y, 0);
-        Vector2 v2_01 = begin.transform.position;
-        Vector2 v2_02 = end.transform.position;
-        float angle = AngleBetweenVector2(v2_02, v2_01);
+        Vector2 beginPos = begin.transform.position;
+        Vector2 endPos = end.transform.position;
+        float angle = AngleBetween(endPos, beginPos);
         rectTrans.localEulerAngles = new Vector3(0, 0, angle + 90);
         rectTrans.localScale = Vector3.one;
         rectTrans.SetAsLastSibling();
 
 
-        var offets = (v2_02 - v2_01).magnitude;
+        var distance = (endPos - beginPos).magnitude;
 
 
-        var tween = LeanTween.value(0, offets, this.AppearTime)
+        var tween = LeanTween.value(0, distance, this.AppearTime)
                 .setOnUpdate(delegate (float value) { rectTrans.sizeDelta = new Vector2(rectTrans.sizeDelta.x, value); });
         leanTweenId.Add(tween.id);
 
@@ -46,9 +46,9 @@ public class BCLightFishFxView : MonoBehaviour {
         leanTweenId.Add(tween1.id);
     }
 
-    float AngleBetweenVector2(Vector2 vec1, Vector2 vec2) {
-        Vector2 diffVector = vec2 - vec1;
-        float sin = vec2.y < vec1.y ? -1.0f : 1.0f;
+    float AngleBetween(Vector2 from, Vector2 to) {
+        Vector2 diffVector = to - from;
+        float sin = to.y < from.y ? -1.0f : 1.0f;
         return Vector2.Angle(Vector2.right, diffVector) * sin;
     }
 
