@@ -146,21 +146,21 @@ namespace Studio.BC
 
             var onCompleteTemp = onComplete;
             var onErrorTemp = onError;
-            BCWebServiceHelper bcws = gameObject.AddComponent<BCWebServiceHelper>();
-            bcws.StartRequest(WebUrl, serverInputData, (command, dataRespone) =>
+            BCWebServiceHelper helper = gameObject.AddComponent<BCWebServiceHelper>();
+            helper.StartRequest(WebUrl, serverInputData, (command, dataResponse) =>
             {
                 if (onCompleteTemp != null)
-                    onCompleteTemp.Invoke(dataRespone);
+                    onCompleteTemp.Invoke(dataResponse);
                 else
-                    _onComplete.Invoke(command, dataRespone);
+                    _onComplete.Invoke(command, dataResponse);
 
-            }, (command, dataRespone) =>
+            }, (command, dataResponse) =>
             {
                 if (onErrorTemp != null)
-                    onErrorTemp.Invoke(dataRespone);
+                    onErrorTemp.Invoke(dataResponse);
                 else
                 {
-                    _onError.Invoke(command, dataRespone);
+                    _onError.Invoke(command, dataResponse);
                 }
             });
         }

@@ -444,10 +444,10 @@ namespace Studio.BC
 			}
 			
 			Action<GameObject> onCompleteActionTemp = onCompleteAction;
-			StartCoroutine(BCResource.Api.LoadEmotions (emoticonName, delegate(GameObject emoticionPrefab) {
-				SaveEmotion(emoticionPrefab);
+			StartCoroutine(BCResource.Api.LoadEmotions (emoticonName, delegate(GameObject emotionPrefab) {
+				SaveEmotion(emotionPrefab);
 				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(emoticionPrefab);
+					onCompleteActionTemp(emotionPrefab);
 			}));
 		}
 		

@@ -9,9 +9,9 @@ public class FishKingData
         
     }
 
-    public FishKingData(Dictionary<string, object> datat)
+    public FishKingData(Dictionary<string, object> data)
     {
-        Parse(datat);
+        Parse(data);
     }
     #endregion
 

@@ -22,7 +22,7 @@ public class SmartfoxServerClient : MonoBehaviour
     private const string KeyToken = "token";
     private const string KeyServerId = "serverId";
     private const string KeyGM = "gm";
-    private const string KeyPassworkd = "pass";
+    private const string KeyPassword = "pass";
 
     
 
@@ -210,7 +210,7 @@ public class SmartfoxServerClient : MonoBehaviour
         if (_isGM)
         {
             sfsObject.PutBool(KeyGM, _isGM);
-            sfsObject.PutUtfString(KeyPassworkd, _password);
+            sfsObject.PutUtfString(KeyPassword, _password);
         }
         else
         {
@@ -492,11 +492,11 @@ public class SmartfoxServerClient : MonoBehaviour
     {
         var result = (SFSObject)evt.Params["params"];
         var cmd = (string)evt.Params["cmd"];
-        var isSucess = !result.ContainsKey("errorMessage");
+        var isSuccess = !result.ContainsKey("errorMessage");
         //register don't need login
         if (cmd == "$SignUp.Submit")
         {
-            if (isSucess)
+            if (isSuccess)
             {
                 DebugX.Log("Register complete successfully ... will disconnect now");
             }
@@ -505,7 +505,7 @@ public class SmartfoxServerClient : MonoBehaviour
         }
         else
         {
-            if (isSucess)
+            if (isSuccess)
             {
                 _dataResponseQueue.Enqueue(new ResponseData(cmd, result));
             }

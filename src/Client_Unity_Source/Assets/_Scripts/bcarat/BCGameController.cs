@@ -202,8 +202,8 @@ namespace Studio.BC
 
         void OnServerResponse(string cmd, Dictionary<string, object> data, System.Action<Dictionary<string, object>> onCallComplete)
         {
-            int errCde = Utils.Get<int>(data, "ec");
-            if (errCde != 0)
+            int responseCode = Utils.Get<int>(data, "ec");
+            if (responseCode != 0)
             {
                 OnServerError(cmd, data);
             }

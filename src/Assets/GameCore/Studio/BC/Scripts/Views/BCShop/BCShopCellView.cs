@@ -79,9 +79,9 @@ namespace Studio.BC
                 if (scr != null)
                 {
                     scr.SetData(Data, LanguageManager.api.GetKey("ID_GUI_BUY_ITEM_UPPER"));
-                    scr.OnClickOKAction = (quantiy) =>
+                    scr.OnClickOKAction = (quantity) =>
                     {
-                        OnClickBuyAction?.Invoke(Data, quantiy);
+                        OnClickBuyAction?.Invoke(Data, quantity);
                     };
                 }
             }, true);
