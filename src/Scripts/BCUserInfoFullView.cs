@@ -60,23 +60,23 @@ namespace Studio.BC
             });
         }
 
-        void PrepairForNotify(EnumFeature feature)
+        void PrepareForNotify(EnumFeature feature)
         {
-            Action OnFailSetDataQuest = () =>
+            Action onQuestLoadFailed = () =>
             {
                 BCViewHelper.Api.ShowLoading();
-                BCGameService.Api.GetLifeQuest((reponse) =>
+                BCGameService.Api.GetLifeQuest((response) =>
                 {
-                    Quest.SetData(reponse);
+                    Quest.SetData(response);
                     BCViewHelper.Api.HideLoading();
                 });
             };
-            Action OnFailSetDataAcheive = () =>
+            Action onAchievementLoadFailed = () =>
             {
                 BCViewHelper.Api.ShowLoading();
-                BCGameService.Api.GetListAchievement((reponse) =>
+                BCGameService.Api.GetListAchievement((response) =>
                 {
-                    Achievement.SetData(reponse);
+                    Achievement.SetData(response);
                     BCViewHelper.Api.HideLoading();
                 });
             };
@@ -84,21 +84,21 @@ namespace Studio.BC
             {
                 if (feature == EnumFeature.UserInfoAchievement && !Quest.IsFirstLoadData)
                 {
-                    OnFailSetDataQuest();
+                    onQuestLoadFailed();
                 }
                 else if (feature == EnumFeature.UserInfoQuest && !Achievement.IsFirstLoadData)
                 {
-                    OnFailSetDataAcheive();
+                    onAchievementLoadFailed();
                 }
                 else
                 {
                     if (!Quest.IsFirstLoadData)
                     {
-                        OnFailSetDataQuest();
+                        onQuestLoadFailed();
                     }
                     if (!Achievement.IsFirstLoadData)
                     {
-                        OnFailSetDataAcheive();
+                        onAchievementLoadFailed();
                     }
                 }
             }
