@@ -35,12 +35,12 @@ public class ChallengeActiveData
 
         var list = Studio.Utils.Get<List<object>>(data, "items");
         var ids = Studio.Utils.Get<List<object>>(data, "ids");
-        List<int> registeds = new List<int>();
+        List<int> registeredIds = new List<int>();
         if (ids != null)
         {
             foreach (var it in ids)
             {
-                registeds.Add(Studio.Utils.ToInt(it));
+                registeredIds.Add(Studio.Utils.ToInt(it));
             }
         }
         if (list != null)
@@ -54,7 +54,7 @@ public class ChallengeActiveData
                 if (evt != null)
                 {
                     evt.Update(dataEvt);
-                    evt.IsRegisted = registeds.Contains(evt.Id);
+                    evt.IsRegisted = registeredIds.Contains(evt.Id);
                     Battles.Add(evt);
                 }
             }

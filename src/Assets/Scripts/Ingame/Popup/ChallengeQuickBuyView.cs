@@ -73,7 +73,7 @@ namespace Studio.BC
 			{
 				string playText = string.Empty;
 				string quickBuyCost = string.Empty;
-				string gOldReceive = string.Empty;
+				string goldReceive = string.Empty;
 
                 CurrencyGo.SetActive(true);
                 PurchaseButton.gameObject.SetActive(true);
@@ -85,19 +85,19 @@ namespace Studio.BC
 				{
 					playText = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_BUY_AMMO_LEFT", new string[] { timeBuyCount.ToString() }, null);
 					quickBuyCost = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_COST", new string[] { data.Cost.ToString() }, null);
-					gOldReceive = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_AMMO_RECEIVE", new string[] { data.BulletReceive.ToString() }, null);
+					goldReceive = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_AMMO_RECEIVE", new string[] { data.BulletReceive.ToString() }, null);
 				}
 				else
 				{
 					playText = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_BUY_GOLD_LEFT", new string[] { timeBuyCount.ToString() }, null);
 					quickBuyCost = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_COST", new string[] { data.Cost.ToString() }, null);
-					gOldReceive = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_GOLD_RECEIVE", new string[] { data.GoldBattleReceive.ToString() }, null);
+					goldReceive = LanguageManager.api.GetKey("ID_GUI_CHALLENGE_QUICK_BUY_GOLD_RECEIVE", new string[] { data.GoldBattleReceive.ToString() }, null);
 				}
 
 				BuyMoreText.text = playText;
 				CostText.text = quickBuyCost;
                 CostCurrency.SetSprite("h_icon_" + data.CostCurrency, false);
-                GoldReceiveText.text = gOldReceive;
+                GoldReceiveText.text = goldReceive;
 			}
 			else
 			{
