@@ -538,7 +538,7 @@ namespace Studio.BC
         {
             if (stationId < UserInDeskList.Count)
             {
-                return UserInDeskList[stationId].Gun.GetGunPostion();
+                return UserInDeskList[stationId].Gun.GetGunPosition();
             }
             return Vector3.zero;
         }
@@ -585,9 +585,9 @@ namespace Studio.BC
 
         private void UpdateBattleBoardSize()
         {
-            float widthScreenOrgin = 1.6f;
+            float designAspectRatio = 1.6f;
             float currentWidthScreen = (float) Screen.width / (float) Screen.height;
-            bool isTopOrDown = currentWidthScreen >= widthScreenOrgin;
+            bool isTopOrDown = currentWidthScreen >= designAspectRatio;
             Vector2 mainSize = BCViewHelper.Api.GetMainSize();
             float mainWidth = mainSize.x;
             float scale = 0;

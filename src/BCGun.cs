@@ -136,7 +136,7 @@ namespace Studio.BC
             return _effectTran.position;
         }
 
-        public Vector3 GetGunPostion()
+        public Vector3 GetGunPosition()
         {
             return transform.position;
         }

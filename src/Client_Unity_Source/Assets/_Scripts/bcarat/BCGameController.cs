@@ -139,7 +139,7 @@ namespace Studio.BC
             this.InitPushNotification();
             FirebaseDynamicLinks.Api.Init();
             BCSound.Api.SetKey("banca68");
-            BCViewHelper.LoadScenAddtive("BC2D");
+            BCViewHelper.LoadSceneAdditive("BC2D");
         }
 
         public void AddServerResponseListener(ISServerResponse component)

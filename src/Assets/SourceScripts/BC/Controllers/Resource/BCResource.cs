@@ -709,7 +709,7 @@ namespace Studio.BC
         /// <summary>
         /// 加载2DImage
         /// </summary>
-        private IEnumerator LoadAsset2d_2(EnumDynamicImageType type, string resName, System.Action<Sprite> onCompleteAction)
+        private IEnumerator LoadAsset2dRoutine(EnumDynamicImageType type, string resName, System.Action<Sprite> onCompleteAction)
         {
             string path = "Asset2d/";
             switch (type)
@@ -844,7 +844,7 @@ namespace Studio.BC
 
         public void LoadAsset2d(EnumDynamicImageType type, string resName, System.Action<Sprite> onCompleteAction)
         {
-            StartCoroutine(LoadAsset2d_2(type, resName, onCompleteAction));
+            StartCoroutine(LoadAsset2dRoutine(type, resName, onCompleteAction));
         }
 
         public IEnumerator LoadMGPrefab(string resFullName, string resName, System.Action<GameObject> onCompleteAction)

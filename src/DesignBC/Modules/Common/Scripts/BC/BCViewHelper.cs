@@ -340,7 +340,7 @@ namespace Studio.BC
 			SceneManager.LoadScene(sceneName);
 		}
 
-		public static void LoadScenAddtive(string sceneName)
+		public static void LoadSceneAdditive(string sceneName)
 		{
 			SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
 		}
