@@ -854,7 +854,7 @@ namespace WELRALIX.DynamicScroller
             return ActiveCells.Find(x => x.DataIndex == dataIndex);
         }
 
-        public void JumpToDataIndex2(int dataIndex, float jumpDuration, LeanTweenType type, System.Action onCompleteAction = null)
+        public void JumpToDataIndexEased(int dataIndex, float jumpDuration, LeanTweenType type, System.Action onCompleteAction = null)
         {
             if (this.Delegate == null)
             {
