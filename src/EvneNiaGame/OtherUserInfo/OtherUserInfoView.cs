@@ -114,7 +114,7 @@ namespace Studio.BC
 			{
 				BCGameService.Api.SendOtherUserGift(delegate (Dictionary<string, object> dataResponse) {
 
-					UpdatebasicInfo(dataResponse);
+					UpdateBasicInfo(dataResponse);
 					long charmAdd = Utils.Get<long>(dataResponse, "charm_add");
 					BCObjectPool.Api.GetEffectAsync("UpdateCharmScore", delegate (GameObject effect) {
 
@@ -185,7 +185,7 @@ namespace Studio.BC
 			UpdateFriendStatus(friendStatus);
 		}
 
-		public void UpdatebasicInfo(Dictionary<string, object> data)
+		public void UpdateBasicInfo(Dictionary<string, object> data)
 		{
 			if (data.ContainsKey("nick"))
 			{

@@ -108,7 +108,7 @@ namespace Studio.BC
                 case EnumFeature.None:
                     break;
                 case EnumFeature.Inventory:
-                    OnInventoryButtoncClick();
+                    OnInventoryButtonClick();
                     break;
                 case EnumFeature.Quest:
                     OnQuestButtonClick();
@@ -148,7 +148,7 @@ namespace Studio.BC
                     OnBanCaButtonClick();
                     break;
                 case EnumFeature.ThachDau:
-                    OnThachDauButtonClick();
+                    OnChallengeMenuButtonClick();
                     break;
                 case EnumFeature.MiniGame:
                     OnMiniGameButtonClick();
@@ -272,7 +272,7 @@ namespace Studio.BC
 				}
 			}, false);
         }
-        private void OnThachDauButtonClick()
+        private void OnChallengeMenuButtonClick()
         {
             BCSound.Api.PlaySound("button3");
             BCViewHelper.Api.Popup.Show("NonBattleView", go =>
@@ -342,7 +342,7 @@ namespace Studio.BC
             BCSound.Api.PlaySound("button3");
             BCGameController.Api.ShowEvents();
         }
-        private void OnInventoryButtoncClick()
+        private void OnInventoryButtonClick()
         {
             BCViewHelper.Api.Popup.Show("InventoryView", null, true, null, true, true, false);
         }
