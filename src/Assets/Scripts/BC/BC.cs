@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Studio.BC
 {
-    public class EquimentProperty
+    public class EquipmentProperty
     {
         public const string GUN_SPEED = "gun_speed";
     }
@@ -403,9 +403,9 @@ namespace Studio.BC
         public float GetSpeedShotIncrease()
         {
             float result = 0;
-            if (Properties != null && Properties.ContainsKey(EquimentProperty.GUN_SPEED))
+            if (Properties != null && Properties.ContainsKey(EquipmentProperty.GUN_SPEED))
             {
-                result = Utils.Get<float>(Properties, EquimentProperty.GUN_SPEED);
+                result = Utils.Get<float>(Properties, EquipmentProperty.GUN_SPEED);
             }
             return result;
         }
@@ -466,9 +466,9 @@ namespace Studio.BC
         public float GetSpeedShotIncrease()
         {
             float result = 0;
-            if (Properties != null && Properties.ContainsKey(EquimentProperty.GUN_SPEED))
+            if (Properties != null && Properties.ContainsKey(EquipmentProperty.GUN_SPEED))
             {
-                result = Utils.Get<float>(Properties, EquimentProperty.GUN_SPEED);
+                result = Utils.Get<float>(Properties, EquipmentProperty.GUN_SPEED);
             }
             return result;
         }

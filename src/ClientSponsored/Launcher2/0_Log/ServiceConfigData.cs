@@ -18,7 +18,7 @@ public class ServiceConfigData
     public string LanguageDefault;
     public string FontDefault;
     public bool IsMaintainServer;
-    public string TitileMaintain;
+    public string TitleMaintain;
     public string MessageMaintain;
     public string MessageBoxTitle;
     public string CloseText;
@@ -72,7 +72,7 @@ public class ServiceConfigData
         var dicServerMaintain = Utils.Get<System.Collections.Generic.Dictionary<string, object>>(dicData, "maintain_server");
 
         IsMaintainServer = Utils.Get<bool>(dicServerMaintain, "is_maintain");
-        TitileMaintain = Utils.Get<string>(dicServerMaintain, "title");
+        TitleMaintain = Utils.Get<string>(dicServerMaintain, "title");
         MessageMaintain = Utils.Get<string>(dicServerMaintain, "message");
 
         MaxThread = dicData.ContainsKey("max_thread") ? Utils.Get<int>(dicData, "max_thread") : 1;

@@ -384,7 +384,7 @@ namespace Studio.BC
                 return false;
             }
 
-            string title = BCConfig.Api.ServiceConfigData.TitileMaintain;
+            string title = BCConfig.Api.ServiceConfigData.TitleMaintain;
             string content = BCConfig.Api.ServiceConfigData.MessageMaintain;
             string close = BCConfig.Api.ServiceConfigData.CloseText;
 
