@@ -142,7 +142,7 @@ class PurchaseItemView
     private Text txtDiscountPercent;
     private Text txtCostDiscount;
     private Text txtCost;
-    private Text TxtQuanlity;
+    private Text TxtQuantity;
     private Button btnPurchase;
     public System.Action<PurchaseItemView> OnClickPurchaseAction;
 
@@ -164,7 +164,7 @@ class PurchaseItemView
         txtCostDiscount = go.transform.Find("txtCostDiscount").GetComponent<Text>();
         btnPurchase = go.transform.Find("btnPurchase").GetComponent<Button>();
         txtCost = btnPurchase.transform.Find("txtCost").GetComponent<Text>();
-        TxtQuanlity = go.transform.Find("txtQuanlity").GetComponent<Text>();
+        TxtQuantity = go.transform.Find("txtQuanlity").GetComponent<Text>();
     }
 
     private void OnClickPurchase()
@@ -189,7 +189,7 @@ class PurchaseItemView
 
         BCUtils.AddClickListener(btnPurchase, GetType().Name, OnClickPurchase);
 
-        TxtQuanlity.text = "x" + Studio.Utils.ToMoneyFormat(data.Item.Quantity);
+        TxtQuantity.text = "x" + Studio.Utils.ToMoneyFormat(data.Item.Quantity);
 
 
         txtCostDiscount.gameObject.SetActive(Data.IsDiscount);
