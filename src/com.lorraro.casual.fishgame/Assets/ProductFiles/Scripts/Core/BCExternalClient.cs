@@ -308,7 +308,7 @@ public class BCFacebook : MonoBehaviour
         Texture2D texture = null;
         if (System.IO.File.Exists(filePath))
         {
-            byte[] fileData = BundleUtils.DecyptFile(System.IO.File.ReadAllBytes(filePath));
+            byte[] fileData = BundleUtils.DecryptFile(System.IO.File.ReadAllBytes(filePath));
             texture = new Texture2D(2, 2);
             texture.LoadImage(fileData); //..this will auto-resize the texture dimensions.
         }

@@ -20,7 +20,7 @@ namespace Studio
             return Xor(data);
         }
 
-        public static byte[] DecyptFile(byte[] data)
+        public static byte[] DecryptFile(byte[] data)
         {
             return Xor(data);
         }
