@@ -22,7 +22,7 @@ namespace WELRALIX.DynamicScroller
         Top = 0
     }
 
-    public enum DynamicScrollerCellAlightment
+    public enum DynamicScrollerCellAlignment
     {
         Normal,
         Center
@@ -60,7 +60,7 @@ namespace WELRALIX.DynamicScroller
         [HideInInspector]
         public bool IsUseCustomMiniCellSize;
         [HideInInspector]
-        public DynamicScrollerCellAlightment MiniCellAligtment = DynamicScrollerCellAlightment.Center;
+        public DynamicScrollerCellAlignment MiniCellAligtment = DynamicScrollerCellAlignment.Center;
         [HideInInspector]
         public float CustomMiniCellSize;
 
@@ -463,7 +463,7 @@ namespace WELRALIX.DynamicScroller
                     miniCellSpacing.x = 0;
                     miniCellSpacing.y = Spacing;
 
-                    if (MiniCellAligtment == DynamicScrollerCellAlightment.Center)
+                    if (MiniCellAligtment == DynamicScrollerCellAlignment.Center)
                     {
                         miniCellSpacing.y = (rect.rect.height - (CellPerLine * miniCellBaseSize)) / (CellPerLine - 1);
                     }
@@ -487,7 +487,7 @@ namespace WELRALIX.DynamicScroller
 
                     miniCellSpacing.x = Spacing;
 
-                    if (MiniCellAligtment == DynamicScrollerCellAlightment.Center)
+                    if (MiniCellAligtment == DynamicScrollerCellAlignment.Center)
                     {
                         miniCellSpacing.x = (rect.rect.width - (CellPerLine * miniCellBaseSize)) / (CellPerLine - 1);
                     }

@@ -1,6 +1,6 @@
 namespace WELRALIX.DynamicScroller
 {
-    public enum DynamicScrollerCellAlightment
+    public enum DynamicScrollerCellAlignment
     {
         Normal=1,
         Center=2
