@@ -175,9 +175,9 @@ namespace Studio.BC
 
         public void InitBattle()
         {
-            this.ShowTopScene((GAME_STATE)BCConfig.Api.GameBattleData.TopScreenId);
-            this.ShowLeftScene((GAME_STATE)BCConfig.Api.GameBattleData.LeftScreenId);
-            this.ShowRightScene((GAME_STATE)BCConfig.Api.GameBattleData.RightScreenId);
+            this.ShowTopScene(BCConfig.Api.GameBattleData.TopScreenId);
+            this.ShowLeftScene(BCConfig.Api.GameBattleData.LeftScreenId);
+            this.ShowRightScene(BCConfig.Api.GameBattleData.RightScreenId);
 
             if (BCConfig.Api.IsReview)
             {
@@ -586,7 +586,7 @@ namespace Studio.BC
         private void UpdateBattleBoardSize()
         {
             float designAspectRatio = 1.6f;
-            float currentWidthScreen = (float) Screen.width / (float) Screen.height;
+            float currentWidthScreen = (float) Screen.width / Screen.height;
             bool isTopOrDown = currentWidthScreen >= designAspectRatio;
             Vector2 mainSize = BCViewHelper.Api.GetMainSize();
             float mainWidth = mainSize.x;
@@ -916,7 +916,7 @@ namespace Studio.BC
         public void UpdateJackpotPrice(long price)
         {
             targetJackpotGold = price;
-            goldOffset = (Int64)(Mathf.Abs((float)(targetJackpotGold - currentJackpotGold)) * 0.05f);
+            goldOffset = (Int64)(Mathf.Abs(targetJackpotGold - currentJackpotGold) * 0.05f);
             if (targetJackpotGold > currentJackpotGold)
                 targetJackpotGoldIsHigher = true;
             else

@@ -48,7 +48,7 @@ namespace Studio.BC
 
         public void ChangeGunInBattle(int stationId, BulletMultipleInfo bulletMultiple, GunSkinInfo gunInfo)
         {
-            if ((object)CurrentBulletMultiple == (object)bulletMultiple && (object)CurrentGunSkinInfo == (object)gunInfo)
+            if (CurrentBulletMultiple == bulletMultiple && CurrentGunSkinInfo == gunInfo)
             {
                 return;
             }

@@ -1306,7 +1306,7 @@ namespace Studio.BC
 		public void SpawnParadeFishTesting(int fishKind, int pathKind)
 		{
 			int fishNum = BCConfig.Api.M_FishPathData.GetFishPathFromKind(pathKind + "").FishNum;
-			DebugX.Log((object)fishNum);
+			DebugX.Log(fishNum);
 			List<object> list = new List<object>();
 			for (int i = 1; i < fishNum; i++)
 			{

@@ -9,7 +9,7 @@ namespace Studio.BC
 		// Use this for initialization
 		void Awake () {
 			float designAspectRatio = 1.5f;
-			float screenAspectRatio = (float)Screen.width / (float)Screen.height;
+			float screenAspectRatio = (float)Screen.width / Screen.height;
 			
 			bool shouldSet = screenAspectRatio >= designAspectRatio;
 			

@@ -64,7 +64,7 @@ public class BCUserAchievementCellView : DynamicScrollerCellView {
         }
 
         //slider process
-        float process = ((float)data.Current) / ((float)data.Quantity);
+        float process = ((float)data.Current) / data.Quantity;
         progressExp.value = process;
         txtProgress.text = data.Current + "/" + data.Quantity;
 

@@ -182,7 +182,7 @@ namespace Studio.BC
                 prefabLoader = goResult;
             });
 
-            GameObject go = Instantiate(prefabLoader) as GameObject;
+            GameObject go = Instantiate(prefabLoader);
 
             if (go != null)
             {
@@ -228,7 +228,7 @@ namespace Studio.BC
                 prefabLoader = goResult;
             });
 
-            GameObject go = Instantiate(prefabLoader) as GameObject;
+            GameObject go = Instantiate(prefabLoader);
             if (go != null)
             {
                 go.name = prefabLoader.name;

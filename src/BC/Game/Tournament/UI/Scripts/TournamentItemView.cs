@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityObject = UnityEngine.Object;
 using WELRALIX;
 using UnityEngine.EventSystems;
 using WELRALIX.DynamicScroller;
@@ -30,7 +29,7 @@ namespace Studio.BC
 		private void OnEnable() {
 			if(Fx_Selected.transform.childCount == 0) {
 				BCObjectPool.Api.GetEffectAsync("fx_selected", (go) => {
-					((UnityObject)go).name = "fx_selected";
+					go.name = "fx_selected";
 					go.SetActive(true);
 					go.transform.SetParent(Fx_Selected.transform);
 

@@ -58,7 +58,7 @@ namespace Studio.BC
                 }
             }
             
-            float ProcessPercent = ((float)currentquantity/(float) questquantity);
+            float ProcessPercent = ((float)currentquantity/questquantity);
             QuestProcesses[(questID - 1)].transform.Find("BossProcessBar").GetComponent<Image>().fillAmount = ProcessPercent;
 
             QuestTargetIcon.GetComponent<BCDynamicImage>().Type = EnumDynamicImageType.Fish;
@@ -88,7 +88,7 @@ namespace Studio.BC
             else
             {
                 QuestProcessText.text = "<color=yellow>" + currentQuantity + "/" + questQuantity + "</color>";
-                float ProcessPercent = ((float)currentQuantity / (float)questQuantity);
+                float ProcessPercent = ((float)currentQuantity / questQuantity);
                 QuestProcesses[(questID - 1)].transform.Find("BossProcessBar").GetComponent<Image>().fillAmount = ProcessPercent;
             }
             
