@@ -1979,7 +1979,6 @@ namespace Studio.BC
 		void BossRewardResponse(Dictionary<string, object> dataResponse)
 		{
 			long gold = Utils.Get<long>(dataResponse, "GoldReward");
-			int userId = Utils.Get<int>(dataResponse, "UserID");
 			int fishKind = Utils.Get<int>(dataResponse, "BossID");
 			int stationId = Utils.Get<int>(dataResponse, "StationID");
 			int stationView = GetStationView(stationId);
@@ -2006,7 +2005,6 @@ namespace Studio.BC
 		void JackPotResponse(Dictionary<string, object> dataResponse)
 		{
 			long gold = Utils.Get<long>(dataResponse, "GoldReward");
-			int userId = Utils.Get<int>(dataResponse, "UserID");
 			int fishKind = Utils.Get<int>(dataResponse, "BossID");
 			int stationId = Utils.Get<int>(dataResponse, "StationID");
 			int stationView = GetStationView(stationId);
@@ -2623,7 +2621,6 @@ namespace Studio.BC
 		public void ShowChatBox(Dictionary<string, object> dic)
 		{
 			var chatID = Utils.Get<int>(dic, "id");
-			var userID = Utils.Get<int>(dic, "UserID");
 			var stationID = Utils.Get<int>(dic, "StationID");
 			var stationView = GetStationView(stationID);
 			BattleView.UserInDeskList[stationView].ShowChatMessage(chatID);

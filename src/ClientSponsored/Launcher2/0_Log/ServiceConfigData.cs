@@ -780,7 +780,6 @@ namespace Studio.BC
         {
             int id = Utils.Get<int>(data, "id");
             EQUIPMENT_TYPE type = (EQUIPMENT_TYPE)Utils.Get<int>(data, "type");
-            int exp_value = Utils.Get<int>(data, "exp_value");
             int total_exp_value = Utils.Get<int>(data, "total_exp_value");
             switch (type)
             {

@@ -187,7 +187,6 @@ public class BCRegisterView : MonoBehaviour
                 FEmail.SetStatus(false);
                 FCaptcha.SetStatus(false);
             }
-            string message2 = Utils.Get<string>(data, "message");
         }
         else
         {

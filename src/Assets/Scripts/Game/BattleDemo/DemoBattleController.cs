@@ -238,10 +238,6 @@ namespace Studio.BC
         {
             int stationId = _mySelfInfo.StationId;
             int gold = UnityEngine.Random.Range(50, 2500);
-            long currentGold = _mySelfInfo.Gold;
-            int level = _mySelfInfo.Level;
-            long exp = _mySelfInfo.Exp;
-            bool isExp = fishId > 0 ? true : false;
             if (fishId > 0 && _fishManager.ContainsKey(fishId) && _fishManager[fishId] != null)
             {
                 var bcFish = _fishManager[fishId];

@@ -114,7 +114,7 @@ public class BCNonStaticHelper : MonoBehaviour
     /// <param name="onCompleteAction">On complete action.</param>
     public void RegisterDelayCall(float delay, Action onCompleteAction = null)
     {
-        LTDescr lt = LeanTween.delayedCall(gameObject, delay, onCompleteAction);
+        LeanTween.delayedCall(gameObject, delay, onCompleteAction);
     }
 
     /// <summary>
@@ -125,7 +125,7 @@ public class BCNonStaticHelper : MonoBehaviour
     /// <param name="onCompleteAction">On complete action.</param>
     public void RegisterDelayCall(GameObject go, float delay, Action onCompleteAction = null)
     {
-        LTDescr lt = LeanTween.delayedCall(go, delay, onCompleteAction);
+        LeanTween.delayedCall(go, delay, onCompleteAction);
     }
 
     /// <summary>
