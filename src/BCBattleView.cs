@@ -590,7 +590,7 @@ namespace Studio.BC
             bool isTopOrDown = currentWidthScreen >= designAspectRatio;
             Vector2 mainSize = BCViewHelper.Api.GetMainSize();
             float mainWidth = mainSize.x;
-            float scale = 0;
+            float scale;
             if (!BCConfig.Api.DemoGameState() && BCConfig.Api.isFixScreenSize)
             {
                 scale = mainWidth/ 1280f;

@@ -1426,8 +1426,7 @@ namespace Studio.BC
 				//Update Gold
 				if (dataResponse.ContainsKey("TotalGold"))
 				{
-					long totalGold = 0;
-					totalGold = Utils.Get<long>(dataResponse, "TotalGold");
+					long totalGold = Utils.Get<long>(dataResponse, "TotalGold");
 					if (isMine)
 					{
 						MySelfInfo.Gold = totalGold;

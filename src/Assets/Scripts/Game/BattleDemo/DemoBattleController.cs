@@ -333,7 +333,7 @@ namespace Studio.BC
         public void SpawnFishDemo()
         {
             var posZ = UnityEngine.Random.Range(BCConfig.Api.M_SkinDemoData.MinZ, BCConfig.Api.M_SkinDemoData.MaxZ);
-            int posX = 0;
+            int posX;
             var rand = UnityEngine.Random.value;
             if (rand < 0.5)
             {

@@ -45,7 +45,7 @@ namespace Studio.BC
            
             if (BCModel.Api.Player.InfoBase.VIPLevel < data.RequireVIP)
 			{
-				string playText = string.Empty;
+				string playText;
 
                 PurchaseButton.gameObject.SetActive(false);
                 CurrencyGo.SetActive(false);
@@ -71,9 +71,9 @@ namespace Studio.BC
 
 			if (timeBuyCount > 0)
 			{
-				string playText = string.Empty;
-				string quickBuyCost = string.Empty;
-				string goldReceive = string.Empty;
+				string playText;
+				string quickBuyCost;
+				string goldReceive;
 
                 CurrencyGo.SetActive(true);
                 PurchaseButton.gameObject.SetActive(true);
