@@ -1067,11 +1067,6 @@ namespace Studio.BC
 			angle.y = (pathDirection == -1) ? 180 : 0;
 			angle.x = (hasFlipView) ? 180 : 0;
 
-			Vector3 scaleTemp = scale;
-			Vector3 posTemp = pos;
-			ParadeFishRealTimeInfo spawnParadeRealTimeInfoTemp = spawnParadeRealTimeInfo;
-			FishPathChild pathChildTemp = pathChild;
-			bool hasFlipViewTemp = hasFlipView;
 			BCObjectPool.Api.GetPathAsync(pathKind, pathGo =>
 			{
 				if (BattleView.FishContent == null)
@@ -1081,13 +1076,13 @@ namespace Studio.BC
 				}
 
 				pathGo.transform.SetParent(BattleView.FishContent, false);
-				pathGo.transform.localScale = scaleTemp;
+				pathGo.transform.localScale = scale;
 
-				pathGo.transform.localPosition = posTemp;
+				pathGo.transform.localPosition = pos;
 				pathGo.transform.localRotation = Quaternion.Euler(angle);
 				pathGo.SetActive(true);
-				pathGo.GetComponent<BCFishPath>().InitParadeFish(pathKind, spawnParadeRealTimeInfoTemp,
-					pathChildTemp, hasFlipViewTemp, BattleView.IsFlipFish);
+				pathGo.GetComponent<BCFishPath>().InitParadeFish(pathKind, spawnParadeRealTimeInfo,
+					pathChild, hasFlipView, BattleView.IsFlipFish);
 			});
 		}
 
@@ -1132,12 +1127,6 @@ namespace Studio.BC
 			Vector3 angle = Vector3.zero;
 			angle.x = (hasFlipView) ? 180 : 0;
 
-			Vector3 scaleTemp = scale;
-			Vector3 posTemp = pos;
-			string pathKindTemp = pathKind;
-			BossFishInfo bossFishInfoTemp = bossFishInfo;
-			FishPathChild pathChildTemp = pathChild;
-			bool hasFlipViewTemp = hasFlipView;
 			BCObjectPool.Api.GetPathAsync(pathKind, pathGo =>
 			{
 				if (BattleView.FishContent == null)
@@ -1147,14 +1136,14 @@ namespace Studio.BC
 				}
 
 				pathGo.transform.SetParent(BattleView.FishContent, false);
-				pathGo.transform.localScale = scaleTemp;
+				pathGo.transform.localScale = scale;
 
-				pathGo.transform.localPosition = posTemp;
+				pathGo.transform.localPosition = pos;
 				pathGo.transform.localRotation = Quaternion.Euler(angle);
 				pathGo.SetActive(true);
 
-				pathGo.GetComponent<BCFishPath>().InitBossFish(pathKindTemp,
-					bossFishInfoTemp, pathChildTemp, hasFlipViewTemp, BattleView.IsFlipFish);
+				pathGo.GetComponent<BCFishPath>().InitBossFish(pathKind,
+					bossFishInfo, pathChild, hasFlipView, BattleView.IsFlipFish);
 
 			});
 		}
@@ -1178,20 +1167,16 @@ namespace Studio.BC
 				fishInfo.FishId = fishDemoId;
 			}
 
-			FishInfo fishInfoTemp = fishInfo;
-			FishPathChild pathChildTemp = pathChild;
-			Vector3 scaleTemp = scale;
-			bool hasFlipViewTemp = hasFlipView;
 			BCObjectPool.Api.GetPathAsync(pathKind + "", pathGo =>
 			{
 				pathGo.transform.SetParent(BattleView.FishContent, false);
-				pathGo.transform.localScale = scaleTemp;
+				pathGo.transform.localScale = scale;
 
-				pathGo.transform.localPosition = fishInfoTemp.Pos;
+				pathGo.transform.localPosition = fishInfo.Pos;
 				pathGo.transform.localRotation = Quaternion.Euler(angle);
 				pathGo.SetActive(true);
-				pathGo.GetComponent<BCFishPath>().InitFish(pathKind + "", fishInfoTemp, pathChildTemp,
-					hasFlipViewTemp, BattleView.IsFlipFish, pathDirection);
+				pathGo.GetComponent<BCFishPath>().InitFish(pathKind + "", fishInfo, pathChild,
+					hasFlipView, BattleView.IsFlipFish, pathDirection);
 			});
 		}
 
@@ -1657,20 +1642,18 @@ namespace Studio.BC
 
 						SpecialFishEffectData effectData = BCCache.Api.DataConfig.SpecialFishFx[fishConfig.EffectId];
 						var effectName = effectData.EffectName;
-						var fishTemp = fish;
-						var stationIdTemp = stationView;
 						var goldRewardTemp = goldReward;
 						BCObjectPool.Api.GetEffectAsync(effectName, bulletHitHxGo =>
 						{
 							bulletHitHxGo.name = effectName;
 							bulletHitHxGo.transform.SetParent(BattleView.NetContent, false);
-							bulletHitHxGo.transform.position = new Vector3(fishTemp.transform.position.x, fishTemp.transform.position.y, 0);
+							bulletHitHxGo.transform.position = new Vector3(fish.transform.position.x, fish.transform.position.y, 0);
 							bulletHitHxGo.transform.localScale = Vector3.one;
 							bulletHitHxGo.transform.SetAsLastSibling();
 							bulletHitHxGo.SetActive(true);
 							StartCoroutine(BCObjectPool.Api.DelayPushEffect(BCConfig.Api.M_BulletHitFxTime, bulletHitHxGo.name, bulletHitHxGo));
-							InstanceFishFx(stationIdTemp, goldRewardTemp, fishTemp, FISH_SIZE.NONE, FISH_SIZE.NONE);
-							fishTemp.Destroy();
+							InstanceFishFx(stationView, goldRewardTemp, fish, FISH_SIZE.NONE, FISH_SIZE.NONE);
+							fish.Destroy();
 						});
 
 						break;
@@ -1680,10 +1663,7 @@ namespace Studio.BC
 						FishWikiData blackholeFishInfo = fishConfig;
 						SpecialFishEffectData effectData = BCCache.Api.DataConfig.SpecialFishFx[fishConfig.EffectId];
 						var effectName = effectData.EffectName;
-						var fishTemp = fish;
 
-						int fishIdTemp = fishId;
-						var stationIdTemp = stationView;
 						var goldRewardTemp = goldReward;
 						BCObjectPool.Api.GetEffectAsync(effectName, go =>
 						{
@@ -1692,7 +1672,7 @@ namespace Studio.BC
 							go.SetActive(true);
 							var blackHoleFxView = go.GetComponent<BCBlackHoleFishFxView>();
 							blackHoleFxView.transform.SetParent(BattleView.NetContent, false);
-							blackHoleFxView.transform.position = new Vector3(fishTemp.transform.position.x, fishTemp.transform.position.y, 0);
+							blackHoleFxView.transform.position = new Vector3(fish.transform.position.x, fish.transform.position.y, 0);
 							blackHoleFxView.transform.localScale = Vector3.one;
 							blackHoleFxView.gameObject.SetActive(true);
 							blackHoleFxView.Init(effectData);
@@ -1725,7 +1705,7 @@ namespace Studio.BC
 								{
 									if (BCConfig.Api.GameBattleData.SendCatchSpecialFish != null)
 									{
-										BCConfig.Api.GameBattleData.SendCatchSpecialFish(fishIdTemp, fishConfig.EffectId, fishList, gunID);
+										BCConfig.Api.GameBattleData.SendCatchSpecialFish(fishId, fishConfig.EffectId, fishList, gunID);
 									}
 									else
 									{
@@ -1736,8 +1716,8 @@ namespace Studio.BC
 							blackHoleFxView.OnCompleteFx = (fxData) =>
 							{
 							};
-							InstanceFishFx(stationIdTemp, goldRewardTemp, fishTemp, FISH_SIZE.NONE, FISH_SIZE.NONE);
-							fishTemp.PlayDie();
+							InstanceFishFx(stationView, goldRewardTemp, fish, FISH_SIZE.NONE, FISH_SIZE.NONE);
+							fish.PlayDie();
 						});
 						break;
 					}
@@ -1791,8 +1771,6 @@ namespace Studio.BC
 									nextFish.PlayBulletHit();
 								}
 								var effectName = effectData.EffectName;
-								var curFishTemp = curFish;
-								var nextFishTemp = nextFish;
 
 								BCObjectPool.Api.GetEffectAsync(effectName, (go) =>
 								{
@@ -1800,9 +1778,9 @@ namespace Studio.BC
 									var chainFishFxView = go.GetComponent<BCLightFishFxView>();
 									chainFishFxView.transform.SetParent(BattleView.NetContent, false);
 									go.SetActive(true);
-									if (curFishTemp != null && nextFishTemp != null)
+									if (curFish != null && nextFish != null)
 									{
-										chainFishFxView.Init(curFishTemp.gameObject, nextFishTemp.gameObject);
+										chainFishFxView.Init(curFish.gameObject, nextFish.gameObject);
 									}
 									else
 									{
@@ -1864,8 +1842,6 @@ namespace Studio.BC
 						var effectData = BCCache.Api.DataConfig.SpecialFishFx[fishConfig.EffectId];
 						var suitId = effectData.EffectValue;
 						var rewards = BCCache.Api.DataConfig.GetSuiteDropRateRewards(suitId);
-						var stationIdTemp = stationView;
-						var goFxTemp = fish;
 
 						BCObjectPool.Api.GetEffectAsync(effectData.EffectName, goFx =>
 						{
@@ -1875,7 +1851,7 @@ namespace Studio.BC
 							Vector3 spinEffectPosition = fishPosition;
 							spinEffectPosition.z = 0;
 
-							BCUserInDesk targetDesk = BattleView.UserInDeskList[stationIdTemp];
+							BCUserInDesk targetDesk = BattleView.UserInDeskList[stationView];
 
 							wheelFx.transform.SetParent(targetDesk.transform, false);
 							wheelFx.transform.localScale = targetDesk.transform.localScale;
@@ -1891,7 +1867,6 @@ namespace Studio.BC
 								{
 									return;
 								}
-								var wheelFxTemp = wheelFx;
 
 								BCObjectPool.Api.GetEffectAsync("FishItemDelivery", goDelivery =>
 								{
@@ -1901,21 +1876,21 @@ namespace Studio.BC
 										{
 											goDelivery.name = "FishItemDelivery";
 											BCSpecialFishItemDeliveryView deliveryView = goDelivery.GetComponent<BCSpecialFishItemDeliveryView>();
-											deliveryView.transform.SetParent(wheelFxTemp.transform.parent);
+											deliveryView.transform.SetParent(wheelFx.transform.parent);
 
 											goDelivery.SetActive(true);
 
 											deliveryView.AppearTime *= 2;
 
-											deliveryView.transform.position = wheelFxTemp.goFxWin.transform.position;
-											Vector3 parentLocalScale2 = wheelFxTemp.transform.parent.localScale;
-											if(wheelFxTemp.transform.lossyScale.y < 0)
+											deliveryView.transform.position = wheelFx.goFxWin.transform.position;
+											Vector3 parentLocalScale2 = wheelFx.transform.parent.localScale;
+											if(wheelFx.transform.lossyScale.y < 0)
 											{
 												parentLocalScale2.y *= -1;
 											}
 											deliveryView.transform.localScale = parentLocalScale2;
 											// Init appearTime, flyTime, targetPos
-											deliveryView.Init(wheelFxTemp.dropItem, targetDesk.AvatarImage.transform.position );
+											deliveryView.Init(wheelFx.dropItem, targetDesk.AvatarImage.transform.position );
 										}
 									}
 								});
