@@ -355,7 +355,6 @@ namespace Studio.BC {
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_2_cast");
                     var id = stationId;
-                    var bulletIdTemp = gunID;
                     IceSkill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -363,7 +362,7 @@ namespace Studio.BC {
                         }
                         BattleView.UserInDeskList[stationId].PushSkill("Skill_2_target");
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, gunID, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -399,7 +398,6 @@ namespace Studio.BC {
                 if (isMine) {
                     BattleView.UserInDeskList[MyStationID].PushSkill("Skill_3_cast");
                     var id = stationId;
-                    var bulletIdTemp = bulletId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         if (fishIdList.Count >= skillData.MaxCatchFish) { 
                             fishIdList.RemoveRange(skillData.MaxCatchFish, fishIdList.Count - skillData.MaxCatchFish);
@@ -407,7 +405,7 @@ namespace Studio.BC {
 
                         BattleView.UserInDeskList[stationId].PushSkill("Skill_3_target");
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -430,7 +428,6 @@ namespace Studio.BC {
                 var skillFire = skillFireGo.GetComponent<TripleLightningSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[MyStationID].PushSkill("Skill_4_cast");
-                    var bulletIdTemp = bulletId;
                     skillFire.Init(gunPos, desPos, angle, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
 
@@ -439,7 +436,7 @@ namespace Studio.BC {
                         }
 
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -475,7 +472,6 @@ namespace Studio.BC {
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_5_cast");
                     var id = stationId;
-                    var bulletIdTemp = bulletId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -484,7 +480,7 @@ namespace Studio.BC {
                         BattleView.UserInDeskList[stationId].PushSkill("Skill_5_target");
 
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -520,7 +516,6 @@ namespace Studio.BC {
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_6_cast");
                     var id = stationId;
-                    var bulletIdTemp = bulletId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
 
@@ -530,7 +525,7 @@ namespace Studio.BC {
                         BattleView.UserInDeskList[stationId].PushSkill("Skill_6_target");
 
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -555,7 +550,6 @@ namespace Studio.BC {
                 var skillfire = skillFireGo.GetComponent<LaserSkillController>();
                 if(isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_1_cast");
-                    var bulletIdTemp = bulletId;
                     skillfire.Init(gunPos, desPos, angle, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -563,7 +557,7 @@ namespace Studio.BC {
                         }
 
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -617,7 +611,6 @@ namespace Studio.BC {
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_9_cast");
                     var id = stationId;
-                    var bulletIdTemp = bulletId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -626,7 +619,7 @@ namespace Studio.BC {
                         BattleView.UserInDeskList[stationId].PushSkill("Skill_9_target");
 
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -663,7 +656,6 @@ namespace Studio.BC {
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_10_cast");
                     var id = stationId;
-                    var bulletIdTemp = bulletId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -672,7 +664,7 @@ namespace Studio.BC {
                         BattleView.UserInDeskList[stationId].PushSkill("Skill_10_target");
 
                         if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletIdTemp, fishIdList);
+                            BCConfig.Api.GameBattleData.SendSkillCatchFish(skillData.Id, bulletId, fishIdList);
                         }
                         else {
                             BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
@@ -695,15 +687,13 @@ namespace Studio.BC {
 
                 var skill = skillBulletGo.GetComponent<GlobalSkillController>();
                 var skillPos = Vector3.zero;
-                var skillIdTemp = skillId;
-                var bulletIdTemp = bulletId;
                 skill.Init(skillPos, (fishIdList) => {
-                    var skillMaxHit = BCCache.Api.DataConfig.GetSkillBaseOnSkillID(skillIdTemp).MaxCatchFish;
+                    var skillMaxHit = BCCache.Api.DataConfig.GetSkillBaseOnSkillID(skillId).MaxCatchFish;
                     if (fishIdList.Count >= skillMaxHit) {
                         fishIdList.RemoveRange(skillMaxHit, fishIdList.Count - skillMaxHit);
                     }
                     if (BCConfig.Api.GameBattleData.SendSkillCatchFish != null) {
-                        BCConfig.Api.GameBattleData.SendSkillCatchFish(skillIdTemp, bulletIdTemp, fishIdList);
+                        BCConfig.Api.GameBattleData.SendSkillCatchFish(skillId, bulletId, fishIdList);
                     }
                     else {
                         BCViewHelper.Api.ShowMessageBox(LanguageManager.api.GetKey("ID_SERVICE_GET_INFO_ERROR"));
