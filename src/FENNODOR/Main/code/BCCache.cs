@@ -145,11 +145,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadFishPath (fishPathName, delegate(GameObject fishPathPrefab) {
 				SaveCache(fishPathPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(fishPathPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(fishPathPrefab);
 			}));
 		}
 
@@ -190,11 +189,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadSkill (skillName, delegate(GameObject skillPrefab) {
 				SaveSkill(skillPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(skillPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(skillPrefab);
 			}));
 		}
 
@@ -233,11 +231,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadWings (wingName, delegate(GameObject wingPrefab) {
 				SaveWing(wingPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(wingPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(wingPrefab);
 			}));
 		}
 
@@ -276,11 +273,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadFrame (frameName, delegate(GameObject framePrefab) {
 				SaveFrame(framePrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(framePrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(framePrefab);
 			}));
 		}
 
@@ -319,11 +315,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadBulletNet (netName, delegate(GameObject netPrefab) {
 				SaveNet(netPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(netPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(netPrefab);
 			}));
 		}
 
@@ -361,11 +356,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadBullets (bulletName, delegate(GameObject bulletPrefab) {
 				SaveBullet(bulletPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(bulletPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(bulletPrefab);
 			}));
 		}
 		
@@ -401,11 +395,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadGuns (gunName, delegate(GameObject gunPrefab) {
 				SaveGun(gunPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(gunPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(gunPrefab);
 			}));
 		}
 		
@@ -443,11 +436,10 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadEmotions (emoticonName, delegate(GameObject emotionPrefab) {
 				SaveEmotion(emotionPrefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(emotionPrefab);
+				if(onCompleteAction != null)
+					onCompleteAction(emotionPrefab);
 			}));
 		}
 		
@@ -479,13 +471,12 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			
 			StartCoroutine(BCResource.Api.LoadEffect (effectName, delegate(GameObject prefab) {
 				
 				SaveEffect(prefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(prefab);
+				if(onCompleteAction != null)
+					onCompleteAction(prefab);
 			}));
 		}
 
@@ -518,12 +509,11 @@ namespace Studio.BC
 				return;
 			}
 			
-			Action<GameObject> onCompleteActionTemp = onCompleteAction;
 			StartCoroutine(BCResource.Api.LoadButton (buttonName, delegate(GameObject prefab) {
 				
 				SaveButton(prefab);
-				if(onCompleteActionTemp != null)
-					onCompleteActionTemp(prefab);
+				if(onCompleteAction != null)
+					onCompleteAction(prefab);
 			}));
 		}
 
