@@ -266,13 +266,12 @@ namespace Studio.BC
             }
             else
             {
-                Action<GameObject> onCompleteActionTemp = onCompleteAction;
                 BCCache.Api.GetFishPrefabAsync(fishName, (GameObject prefab) =>
                 {
                     GameObject goInstance = Instantiate<GameObject>(prefab);
                     goInstance.name = prefab.name;
                     goInstance.SetActive(false);
-                    onCompleteActionTemp(goInstance);
+                    onCompleteAction(goInstance);
                 });
             }
         }
@@ -363,7 +362,6 @@ namespace Studio.BC
             }
             else
             {
-                Action<GameObject> onCompleteActionTemp = onCompleteAction;
                 BCCache.Api.GetPrefabFishPathAsync(pathName, (GameObject prefab) =>
                 {
                     if (prefab != null)
@@ -371,7 +369,7 @@ namespace Studio.BC
                         GameObject goPath = Instantiate(prefab);
                         goPath.name = prefab.name;
                         goPath.SetActive(false);
-                        onCompleteActionTemp(goPath);
+                        onCompleteAction(goPath);
                     }
                     else DebugX.Log(pathName);
                 });
@@ -447,13 +445,12 @@ namespace Studio.BC
             }
             else
             {
-                Action<GameObject> onCompleteActionTemp = onCompleteAction;
                 BCCache.Api.GetEffectPrefabAsync(effectName, (GameObject prefab) =>
                 {
                     prefab.SetActive(false);
                     GameObject goInstance = Instantiate<GameObject>(prefab);
                     goInstance.name = prefab.name;
-                    onCompleteActionTemp(goInstance);
+                    onCompleteAction(goInstance);
                 });
             }
         }
@@ -471,13 +468,12 @@ namespace Studio.BC
             }
             else
             {
-                Action<int, GameObject> onCompleteActionTemp = onCompleteAction;
                 BCCache.Api.GetEffectPrefabAsync(effectName, (GameObject prefab) =>
                 {
                     prefab.SetActive(false);
                     GameObject goInstance = Instantiate<GameObject>(prefab);
                     goInstance.name = prefab.name;
-                    onCompleteActionTemp(input, goInstance);
+                    onCompleteAction(input, goInstance);
                 });
             }
         }
@@ -557,13 +553,12 @@ namespace Studio.BC
             }
             else
             {
-                Action<GameObject> onCompleteActionTemp = onCompleteAction;
                 BCCache.Api.GetSkillPrefabAsync(skillName, (GameObject prefab) =>
                 {
                     prefab.SetActive(false);
                     GameObject goInstance = Instantiate<GameObject>(prefab);
                     goInstance.name = prefab.name;
-                    onCompleteActionTemp(goInstance);
+                    onCompleteAction(goInstance);
                 });
             }
         }
