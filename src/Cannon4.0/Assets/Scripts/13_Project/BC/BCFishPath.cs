@@ -301,15 +301,12 @@ namespace Studio.BC {
 
         private void DrawFish(FishInfo fishInfo, Transform parent, float speed, bool hasFlip, bool isScaleDistance = false, bool isTopFlipView = false, int pathDirection = 1) {
             var assetpath = BCCache.Api.DataConfig.FishWiki[fishInfo.FishKind].Asset3D;
-            var fishInfoTemp = fishInfo;
-            var parentTemp = parent;
-            var speedTemp = speed;
             BCObjectPool.Api.GetFishAsync(assetpath, delegate (GameObject fishGo) {
-                fishGo.name = fishInfoTemp.FishId + "";
-                fishGo.transform.SetParent(parentTemp, false);
+                fishGo.name = fishInfo.FishId + "";
+                fishGo.transform.SetParent(parent, false);
                 fishGo.transform.localPosition = Vector3.zero;
                 fishGo.transform.localEulerAngles = Vector3.zero;
-                var scale = BCCache.Api.DataConfig.GetFishScale(fishInfoTemp.FishKind, true);
+                var scale = BCCache.Api.DataConfig.GetFishScale(fishInfo.FishKind, true);
                 fishGo.transform.localScale = new Vector3(scale, scale, scale);
                 DebugX.Log("pathDirection " + pathDirection);
                 fishGo.transform.localRotation = Quaternion.Euler(hasFlip ? 180 : 0, 0, 0);
@@ -320,7 +317,7 @@ namespace Studio.BC {
                 }
 
                 bcNFish.SetPathFish(this);
-                bcNFish.Init(fishInfoTemp, speedTemp, isScaleDistance);
+                bcNFish.Init(fishInfo, speed, isScaleDistance);
                 this._fishList.Add(bcNFish);
                 if (BCConfig.Api.AllBattleGameState() && BCBattleController.Api != null) {
                     BCBattleController.Api.AddFish(bcNFish);
@@ -329,20 +326,17 @@ namespace Studio.BC {
                     DemoBattleController.Api.AddFish(bcNFish);
                 }
 
-                DrawSpecialFish(fishGo, fishInfoTemp);
+                DrawSpecialFish(fishGo, fishInfo);
             });
         }
 
         private void DrawBossFish(BossFishInfo bossFishInfo, Transform parent, float speed, bool isSpecial, bool hasFlip, bool isTopFlipView = false) {
             var assetpath = BCCache.Api.DataConfig.FishWiki[bossFishInfo.FishKind].Asset3D + "_gold";
-            var bossFishInfoTemp = bossFishInfo;
-            var speedTemp = speed;
-            var isSpecialTemp = isSpecial;
             BCObjectPool.Api.GetFishAsync(assetpath, delegate (GameObject fishGo) {
-                fishGo.name = bossFishInfoTemp.FishId + "";
+                fishGo.name = bossFishInfo.FishId + "";
                 fishGo.transform.SetParent(parent, false);
                 fishGo.transform.localPosition = Vector3.zero;
-                var scale = BCCache.Api.DataConfig.GetFishScale(bossFishInfoTemp.FishKind, true);
+                var scale = BCCache.Api.DataConfig.GetFishScale(bossFishInfo.FishKind, true);
                 fishGo.transform.localScale = new Vector3(scale, scale, scale);
                 fishGo.transform.localRotation = Quaternion.Euler(hasFlip ? 180 : 0, 0, 0);
                 fishGo.SetActive(true);
@@ -352,7 +346,7 @@ namespace Studio.BC {
                 }
 
                 bcbFish.SetPathFish(this);
-                bcbFish.Init(bossFishInfoTemp, speedTemp, isSpecialTemp);
+                bcbFish.Init(bossFishInfo, speed, isSpecial);
                 bcbFish.PlaySwim();
                 this._fishList.Add(bcbFish);
                 if (BCBattleController.Api != null) {
