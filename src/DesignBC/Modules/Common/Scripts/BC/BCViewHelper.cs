@@ -138,12 +138,11 @@ namespace Studio.BC
 				}
 
 				BattleCanvasGo.SetActive(true);
-				Action<GameObject> onShowCompletedTemp = onShowCompleted;
 				Battle.Show("Battle", (go) =>
 				{
-					if (onShowCompletedTemp != null)
+					if (onShowCompleted != null)
 					{
-						onShowCompletedTemp(go);
+						onShowCompleted(go);
 					}
 					var bcBattleController = go.GetComponent<BCBattleController>();
 					bcBattleController.OnInitCompleted = () =>
@@ -221,9 +220,6 @@ namespace Studio.BC
 
 		public void ShowEquipmentUnlockSuccess(int id, EQUIPMENT_TYPE type, int expValue = 0, bool canUse = false)
 		{
-			var idTemp = id;
-			var typeTemp = type;
-			var expValueTemp = expValue;
 			string prefab = "";
 			switch (type)
 			{
@@ -242,7 +238,7 @@ namespace Studio.BC
 				effect.transform.localEulerAngles = Vector3.zero;
 				effect.transform.localScale = Vector3.one;
 				BCEquipmentUnlockSuccess equipUnlock = effect.GetComponent<BCEquipmentUnlockSuccess>();
-				equipUnlock.Init(idTemp, typeTemp, expValueTemp, canUse);
+				equipUnlock.Init(id, type, expValue, canUse);
 			});
 		}
 
