@@ -373,21 +373,17 @@ namespace Studio.BC
                 fishInfo.FishId = fishDemoID;
             }
 
-            var scaleTemp = scale;
-            var fishInfoTemp = fishInfo;
-            var pathChildTemp = fishPathKind;
-            var pathKindTemp = pathKind;
             BCObjectPool.Api.GetPathAsync(fishInfo.PathKind + "", (pathGo) =>
             {
                 // append in to container
                 pathGo.transform.SetParent(BattleView.FishContent, false);
-                pathGo.transform.localScale = scaleTemp;
+                pathGo.transform.localScale = scale;
                 pathGo.transform.localPosition = fishInfo.Pos;
                 pathGo.transform.localEulerAngles = Vector3.zero;
                 pathGo.SetActive(true);
 
                 var bcFishPath = pathGo.GetComponent<BCFishPath>();
-                bcFishPath.InitFish(pathKindTemp, fishInfoTemp, pathChildTemp, false, false, pathDirection);
+                bcFishPath.InitFish(pathKind, fishInfo, fishPathKind, false, false, pathDirection);
             });
         }
 
