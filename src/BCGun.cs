@@ -96,19 +96,17 @@ namespace Studio.BC
 
         private void ChangeBulletInBattle(int stationId, string bulletId)
         {
-            var stationIdTemp = stationId;
             BCCache.Api.GetBulletPrefabAsync("bul_" + bulletId, (prefab) =>
             {
-                BCObjectPool.Api.ChangeBulletPrefab(stationIdTemp, prefab);
+                BCObjectPool.Api.ChangeBulletPrefab(stationId, prefab);
             });
         }
 
         private void ChangeNetInBattle(int stationId, string netId)
         {
-            var stationIdTemp = stationId;
             BCCache.Api.GetNetPrefabAsync("web_" + netId, (prefab) =>
             {
-                BCObjectPool.Api.ChangeNetPrefab(stationIdTemp, prefab);
+                BCObjectPool.Api.ChangeNetPrefab(stationId, prefab);
             });
         }
 

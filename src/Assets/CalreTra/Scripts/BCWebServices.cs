@@ -144,20 +144,18 @@ namespace Studio.BC
             GameObject gameObject = new GameObject("_BCWebServiceHelper");
             DontDestroyOnLoad(gameObject);
 
-            var onCompleteTemp = onComplete;
-            var onErrorTemp = onError;
             BCWebServiceHelper helper = gameObject.AddComponent<BCWebServiceHelper>();
             helper.StartRequest(WebUrl, serverInputData, (command, dataResponse) =>
             {
-                if (onCompleteTemp != null)
-                    onCompleteTemp.Invoke(dataResponse);
+                if (onComplete != null)
+                    onComplete.Invoke(dataResponse);
                 else
                     _onComplete.Invoke(command, dataResponse);
 
             }, (command, dataResponse) =>
             {
-                if (onErrorTemp != null)
-                    onErrorTemp.Invoke(dataResponse);
+                if (onError != null)
+                    onError.Invoke(dataResponse);
                 else
                 {
                     _onError.Invoke(command, dataResponse);
