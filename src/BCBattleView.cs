@@ -593,7 +593,7 @@ namespace Studio.BC
             float scale;
             if (!BCConfig.Api.DemoGameState() && BCConfig.Api.isFixScreenSize)
             {
-                scale = mainWidth/ 1280f;
+                scale = mainWidth/ ScreenSize.MaxWidth;
                 if (scale > 1)
                 {
                     if (isTopOrDown)
@@ -653,7 +653,7 @@ namespace Studio.BC
             }
             else
             {
-                scale = isTopOrDown ? 1 : mainWidth/1280f;
+                scale = isTopOrDown ? 1 : mainWidth/ScreenSize.MaxWidth;
                 BattleBoard.localScale = new Vector3(scale, scale, 1);
             }
 

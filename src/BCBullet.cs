@@ -58,17 +58,17 @@ namespace Studio.BC
 
                 position += _direction.Value * (Speed * Time.deltaTime);
 
-                if (position.x > 640 || position.x < -640)
+                if (position.x > ScreenSize.MiddleWidth || position.x < -ScreenSize.MiddleWidth)
                 {
                     if (CurrentBounce <= 0)
                     {
                         Destroy();
                         return;
                     }
-                    position.x = Mathf.Abs(position.x) / position.x * 1280f / 2;
+                    position.x = Mathf.Abs(position.x) / position.x * ScreenSize.MaxWidth / 2;
                     if (position.y > 400 || position.y < -400)
                     {
-                        position.y = Mathf.Abs(position.y) / position.y * 800f / 2;
+                        position.y = Mathf.Abs(position.y) / position.y * ScreenSize.MaxHeight / 2;
                     }
                     var oldAngle = transform.eulerAngles.z;
 
@@ -87,10 +87,10 @@ namespace Studio.BC
                         Destroy();
                         return;
                     }
-                    position.y = Mathf.Abs(position.y) / position.y * 800f / 2;
-                    if (position.x > 640 || position.x < -640)
+                    position.y = Mathf.Abs(position.y) / position.y * ScreenSize.MaxHeight / 2;
+                    if (position.x > ScreenSize.MiddleWidth || position.x < -ScreenSize.MiddleWidth)
                     {
-                        position.x = Mathf.Abs(position.x) / position.x * 1280f / 2;
+                        position.x = Mathf.Abs(position.x) / position.x * ScreenSize.MaxWidth / 2;
                     }
 
                     var oldAngle = transform.eulerAngles.z;

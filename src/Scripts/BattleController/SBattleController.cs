@@ -1060,7 +1060,7 @@ namespace Studio.BC
 			FishPathChild pathChild = BCConfig.Api.M_FishPathData.GetFishPathFromKind(pathKind);
 			Vector3 pos = BCConfig.Api.M_FishPathData.GetPathStartPos(pathKind);
 			int pathDirection = (pos.x < 0) ? (pathChild.IsLeft ? -1 : 1) : (pathChild.IsLeft ? 1 : -1);
-			pos.y = (hasFlipView) ? 800 - pos.y : pos.y;
+			pos.y = (hasFlipView) ? ScreenSize.MaxHeight - pos.y : pos.y;
 
 			Vector3 scale = BCConfig.Api.M_FishPathData.GetPathScale(pathKind);
 			Vector3 angle = Vector3.zero;
@@ -1122,7 +1122,7 @@ namespace Studio.BC
 			Vector3 pos = BCConfig.Api.M_FishPathData.GetPathStartPos(pathKind);
 			Vector3 scale = BCConfig.Api.M_FishPathData.GetPathScale(pathKind);
 
-			pos.y = (hasFlipView) ? 800 - pos.y : pos.y;
+			pos.y = (hasFlipView) ? ScreenSize.MaxHeight - pos.y : pos.y;
 
 			Vector3 angle = Vector3.zero;
 			angle.x = (hasFlipView) ? 180 : 0;
@@ -1156,8 +1156,8 @@ namespace Studio.BC
 			Vector3 scale = Vector3.one * BCConfig.Api.M_ScalePath;
 
 			float y = fishInfo.Pos.y;
-			fishInfo.Pos.y = (hasFlipView) ? 800 - y : y;
-			int pathDirection = (fishInfo.Pos.x < 640) ? (pathChild.IsLeft ? -1 : 1) : (pathChild.IsLeft ? 1 : -1);
+			fishInfo.Pos.y = (hasFlipView) ? ScreenSize.MaxHeight - y : y;
+			int pathDirection = (fishInfo.Pos.x < ScreenSize.MiddleWidth) ? (pathChild.IsLeft ? -1 : 1) : (pathChild.IsLeft ? 1 : -1);
 			Vector3 angle = Vector3.zero;
 			angle.x = (hasFlipView) ? 180 : 0;
 			angle.y = (pathDirection == -1) ? 180 : 0;

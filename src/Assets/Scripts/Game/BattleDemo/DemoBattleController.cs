@@ -365,7 +365,7 @@ namespace Studio.BC
             string pathKind = fishInfo.PathKind + "";
             FishPathChild fishPathKind = BCConfig.Api.M_FishPathData.GetFishPathFromKind(pathKind);
             Vector3 scale = Vector3.one * BCConfig.Api.M_ScalePath;
-            var pathDirection = fishInfo.Pos.x < 640 ? (fishPathKind.IsLeft ? -1 : 1) : (fishPathKind.IsLeft ? 1 : -1);
+            var pathDirection = fishInfo.Pos.x < ScreenSize.MiddleWidth ? (fishPathKind.IsLeft ? -1 : 1) : (fishPathKind.IsLeft ? 1 : -1);
 
 
             if (fishDemoID > 0 && fishInfo.FishId == 0)
