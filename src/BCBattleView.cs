@@ -175,9 +175,9 @@ namespace Studio.BC
 
         public void InitBattle()
         {
-            this.ShowTopScene((GAME_STATE)BCConfig.Api.GameBattleData.TopScreenId);
-            this.ShowLeftScene((GAME_STATE)BCConfig.Api.GameBattleData.LeftScreenId);
-            this.ShowRightScene((GAME_STATE)BCConfig.Api.GameBattleData.RightScreenId);
+            this.ShowTopScene(BCConfig.Api.GameBattleData.TopScreenId);
+            this.ShowLeftScene(BCConfig.Api.GameBattleData.LeftScreenId);
+            this.ShowRightScene(BCConfig.Api.GameBattleData.RightScreenId);
 
             if (BCConfig.Api.IsReview)
             {
@@ -538,7 +538,7 @@ namespace Studio.BC
         {
             if (stationId < UserInDeskList.Count)
             {
-                return UserInDeskList[stationId].Gun.GetGunPostion();
+                return UserInDeskList[stationId].Gun.GetGunPosition();
             }
             return Vector3.zero;
         }
@@ -585,15 +585,15 @@ namespace Studio.BC
 
         private void UpdateBattleBoardSize()
         {
-            float widthScreenOrgin = 1.6f;
-            float currentWidthScreen = (float) Screen.width / (float) Screen.height;
-            bool isTopOrDown = currentWidthScreen >= widthScreenOrgin;
+            float designAspectRatio = 1.6f;
+            float currentWidthScreen = (float) Screen.width / Screen.height;
+            bool isTopOrDown = currentWidthScreen >= designAspectRatio;
             Vector2 mainSize = BCViewHelper.Api.GetMainSize();
             float mainWidth = mainSize.x;
-            float scale = 0;
+            float scale;
             if (!BCConfig.Api.DemoGameState() && BCConfig.Api.isFixScreenSize)
             {
-                scale = mainWidth/ 1280f;
+                scale = mainWidth/ ScreenSize.MaxWidth;
                 if (scale > 1)
                 {
                     if (isTopOrDown)
@@ -653,7 +653,7 @@ namespace Studio.BC
             }
             else
             {
-                scale = isTopOrDown ? 1 : mainWidth/1280f;
+                scale = isTopOrDown ? 1 : mainWidth/ScreenSize.MaxWidth;
                 BattleBoard.localScale = new Vector3(scale, scale, 1);
             }
 
@@ -916,7 +916,7 @@ namespace Studio.BC
         public void UpdateJackpotPrice(long price)
         {
             targetJackpotGold = price;
-            goldOffset = (Int64)(Mathf.Abs((float)(targetJackpotGold - currentJackpotGold)) * 0.05f);
+            goldOffset = (Int64)(Mathf.Abs(targetJackpotGold - currentJackpotGold) * 0.05f);
             if (targetJackpotGold > currentJackpotGold)
                 targetJackpotGoldIsHigher = true;
             else

@@ -48,7 +48,7 @@ namespace Studio.BC
 
         public void ChangeGunInBattle(int stationId, BulletMultipleInfo bulletMultiple, GunSkinInfo gunInfo)
         {
-            if ((object)CurrentBulletMultiple == (object)bulletMultiple && (object)CurrentGunSkinInfo == (object)gunInfo)
+            if (CurrentBulletMultiple == bulletMultiple && CurrentGunSkinInfo == gunInfo)
             {
                 return;
             }
@@ -96,19 +96,17 @@ namespace Studio.BC
 
         private void ChangeBulletInBattle(int stationId, string bulletId)
         {
-            var stationIdTemp = stationId;
             BCCache.Api.GetBulletPrefabAsync("bul_" + bulletId, (prefab) =>
             {
-                BCObjectPool.Api.ChangeBulletPrefab(stationIdTemp, prefab);
+                BCObjectPool.Api.ChangeBulletPrefab(stationId, prefab);
             });
         }
 
         private void ChangeNetInBattle(int stationId, string netId)
         {
-            var stationIdTemp = stationId;
             BCCache.Api.GetNetPrefabAsync("web_" + netId, (prefab) =>
             {
-                BCObjectPool.Api.ChangeNetPrefab(stationIdTemp, prefab);
+                BCObjectPool.Api.ChangeNetPrefab(stationId, prefab);
             });
         }
 
@@ -136,7 +134,7 @@ namespace Studio.BC
             return _effectTran.position;
         }
 
-        public Vector3 GetGunPostion()
+        public Vector3 GetGunPosition()
         {
             return transform.position;
         }

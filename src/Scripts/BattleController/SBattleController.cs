@@ -1060,18 +1060,13 @@ namespace Studio.BC
 			FishPathChild pathChild = BCConfig.Api.M_FishPathData.GetFishPathFromKind(pathKind);
 			Vector3 pos = BCConfig.Api.M_FishPathData.GetPathStartPos(pathKind);
 			int pathDirection = (pos.x < 0) ? (pathChild.IsLeft ? -1 : 1) : (pathChild.IsLeft ? 1 : -1);
-			pos.y = (hasFlipView) ? 800 - pos.y : pos.y;
+			pos.y = (hasFlipView) ? ScreenSize.MaxHeight - pos.y : pos.y;
 
 			Vector3 scale = BCConfig.Api.M_FishPathData.GetPathScale(pathKind);
 			Vector3 angle = Vector3.zero;
 			angle.y = (pathDirection == -1) ? 180 : 0;
 			angle.x = (hasFlipView) ? 180 : 0;
 
-			Vector3 scaleTemp = scale;
-			Vector3 posTemp = pos;
-			ParadeFishRealTimeInfo spawnParadeRealTimeInfoTemp = spawnParadeRealTimeInfo;
-			FishPathChild pathChildTemp = pathChild;
-			bool hasFlipViewTemp = hasFlipView;
 			BCObjectPool.Api.GetPathAsync(pathKind, pathGo =>
 			{
 				if (BattleView.FishContent == null)
@@ -1081,13 +1076,13 @@ namespace Studio.BC
 				}
 
 				pathGo.transform.SetParent(BattleView.FishContent, false);
-				pathGo.transform.localScale = scaleTemp;
+				pathGo.transform.localScale = scale;
 
-				pathGo.transform.localPosition = posTemp;
+				pathGo.transform.localPosition = pos;
 				pathGo.transform.localRotation = Quaternion.Euler(angle);
 				pathGo.SetActive(true);
-				pathGo.GetComponent<BCFishPath>().InitParadeFish(pathKind, spawnParadeRealTimeInfoTemp,
-					pathChildTemp, hasFlipViewTemp, BattleView.IsFlipFish);
+				pathGo.GetComponent<BCFishPath>().InitParadeFish(pathKind, spawnParadeRealTimeInfo,
+					pathChild, hasFlipView, BattleView.IsFlipFish);
 			});
 		}
 
@@ -1127,17 +1122,11 @@ namespace Studio.BC
 			Vector3 pos = BCConfig.Api.M_FishPathData.GetPathStartPos(pathKind);
 			Vector3 scale = BCConfig.Api.M_FishPathData.GetPathScale(pathKind);
 
-			pos.y = (hasFlipView) ? 800 - pos.y : pos.y;
+			pos.y = (hasFlipView) ? ScreenSize.MaxHeight - pos.y : pos.y;
 
 			Vector3 angle = Vector3.zero;
 			angle.x = (hasFlipView) ? 180 : 0;
 
-			Vector3 scaleTemp = scale;
-			Vector3 posTemp = pos;
-			string pathKindTemp = pathKind;
-			BossFishInfo bossFishInfoTemp = bossFishInfo;
-			FishPathChild pathChildTemp = pathChild;
-			bool hasFlipViewTemp = hasFlipView;
 			BCObjectPool.Api.GetPathAsync(pathKind, pathGo =>
 			{
 				if (BattleView.FishContent == null)
@@ -1147,14 +1136,14 @@ namespace Studio.BC
 				}
 
 				pathGo.transform.SetParent(BattleView.FishContent, false);
-				pathGo.transform.localScale = scaleTemp;
+				pathGo.transform.localScale = scale;
 
-				pathGo.transform.localPosition = posTemp;
+				pathGo.transform.localPosition = pos;
 				pathGo.transform.localRotation = Quaternion.Euler(angle);
 				pathGo.SetActive(true);
 
-				pathGo.GetComponent<BCFishPath>().InitBossFish(pathKindTemp,
-					bossFishInfoTemp, pathChildTemp, hasFlipViewTemp, BattleView.IsFlipFish);
+				pathGo.GetComponent<BCFishPath>().InitBossFish(pathKind,
+					bossFishInfo, pathChild, hasFlipView, BattleView.IsFlipFish);
 
 			});
 		}
@@ -1167,8 +1156,8 @@ namespace Studio.BC
 			Vector3 scale = Vector3.one * BCConfig.Api.M_ScalePath;
 
 			float y = fishInfo.Pos.y;
-			fishInfo.Pos.y = (hasFlipView) ? 800 - y : y;
-			int pathDirection = (fishInfo.Pos.x < 640) ? (pathChild.IsLeft ? -1 : 1) : (pathChild.IsLeft ? 1 : -1);
+			fishInfo.Pos.y = (hasFlipView) ? ScreenSize.MaxHeight - y : y;
+			int pathDirection = (fishInfo.Pos.x < ScreenSize.MiddleWidth) ? (pathChild.IsLeft ? -1 : 1) : (pathChild.IsLeft ? 1 : -1);
 			Vector3 angle = Vector3.zero;
 			angle.x = (hasFlipView) ? 180 : 0;
 			angle.y = (pathDirection == -1) ? 180 : 0;
@@ -1178,20 +1167,16 @@ namespace Studio.BC
 				fishInfo.FishId = fishDemoId;
 			}
 
-			FishInfo fishInfoTemp = fishInfo;
-			FishPathChild pathChildTemp = pathChild;
-			Vector3 scaleTemp = scale;
-			bool hasFlipViewTemp = hasFlipView;
 			BCObjectPool.Api.GetPathAsync(pathKind + "", pathGo =>
 			{
 				pathGo.transform.SetParent(BattleView.FishContent, false);
-				pathGo.transform.localScale = scaleTemp;
+				pathGo.transform.localScale = scale;
 
-				pathGo.transform.localPosition = fishInfoTemp.Pos;
+				pathGo.transform.localPosition = fishInfo.Pos;
 				pathGo.transform.localRotation = Quaternion.Euler(angle);
 				pathGo.SetActive(true);
-				pathGo.GetComponent<BCFishPath>().InitFish(pathKind + "", fishInfoTemp, pathChildTemp,
-					hasFlipViewTemp, BattleView.IsFlipFish, pathDirection);
+				pathGo.GetComponent<BCFishPath>().InitFish(pathKind + "", fishInfo, pathChild,
+					hasFlipView, BattleView.IsFlipFish, pathDirection);
 			});
 		}
 
@@ -1306,7 +1291,7 @@ namespace Studio.BC
 		public void SpawnParadeFishTesting(int fishKind, int pathKind)
 		{
 			int fishNum = BCConfig.Api.M_FishPathData.GetFishPathFromKind(pathKind + "").FishNum;
-			DebugX.Log((object)fishNum);
+			DebugX.Log(fishNum);
 			List<object> list = new List<object>();
 			for (int i = 1; i < fishNum; i++)
 			{
@@ -1426,16 +1411,15 @@ namespace Studio.BC
 				//Update Gold
 				if (dataResponse.ContainsKey("TotalGold"))
 				{
-					long gold2 = 0;
-					gold2 = Utils.Get<long>(dataResponse, "TotalGold");
+					long totalGold = Utils.Get<long>(dataResponse, "TotalGold");
 					if (isMine)
 					{
-						MySelfInfo.Gold = gold2;
-						BattleView.UserUpdateGoldCatchFish(stationView, gold, gold2);
+						MySelfInfo.Gold = totalGold;
+						BattleView.UserUpdateGoldCatchFish(stationView, gold, totalGold);
 					}
 					else
 					{
-						BattleView.UserUpdateGold(stationView, gold2);
+						BattleView.UserUpdateGold(stationView, totalGold);
 					}
 				}
 
@@ -1588,7 +1572,6 @@ namespace Studio.BC
 				case EnumFishGroupType.King:
 					{
 						// All fish must die together
-						var chilrend = fish.GetChildKingFish();
 						{
 							var fishChildKind = BCCache.Api.DataConfig.FishKingData[fishConfig.FishKind];
 
@@ -1659,20 +1642,18 @@ namespace Studio.BC
 
 						SpecialFishEffectData effectData = BCCache.Api.DataConfig.SpecialFishFx[fishConfig.EffectId];
 						var effectName = effectData.EffectName;
-						var fishTemp = fish;
-						var stationIdTemp = stationView;
 						var goldRewardTemp = goldReward;
 						BCObjectPool.Api.GetEffectAsync(effectName, bulletHitHxGo =>
 						{
 							bulletHitHxGo.name = effectName;
 							bulletHitHxGo.transform.SetParent(BattleView.NetContent, false);
-							bulletHitHxGo.transform.position = new Vector3(fishTemp.transform.position.x, fishTemp.transform.position.y, 0);
+							bulletHitHxGo.transform.position = new Vector3(fish.transform.position.x, fish.transform.position.y, 0);
 							bulletHitHxGo.transform.localScale = Vector3.one;
 							bulletHitHxGo.transform.SetAsLastSibling();
 							bulletHitHxGo.SetActive(true);
 							StartCoroutine(BCObjectPool.Api.DelayPushEffect(BCConfig.Api.M_BulletHitFxTime, bulletHitHxGo.name, bulletHitHxGo));
-							InstanceFishFx(stationIdTemp, goldRewardTemp, fishTemp, FISH_SIZE.NONE, FISH_SIZE.NONE);
-							fishTemp.Destroy();
+							InstanceFishFx(stationView, goldRewardTemp, fish, FISH_SIZE.NONE, FISH_SIZE.NONE);
+							fish.Destroy();
 						});
 
 						break;
@@ -1682,10 +1663,7 @@ namespace Studio.BC
 						FishWikiData blackholeFishInfo = fishConfig;
 						SpecialFishEffectData effectData = BCCache.Api.DataConfig.SpecialFishFx[fishConfig.EffectId];
 						var effectName = effectData.EffectName;
-						var fishTemp = fish;
 
-						int fishIdTemp = fishId;
-						var stationIdTemp = stationView;
 						var goldRewardTemp = goldReward;
 						BCObjectPool.Api.GetEffectAsync(effectName, go =>
 						{
@@ -1694,7 +1672,7 @@ namespace Studio.BC
 							go.SetActive(true);
 							var blackHoleFxView = go.GetComponent<BCBlackHoleFishFxView>();
 							blackHoleFxView.transform.SetParent(BattleView.NetContent, false);
-							blackHoleFxView.transform.position = new Vector3(fishTemp.transform.position.x, fishTemp.transform.position.y, 0);
+							blackHoleFxView.transform.position = new Vector3(fish.transform.position.x, fish.transform.position.y, 0);
 							blackHoleFxView.transform.localScale = Vector3.one;
 							blackHoleFxView.gameObject.SetActive(true);
 							blackHoleFxView.Init(effectData);
@@ -1702,24 +1680,24 @@ namespace Studio.BC
 							blackHoleFxView.OnUpdateBlackHoldFx = (fxData) =>
 							{
 								List<int> fishList = new List<int>();
-								foreach (BCFish bcFish2 in FishManager.Values)
+								foreach (BCFish otherFish in FishManager.Values)
 								{
-									if (bcFish2 != null)
+									if (otherFish != null)
 									{
 										//out of view
-										if (!CheckOverlapFish(bcFish2.GetRect()))
+										if (!CheckOverlapFish(otherFish.GetRect()))
 										{
 											continue;
 										}
 
-										Vector3 normal2 = bcFish2.transform.position;
-										normal2.z = 0;
-										float distance = (normal2 - fxData.transform.position).magnitude;
+										Vector3 fishPos = otherFish.transform.position;
+										fishPos.z = 0;
+										float distance = (fishPos - fxData.transform.position).magnitude;
 
 										if (distance <= fxData.Data.EffectValue)
 										{
-											fishList.Add(bcFish2.FishId);
-											bcFish2.PlayBulletHit();
+											fishList.Add(otherFish.FishId);
+											otherFish.PlayBulletHit();
 										}
 									}
 								}
@@ -1727,7 +1705,7 @@ namespace Studio.BC
 								{
 									if (BCConfig.Api.GameBattleData.SendCatchSpecialFish != null)
 									{
-										BCConfig.Api.GameBattleData.SendCatchSpecialFish(fishIdTemp, fishConfig.EffectId, fishList, gunID);
+										BCConfig.Api.GameBattleData.SendCatchSpecialFish(fishId, fishConfig.EffectId, fishList, gunID);
 									}
 									else
 									{
@@ -1738,8 +1716,8 @@ namespace Studio.BC
 							blackHoleFxView.OnCompleteFx = (fxData) =>
 							{
 							};
-							InstanceFishFx(stationIdTemp, goldRewardTemp, fishTemp, FISH_SIZE.NONE, FISH_SIZE.NONE);
-							fishTemp.PlayDie();
+							InstanceFishFx(stationView, goldRewardTemp, fish, FISH_SIZE.NONE, FISH_SIZE.NONE);
+							fish.PlayDie();
 						});
 						break;
 					}
@@ -1793,8 +1771,6 @@ namespace Studio.BC
 									nextFish.PlayBulletHit();
 								}
 								var effectName = effectData.EffectName;
-								var curFishTemp = curFish;
-								var nextFishTemp = nextFish;
 
 								BCObjectPool.Api.GetEffectAsync(effectName, (go) =>
 								{
@@ -1802,9 +1778,9 @@ namespace Studio.BC
 									var chainFishFxView = go.GetComponent<BCLightFishFxView>();
 									chainFishFxView.transform.SetParent(BattleView.NetContent, false);
 									go.SetActive(true);
-									if (curFishTemp != null && nextFishTemp != null)
+									if (curFish != null && nextFish != null)
 									{
-										chainFishFxView.Init(curFishTemp.gameObject, nextFishTemp.gameObject);
+										chainFishFxView.Init(curFish.gameObject, nextFish.gameObject);
 									}
 									else
 									{
@@ -1854,7 +1830,7 @@ namespace Studio.BC
 					}
 				case EnumFishGroupType.Wheel:
 					{
-						var potision = fish.transform.position;
+						var fishPosition = fish.transform.position;
 						InstanceFishFx(stationView, goldReward, fish, FISH_SIZE.NONE, FISH_SIZE.NONE);
 						fish.PlayDie();
 						if(!MySelfInfo.StationId.Equals(stationView))
@@ -1866,18 +1842,16 @@ namespace Studio.BC
 						var effectData = BCCache.Api.DataConfig.SpecialFishFx[fishConfig.EffectId];
 						var suitId = effectData.EffectValue;
 						var rewards = BCCache.Api.DataConfig.GetSuiteDropRateRewards(suitId);
-						var stationIdTemp = stationView;
-						var goFxTemp = fish;
 
 						BCObjectPool.Api.GetEffectAsync(effectData.EffectName, goFx =>
 						{
 							goFx.name = effectData.EffectName;
 							var wheelFx = goFx.GetComponent<BCSpinFishFxView>();
 							goFx.SetActive(true);
-							Vector3 spinEffectPosition = potision;
+							Vector3 spinEffectPosition = fishPosition;
 							spinEffectPosition.z = 0;
 
-							BCUserInDesk targetDesk = BattleView.UserInDeskList[stationIdTemp];
+							BCUserInDesk targetDesk = BattleView.UserInDeskList[stationView];
 
 							wheelFx.transform.SetParent(targetDesk.transform, false);
 							wheelFx.transform.localScale = targetDesk.transform.localScale;
@@ -1893,7 +1867,6 @@ namespace Studio.BC
 								{
 									return;
 								}
-								var wheelFxTemp = wheelFx;
 
 								BCObjectPool.Api.GetEffectAsync("FishItemDelivery", goDelivery =>
 								{
@@ -1903,21 +1876,21 @@ namespace Studio.BC
 										{
 											goDelivery.name = "FishItemDelivery";
 											BCSpecialFishItemDeliveryView deliveryView = goDelivery.GetComponent<BCSpecialFishItemDeliveryView>();
-											deliveryView.transform.SetParent(wheelFxTemp.transform.parent);
+											deliveryView.transform.SetParent(wheelFx.transform.parent);
 
 											goDelivery.SetActive(true);
 
 											deliveryView.AppearTime *= 2;
 
-											deliveryView.transform.position = wheelFxTemp.goFxWin.transform.position;
-											Vector3 parentLocalScale2 = wheelFxTemp.transform.parent.localScale;
-											if(wheelFxTemp.transform.lossyScale.y < 0)
+											deliveryView.transform.position = wheelFx.goFxWin.transform.position;
+											Vector3 parentLocalScale2 = wheelFx.transform.parent.localScale;
+											if(wheelFx.transform.lossyScale.y < 0)
 											{
 												parentLocalScale2.y *= -1;
 											}
 											deliveryView.transform.localScale = parentLocalScale2;
 											// Init appearTime, flyTime, targetPos
-											deliveryView.Init(wheelFxTemp.dropItem, targetDesk.AvatarImage.transform.position );
+											deliveryView.Init(wheelFx.dropItem, targetDesk.AvatarImage.transform.position );
 										}
 									}
 								});
@@ -1980,7 +1953,6 @@ namespace Studio.BC
 		void BossRewardResponse(Dictionary<string, object> dataResponse)
 		{
 			long gold = Utils.Get<long>(dataResponse, "GoldReward");
-			int userId = Utils.Get<int>(dataResponse, "UserID");
 			int fishKind = Utils.Get<int>(dataResponse, "BossID");
 			int stationId = Utils.Get<int>(dataResponse, "StationID");
 			int stationView = GetStationView(stationId);
@@ -2007,7 +1979,6 @@ namespace Studio.BC
 		void JackPotResponse(Dictionary<string, object> dataResponse)
 		{
 			long gold = Utils.Get<long>(dataResponse, "GoldReward");
-			int userId = Utils.Get<int>(dataResponse, "UserID");
 			int fishKind = Utils.Get<int>(dataResponse, "BossID");
 			int stationId = Utils.Get<int>(dataResponse, "StationID");
 			int stationView = GetStationView(stationId);
@@ -2400,8 +2371,8 @@ namespace Studio.BC
 				CatchFishResponse(dataTemp);
 			}
 
-			var statinSkill = Utils.Get<int>(dataResponse, "StationID");
-			var isMineSkill = MySelfInfo.StationId == GetStationView(statinSkill);
+			var skillStationId = Utils.Get<int>(dataResponse, "StationID");
+			var isMineSkill = MySelfInfo.StationId == GetStationView(skillStationId);
 
 			if (dataResponse.ContainsKey("energy") && isMineSkill)
 			{
@@ -2452,11 +2423,11 @@ namespace Studio.BC
 									_medalEffectTime = 0;
 									var goldEffectReward = goldReward;
 									goldReward = 0;
-									BCObjectPool.Api.GetEffectAsync("medal_2", (GameObject medal2) =>
+									BCObjectPool.Api.GetEffectAsync("medal_2", (GameObject medalGo) =>
 									{
-										medal2.transform.SetParent(BattleView.EffectContent, false);
-										medal2.SetActive(true);
-										medal2.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
+										medalGo.transform.SetParent(BattleView.EffectContent, false);
+										medalGo.SetActive(true);
+										medalGo.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
 									});
 								}
 							}
@@ -2470,11 +2441,11 @@ namespace Studio.BC
 									_medalEffectTime = 0;
 									var goldEffectReward = goldReward;
 									goldReward = 0;
-									BCObjectPool.Api.GetEffectAsync("medal_3", (GameObject medal3) =>
+									BCObjectPool.Api.GetEffectAsync("medal_3", (GameObject medalGo) =>
 									{
-										medal3.transform.SetParent(BattleView.EffectContent, false);
-										medal3.SetActive(true);
-										medal3.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
+										medalGo.transform.SetParent(BattleView.EffectContent, false);
+										medalGo.SetActive(true);
+										medalGo.GetComponent<MedalFX>().InitMedal(goldEffectReward, fish.FishKind, gunPos, fishInfo.ShareTime);
 									});
 								}
 							}
@@ -2624,7 +2595,6 @@ namespace Studio.BC
 		public void ShowChatBox(Dictionary<string, object> dic)
 		{
 			var chatID = Utils.Get<int>(dic, "id");
-			var userID = Utils.Get<int>(dic, "UserID");
 			var stationID = Utils.Get<int>(dic, "StationID");
 			var stationView = GetStationView(stationID);
 			BattleView.UserInDeskList[stationView].ShowChatMessage(chatID);

@@ -108,7 +108,7 @@ namespace Studio.BC
                 case EnumFeature.None:
                     break;
                 case EnumFeature.Inventory:
-                    OnInventoryButtoncClick();
+                    OnInventoryButtonClick();
                     break;
                 case EnumFeature.Quest:
                     OnQuestButtonClick();
@@ -148,7 +148,7 @@ namespace Studio.BC
                     OnBanCaButtonClick();
                     break;
                 case EnumFeature.ThachDau:
-                    OnThachDauButtonClick();
+                    OnChallengeMenuButtonClick();
                     break;
                 case EnumFeature.MiniGame:
                     OnMiniGameButtonClick();
@@ -182,7 +182,7 @@ namespace Studio.BC
                 prefabLoader = goResult;
             });
 
-            GameObject go = Instantiate(prefabLoader) as GameObject;
+            GameObject go = Instantiate(prefabLoader);
 
             if (go != null)
             {
@@ -198,9 +198,9 @@ namespace Studio.BC
 
             object typeObj = methodctor.Invoke(context, null, null);
 
-            MethodParamList list2 = MethodParamList.Make(new ICLRType[] { env.GetType(typeof(GameObject)), env.GetType(typeof(string)) });
-            IMethod method032 = wantType.GetMethod("Init", list2);
-            method032.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
+            MethodParamList initParams = MethodParamList.Make(new ICLRType[] { env.GetType(typeof(GameObject)), env.GetType(typeof(string)) });
+            IMethod initMethod = wantType.GetMethod("Init", initParams);
+            initMethod.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
 
             BCViewHelper.Api.HideLoading();
         }
@@ -228,7 +228,7 @@ namespace Studio.BC
                 prefabLoader = goResult;
             });
 
-            GameObject go = Instantiate(prefabLoader) as GameObject;
+            GameObject go = Instantiate(prefabLoader);
             if (go != null)
             {
                 go.name = prefabLoader.name;
@@ -244,8 +244,8 @@ namespace Studio.BC
 
 
             MethodParamList listParam = MethodParamList.Make(new ICLRType[] { env.GetType(typeof(GameObject)), env.GetType(typeof(string)) });
-            IMethod method032 = wantType.GetMethod("YourInitMethod", listParam);
-            method032.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
+            IMethod initMethod = wantType.GetMethod("YourInitMethod", listParam);
+            initMethod.Invoke(context, typeObj, new object[] { go, BCConfig.Api.MGName });
         }
 
         #region ButtonFeatureClick
@@ -272,7 +272,7 @@ namespace Studio.BC
 				}
 			}, false);
         }
-        private void OnThachDauButtonClick()
+        private void OnChallengeMenuButtonClick()
         {
             BCSound.Api.PlaySound("button3");
             BCViewHelper.Api.Popup.Show("NonBattleView", go =>
@@ -342,7 +342,7 @@ namespace Studio.BC
             BCSound.Api.PlaySound("button3");
             BCGameController.Api.ShowEvents();
         }
-        private void OnInventoryButtoncClick()
+        private void OnInventoryButtonClick()
         {
             BCViewHelper.Api.Popup.Show("InventoryView", null, true, null, true, true, false);
         }

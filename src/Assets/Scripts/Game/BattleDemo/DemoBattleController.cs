@@ -238,10 +238,6 @@ namespace Studio.BC
         {
             int stationId = _mySelfInfo.StationId;
             int gold = UnityEngine.Random.Range(50, 2500);
-            long currentGold = _mySelfInfo.Gold;
-            int level = _mySelfInfo.Level;
-            long exp = _mySelfInfo.Exp;
-            bool isExp = fishId > 0 ? true : false;
             if (fishId > 0 && _fishManager.ContainsKey(fishId) && _fishManager[fishId] != null)
             {
                 var bcFish = _fishManager[fishId];
@@ -337,7 +333,7 @@ namespace Studio.BC
         public void SpawnFishDemo()
         {
             var posZ = UnityEngine.Random.Range(BCConfig.Api.M_SkinDemoData.MinZ, BCConfig.Api.M_SkinDemoData.MaxZ);
-            int posX = 0;
+            int posX;
             var rand = UnityEngine.Random.value;
             if (rand < 0.5)
             {
@@ -369,7 +365,7 @@ namespace Studio.BC
             string pathKind = fishInfo.PathKind + "";
             FishPathChild fishPathKind = BCConfig.Api.M_FishPathData.GetFishPathFromKind(pathKind);
             Vector3 scale = Vector3.one * BCConfig.Api.M_ScalePath;
-            var pathDirection = fishInfo.Pos.x < 640 ? (fishPathKind.IsLeft ? -1 : 1) : (fishPathKind.IsLeft ? 1 : -1);
+            var pathDirection = fishInfo.Pos.x < ScreenSize.MiddleWidth ? (fishPathKind.IsLeft ? -1 : 1) : (fishPathKind.IsLeft ? 1 : -1);
 
 
             if (fishDemoID > 0 && fishInfo.FishId == 0)
@@ -377,21 +373,17 @@ namespace Studio.BC
                 fishInfo.FishId = fishDemoID;
             }
 
-            var scaleTemp = scale;
-            var fishInfoTemp = fishInfo;
-            var pathChildTemp = fishPathKind;
-            var pathKindTemp = pathKind;
             BCObjectPool.Api.GetPathAsync(fishInfo.PathKind + "", (pathGo) =>
             {
                 // append in to container
                 pathGo.transform.SetParent(BattleView.FishContent, false);
-                pathGo.transform.localScale = scaleTemp;
+                pathGo.transform.localScale = scale;
                 pathGo.transform.localPosition = fishInfo.Pos;
                 pathGo.transform.localEulerAngles = Vector3.zero;
                 pathGo.SetActive(true);
 
                 var bcFishPath = pathGo.GetComponent<BCFishPath>();
-                bcFishPath.InitFish(pathKindTemp, fishInfoTemp, pathChildTemp, false, false, pathDirection);
+                bcFishPath.InitFish(pathKind, fishInfo, fishPathKind, false, false, pathDirection);
             });
         }
 
