@@ -115,7 +115,7 @@ namespace GameServer
 		static int Row(List<int> table, int i) { return table.Count == 0 ? 1 : table[Math.Max(0, Math.Min(i, table.Count - 1))]; }
 	}
 
-	// Mirrors the client's Utils.SimpleEncryptDecrypt (src/_src_from_29.09/.../Libs/Utils/Utils.cs): XOR with "BCStudio", then base64.
+	// Mirrors the client's Utils.SimpleEncryptDecrypt (src/Studio/Utils.cs): XOR with "BCStudio", then base64.
 	public static class Cipher
 	{
 		const string Key = "BCStudio";
