@@ -354,7 +354,6 @@ namespace Studio.BC {
                 var IceSkill = skillBulletGo.GetComponent<IceBombSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_2_cast");
-                    var id = stationId;
                     IceSkill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -397,7 +396,6 @@ namespace Studio.BC {
                 var Skill = skillBulletGo.GetComponent<IceBombSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[MyStationID].PushSkill("Skill_3_cast");
-                    var id = stationId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         if (fishIdList.Count >= skillData.MaxCatchFish) { 
                             fishIdList.RemoveRange(skillData.MaxCatchFish, fishIdList.Count - skillData.MaxCatchFish);
@@ -471,7 +469,6 @@ namespace Studio.BC {
                 var Skill = skillBulletGo.GetComponent<IceBombSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_5_cast");
-                    var id = stationId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -515,7 +512,6 @@ namespace Studio.BC {
                 var Skill = skillBulletGo.GetComponent<IceBombSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_6_cast");
-                    var id = stationId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
 
@@ -610,7 +606,6 @@ namespace Studio.BC {
                 var Skill = skillBulletGo.GetComponent<IceBombSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_9_cast");
-                    var id = stationId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {
@@ -655,7 +650,6 @@ namespace Studio.BC {
                 var Skill = skillBulletGo.GetComponent<IceBombSkillController>();
                 if (isMine) {
                     BattleView.UserInDeskList[stationId].PushSkill("Skill_10_cast");
-                    var id = stationId;
                     Skill.Init(bulletPosition, desPos, skillData, (fishIdList) => {
                         var skillMaxHit = skillData.MaxCatchFish;
                         if (fishIdList.Count >= skillMaxHit) {

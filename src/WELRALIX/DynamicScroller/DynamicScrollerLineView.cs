@@ -33,7 +33,7 @@ namespace WELRALIX.DynamicScroller
             HorizontalOrVerticalLayoutGroup layout = GetComponent<HorizontalOrVerticalLayoutGroup>();
             if (layout == null)
             {
-                layout = isRow ? (HorizontalOrVerticalLayoutGroup)gameObject.AddComponent<HorizontalLayoutGroup>() : gameObject.AddComponent<VerticalLayoutGroup>();
+                layout = isRow ? gameObject.AddComponent<HorizontalLayoutGroup>() : gameObject.AddComponent<VerticalLayoutGroup>();
             }
             layout.spacing = isRow ? cellSpacing.x : cellSpacing.y;
             layout.childControlWidth = layout.childControlHeight = true;
