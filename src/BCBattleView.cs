@@ -534,7 +534,7 @@ namespace Studio.BC
             return -1;
         }
 
-        public Vector3 GetGunPositon(int stationId)
+        public Vector3 GetGunPosition(int stationId)
         {
             if (stationId < UserInDeskList.Count)
             {

@@ -145,7 +145,7 @@ public class SkillTests
 		Assert.StartsWith("clicked", Play.Do("click " + Seat + "EnergySkillButton"));
 		Assert.Equal(1001, SkillController.Api.SkillId);
 		// the beam rises from the gun: fired once the shots are gone (and their delay is over) and a fish swims above it
-		var gun = BCBattleController.Api.BattleView.GetGunPositon(0);
+		var gun = BCBattleController.Api.BattleView.GetGunPosition(0);
 		Play.Until(() => false, 0.5f);
 		Assert.True(Play.Until(() => BCBattleController.Api.BattleView.BulletContent.childCount == 0 && BCBattleController.Api.FishManager.Values.Any(f => Mathf.Abs(f.transform.position.x - gun.x) < 1f), 30), "no fish above the gun");
 		long gold = Player(server).Gold;

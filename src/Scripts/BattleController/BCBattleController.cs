@@ -160,7 +160,7 @@ namespace Studio.BC
 							holderPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 						}
 
-						Vector3 gunPosition = BattleView.GetGunPositon(MySelfInfo.StationId);
+						Vector3 gunPosition = BattleView.GetGunPosition(MySelfInfo.StationId);
 						Vector3 direction = (holderPosition - gunPosition).normalized;
 						float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 
@@ -285,7 +285,7 @@ namespace Studio.BC
 				{
 					var fish = FishManager[LockFishId];
 					Vector3 holderPosition = fish.transform.position;
-					Vector3 gunPosition = BattleView.GetGunPositon(MySelfInfo.StationId);
+					Vector3 gunPosition = BattleView.GetGunPosition(MySelfInfo.StationId);
 					Vector3 direction = (holderPosition - gunPosition).normalized;
 					float newAngle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 					Vector3 bulletPosition = BattleView.GetBulletPosition(MySelfInfo.StationId);
@@ -2388,7 +2388,7 @@ namespace Studio.BC
 			Vector3 playerPos = Vector3.zero;
 			if (stationId >= 0)
 			{
-				gunPos = BattleView.GetGunPositon(stationId);
+				gunPos = BattleView.GetGunPosition(stationId);
 				playerPos = BattleView.GetPlayerAvatarPosition(stationId);
 			}
 

@@ -276,7 +276,7 @@ namespace Studio.BC {
                 BattleView.UserUpdateGunShot(stationId, angle);
             }
             Vector3 bulletPosition = BattleView.GetBulletPosition(stationId);
-            var gunPos = BattleView.GetGunPositon(stationId);
+            var gunPos = BattleView.GetGunPosition(stationId);
             var isMine = stationId == MyStationID;
             var skillData = BCCache.Api.DataConfig.GetSkillBaseOnSkillID(skillId);
             if (isMine) {

@@ -70,7 +70,7 @@ namespace Studio.BC
                     {
                         _timeLastShot = Time.realtimeSinceStartup;
                         var mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                        var gunPos = BattleView.GetGunPositon(_mySelfInfo.StationId);
+                        var gunPos = BattleView.GetGunPosition(_mySelfInfo.StationId);
                         var dir = (mousePos - gunPos).normalized;
                         var angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
                         
@@ -248,7 +248,7 @@ namespace Studio.BC
 
         private void InstanceFishFx(int stationId, long goldReward, BCFish fish)
         {
-            var gunPos = BattleView.GetGunPositon(stationId);
+            var gunPos = BattleView.GetGunPosition(stationId);
             var avatarPos = BattleView.GetPlayerAvatarPosition(stationId);
             switch (fish.FishSize) 
             {
