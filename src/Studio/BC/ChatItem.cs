@@ -19,27 +19,19 @@ namespace Studio.BC
 		{
 			ChatID = chatData.ID;
 			ChatText.text = LanguageManager.api.GetKey(chatData.LocID);
-            for (int i = EmotionGo.transform.childCount - 1; i >= 0; i--)
+            Utils.ClearAllChild(EmotionGo.transform);
+            BCCache.Api.GetEmotionPrefabAsync(chatData.Asset2D, delegate (GameObject prefab)
             {
-                Transform child = EmotionGo.transform.GetChild(i);
-                child.SetParent(null, false);
-                Destroy(child.gameObject);
-            }
-            if (EmotionGo.transform.childCount == 0)
-            {
-                BCCache.Api.GetEmotionPrefabAsync(chatData.Asset2D, delegate (GameObject prefab)
+                if (ChatID != chatData.ID)
                 {
-                    if (ChatID != chatData.ID)
-                    {
-                        return;
-                    }
-                    GameObject Go = Instantiate(prefab);
-                    Go.transform.SetParent(EmotionGo.transform, true);
-                    Go.transform.localPosition = Vector3.zero;
-                    Go.transform.localScale = Vector3.one;
-                    Go.SetActive(true);
-                });
-            }
+                    return;
+                }
+                GameObject Go = Instantiate(prefab);
+                Go.transform.SetParent(EmotionGo.transform, true);
+                Go.transform.localPosition = Vector3.zero;
+                Go.transform.localScale = Vector3.one;
+                Go.SetActive(true);
+            });
 
 			ChatButton = GetComponent<Button>();
 			ChatButton.name = "Icon_"+chatData.ID;
