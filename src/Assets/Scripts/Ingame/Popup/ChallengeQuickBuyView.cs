@@ -106,7 +106,6 @@ namespace Studio.BC
                 CurrencyGo.SetActive(false);
                 BuyMoreText.text = playText;
 			}
-            _onCloseAction = onCloseAction;
 		}
 
 		private string ReSizeString(string stringtext, int stringSize)
