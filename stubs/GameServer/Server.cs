@@ -35,6 +35,7 @@ namespace GameServer
 		public bool ForceUpdate;
 		public string ForceUpdateUrl = "https://play.google.com/store/apps/details?id=com.studio.bc", ForceUpdateMessage = "A new version is available. Please update the game.";
 		public string ForceUpdateVersion;     // when set, only clients whose gameVersion is older must update
+		public int ConfigCode;                // when set, the answer is only this error code
 
 		public Action<string> Log;
 

@@ -130,6 +130,7 @@ namespace GameServer
 		// The JSON ServiceConfigData.Parse reads (network.md §1.1), encrypted like the client's Utils.SimpleEncryptDecrypt.
 		string ServiceConfig(NameValueCollection q)
 		{
+			if (ConfigCode != 0) return Cipher.Encrypt(new JObject { ["code"] = ConfigCode }.ToString(Formatting.None));
 			string version = q["gameVersion"] ?? "1.0.0", lang = (q["language"] ?? "").ToLowerInvariant(), root = "http://" + Host + ":" + HttpPort + "/";
 			bool force = ForceUpdate && (string.IsNullOrEmpty(ForceUpdateVersion) || Older(version, ForceUpdateVersion));
 			var device = new JObject { ["version"] = string.IsNullOrEmpty(ForceUpdateVersion) ? version : ForceUpdateVersion, ["can_go_game"] = !Maintenance && !force, ["iap_type"] = "google", ["1"] = "" };

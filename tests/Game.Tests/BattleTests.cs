@@ -244,6 +244,20 @@ public class BattleTests
 		Assert.True(Play.Until(() => Text(Seat + "0/GoldText") == Player(server, "player1").Gold.ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
 	}
 
+	// The fish that have swum for a while when I sit down show on their paths.
+	[Fact]
+	public void FishAlreadySwimmingInTheRoomShowWhenISitDown()
+	{
+		var server = Lobby();
+		Play.SeatPlayer2(server);
+		Assert.True(Play.Until(() => server.Locked(s => s.BattleRooms.Count == 1 && s.BattleRooms[0].Fish.Count > 0)));
+		var fish = server.Locked(s => { foreach (var f in s.BattleRooms[0].Fish.Values) f.BornMs -= 10000; return s.BattleRooms[0].Fish.Keys.OrderBy(k => k).ToList(); });
+		Play.Do("click Central/BanCa/Feature");
+		Assert.True(Play.Until(() => Seated(server, "player1") && !Play.Shown("BCViewHelper/Main/Central"), 120), "not seated");
+		Assert.True(Play.Until(() => BCBattleController.Api.FishManager.Count == fish.Count), "the fish are not shown");
+		Assert.Equal(fish, BCBattleController.Api.FishManager.Keys.OrderBy(k => k).ToList());
+	}
+
 	[Fact]
 	public void AnotherPlayersCatchShowsOnTheirSeatAndLeavesMyGold()
 	{

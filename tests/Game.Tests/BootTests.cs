@@ -69,6 +69,18 @@ public class BootTests
 	}
 
 	[Fact]
+	public void AConfigErrorShowsABoxWhoseButtonFetchesTheConfigAgain()
+	{
+		var server = Play.Start();
+		server.ConfigCode = 1;
+		Assert.True(Play.Until(() => Play.Shown("GameActivator/MessageBoxStatic")));
+		Assert.Equal("Lỗi config 2 (version:1.0.0)", Text("GameActivator/MessageBoxStatic/MessageText"));
+		server.ConfigCode = 0;
+		Play.Do("click GameActivator/MessageBoxStatic/CloseButton");
+		Assert.True(Play.Until(LoginShown), "the config is not fetched again");
+	}
+
+	[Fact]
 	public void LocalResourcesSkipTheAssetBundlesAndTakeTheAtlasFromTheScene()
 	{
 		Play.Start();

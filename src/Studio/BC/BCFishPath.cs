@@ -80,7 +80,7 @@ namespace Studio.BC {
             this.AddFunEvent(pathData.FunList);
             this.CurrentPathState = FISH_PATH_STATE.SWIM;
             this.PathKind = PATH_KIND.FISH;
-            if (this._currentTime >= 5f) {
+            if (this._currentTime >= this._maxTime) {
                 this.Destroy();
                 return;
             }

@@ -183,7 +183,7 @@ namespace Studio.BC
                 {
 
                     _retry++;
-                    StartCoroutine("LoadServiceConfig");
+                    LoadServiceConfig();
 
                 });
                 return;
@@ -202,7 +202,7 @@ namespace Studio.BC
                     BCViewHelper.ShowMessageBoxStatic(strMessage, this.transform, delegate ()
                     {
                         _retry++;
-                        StartCoroutine("LoadServiceConfig");
+                        LoadServiceConfig();
 
                     });
                     return;
